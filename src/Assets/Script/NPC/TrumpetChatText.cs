@@ -1,0 +1,12 @@
+using System.Collections;
+
+public class TrumpetChatText : ChatText
+{
+    protected override IEnumerator decodeEmo()
+    {
+        yield return 0;
+
+        isDecoded = true;
+        RealDecodeEmo();
+    }
+}

@@ -1,0 +1,96 @@
+using InterMsg;
+
+namespace MedalUtil
+{
+    public class MedalHelper
+    {
+
+        public const string HELP_TEXT = "1、当功勋值达到升阶条件后，即可点击【升阶】按钮对勋章进行升级。\n" +
+            "2、功勋值可以通过参与阵营战、皇城争霸、武林争霸、降妖除魔等活动获得。";
+
+        public void SetMedalDCMCSCTitle(UILabel curTitle, UILabel nextTitle)
+        {
+            int job = Global.mInterClient.mMainCharacter.mJob;
+            switch (job)
+            {
+                case 100:
+					curTitle.text = nextTitle.text = "物攻";
+                    break;
+                case 101:
+                    curTitle.text = nextTitle.text = "魔攻";
+                    break;
+                case 102:
+                    curTitle.text = nextTitle.text = "道攻";
+                    break;
+            }
+        }
+
+        public void SetMedalDCMCSC(UILabel DCMCSC, InterItemDef item)
+        {
+            int job = Global.mInterClient.mMainCharacter.mJob;
+            switch (job)
+            {
+                case 100:
+                    DCMCSC.text = item.mDC + " - " + item.mDCMax;
+                    break;
+                case 101:
+                    DCMCSC.text = item.mMC + " - " + item.mMCMax;
+                    break;
+                case 102:
+                    DCMCSC.text = item.mSC + " - " + item.mSCMax;
+                    break;
+            }
+        }
+
+        public void SetMedalDCMCSCUp(UILabel upLabel, InterItemDef next, InterItemDef cur)
+        {
+            int job = Global.mInterClient.mMainCharacter.mJob;
+            switch (job)
+            {
+                case 100:
+					upLabel.text = "(+" + (next.mDCMax - cur.mDCMax) + ")";
+                    break;
+                case 101:
+                    upLabel.text = "(+" + (next.mMCMax - cur.mMCMax) + ")";
+                    break;
+				case 102:
+				upLabel.text = "(+" + (next.mSCMax - cur.mSCMax) + ")";
+                    break;
+            }
+        }
+
+        public void SetMedalName(UILabel label, InterItemDef item)
+        {
+            label.text = BuildMedalNameColor(item.mName, item.mQuality);
+        }
+
+        public string BuildMedalNameColor(string name, int quality)
+        {
+            switch (quality)
+            {
+                case 1:
+                    return "[00b1ff]" + name + "[-]";
+                case 2:
+                    return "[f100ff]" + name + "[-]";
+                case 3:
+                    return "[fffa00]" + name + "[-]";
+                case 4:
+                    return "[ff8400]" + name + "[-]";
+                case 5:
+                    return "[ff0000]" + name + "[-]";
+                default:
+                    return name;
+            }
+        }
+
+        public string GetEnoughColor(bool enough)
+        {
+            return enough ? "ffffff" : "ff0000";
+        }
+
+        public string BuildColorStr(string str, string color)
+        {
+            return "[" + color + "]" + str + "[-]";
+        }
+    }
+}

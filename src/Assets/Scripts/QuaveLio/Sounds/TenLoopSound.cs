@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TenLoopSound : MonoBehaviour
+{
+    public void PlaySound(int ID)
+    {
+    }
+
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+    public class HelpTip:MonoBehaviour
+    {
+        public UILabel mShowLabel;
+
+        private void SetHelpTips(string str)
+        {
+			mShowLabel.text = str;
+            gameObject.transform.localScale = Vector3.one;
+            gameObject.SetActive(false);
+        }
+
+        private void Close()
+        {
+            gameObject.SetActive(false);
+        }
+    }

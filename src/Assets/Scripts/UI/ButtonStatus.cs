@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class ButtonStatus : MonoBehaviour {
+	
+	public UISprite ChangeTarget;
+	public string DownName;
+	public string UpName;
+	
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+	
+	void OnPress(bool IsDown)
+	{
+		if(ChangeTarget==null)
+		{
+			return;
+		}
+		if(IsDown)
+		{
+			ChangeTarget.spriteName=DownName;
+		}
+		else
+		{
+			ChangeTarget.spriteName=UpName;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class GroupPage : MonoBehaviour {
+	public GameObject grid;
+
+	public GameObject GetGrid()
+	{
+		return grid;
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class LiBaoMoneyFont : MonoBehaviour {
+	
+	public List<UILabel> mLabelList;
+	// Use this for initialization	
+	void Start () 
+	{
+		if (mLabelList.Count > 0)
+		{
+			foreach (UILabel lbl in mLabelList)
+			{
+				if (lbl != null && lbl.bitmapFont != Global.LiBaoMoney)
+				{
+					lbl.bitmapFont = Global.LiBaoMoney;
+				}
+			}
+		}
+	}
+}
