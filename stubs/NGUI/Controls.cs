@@ -15,13 +15,7 @@ public class UIProgressBar : UIWidgetContainer
 
     public UIWidget foregroundWidget
     {
-        get
-        {
-            if (mFG == null)
-                foreach (UIWidget w in GetComponentsInChildren<UIWidget>())
-                    if (w.gameObject != gameObject) { mFG = w; break; }
-            return mFG;
-        }
+        get { if (mFG == null) mFG = NGUITools.ChildWidget<UIWidget, UISprite>(gameObject, "Foreground"); return mFG; }
         set { mFG = value; }
     }
 
@@ -43,7 +37,8 @@ public class UIProgressBar : UIWidgetContainer
 
     public virtual void ForceUpdate()
     {
-        UISprite fg = foregroundWidget as UISprite;
+        if (mFG == null) mFG = NGUITools.FindChildWidget<UIWidget>(gameObject);
+        UISprite fg = mFG as UISprite;
         if (fg != null) fg.fillAmount = value;
     }
 
@@ -130,7 +125,7 @@ public class UIInput : MonoBehaviour
 {
     static UIInput selection;
 
-    public UILabel label;
+    UILabel mLabel;
     public bool selectAllTextOnFocus = true;
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -166,9 +161,15 @@ public class UIInput : MonoBehaviour
         }
     }
 
+    public UILabel label
+    {
+        get { if (mLabel == null) mLabel = NGUITools.ChildWidget<UILabel, UILabel>(gameObject, "Label"); return mLabel; }
+        set { mLabel = value; }
+    }
+
     void Init()
     {
-        if (mDefaultText == null) mDefaultText = label != null ? label.text : "";
+        if (mDefaultText == null) mDefaultText = label.text;
     }
 
     void Start()
@@ -187,7 +188,7 @@ public class UIInput : MonoBehaviour
     void UpdateLabel()
     {
         Init();
-        if (label != null) label.text = mValue.Length == 0 && !isSelected ? mDefaultText : mValue;
+        label.text = mValue.Length == 0 && !isSelected ? mDefaultText : mValue;
     }
 
     public void Submit()

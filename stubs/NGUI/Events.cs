@@ -77,11 +77,18 @@ public class UICamera : MonoBehaviour
 
     public static void Click(GameObject go)
     {
+        if (go != null) Click(go, go.transform.position);
+    }
+
+    public static void Click(GameObject go, Vector3 worldPos)
+    {
         if (go == null) return;
         currentTouchID = -1;
         currentTouch = mouse;
         mouse.clickNotification = ClickNotification.Always;
-        lastWorldPosition = go.transform.position;
+        lastWorldPosition = worldPos;
+        Camera cam = mainCamera;
+        if (cam != null) mouse.pos = lastTouchPosition = cam.WorldToScreenPoint(worldPos);
         selectedObject = go;
         Notify(go, "OnPress", true);
         Notify(go, "OnPress", false);

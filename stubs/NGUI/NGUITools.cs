@@ -20,6 +20,22 @@ public static class NGUITools
         return go;
     }
 
+    internal static T FindChildWidget<T>(GameObject go) where T : UIWidget
+    {
+        foreach (T w in go.GetComponentsInChildren<T>(true))
+            if (w.gameObject != go) return w;
+        return null;
+    }
+
+    internal static T ChildWidget<T, TMake>(GameObject go, string name) where T : UIWidget where TMake : T
+    {
+        T found = FindChildWidget<T>(go);
+        if (found != null) return found;
+        GameObject child = AddChild(go, null);
+        child.name = name;
+        return child.AddComponent<TMake>();
+    }
+
     public static void Destroy(Object obj)
     {
         if (obj == null) return;

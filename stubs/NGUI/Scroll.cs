@@ -10,7 +10,6 @@ public class UIScrollView : MonoBehaviour
     public bool restrictWithinPanel = true;
     public ShowCondition showScrollBars = ShowCondition.OnlyIfNeeded;
     public UIScrollBar verticalScrollBar;
-    bool mPressed;
     bool mIgnoreCallbacks;
 
     public UIPanel panel { get { return GetComponent<UIPanel>(); } }
@@ -127,7 +126,6 @@ public class UIScrollView : MonoBehaviour
 
     public void Press(bool pressed)
     {
-        mPressed = pressed;
         if (!pressed && restrictWithinPanel) RestrictWithinBounds(false);
     }
 }
@@ -177,7 +175,7 @@ public class SpringPanel : MonoBehaviour
     {
         Transform t = transform;
         Vector3 before = t.localPosition;
-        Vector3 after = Vector3.Lerp(before, target, 1f - Mathf.Exp(-strength * Time.deltaTime));
+        Vector3 after = Vector3.Lerp(before, target, 1f - Mathf.Exp(-strength * Time.unscaledDeltaTime));
         bool done = (after - target).sqrMagnitude < 0.01f;
         if (done) after = target;
         Vector3 off = after - before;

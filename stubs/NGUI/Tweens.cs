@@ -17,10 +17,10 @@ public abstract class UITweener : MonoBehaviour
 
     protected virtual void Update()
     {
-        float now = Time.time;
+        float now = Time.unscaledTime;
         if (!mStarted) { mStarted = true; mStartTime = now + delay; }
         if (now < mStartTime) return;
-        mFactor += (duration > 0f ? 1f / duration : 1000f) * mDirection * Time.deltaTime;
+        mFactor += (duration > 0f ? 1f / duration : 1000f) * mDirection * Time.unscaledDeltaTime;
         if (style == Style.Loop)
         {
             if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);

@@ -1,0 +1,1366 @@
+// Stand-in for the game server's request handling: one handler per InterClient request, changing only the state the request asks for (no game rules).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using InterMsg;
+
+namespace GameServer
+{
+    public class Handlers
+    {
+        private readonly ServerState mState;
+        private readonly Dictionary<InterRequest, Action<Session, Args>> mTable = new Dictionary<InterRequest, Action<Session, Args>>();
+
+        public Handlers(ServerState state)
+        {
+            mState = state;
+            foreach (InterRequest request in Enum.GetValues(typeof(InterRequest)))
+            {
+                MethodInfo method = GetType().GetMethod(request.ToString(), BindingFlags.Public | BindingFlags.Instance, null, new[] { typeof(Session), typeof(Args) }, null);
+                if (method == null)
+                {
+                    throw new InvalidOperationException("no handler for " + request);
+                }
+                mTable[request] = (Action<Session, Args>)Delegate.CreateDelegate(typeof(Action<Session, Args>), this, method);
+            }
+        }
+
+        public void Handle(Session s, InterRequest request, Args a)
+        {
+            Action<Session, Args> handler;
+            if (!mTable.TryGetValue(request, out handler))
+            {
+                return;
+            }
+            bool inGame = request == InterRequest.Authenticate || request == InterRequest.ListCharacter || request == InterRequest.CreateCharacter
+                || request == InterRequest.DeleteCharacter || request == InterRequest.EnterGame || request == InterRequest.Ping;
+            if (!inGame && s.Character == null)
+            {
+                return;
+            }
+            handler(s, a);
+        }
+
+        public void Leave(Session s)
+        {
+            if (s.Character == null)
+            {
+                return;
+            }
+            CancelTrade(s);
+            Broadcast(s, InterRecEvent.MAP_BYE, s.Character.mID, true);
+        }
+
+        private InterGhost C(Session s)
+        {
+            return s.Character;
+        }
+
+        private IEnumerable<Session> SameMap(Session s)
+        {
+            foreach (Session other in mState.Sessions)
+            {
+                if (other != s && other.Character != null && MapOf(other) == MapOf(s))
+                {
+                    yield return other;
+                }
+            }
+        }
+
+        private string MapOf(Session s)
+        {
+            string map;
+            return mState.MapOf.TryGetValue(s.Character.mName, out map) ? map : string.Empty;
+        }
+
+        private void Broadcast(Session s, InterRecEvent id, object data, bool sameMapOnly)
+        {
+            foreach (Session other in sameMapOnly ? SameMap(s) : Others(s))
+            {
+                other.Send(id, data);
+            }
+        }
+
+        private IEnumerable<Session> Others(Session s)
+        {
+            foreach (Session other in mState.Sessions)
+            {
+                if (other != s && other.Character != null)
+                {
+                    yield return other;
+                }
+            }
+        }
+
+        private void ItemChanged(Session s, int position)
+        {
+            object item;
+            C(s).mItems.TryGetValue(position, out item);
+            s.Send(InterRecEvent.INTER_NOTIFY_ITEM, new Dictionary<string, object> { { "position", position }, { "item", item } });
+        }
+
+        private void MoneyChanged(Session s, int gameMoney, int vcoin, int gameMoneyBind, int vcoinBind)
+        {
+            InterGhost c = C(s);
+            c.mGameMoney += gameMoney;
+            c.mVCoin += vcoin;
+            c.mGameMoneyBind += gameMoneyBind;
+            c.mVCoinBind += vcoinBind;
+            s.Send(InterRecEvent.GAME_MONEY_CHANGE, new Dictionary<object, object>
+            {
+                { "gm_change", gameMoney }, { "vc_change", vcoin }, { "gmb_change", gameMoneyBind }, { "vcb_change", vcoinBind }
+            });
+        }
+
+        private void Update(Session s, Dictionary<string, object> fields)
+        {
+            foreach (KeyValuePair<string, object> pair in fields)
+            {
+                typeof(InterGhost).GetField(pair.Key).SetValue(C(s), pair.Value);
+            }
+            s.Send(InterRecEvent.CHARACTER_UPDATE, fields);
+        }
+
+        private InterItem ItemAt(Session s, int position)
+        {
+            object item;
+            return C(s).mItems.TryGetValue(position, out item) ? (InterItem)item : null;
+        }
+
+        private int FreeBagSlot(InterGhost c)
+        {
+            for (int i = 0; i < InterItemDef.BagSize(); i++)
+            {
+                if (!c.mItems.ContainsKey(i))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        private void PutItem(Session s, InterItem item, int position)
+        {
+            if (item == null)
+            {
+                C(s).mItems.Remove(position);
+            }
+            else
+            {
+                item.mPosition = position;
+                C(s).mItems[position] = item;
+            }
+            ItemChanged(s, position);
+        }
+
+        private void SendItemDefs(Session s, IEnumerable<int> typeIds)
+        {
+            List<InterItemDef> defs = new List<InterItemDef>();
+            foreach (int typeId in typeIds)
+            {
+                InterItemDef def = mState.World.Item(typeId);
+                if (def != null && !defs.Contains(def))
+                {
+                    defs.Add(def);
+                }
+            }
+            s.Send(InterRecEvent.ITEM_DESP, defs);
+        }
+
+        public static int EquipSlot(int typeId)
+        {
+            int category = InterItemDef.Category(typeId);
+            return category == 5 ? -10 : category == 6 ? -12 : -category * 2;
+        }
+
+        public void Authenticate(Session s, Args a)
+        {
+            string login;
+            if (mState.Tokens.TryGetValue(a.Str(1), out login))
+            {
+                s.Account = mState.Accounts[login];
+                s.Send(InterRecEvent.GATEWAY_AUTH, 100);
+            }
+            else
+            {
+                s.Send(InterRecEvent.GATEWAY_AUTH, 101);
+            }
+        }
+
+        public void ListCharacter(Session s, Args a)
+        {
+            List<InterChar> list = new List<InterChar>();
+            if (s.Account != null)
+            {
+                foreach (InterGhost ghost in s.Account.Characters)
+                {
+                    list.Add(ServerState.ToChar(ghost));
+                }
+            }
+            s.Send(InterRecEvent.LIST_CHARACTER, list);
+        }
+
+        public void CreateCharacter(Session s, Args a)
+        {
+            string name = a.Str(0).Trim();
+            int job = a.Int(1);
+            int gender = a.Int(2);
+            int result = 100;
+            if (s.Account == null || job < 100 || job > 102 || gender < 200 || gender > 201)
+            {
+                result = 101;
+            }
+            else if (name.Length == 0 || name.Length > 12 || name.IndexOfAny(new[] { ' ', '<', '>', '[', ']', '\'', '"', '/', '\\' }) >= 0)
+            {
+                result = 104;
+            }
+            else if (mState.FindCharacter(name) != null)
+            {
+                result = 103;
+            }
+            else if (s.Account.Characters.Count >= mState.World.maxCharacters)
+            {
+                result = 105;
+            }
+            Dictionary<string, object> answer = new Dictionary<string, object> { { "result", result }, { "resname", name } };
+            if (result == 100)
+            {
+                InterGhost ghost = mState.NewCharacter(name, job, gender);
+                s.Account.Characters.Add(ghost);
+                answer["char"] = ServerState.ToChar(ghost);
+            }
+            s.Send(InterRecEvent.CREATE_CHARACTER, answer);
+        }
+
+        public void DeleteCharacter(Session s, Args a)
+        {
+            InterGhost ghost = s.Account == null ? null : s.Account.Characters.Find(c => c.mName == a.Str(0));
+            if (ghost == null)
+            {
+                s.Send(InterRecEvent.DELETE_CHARACTER, 101);
+                return;
+            }
+            s.Account.Characters.Remove(ghost);
+            mState.Mails.Remove(ghost.mName);
+            s.Send(InterRecEvent.DELETE_CHARACTER, 100);
+        }
+
+        public void EnterGame(Session s, Args a)
+        {
+            InterGhost ghost = s.Account == null ? null : s.Account.Characters.Find(c => c.mName == a.Str(0));
+            if (ghost == null)
+            {
+                s.Send(InterRecEvent.ENTER_GAME, 101);
+                return;
+            }
+            Session old = mState.Online(ghost.mName);
+            if (old != null && old != s)
+            {
+                mState.Sessions.Remove(old);
+                Leave(old);
+                old.Character = null;
+                old.Close();
+            }
+            s.Character = ghost;
+            if (!mState.Sessions.Contains(s))
+            {
+                mState.Sessions.Add(s);
+            }
+            if (mState.World.Map(MapOf(s)) == null)
+            {
+                mState.MapOf[ghost.mName] = mState.World.start.map;
+            }
+            List<int> types = new List<int>();
+            foreach (object item in ghost.mItems.Values)
+            {
+                types.Add(((InterItem)item).mTypeID);
+            }
+            foreach (InterGoods good in mState.World.shop.mNpcGoods)
+            {
+                types.Add(good.type_id);
+            }
+            SendItemDefs(s, types);
+            s.Send(InterRecEvent.SKILL_DEFS, mState.World.skills);
+            s.Send(InterRecEvent.MOUNT_DESP, mState.World.mounts);
+            Dictionary<string, object> clientState = new Dictionary<string, object>();
+            foreach (KeyValuePair<string, int> pair in mState.World.clientState)
+            {
+                clientState[pair.Key] = pair.Value;
+            }
+            Dictionary<string, List<string>> links = new Dictionary<string, List<string>>();
+            foreach (InterMap each in mState.World.maps)
+            {
+                links[each.mMap_ID] = each.mConn.ConvertAll(c => c.mDesMapID);
+            }
+            clientState["mMiniMapConn"] = links;
+            s.Send(InterRecEvent.CLIENT_STATE, clientState);
+            s.Send(InterRecEvent.ENTER_GAME, 100);
+            s.Send(InterRecEvent.CHARACTER_LOAD, ghost);
+            EnterMap(s);
+            s.Send(InterRecEvent.FRIEND_LIST, Friends(ghost));
+        }
+
+        private void EnterMap(Session s)
+        {
+            InterMap map = mState.World.Map(MapOf(s));
+            s.Send(InterRecEvent.MAP_ENTER, map);
+            foreach (InterMapConn conn in map.mConn)
+            {
+                s.Send(InterRecEvent.MAP_CONN, conn);
+            }
+            foreach (Session other in SameMap(s))
+            {
+                s.Send(InterRecEvent.MAP_MEET, other.Character);
+                other.Send(InterRecEvent.MAP_MEET, s.Character);
+            }
+        }
+
+        public void Ping(Session s, Args a)
+        {
+        }
+
+        public void UpdateChinaLimit(Session s, Args a)
+        {
+        }
+
+        private void Move(Session s, Args a, InterRecEvent notify)
+        {
+            InterGhost c = C(s);
+            c.mDir = a.Int(0);
+            c.mX = a.Int(1);
+            c.mY = a.Int(2);
+            s.Send(InterRecEvent.RES_RUN, new Dictionary<object, object> { { "dir", c.mDir }, { "newx", c.mX }, { "newy", c.mY }, { "moveStep", a.Int(3) } });
+            Broadcast(s, notify, new Dictionary<object, object> { { "srcid", c.mID }, { "dir", c.mDir }, { "newx", c.mX }, { "newy", c.mY } }, true);
+        }
+
+        public void Walk(Session s, Args a)
+        {
+            Move(s, a, InterRecEvent.WALK);
+        }
+
+        public void Run(Session s, Args a)
+        {
+            Move(s, a, InterRecEvent.RUN);
+        }
+
+        public void SlowWalk(Session s, Args a)
+        {
+            Move(s, a, InterRecEvent.WALK);
+        }
+
+        public void Turn(Session s, Args a)
+        {
+            C(s).mDir = a.Int(0);
+            Broadcast(s, InterRecEvent.TURN, new Dictionary<object, object> { { "srcid", C(s).mID }, { "dir", C(s).mDir } }, true);
+        }
+
+        public void MainPlayerLocalPosition(Session s, Args a)
+        {
+            C(s).mX = a.Int(0);
+            C(s).mY = a.Int(1);
+            C(s).mDir = a.Int(2);
+        }
+
+        public void Fly(Session s, Args a)
+        {
+            string mapId = a.Str(0);
+            if (mState.World.Map(mapId) == null)
+            {
+                return;
+            }
+            Broadcast(s, InterRecEvent.MAP_BYE, C(s).mID, true);
+            mState.MapOf[C(s).mName] = mapId;
+            Update(s, new Dictionary<string, object> { { "mX", a.Int(1) }, { "mY", a.Int(2) } });
+            s.Send(InterRecEvent.MAP_LEAVE, C(s).mID);
+            EnterMap(s);
+        }
+
+        public void UseSkill(Session s, Args a)
+        {
+        }
+
+        public void ChangeAttackMode(Session s, Args a)
+        {
+            Update(s, new Dictionary<string, object> { { "mAttackMode", a.Int(0) } });
+            s.Send(InterRecEvent.ATTACK_MODE, a.Int(0));
+        }
+
+        public void PickUp(Session s, Args a)
+        {
+        }
+
+        public void CollectPlant(Session s, Args a)
+        {
+        }
+
+        public void BagUseItem(Session s, Args a)
+        {
+            int position = a.Int(0);
+            InterItem item = ItemAt(s, position);
+            if (item == null || item.mTypeID != a.Int(1))
+            {
+                return;
+            }
+            if (InterItemDef.IsDissipative(item.mTypeID))
+            {
+                item.mZipNum -= Math.Max(1, Math.Min(a.Int(2), item.mZipNum));
+                PutItem(s, item.mZipNum > 0 ? item : null, position);
+            }
+            else if (InterItemDef.IsEquipment(item.mTypeID) && position >= 0)
+            {
+                int slot = EquipSlot(item.mTypeID);
+                InterItem worn = ItemAt(s, slot);
+                PutItem(s, item, slot);
+                PutItem(s, worn, position);
+            }
+        }
+
+        public void DropItem(Session s, Args a)
+        {
+            DestoryItem(s, a);
+        }
+
+        public void DestoryItem(Session s, Args a)
+        {
+            InterItem item = ItemAt(s, a.Int(0));
+            if (item != null && item.mTypeID == a.Int(1))
+            {
+                PutItem(s, null, a.Int(0));
+            }
+        }
+
+        public void DivideItem(Session s, Args a)
+        {
+            InterItem item = ItemAt(s, a.Int(0));
+            int count = a.Int(1);
+            int free = FreeBagSlot(C(s));
+            if (item == null || count <= 0 || count >= item.mZipNum || free < 0)
+            {
+                return;
+            }
+            InterItem part = mState.NewItem(item.mTypeID, free, count);
+            item.mZipNum -= count;
+            PutItem(s, item, item.mPosition);
+            PutItem(s, part, free);
+        }
+
+        public void ItemPositionExchange(Session s, Args a)
+        {
+            int from = a.Int(0);
+            int to = a.Int(1);
+            InterItem moving = ItemAt(s, from);
+            if (moving == null || from == to)
+            {
+                return;
+            }
+            InterItem other = ItemAt(s, to);
+            PutItem(s, moving, to);
+            PutItem(s, other, from);
+        }
+
+        public void UndressItem(Session s, Args a)
+        {
+            int position = a.Int(0);
+            InterItem item = ItemAt(s, position);
+            int free = FreeBagSlot(C(s));
+            if (item == null || position >= 0 || free < 0)
+            {
+                return;
+            }
+            PutItem(s, null, position);
+            PutItem(s, item, free);
+        }
+
+        public void SortItem(Session s, Args a)
+        {
+            List<InterItem> bag = new List<InterItem>();
+            foreach (object value in C(s).mItems.Values)
+            {
+                InterItem item = (InterItem)value;
+                if (InterItemDef.IsPosInBag(item.mPosition))
+                {
+                    bag.Add(item);
+                }
+            }
+            bag.Sort((x, y) => x.mTypeID != y.mTypeID ? x.mTypeID.CompareTo(y.mTypeID) : x.mPosition.CompareTo(y.mPosition));
+            HashSet<int> touched = new HashSet<int>();
+            foreach (InterItem item in bag)
+            {
+                touched.Add(item.mPosition);
+                C(s).mItems.Remove(item.mPosition);
+            }
+            for (int i = 0; i < bag.Count; i++)
+            {
+                bag[i].mPosition = i;
+                C(s).mItems[i] = bag[i];
+                touched.Add(i);
+            }
+            foreach (int position in touched)
+            {
+                ItemChanged(s, position);
+            }
+        }
+
+        public void GetItemDesp(Session s, Args a)
+        {
+            InterItemDef def = a.Int(0) != 0 ? mState.World.Item(a.Int(0)) : mState.World.items.Find(d => d.mName == a.Str(1));
+            s.Send(InterRecEvent.ITEM_DESP, def == null ? new List<InterItemDef>() : new List<InterItemDef> { def });
+        }
+
+        public void GetSkillDesp(Session s, Args a)
+        {
+            s.Send(InterRecEvent.SKILL_DEFS, mState.World.skills.FindAll(d => d.mTypeID == a.Int(0)));
+            List<string> tips;
+            bool known = mState.World.skillTips.TryGetValue(a.Int(0).ToString(), out tips) && tips.Count >= 2;
+            s.Send(InterRecEvent.SKILL_DESP, new Dictionary<string, object>
+            {
+                { "iVersion", known ? 1 : -1 }, { "iSkillId", a.Int(0) }, { "strSkillDesp1", known ? tips[0] : string.Empty }, { "strSkillDesp2", known ? tips[1] : string.Empty }
+            });
+        }
+
+        public void GetMountDesp(Session s, Args a)
+        {
+            s.Send(InterRecEvent.MOUNT_DESP, mState.World.mounts.FindAll(d => d.mTypeID == a.Int(0)));
+        }
+
+        public void NpcTalk(Session s, Args a)
+        {
+        }
+
+        public void IconTalk(Session s, Args a)
+        {
+        }
+
+        public void ServerScript(Session s, Args a)
+        {
+        }
+
+        public void PlayerTalk(Session s, Args a)
+        {
+        }
+
+        private Dictionary<object, object> Shop(int page)
+        {
+            return new Dictionary<object, object> { { "srcid", mState.World.shop.mID }, { "page", page }, { "data", mState.World.shop.mNpcGoods } };
+        }
+
+        public void NpcShop(Session s, Args a)
+        {
+            if (a.UInt(0) == mState.World.shop.mID)
+            {
+                s.Send(InterRecEvent.VCOIN_SHOP_LIST, Shop(a.Int(1)));
+            }
+        }
+
+        public void NpcBuy(Session s, Args a)
+        {
+            InterGoods good = mState.World.shop.mNpcGoods.Find(g => g.good_id == a.Int(3) && g.type_id == a.Int(4));
+            int count = Math.Max(1, a.Int(5));
+            if (a.UInt(0) != mState.World.shop.mID || good == null)
+            {
+                return;
+            }
+            int cost = good.price * count;
+            bool vcoin = good.price_type != 0;
+            if ((vcoin ? C(s).mVCoin : C(s).mGameMoney) < cost)
+            {
+                return;
+            }
+            int free = FreeBagSlot(C(s));
+            if (free < 0)
+            {
+                return;
+            }
+            MoneyChanged(s, vcoin ? 0 : -cost, vcoin ? -cost : 0, 0, 0);
+            PutItem(s, mState.NewItem(good.type_id, free, count * Math.Max(1, good.number)), free);
+        }
+
+        public void NpcRepair(Session s, Args a)
+        {
+            foreach (object value in new List<object>(C(s).mItems.Values))
+            {
+                InterItem item = (InterItem)value;
+                if (item.mPosition < 0 && item.mDuration < item.mDuraMax)
+                {
+                    item.mDuration = item.mDuraMax;
+                    ItemChanged(s, item.mPosition);
+                }
+            }
+        }
+
+        public void BatchNpcSell(Session s, Args a)
+        {
+            List<int> typeIds = a.Ints(1);
+            int earned = 0;
+            for (int position = 0; position < typeIds.Count; position++)
+            {
+                InterItem item = ItemAt(s, position);
+                if (typeIds[position] == 0 || item == null || item.mTypeID != typeIds[position])
+                {
+                    continue;
+                }
+                InterItemDef def = mState.World.Item(item.mTypeID);
+                earned += def == null ? 0 : def.mPrice * Math.Max(1, item.mZipNum);
+                PutItem(s, null, position);
+            }
+            if (earned > 0)
+            {
+                MoneyChanged(s, earned, 0, 0, 0);
+            }
+        }
+
+        public void VcoinShopList(Session s, Args a)
+        {
+            s.Send(InterRecEvent.VCOIN_SHOP_LIST, Shop(a.Int(1)));
+        }
+
+        public void FreshVcoin(Session s, Args a)
+        {
+            Update(s, new Dictionary<string, object> { { "mVCoin", C(s).mVCoin }, { "mVCoinBind", C(s).mVCoinBind } });
+        }
+
+        public void ReqToBuyVip(Session s, Args a)
+        {
+        }
+
+        public void GetVipinfo(Session s, Args a)
+        {
+            s.Send(InterRecEvent.IF_VIP, new Dictionary<object, object> { { "level", C(s).mVip } });
+        }
+
+        public void GetGift(Session s, Args a)
+        {
+        }
+
+        private void Chat(Session s, InterRecEvent echo, InterRecEvent notify, IEnumerable<Session> to, string text)
+        {
+            s.Send(echo, text);
+            Dictionary<object, object> message = new Dictionary<object, object> { { "name", C(s).mName }, { "msg", text }, { "vipflag", C(s).mVip > 0 ? 1 : 0 } };
+            foreach (Session other in to)
+            {
+                other.Send(notify, message);
+            }
+        }
+
+        public void NormalChat(Session s, Args a)
+        {
+            Chat(s, InterRecEvent.CHAT_NORMAL, InterRecEvent.CHAT_NORMAL_NOTIFY, SameMap(s), a.Str(0));
+        }
+
+        public void WorldChat(Session s, Args a)
+        {
+            Chat(s, InterRecEvent.CHAT_WORLD, InterRecEvent.CHAT_WORLD_NOTIFY, Others(s), a.Str(0));
+        }
+
+        public void HornChat(Session s, Args a)
+        {
+            Chat(s, InterRecEvent.CHAT_HORN, InterRecEvent.CHAT_HORN_NOTIFY, Others(s), a.Str(0));
+        }
+
+        public void GroupChat(Session s, Args a)
+        {
+            int group = C(s).mGroupID;
+            Chat(s, InterRecEvent.CHAT_GROUP, InterRecEvent.CHAT_GROUP_NOTIFY, group == 0 ? new List<Session>() : new List<Session>(Others(s)).FindAll(o => o.Character.mGroupID == group), a.Str(0));
+        }
+
+        public void GuildChat(Session s, Args a)
+        {
+            string guild = C(s).mGuildName;
+            Chat(s, InterRecEvent.CHAT_GUILD, InterRecEvent.CHAT_GUILD_NOTIFY, guild.Length == 0 ? new List<Session>() : new List<Session>(Others(s)).FindAll(o => o.Character.mGuildName == guild), a.Str(0));
+        }
+
+        public void PrivateChat(Session s, Args a)
+        {
+            Session target = mState.Online(a.Str(0));
+            s.Send(InterRecEvent.CHAT_PRIVATE, new Dictionary<object, object> { { "msg", a.Str(1) }, { "targetname", a.Str(0) } });
+            if (target != null)
+            {
+                target.Send(InterRecEvent.CHAT_PRIVATE_NOTIFY, new Dictionary<object, object> { { "name", C(s).mName }, { "msg", a.Str(1) }, { "vipflag", C(s).mVip > 0 ? 1 : 0 } });
+            }
+        }
+
+        private Dictionary<object, object> Friends(InterGhost c)
+        {
+            foreach (object value in c.mFriends.Values)
+            {
+                Dictionary<object, object> friend = (Dictionary<object, object>)value;
+                InterGhost other = mState.FindCharacter((string)friend["name"]);
+                friend["online"] = mState.Online((string)friend["name"]) != null ? 1 : 0;
+                friend["level"] = other == null ? 0 : other.mLevel;
+            }
+            return c.mFriends;
+        }
+
+        public void FriendChange(Session s, Args a)
+        {
+            string name = a.Str(0);
+            int title = a.Int(1);
+            InterGhost other = mState.FindCharacter(name);
+            if (title < 0)
+            {
+                C(s).mFriends.Remove(name);
+            }
+            else if (other != null && other != C(s))
+            {
+                C(s).mFriends[name] = new Dictionary<object, object>
+                {
+                    { "name", name }, { "title", title }, { "job", other.mJob }, { "gender", other.mGender }, { "level", other.mLevel }, { "online", 0 }
+                };
+            }
+            s.Send(InterRecEvent.FRIEND_LIST, Friends(C(s)));
+        }
+
+        public void FriendFresh(Session s, Args a)
+        {
+            s.Send(InterRecEvent.FRIEND_LIST, Friends(C(s)));
+        }
+
+        public void InfoPlayer(Session s, Args a)
+        {
+            InterGhost c = mState.FindCharacter(a.Str(0));
+            if (c == null)
+            {
+                return;
+            }
+            c.mInfoItems = new Dictionary<object, object>();
+            foreach (object value in c.mItems.Values)
+            {
+                InterItem item = (InterItem)value;
+                if (item.mPosition < 0)
+                {
+                    c.mInfoItems[item.mPosition] = item;
+                }
+            }
+            c.mInfoMounts = c.GetActivatedMount();
+            List<int> types = new List<int>();
+            foreach (object value in c.mInfoItems.Values)
+            {
+                types.Add(((InterItem)value).mTypeID);
+            }
+            SendItemDefs(s, types);
+            s.Send(InterRecEvent.PLAYER_INFO, new Dictionary<object, object> { { "player_id", c.mID }, { "ghost", c } });
+        }
+
+        public void FastTeam(Session s, Args a)
+        {
+            Session other = mState.Online(a.Str(0));
+            if (other == null || other == s)
+            {
+                return;
+            }
+            if (C(s).mGroupID == 0 && other.Character.mGroupID != 0)
+            {
+                Session leader = mState.Online(other.Character.mGroupLeader);
+                if (leader != null)
+                {
+                    leader.InvitedBy = C(s).mName;
+                    leader.Send(InterRecEvent.INTER_JOIN_TO_LEADER, C(s).mName);
+                }
+                return;
+            }
+            other.InvitedBy = C(s).mName;
+            other.Send(InterRecEvent.INTER_INVITE_TO_MEMBER, new Dictionary<object, object> { { "leader_name", C(s).mName }, { "group_id", C(s).mGroupID } });
+        }
+
+        private Dictionary<object, object> GroupMember(InterGhost c)
+        {
+            bool online = mState.Online(c.mName) != null;
+            return new Dictionary<object, object>
+            {
+                { "name", c.mName }, { "levels", c.mLevel }, { "jobs", online ? c.mJob : 100000 + c.mJob }, { "genders", online ? c.mGender : 100000 + c.mGender },
+                { "vips", c.mVip }, { "comat_effectiveness", c.mAllce }
+            };
+        }
+
+        private void JoinGroup(Session leader, Session member)
+        {
+            InterGhost head = leader.Character;
+            if (head.mGroupID == 0)
+            {
+                head.mGroupID = mState.NextGroupId();
+                head.mGroupLeader = head.mName;
+                head.mGroupMembers.Clear();
+                head.mGroupMembers[head.mName] = GroupMember(head);
+            }
+            if (member.Character.mGroupID != 0)
+            {
+                return;
+            }
+            head.mGroupMembers[member.Character.mName] = GroupMember(member.Character);
+            foreach (object name in head.mGroupMembers.Keys)
+            {
+                Session m = mState.Online((string)name);
+                if (m != null)
+                {
+                    Update(m, new Dictionary<string, object>
+                    {
+                        { "mGroupID", head.mGroupID }, { "mGroupLeader", head.mName }, { "mGroupMembers", new Dictionary<object, object>(head.mGroupMembers) }
+                    });
+                }
+            }
+        }
+
+        public void AgreeInviteGroup(Session s, Args a)
+        {
+            Session leader = mState.Online(a.Str(0));
+            if (leader != null && s.InvitedBy == a.Str(0))
+            {
+                s.InvitedBy = string.Empty;
+                JoinGroup(leader, s);
+            }
+        }
+
+        public void AgreeJoinGroup(Session s, Args a)
+        {
+            Session member = mState.Online(a.Str(0));
+            if (member != null && s.InvitedBy == a.Str(0))
+            {
+                s.InvitedBy = string.Empty;
+                JoinGroup(s, member);
+            }
+        }
+
+        private Session Partner(Session s)
+        {
+            Session partner = s.TradeWith.Length == 0 ? null : mState.Online(s.TradeWith);
+            return partner != null && partner.TradeWith == C(s).mName ? partner : null;
+        }
+
+        private void TradeInfo(Session s)
+        {
+            Session partner = Partner(s);
+            Dictionary<object, object> theirItems = new Dictionary<object, object>();
+            if (partner != null)
+            {
+                foreach (int position in partner.TradeItems)
+                {
+                    object item;
+                    if (partner.Character.mItems.TryGetValue(position, out item))
+                    {
+                        theirItems[position] = item;
+                    }
+                }
+            }
+            Update(s, new Dictionary<string, object>
+            {
+                { "mTradeTarget", partner == null ? string.Empty : partner.Character.mName },
+                { "mTradeDesLevel", partner == null ? 0 : partner.Character.mLevel },
+                { "mTradeDesGameMoney", partner == null ? 0 : partner.Character.mTradeGameMoney },
+                { "mTradeDesVcoin", partner == null ? 0 : partner.Character.mTradeVcoin },
+                { "mTradeDesSubmit", partner != null && partner.TradeSubmitted ? 1 : 0 },
+                { "mTradeGameMoney", C(s).mTradeGameMoney },
+                { "mTradeVcoin", C(s).mTradeVcoin },
+                { "mDesTradeItems", theirItems }
+            });
+            s.Send(InterRecEvent.INTER_TRADE_INFO, C(s).mTradeTarget);
+        }
+
+        private void CancelTrade(Session s)
+        {
+            Session partner = Partner(s);
+            foreach (Session side in new[] { s, partner })
+            {
+                if (side == null || side.Character == null)
+                {
+                    continue;
+                }
+                side.TradeWith = string.Empty;
+                side.TradeItems.Clear();
+                side.TradeSubmitted = false;
+                side.Character.mTradeGameMoney = 0;
+                side.Character.mTradeVcoin = 0;
+                if (side != s || s.Character != null)
+                {
+                    TradeInfo(side);
+                }
+            }
+        }
+
+        public void TradeInvite(Session s, Args a)
+        {
+            Session other = mState.Online(a.Str(0));
+            if (other != null && other != s && Partner(s) == null)
+            {
+                s.TradeWith = other.Character.mName;
+                other.Send(InterRecEvent.INTER_TRADE_INVITE, C(s).mName);
+            }
+        }
+
+        public void AgreeTradeInvite(Session s, Args a)
+        {
+            Session other = mState.Online(a.Str(0));
+            if (other == null || other.TradeWith != C(s).mName)
+            {
+                return;
+            }
+            s.TradeWith = other.Character.mName;
+            TradeInfo(s);
+            TradeInfo(other);
+        }
+
+        public void TradeAddItem(Session s, Args a)
+        {
+            Session partner = Partner(s);
+            InterItem item = ItemAt(s, a.Int(0));
+            if (partner == null || item == null || item.mTypeID != a.Int(1) || (item.mItemFlags & 1) != 0 || s.TradeItems.Contains(item.mPosition))
+            {
+                return;
+            }
+            s.TradeItems.Add(item.mPosition);
+            TradeInfo(s);
+            TradeInfo(partner);
+        }
+
+        public void TradeAddGameMoney(Session s, Args a)
+        {
+            Session partner = Partner(s);
+            if (partner != null && a.Int(0) >= 0 && a.Int(0) <= C(s).mGameMoney)
+            {
+                C(s).mTradeGameMoney = a.Int(0);
+                TradeInfo(s);
+                TradeInfo(partner);
+            }
+        }
+
+        public void TradeAddVcoin(Session s, Args a)
+        {
+            Session partner = Partner(s);
+            if (partner != null && a.Int(0) >= 0 && a.Int(0) <= C(s).mVCoin)
+            {
+                C(s).mTradeVcoin = a.Int(0);
+                TradeInfo(s);
+                TradeInfo(partner);
+            }
+        }
+
+        public void TradeSubmit(Session s, Args a)
+        {
+            Session partner = Partner(s);
+            if (partner == null)
+            {
+                return;
+            }
+            s.TradeSubmitted = true;
+            if (!partner.TradeSubmitted)
+            {
+                TradeInfo(s);
+                TradeInfo(partner);
+                return;
+            }
+            List<InterItem> mine = Take(s);
+            List<InterItem> theirs = Take(partner);
+            Give(partner, mine);
+            Give(s, theirs);
+            int myMoney = C(s).mTradeGameMoney, myVcoin = C(s).mTradeVcoin;
+            int theirMoney = partner.Character.mTradeGameMoney, theirVcoin = partner.Character.mTradeVcoin;
+            MoneyChanged(s, theirMoney - myMoney, theirVcoin - myVcoin, 0, 0);
+            MoneyChanged(partner, myMoney - theirMoney, myVcoin - theirVcoin, 0, 0);
+            CancelTrade(s);
+        }
+
+        private List<InterItem> Take(Session s)
+        {
+            List<InterItem> items = new List<InterItem>();
+            foreach (int position in s.TradeItems)
+            {
+                InterItem item = ItemAt(s, position);
+                if (item != null)
+                {
+                    items.Add(item);
+                    PutItem(s, null, position);
+                }
+            }
+            return items;
+        }
+
+        private void Give(Session s, List<InterItem> items)
+        {
+            foreach (InterItem item in items)
+            {
+                int free = FreeBagSlot(C(s));
+                if (free >= 0)
+                {
+                    PutItem(s, item, free);
+                }
+            }
+        }
+
+        public void CloseTrade(Session s, Args a)
+        {
+            CancelTrade(s);
+        }
+
+        private List<Mail> MailsOf(Session s)
+        {
+            List<Mail> mails;
+            if (!mState.Mails.TryGetValue(C(s).mName, out mails))
+            {
+                mails = new List<Mail>();
+                mState.Mails[C(s).mName] = mails;
+            }
+            return mails;
+        }
+
+        public void OpenMail(Session s, Args a)
+        {
+            List<Dictionary<string, int>> list = new List<Dictionary<string, int>>();
+            foreach (Mail mail in MailsOf(s))
+            {
+                list.Add(new Dictionary<string, int> { { "index", mail.Index }, { "mailtime", mail.Time }, { "content_type", mail.Items.Count > 0 ? 1 : 0 }, { "istate", mail.State } });
+            }
+            s.Send(InterRecEvent.INTER_NOTIFY_MAIL, list);
+        }
+
+        public void GetMailTitle(Session s, Args a)
+        {
+            Mail mail = MailsOf(s).Find(m => m.Index == a.Int(0));
+            s.Send(InterRecEvent.MAIL_DATA, new Dictionary<string, object>
+            {
+                { "index", a.Int(0) }, { "istate", mail == null ? 100 : mail.State }, { "strTitle", mail == null ? string.Empty : mail.Title }
+            });
+        }
+
+        public void GetMailData(Session s, Args a)
+        {
+            Mail mail = MailsOf(s).Find(m => m.Index == a.Int(0));
+            Dictionary<string, object> answer = new Dictionary<string, object> { { "index", a.Int(0) }, { "istate", 100 } };
+            if (mail != null)
+            {
+                if (mail.State == 0)
+                {
+                    mail.State = 1;
+                }
+                List<Dictionary<string, int>> items = new List<Dictionary<string, int>>();
+                if (!mail.Taken)
+                {
+                    foreach (InterItem item in mail.Items)
+                    {
+                        items.Add(new Dictionary<string, int> { { "type_id", item.mTypeID }, { "num", item.mZipNum } });
+                    }
+                }
+                SendItemDefs(s, mail.Items.ConvertAll(i => i.mTypeID));
+                answer["istate"] = mail.State;
+                answer["strContent"] = mail.Content;
+                answer["recivetime"] = mail.Time;
+                answer["items"] = items;
+            }
+            s.Send(InterRecEvent.MAIL_CONTENT, answer);
+        }
+
+        public void GetMailItem(Session s, Args a)
+        {
+            foreach (Mail mail in MailsOf(s))
+            {
+                if ((a.Int(0) != -1 && mail.Index != a.Int(0)) || mail.Taken || mail.Items.Count == 0)
+                {
+                    continue;
+                }
+                if (InterItemDef.BagSize() - CountBag(C(s)) < mail.Items.Count)
+                {
+                    s.Send(InterRecEvent.MAIL_ITEM_RESULT, new Dictionary<string, int> { { "openstate", 101 }, { "index", mail.Index }, { "mailnewstate", mail.State } });
+                    return;
+                }
+                Give(s, mail.Items.ConvertAll(i => mState.NewItem(i.mTypeID, -1, i.mZipNum)));
+                mail.Taken = true;
+                mail.State = 2;
+                s.Send(InterRecEvent.MAIL_ITEM_RESULT, new Dictionary<string, int> { { "openstate", 100 }, { "index", mail.Index }, { "mailnewstate", mail.State } });
+            }
+        }
+
+        private static int CountBag(InterGhost c)
+        {
+            int count = 0;
+            foreach (object value in c.mItems.Values)
+            {
+                if (InterItemDef.IsPosInBag(((InterItem)value).mPosition))
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
+
+        private Dictionary<object, object> Member(InterGhost c, int title)
+        {
+            return new Dictionary<object, object>
+            {
+                { "nick_name", c.mName }, { "title", title }, { "level", c.mLevel }, { "rebornlevel", c.mRebornLevel }, { "donation", c.MemberDonation }, { "lasttime", 0 }
+            };
+        }
+
+        private void SendGuild(Session s, InterGuild guild)
+        {
+            guild.mMemberNumber = guild.mRealMembers.Count;
+            guild.mMydonation = C(s).MemberDonation;
+            s.Send(InterRecEvent.GUILD_INFO, guild);
+        }
+
+        private void SetGuildOf(Session s, string guild, int title)
+        {
+            Update(s, new Dictionary<string, object> { { "mGuildName", guild }, { "mGuildTitle", title } });
+        }
+
+        public void ListGuild(Session s, Args a)
+        {
+            s.Send(InterRecEvent.GUILD_LIST, new List<InterGuild>(mState.Guilds.Values));
+        }
+
+        public void GetGuildInfo(Session s, Args a)
+        {
+            InterGuild guild;
+            if (mState.Guilds.TryGetValue(a.Str(0), out guild))
+            {
+                SendGuild(s, guild);
+            }
+        }
+
+        public void ListGuildMember(Session s, Args a)
+        {
+            InterGuild guild;
+            if (mState.Guilds.TryGetValue(a.Str(0), out guild))
+            {
+                foreach (object value in guild.mRealMembers.Values)
+                {
+                    Dictionary<object, object> member = (Dictionary<object, object>)value;
+                    InterGhost c = mState.FindCharacter((string)member["nick_name"]);
+                    if (c != null)
+                    {
+                        member["level"] = c.mLevel;
+                    }
+                }
+                s.Send(InterRecEvent.GUILD_MEMBERS, guild);
+                SendGuild(s, guild);
+            }
+        }
+
+        public void CreateGuild(Session s, Args a)
+        {
+            string name = a.Str(0).Trim();
+            if (name.Length == 0 || mState.Guilds.ContainsKey(name) || C(s).mGuildName.Length > 0)
+            {
+                return;
+            }
+            InterGuild guild = new InterGuild { mName = name, mMasterName = C(s).mName, mLevel = 1, Member_Max = 50 };
+            guild.mRealMembers[C(s).mName] = Member(C(s), 1000);
+            mState.Guilds[name] = guild;
+            SetGuildOf(s, name, 1000);
+            SendGuild(s, guild);
+        }
+
+        public void JoinGuild(Session s, Args a)
+        {
+            InterGuild guild;
+            if (C(s).mGuildName.Length == 0 && mState.Guilds.TryGetValue(a.Str(0), out guild))
+            {
+                guild.mEnteringMembers[C(s).mName] = Member(C(s), 0);
+                s.Send(InterRecEvent.CLIENT_STATE, new Dictionary<string, object> { { "applyGuildNameList", Applied(C(s).mName) } });
+            }
+        }
+
+        private List<string> Applied(string name)
+        {
+            List<string> list = new List<string>();
+            foreach (InterGuild guild in mState.Guilds.Values)
+            {
+                if (guild.mEnteringMembers.ContainsKey(name))
+                {
+                    list.Add(guild.mName);
+                }
+            }
+            return list;
+        }
+
+        public void UnapplyGuild(Session s, Args a)
+        {
+            InterGuild guild;
+            if (mState.Guilds.TryGetValue(a.Str(0), out guild))
+            {
+                guild.mEnteringMembers.Remove(C(s).mName);
+                s.Send(InterRecEvent.CLIENT_STATE, new Dictionary<string, object> { { "applyGuildNameList", Applied(C(s).mName) } });
+            }
+        }
+
+        public void LeaveGuild(Session s, Args a)
+        {
+            InterGuild guild;
+            if (!mState.Guilds.TryGetValue(C(s).mGuildName, out guild))
+            {
+                return;
+            }
+            guild.mRealMembers.Remove(C(s).mName);
+            if (guild.mRealMembers.Count == 0)
+            {
+                mState.Guilds.Remove(guild.mName);
+            }
+            else if (guild.mMasterName == C(s).mName)
+            {
+                foreach (object key in guild.mRealMembers.Keys)
+                {
+                    guild.mMasterName = (string)key;
+                    ((Dictionary<object, object>)guild.mRealMembers[key])["title"] = 1000;
+                    break;
+                }
+            }
+            SetGuildOf(s, string.Empty, 0);
+        }
+
+        public void SetGuildInfo(Session s, Args a)
+        {
+            InterGuild guild;
+            if (mState.Guilds.TryGetValue(a.Str(0), out guild) && guild.mMasterName == C(s).mName)
+            {
+                guild.mNotice = a.Str(2);
+                SendGuild(s, guild);
+            }
+        }
+
+        public void ChangeGuildSet(Session s, Args a)
+        {
+            InterGuild guild;
+            if (mState.Guilds.TryGetValue(a.Str(0), out guild) && guild.mMasterName == C(s).mName)
+            {
+                guild.guild_set = a.Int(1);
+                Update(s, new Dictionary<string, object> { { "mGuildSet", a.Int(1) } });
+                SendGuild(s, guild);
+            }
+        }
+
+        public void ChangeGuildMemberTitle(Session s, Args a)
+        {
+            InterGuild guild;
+            if (!mState.Guilds.TryGetValue(a.Str(0), out guild) || guild.mMasterName != C(s).mName)
+            {
+                return;
+            }
+            string name = a.Str(1);
+            int title = a.Int(2);
+            InterGhost c = mState.FindCharacter(name);
+            if (c == null)
+            {
+                return;
+            }
+            if (guild.mEnteringMembers.ContainsKey(name))
+            {
+                guild.mEnteringMembers.Remove(name);
+                if (title > 0)
+                {
+                    guild.mRealMembers[name] = Member(c, title);
+                    c.mGuildName = guild.mName;
+                }
+            }
+            else if (guild.mRealMembers.ContainsKey(name))
+            {
+                if (title > 0)
+                {
+                    ((Dictionary<object, object>)guild.mRealMembers[name])["title"] = title;
+                }
+                else
+                {
+                    guild.mRealMembers.Remove(name);
+                    c.mGuildName = string.Empty;
+                }
+            }
+            c.mGuildTitle = guild.mRealMembers.ContainsKey(name) ? title : 0;
+            Session member = mState.Online(name);
+            if (member != null)
+            {
+                SetGuildOf(member, c.mGuildName, c.mGuildTitle);
+            }
+            s.Send(InterRecEvent.GUILD_MEMBERS, guild);
+        }
+
+        public void Donate(Session s, Args a)
+        {
+        }
+
+        public void GuildBuy(Session s, Args a)
+        {
+        }
+
+        public void ReqGuildShop(Session s, Args a)
+        {
+        }
+
+        public void GetChartInfo(Session s, Args a)
+        {
+            int type = a.Int(0);
+            List<InterGhost> all = new List<InterGhost>();
+            foreach (Account account in mState.Accounts.Values)
+            {
+                all.AddRange(account.Characters);
+            }
+            Comparison<InterGhost> order = (x, y) => y.mLevel != x.mLevel ? y.mLevel.CompareTo(x.mLevel) : string.CompareOrdinal(x.mName, y.mName);
+            if (type >= 101 && type <= 103)
+            {
+                all = all.FindAll(c => c.mJob == type - 1);
+            }
+            all.Sort(order);
+            List<Dictionary<object, object>> chart = new List<Dictionary<object, object>>();
+            for (int i = 0; i < all.Count && i < 10; i++)
+            {
+                chart.Add(new Dictionary<object, object>
+                {
+                    { "DDType", type }, { "DDPage", a.Int(1) }, { "DDName", all[i].mName }, { "DDJob", all[i].mJob }, { "DDRebornLevel", all[i].mRebornLevel }, { "DDParam", all[i].mLevel }
+                });
+            }
+            s.Send(InterRecEvent.CLIENT_STATE, new Dictionary<string, object> { { "mChartMyRank", all.IndexOf(C(s)) + 1 } });
+            s.Send(InterRecEvent.CHART_INFO, chart);
+        }
+
+        public void GetChartPlayerFacade(Session s, Args a)
+        {
+            InterGhost c = mState.FindCharacter(a.Str(0));
+            if (c != null)
+            {
+                s.Send(InterRecEvent.CHART_PLAYER_FACADE, new Dictionary<string, int>
+                {
+                    { "cloth", c.mCloth }, { "wing", c.mWing }, { "weapon", c.mWeapon }, { "helmet", 0 }, { "addparam1", c.mJob }, { "addparam2", c.mGender }
+                });
+            }
+        }
+
+        public void OperatorMount(Session s, Args a)
+        {
+        }
+
+        public void UpgradeEquip(Session s, Args a)
+        {
+        }
+
+        public void EquipPrayerUpgrade(Session s, Args a)
+        {
+        }
+
+        public void ExtractUpgradeStone(Session s, Args a)
+        {
+        }
+
+        public void SuperEquipComposite(Session s, Args a)
+        {
+        }
+
+        public void DoGemStoneFusion(Session s, Args a)
+        {
+        }
+
+        public void DoGemStoneInlay(Session s, Args a)
+        {
+        }
+
+        public void DestroyStone(Session s, Args a)
+        {
+        }
+
+        public void GetFromTreasuresDepot(Session s, Args a)
+        {
+        }
+
+        public void RecoverEquipmentFromTreasuresDepot(Session s, Args a)
+        {
+        }
+
+        public void SortTreasureDepot(Session s, Args a)
+        {
+        }
+    }
+}

@@ -1,0 +1,135 @@
+// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, guilds and who is online.
+using System;
+using System.Collections.Generic;
+using InterMsg;
+
+namespace GameServer
+{
+    public class ServerState
+    {
+        public readonly object Lock = new object();
+        public readonly World World;
+        public readonly ServerSettings Settings;
+        public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+        public readonly Dictionary<string, string> Tokens = new Dictionary<string, string>();
+        public readonly Dictionary<string, List<Mail>> Mails = new Dictionary<string, List<Mail>>();
+        public readonly Dictionary<string, InterGuild> Guilds = new Dictionary<string, InterGuild>();
+        public readonly Dictionary<string, string> MapOf = new Dictionary<string, string>();
+        public readonly List<Session> Sessions = new List<Session>();
+        private uint mNextId = 10000;
+        private int mNextGroup = 1;
+
+        public ServerState(World world, ServerSettings settings)
+        {
+            World = world;
+            Settings = settings;
+        }
+
+        public string IssueToken(string login)
+        {
+            lock (Lock)
+            {
+                string token = Guid.NewGuid().ToString("N");
+                Tokens[token] = login;
+                if (!Accounts.ContainsKey(login))
+                {
+                    Accounts[login] = new Account { Name = login };
+                }
+                return token;
+            }
+        }
+
+        public int NextGroupId()
+        {
+            return mNextGroup++;
+        }
+
+        public InterGhost FindCharacter(string name)
+        {
+            foreach (Account account in Accounts.Values)
+            {
+                InterGhost ghost = account.Characters.Find(c => c.mName == name);
+                if (ghost != null)
+                {
+                    return ghost;
+                }
+            }
+            return null;
+        }
+
+        public Session Online(string name)
+        {
+            return Sessions.Find(s => s.Character != null && s.Character.mName == name);
+        }
+
+        public InterGhost NewCharacter(string name, int job, int gender)
+        {
+            World.StartState start = World.start;
+            InterGhost ghost = new InterGhost();
+            ghost.mID = mNextId++;
+            ghost.mName = name;
+            ghost.mType = 501;
+            ghost.mJob = ghost.mGhostJob = job;
+            ghost.mGender = ghost.mGhostGender = gender;
+            ghost.mLevel = start.level;
+            ghost.mHp = ghost.mMaxHp = start.hp;
+            ghost.mMp = ghost.mMaxMp = start.mp;
+            ghost.mExperienceNext = start.experienceNext;
+            ghost.mGameMoney = start.gameMoney;
+            ghost.mVCoin = start.vcoin;
+            ghost.mX = start.x;
+            ghost.mY = start.y;
+            ghost.mDir = 4;
+            ghost.mAttackMode = 101;
+            ghost.mNameColor = 0xffffff;
+            foreach (World.StartItem item in start.items)
+            {
+                ghost.mItems[item.position] = NewItem(item.typeId, item.position, item.count);
+            }
+            List<int> skills;
+            if (start.skills.TryGetValue(job.ToString(), out skills))
+            {
+                foreach (int skill in skills)
+                {
+                    ghost.mSkills[skill] = new InterSkill { mTypeID = skill, mLevel = 1 };
+                }
+            }
+            List<Mail> mails = new List<Mail>();
+            foreach (World.StartMail startMail in start.mails)
+            {
+                Mail mail = new Mail { Index = mails.Count + 1, Title = startMail.title, Content = startMail.content, Time = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+                foreach (World.StartItem item in startMail.items)
+                {
+                    mail.Items.Add(NewItem(item.typeId, -1, item.count));
+                }
+                mails.Add(mail);
+            }
+            Mails[name] = mails;
+            return ghost;
+        }
+
+        public InterItem NewItem(int typeId, int position, int count)
+        {
+            InterItem item = new InterItem();
+            item.mTypeID = typeId;
+            item.mPosition = position;
+            item.mZipNum = count;
+            InterItemDef def = World.Item(typeId);
+            if (def != null)
+            {
+                item.mSubType = def.SubType;
+                item.mQuality = def.mQuality;
+                item.mDuration = item.mDuraMax = def.mDurationMax;
+                item.mLuck = def.mLuck;
+                item.mCritRate = def.mCritRate;
+                item.mComat_effectiveness = def.mComatEffectiveness;
+            }
+            return item;
+        }
+
+        public static InterChar ToChar(InterGhost ghost)
+        {
+            return new InterChar { mName = ghost.mName, mJob = ghost.mJob, mGender = ghost.mGender, mLevel = ghost.mLevel };
+        }
+    }
+}

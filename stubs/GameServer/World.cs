@@ -1,0 +1,88 @@
+// Stand-in for the game servers' data: the zone, the start of a new character, maps, item/skill/mount definitions and the shop, read from world.json.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using InterMsg;
+
+namespace GameServer
+{
+    public class World
+    {
+        public class StartItem
+        {
+            public int typeId;
+            public int position;
+            public int count = 1;
+        }
+
+        public class StartMail
+        {
+            public string title = string.Empty;
+            public string content = string.Empty;
+            public List<StartItem> items = new List<StartItem>();
+        }
+
+        public class StartState
+        {
+            public string map = string.Empty;
+            public int x;
+            public int y;
+            public int level = 1;
+            public int hp = 100;
+            public int mp = 100;
+            public int experienceNext = 100;
+            public int gameMoney;
+            public int vcoin;
+            public List<StartItem> items = new List<StartItem>();
+            public Dictionary<string, List<int>> skills = new Dictionary<string, List<int>>();
+            public List<StartMail> mails = new List<StartMail>();
+        }
+
+        public class Bulletin
+        {
+            public string type = string.Empty;
+            public string ggid = string.Empty;
+            public string title = string.Empty;
+            public string url = string.Empty;
+            public string ver = string.Empty;
+        }
+
+        public Dictionary<string, string> zone = new Dictionary<string, string>();
+        public string version = "1.0.0";
+        public int maxCharacters = 3;
+        public StartState start = new StartState();
+        public List<InterMap> maps = new List<InterMap>();
+        public List<InterItemDef> items = new List<InterItemDef>();
+        public List<InterSkillDef> skills = new List<InterSkillDef>();
+        public List<InterMountDef> mounts = new List<InterMountDef>();
+        public InterNPC shop = new InterNPC();
+        public Dictionary<string, int> clientState = new Dictionary<string, int>();
+        public Dictionary<string, List<string>> skillTips = new Dictionary<string, List<string>>();
+        public List<Bulletin> bulletins = new List<Bulletin>();
+
+        public static World Load(string path)
+        {
+            if (path == null)
+            {
+                path = Path.Combine(AppContext.BaseDirectory, "world.json");
+                if (!File.Exists(path))
+                {
+                    path = Path.Combine(Path.GetDirectoryName(typeof(World).Assembly.Location), "world.json");
+                }
+            }
+            JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, ReadCommentHandling = JsonCommentHandling.Skip };
+            return JsonSerializer.Deserialize<World>(File.ReadAllText(path), options);
+        }
+
+        public InterItemDef Item(int typeId)
+        {
+            return items.Find(d => d.mTypeID == typeId);
+        }
+
+        public InterMap Map(string mapId)
+        {
+            return maps.Find(m => m.mMap_ID == mapId);
+        }
+    }
+}
