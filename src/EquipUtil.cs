@@ -9,7 +9,7 @@ public class EquipUtil
 
 	private static int frame = 0;
 
-	public static void GetDesp(int typeID, EquipUtilHelper.GetDespCallBack callback, object param)
+	public static void GetDesp(int typeID, EquipUtilHelper.GetDespCallBack callback, object param = null)
 	{
 		if (typeID == 0)
 			return;

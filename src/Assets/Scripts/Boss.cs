@@ -213,7 +213,7 @@ public class Boss : CustomBehavior
             DisplayMap.mIsDoingTask = false;
             //停止自动跨地图寻路
             DisplayMap.mIsCrossAuto = false;
-            DisplayMap.mAutoFightState = (int)AutoFightState.None;
+            DisplayMap.mAutoFightState = (int)AutoFightState.AUTO_NONE;
             //停止使用飞行符
             MsgDispatch.SendMsg(ID.MsgType.SendUseFeixingfuLinshi, (int)UseFreeItemType.None, false);
             if (!string.IsNullOrEmpty(SelectedBoss.Event))

@@ -123,7 +123,7 @@ public class ChaoZhiHaoLi : MonoBehaviour  {
         {
             if (!string.IsNullOrEmpty(array[i]))
             {
-                InterMsg.ItemParam param = new InterMsg.ItemParam();
+                ItemParam param = new ItemParam();
                 param.mParent = this.Item;
 
                 if (array[i].Contains("x") && array[i].Split('x').Length > 1)

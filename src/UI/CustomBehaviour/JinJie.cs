@@ -264,7 +264,7 @@ public class JinJie : CustomBehavior
 	{
 		if (MainItem != null)
 		{
-			ItemTipPanel.Instance.Init(MainItem, 0, string.Empty, isClose: false, isMessageBox: true, -1);
+			ItemTipPanel.Instance.Init(MainItem, 0, string.Empty, false, true, -1);
 		}
 		else
 		{
@@ -276,7 +276,7 @@ public class JinJie : CustomBehavior
 	{
 		if (SelectedItems[1] != null)
 		{
-			ItemTipPanel.Instance.Init(null, SelectedItems[1].TypeID, string.Empty, isClose: false, isMessageBox: true, -1);
+			ItemTipPanel.Instance.Init(null, SelectedItems[1].TypeID, string.Empty, false, true, -1);
 		}
 		else if (!AllItemsKuang.activeSelf)
 		{
@@ -292,7 +292,7 @@ public class JinJie : CustomBehavior
 	{
 		if (SelectedItems[2] != null)
 		{
-			ItemTipPanel.Instance.Init(null, SelectedItems[2].TypeID, string.Empty, isClose: false, isMessageBox: true, -1);
+			ItemTipPanel.Instance.Init(null, SelectedItems[2].TypeID, string.Empty, false, true, -1);
 		}
 		else if (!AllItemsKuang.activeSelf)
 		{
@@ -308,7 +308,7 @@ public class JinJie : CustomBehavior
 	{
 		if (SelectedItems[3] != null)
 		{
-			ItemTipPanel.Instance.Init(null, SelectedItems[3].TypeID, string.Empty, isClose: false, isMessageBox: true, -1);
+			ItemTipPanel.Instance.Init(null, SelectedItems[3].TypeID, string.Empty, false, true, -1);
 		}
 		else if (!AllItemsKuang.activeSelf)
 		{
@@ -324,7 +324,7 @@ public class JinJie : CustomBehavior
 	{
 		if (SelectedItems[4] != null)
 		{
-			ItemTipPanel.Instance.Init(null, SelectedItems[4].TypeID, string.Empty, isClose: false, isMessageBox: true, -1);
+			ItemTipPanel.Instance.Init(null, SelectedItems[4].TypeID, string.Empty, false, true, -1);
 		}
 		else if (!AllItemsKuang.activeSelf)
 		{
@@ -340,7 +340,7 @@ public class JinJie : CustomBehavior
 	{
 		if (PreViewItem != null)
 		{
-			ItemTipPanel.Instance.Init(PreViewItem, 0, string.Empty, isClose: true, isMessageBox: true, -1);
+			ItemTipPanel.Instance.Init(PreViewItem, 0, string.Empty, true, true, -1);
 		}
 		else
 		{

@@ -415,7 +415,7 @@ public class ItemTipPanel : MonoBehaviour
     /// <summary>
     /// 显示物品desp
     /// </summary>
-	public void Init(InterItem interItem, int TypeID, string ItemName, bool contrast = true, bool strong = true, int targetId = -1)
+	public void Init(InterItem interItem, int TypeID = 0, string ItemName = "", bool contrast = true, bool strong = true, int targetId = -1)
     {
         this.transform.localScale = DisplayMap.UICameraSize * Vector3.one;
         InitStatus();

@@ -257,37 +257,48 @@ namespace UnityEngine
         internal static void FillSerialized(MonoBehaviour mb)
         {
             if (s_chain.Count >= 3) return;
-            Type own = mb.GetType();
             var made = new List<GameObject>();
-            s_chain.Add(own);
+            s_chain.Add(mb.GetType());
             try
             {
-                foreach (FieldInfo f in Of(own))
-                {
-                    if (!Serialized(f) || f.GetValue(mb) != null) continue;
-                    Type ft = f.FieldType;
-                    if (ft == typeof(string)) f.SetValue(mb, "");
-                    else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(mb, Array.CreateInstance(ft.GetElementType(), 0));
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(mb, Activator.CreateInstance(ft));
-                    else if (ft == typeof(GameObject) || ft == typeof(Transform)
-                        || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters
-                            && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour) && !s_chain.Contains(ft)))
-                    {
-                        var child = new GameObject(f.Name);
-                        child.m_activeSelf = false;
-                        GameObject.UpdateLive(child);
-                        child.transform.SetParent(mb.transform, false);
-                        object value = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
-                        if (value != null) f.SetValue(mb, value);
-                        made.Add(child);
-                    }
-                }
+                FillFields(mb, mb.transform, made, 0);
             }
             finally
             {
                 s_chain.RemoveAt(s_chain.Count - 1);
             }
             foreach (GameObject child in made) child.SetActive(true);
+        }
+
+        static void FillFields(object target, Transform owner, List<GameObject> made, int depth)
+        {
+            foreach (FieldInfo f in Of(target.GetType()))
+            {
+                if (!Serialized(f) || f.GetValue(target) != null) continue;
+                Type ft = f.FieldType;
+                if (ft == typeof(string)) f.SetValue(target, "");
+                else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
+                else if (ft == typeof(GameObject) || ft == typeof(Transform)
+                    || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters
+                        && ft != typeof(Component) && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour) && !s_chain.Contains(ft)))
+                {
+                    var child = new GameObject(f.Name);
+                    child.m_activeSelf = false;
+                    GameObject.UpdateLive(child);
+                    child.transform.SetParent(owner, false);
+                    object value = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
+                    if (value != null) f.SetValue(target, value);
+                    made.Add(child);
+                }
+                else if (ft.IsClass && depth < 2 && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft)
+                    && ft.Assembly != typeof(object).Assembly && ft.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    object value = Activator.CreateInstance(ft);
+                    f.SetValue(target, value);
+                    FillFields(value, owner, made, depth + 1);
+                }
+            }
         }
     }
 

@@ -111,6 +111,11 @@ public class MountAndWing : CustomBehavior
         SetICON(texture, loadType, url);
     }
 
+    public static void SetICON(UITexture texture, string IconID)
+    {
+        SetICON(texture, IconID, 0);
+    }
+
     public static void SetICON(UITexture texture, int loadType, string path)
     {
         Global.netload.LoadData(path, LoadDone, texture, false);

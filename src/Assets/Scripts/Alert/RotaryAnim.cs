@@ -19,7 +19,7 @@ public class RotaryAnim : MonoBehaviour
     
     public float delay;								//延迟时间
 
-    public Action completed;
+    public System.Action completed;
 
     private UIWidget uiWidget;
     

@@ -3,6 +3,11 @@ using UnityEngine;
 
 public class ToolsID2String : MonoBehaviour
 {
+    public static string tran(uint ID)
+    {
+        return tran((int)ID);
+    }
+
     public static string tran(int ID)
     {
         if (ID > 9)

@@ -6,6 +6,7 @@ public class LittleMapAnimation : MonoBehaviour {
 	public const int RightOutScreen = 0;
 	public const int RightTopIdle = 1;
 	public const int Reset = 2;
+	public enum TaskType { GET_TOP_RIGHT = RightOutScreen, RELEASE_TOP_RIGHT = RightTopIdle, RESET = Reset }
 	
 	private const float offset = 350.0f;
 	private const float shop_startx = (-87.32f+94.0f);

@@ -130,7 +130,7 @@ public class DownController : MonoBehaviour
     /// 调整按钮位置
     /// </summary>
     /// <param name="isShow"></param>
-    public void ShowButtons(bool isShow)
+    public void ShowButtons(bool isShow = true)
     {
         //特殊处理
         if (!gameObject.activeInHierarchy)

@@ -15,7 +15,7 @@ namespace InterSource
             return url.Replace(".png", string.Empty).Replace(".jpg", string.Empty);
         }
 
-        public object LoadData(string url, LoadCallback loadCompleted, object param, bool IsSaveFile = false)
+        public object LoadData(string url, LoadCallback loadCompleted, object param = null, bool IsSaveFile = false)
         {
            
             TextAsset data = Resources.Load(ReplaceSuffix(url), typeof(TextAsset))as TextAsset;

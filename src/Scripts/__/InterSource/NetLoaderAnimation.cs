@@ -35,7 +35,7 @@ namespace InterSource
 
         }
 
-        public DisplayAnim LoadAnim(string url, bool islocal, bool addpre = false)
+        public DisplayAnim LoadAnim(string url, bool islocal = false, bool addpre = false)
         {
             if (mLoaderMap == null)
             {

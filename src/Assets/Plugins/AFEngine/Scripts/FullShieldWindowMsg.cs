@@ -8,6 +8,9 @@ public class FullShieldWindowMsg
     public FullShieldWindowMsg()
     {
     }
+    public FullShieldWindowMsg(string menu) : this(menu, null, null)
+    {
+    }
     public FullShieldWindowMsg(string menu, string submenu, object param)
     {
         this.menu = menu;

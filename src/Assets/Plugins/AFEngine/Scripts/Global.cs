@@ -401,6 +401,18 @@ public class Global
             public const string NINTH_FLOOR = "event:talk_jinru8";
             public const string TENTH_FLOOR = "event:talk_jinru9";
         }
+        public const int INT_THREE = 3;
+        public const int INT_FOUR = 4;
+        public const int INT_5 = 5;
+        public const int INT_6 = 6;
+        public const int INT_SIX = 6;
+        public const int INT_ONE_HUNDERED = 100;
+        public enum job { job_zhanshi = Job.ZHANSHI_INDEX, job_fashi = Job.FASHI_INDEX, job_daoshi = Job.DAOSHI_INDEX }
+        public enum gender { gender_male = Sex.NAN, gender_female = Sex.NV }
+        public enum itemQuality { itemQuality_baise, itemQuality_lanse, itemQuality_zise, itemQuality_huangse, itemQuality_cheng, itemQuality_hong }
+        public enum NpcBuyType { paytype_coin, paytype_vcoin, paytype_vcoin_bind, paytype_coin_bind }
+        public enum NpcWindowId { shop = enNpcTalkStyle.enShop }
+        public enum UseToolBuyPrice { price_vipfirst = 100 }
         public static string DetectCacheParam = string.Empty;
         private static string mIsChild = "100";
         public static int isChild

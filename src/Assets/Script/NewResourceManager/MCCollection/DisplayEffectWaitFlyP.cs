@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class DisplayEffectWaitFlyP : DisplayEffect
+public class DisplayEffectWaitFlyP : DisplayEffect, DisplayEffectWaitFlyPosition
 {
 
     public DisplayEffectMCFlyPosition mFly = new DisplayEffectMCFlyPosition();

@@ -49,6 +49,7 @@ public class HookController : MonoBehaviour {
     
     [HideInInspector]
     public System.Collections.Generic.List<int> mHookSelectedList = new System.Collections.Generic.List<int>();
+    public enum HOOKSELECTED { HOOK_JINENG = 11 }
 
     public static FubenNavigate fubenNavigate = new FubenNavigate();
 

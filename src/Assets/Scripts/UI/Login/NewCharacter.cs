@@ -13,6 +13,7 @@ public class NewCharacter:AFUI
     {
         Creat, //创建
         Select,//选择
+        ShowJob,
     }
     /// <summary>
     /// 面板类型

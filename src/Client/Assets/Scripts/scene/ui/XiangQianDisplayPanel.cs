@@ -1,4 +1,5 @@
 using UnityEngine;
+using InterMsg;
 using System.Collections.Generic;
 
 public class XiangQianDisplayItem : MonoBehaviour

@@ -1,0 +1,5 @@
+public enum UnusualTipType
+{
+	READ_SERVERLIST_TIMEOUT = 109,
+	SWITCH_SERVER_URL = 110,
+}

@@ -1,0 +1,5 @@
+public enum SkillTypeDefine
+{
+	SKILL = 1,
+	ITEM = 2,
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class FightDesp
+{
+    public UILabel min;
+    public UILabel max;
+}

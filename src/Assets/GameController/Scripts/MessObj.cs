@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MessObj
+{
+	public ChatText chatText;
+	public GameObject oj;
+	public int type;
+}

@@ -1,0 +1,5 @@
+public enum GameObGender
+{
+	Boy = 200,
+	Girl = 201,
+}

@@ -1,0 +1,4 @@
+public enum OBJECT_TYPE
+{
+	OBJ_MONSTER = 502,
+}

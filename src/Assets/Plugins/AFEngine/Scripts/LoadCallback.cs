@@ -1,0 +1,4 @@
+namespace AFEngine
+{
+	public delegate void LoadCallback(object retValue, object param);
+}

@@ -1,0 +1,7 @@
+namespace AFEngine
+{
+	public enum TalkItem
+	{
+		ItemId = 0,
+	}
+}

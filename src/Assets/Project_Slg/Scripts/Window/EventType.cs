@@ -1,0 +1,5 @@
+public enum EventType
+{
+	NpcTalkWindow = 13314,
+	UIConfirmSureCancle = 32879,
+}

@@ -1,0 +1,4 @@
+public enum WindowID
+{
+	WindowID_Prayequipt = 309,
+}

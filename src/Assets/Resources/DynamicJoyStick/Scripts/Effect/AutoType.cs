@@ -1,0 +1,4 @@
+public static class AutoType
+{
+	public const int LoopAttack = 1;
+}

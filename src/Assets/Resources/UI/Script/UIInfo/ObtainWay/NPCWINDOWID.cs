@@ -1,0 +1,4 @@
+public enum NPCWINDOWID
+{
+	TALK_WINDOW_GETWEAPON = 307,
+}

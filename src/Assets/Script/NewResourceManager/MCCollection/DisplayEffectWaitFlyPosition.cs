@@ -1,0 +1,5 @@
+public interface DisplayEffectWaitFlyPosition
+{
+    void TheUpdate();
+    void DestroyTheEnd();
+}

@@ -1,0 +1,5 @@
+public class ItemData
+{
+	public string iconName;
+	public string label;
+}

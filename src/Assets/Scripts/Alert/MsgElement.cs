@@ -1,0 +1,7 @@
+public static class MsgElement
+{
+	public enum FixedMsg
+	{
+		ChangeItem = 16134,
+	}
+}

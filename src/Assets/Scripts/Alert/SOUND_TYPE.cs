@@ -1,0 +1,4 @@
+public enum SOUND_TYPE
+{
+	PLAY_TYPE_ITEM_OPEN = 1003,
+}

@@ -1,0 +1,5 @@
+public enum EGameMsg
+{
+	CMD_CHAT = 33080,
+	CMD_QUEST_CLOSE_MAIN_PANEL = 32809,
+}

@@ -1,0 +1,4 @@
+public enum OtherSoundID
+{
+	OTHER_HDTS = 10219,
+}

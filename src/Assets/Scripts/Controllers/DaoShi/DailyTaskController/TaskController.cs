@@ -1,0 +1,4 @@
+public static class TaskController
+{
+	public static bool IsWaitForNewTask;
+}

@@ -1,0 +1,4 @@
+public enum NPCID
+{
+	TALK_WINDOW = 13314,
+}

@@ -1,0 +1,6 @@
+public enum WINDOW_ID
+{
+	WINDOW_ID_COMMON = 301,
+	WINDOW_ID_FORGE = 302,
+	WINDOW_FABAO = 303,
+}

@@ -1,0 +1,4 @@
+public enum DeclareMgrCmd
+{
+	PLAYER_ITEM_CHANGE = 16134,
+}

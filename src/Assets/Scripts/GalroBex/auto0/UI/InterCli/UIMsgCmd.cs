@@ -1,0 +1,4 @@
+public enum UIMsgCmd
+{
+	NpcTalkWindow = 13314,
+}

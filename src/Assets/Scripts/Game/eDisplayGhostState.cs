@@ -1,0 +1,4 @@
+public enum eDisplayGhostState
+{
+	DS_DYING = 7,
+}

@@ -1,0 +1,6 @@
+public enum eGhostJob
+{
+	VOCATION_BLADER = 100,
+	VOCATION_WIZARDER = 101,
+	VOCATION_SHAMANER = 102,
+}

@@ -1,0 +1,5 @@
+public enum GhostType
+{
+	GT_OWNER = 501,
+	GT_SLAVE = 504,
+}

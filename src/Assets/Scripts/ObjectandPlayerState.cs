@@ -1,0 +1,4 @@
+public enum ObjectandPlayerState
+{
+	ePlayerDie = 7,
+}

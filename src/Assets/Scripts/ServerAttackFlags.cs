@@ -1,0 +1,4 @@
+public enum ServerAttackFlags
+{
+	AttackDead = 1,
+}

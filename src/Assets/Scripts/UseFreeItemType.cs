@@ -1,0 +1,4 @@
+public enum UseFreeItemType
+{
+	None = 0,
+}

@@ -1,0 +1,5 @@
+public enum NpcTalkWindowIDs
+{
+	GEMSTONE_WINDOW_INLAY = 1,
+	GEMSTONE_WINDOW_DIGOUT = 2,
+}

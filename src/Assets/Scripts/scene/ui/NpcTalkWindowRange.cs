@@ -1,0 +1,4 @@
+public enum NpcTalkWindowRange
+{
+	GEMSTONE_WINDOW = 306,
+}

@@ -1,0 +1,4 @@
+public enum MountOperation
+{
+	SWITCH_EQUIP_STATE = 1,
+}

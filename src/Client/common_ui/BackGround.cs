@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class BackGround
+{
+	public UISprite leftBg;
+	public UISprite rightBg;
+}

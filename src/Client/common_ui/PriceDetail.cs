@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class PriceDetail
+{
+	public UILabel label;
+	public UISprite moneyIcon;
+}

@@ -1,0 +1,6 @@
+public class SkillSettingIconData
+{
+    public int id;
+    public int type;
+    public int iconid;
+}

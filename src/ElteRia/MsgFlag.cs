@@ -1,0 +1,21 @@
+public enum MsgFlag
+{
+	MsgChatPrivateTalk = 12561,
+	MsgChatFaction = 12577,
+	MsgChatTeam = 12593,
+	MsgChatDefault = 12609,
+	MsgChatHorn = 12625,
+	MsgChatWorld = 12641,
+	MessageSingleItemOperatedChange = 16134,
+	MessageGetExperienceValue = 16500,
+	MessageGetSkillAtive = 16503,
+	MessageIsShowPaoShang = 16504,
+	MESSAGE_ADD_TEAM = 32800,
+	MessageRequestCharacterDetails = 32804,
+	MsgUIRefreshUIForMouse = 32897,
+	MessageShowChangePanel = 33003,
+	ShowActivityMessage = 33004,
+	CloseShowActivity = 33043,
+	SHOW_ADDSKILLTIP = 33051,
+	MessageCurrentMessageNotAddToChat = 33052,
+}

@@ -1,0 +1,5 @@
+public enum REPORTOPR
+{
+	SKILL_PLAYERTAB = 1,
+	SKILL_MONSTERRTAB = 2,
+}

@@ -1,0 +1,5 @@
+public enum RotaryItemType
+{
+	SKILL = 1,
+	ITEM = 2,
+}

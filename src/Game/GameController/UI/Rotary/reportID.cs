@@ -1,0 +1,5 @@
+public enum reportID
+{
+	REPORTID_BEGIN_SKILLCD = 32815,
+	REPORTID_UIOPR = 33078,
+}

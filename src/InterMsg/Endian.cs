@@ -1,0 +1,8 @@
+namespace InterMsg
+{
+    public enum Endian
+    {
+        BIG_ENDIAN,
+        LITTLE_ENDIAN
+    }
+}

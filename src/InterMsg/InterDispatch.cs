@@ -1,0 +1,4 @@
+namespace InterMsg
+{
+    public delegate void InterDispatch(int id, object param);
+}

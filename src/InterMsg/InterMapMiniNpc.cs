@@ -1,0 +1,9 @@
+namespace InterMsg
+{
+    public class InterMapMiniNpc
+    {
+        public string mNpcName = string.Empty;
+        public int mX;
+        public int mY;
+    }
+}

@@ -1,0 +1,7 @@
+namespace InterMsg
+{
+    public class InterMount
+    {
+        public int mMountDefID;
+    }
+}

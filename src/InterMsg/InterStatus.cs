@@ -1,0 +1,9 @@
+namespace InterMsg
+{
+    public class InterStatus
+    {
+        public int id;
+        public int dura;
+        public int param;
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace InterMsg
+{
+    public class MountShopInfo
+    {
+        public List<MountShopGood> goodList = new List<MountShopGood>();
+    }
+}

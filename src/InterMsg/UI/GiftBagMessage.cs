@@ -1,0 +1,4 @@
+public enum GiftBagMessage
+{
+	OPEN_GIFT_WINDOW = 13314,
+}

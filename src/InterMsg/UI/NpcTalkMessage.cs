@@ -1,0 +1,4 @@
+public enum NpcTalkMessage
+{
+	NPCTALK_WINDOW = 13314,
+}

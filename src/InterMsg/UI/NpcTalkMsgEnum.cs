@@ -1,0 +1,4 @@
+public enum NpcTalkMsgEnum
+{
+	UITrigger = 300,
+}

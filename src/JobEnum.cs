@@ -1,0 +1,6 @@
+public enum JobEnum
+{
+	emJobSwordMan = 100,
+	emJobWizard = 101,
+	emJobArcher = 102,
+}

@@ -1,0 +1,4 @@
+public enum NPC_WINDOWS
+{
+	SHENQISHENJIA_BUYWINDOW = 1,
+}

@@ -1,0 +1,4 @@
+public enum NpcTalkId
+{
+	NPC_Window = 1,
+}

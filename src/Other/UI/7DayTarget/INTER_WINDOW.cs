@@ -1,0 +1,4 @@
+public enum INTER_WINDOW
+{
+	SevenDayTarget = 35,
+}

@@ -1,0 +1,4 @@
+public enum PMSG_ID
+{
+	PMSG_ID_NPCTALKWINDOW = 13314,
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BlurEffect : MonoBehaviour
+{
+    public int iterations = 3;
+}

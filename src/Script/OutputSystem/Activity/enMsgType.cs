@@ -1,0 +1,4 @@
+public enum enMsgType
+{
+	NpcTalkWindow = 13314,
+}

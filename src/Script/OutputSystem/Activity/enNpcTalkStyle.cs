@@ -1,0 +1,5 @@
+public enum enNpcTalkStyle
+{
+	enShop = 310,
+	enDaBiao = 311,
+}

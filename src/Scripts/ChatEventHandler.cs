@@ -1,0 +1,6 @@
+public interface ChatEventHandler
+{
+	UIAtlas GetFaceAtlas();
+
+	void HadleLink(string link, ChatText sender);
+}

@@ -1,0 +1,4 @@
+public static class EventIndexes
+{
+	public const int Abandon = 16427;
+}

@@ -1,0 +1,4 @@
+public enum E_SubType
+{
+	Sub_Ammo = 1,
+}

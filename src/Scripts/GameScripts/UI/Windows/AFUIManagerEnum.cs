@@ -1,0 +1,4 @@
+public enum AFUIManagerEnum
+{
+	AFUI_SHOP_QUICK_BUY = 312,
+}

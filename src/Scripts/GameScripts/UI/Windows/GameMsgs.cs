@@ -1,0 +1,6 @@
+public enum GameMsgs
+{
+	SSC_GOODSCHANGED = 16134,
+	SSC_SHOPLIST = 16431,
+	CSC_SHOWUIPANEL = 33077,
+}

@@ -1,0 +1,5 @@
+public enum eAutoFightState
+{
+	Stop = 0,
+	NeedStartFight = 1,
+}

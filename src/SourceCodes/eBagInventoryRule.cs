@@ -1,0 +1,4 @@
+public enum eBagInventoryRule
+{
+	eAllBagItemNum = 49,
+}

@@ -1,0 +1,4 @@
+public enum eCharacterAction
+{
+	eCharacterAction_Free = 0,
+}

@@ -1,0 +1,21 @@
+public enum eMsgOperate
+{
+	eMsgNpcTalk = 13314,
+	MSG_SC_ITEM_CHANGE = 16134,
+	MSG_SC_NPCBUY_SHOP = 16403,
+	MSG_MAP_ARRIVED = 32899,
+	eMsgMapChangeEnd = 33042,
+	MSG_OPEN_CONFIRM_COMMON = 32879,
+	MSG_UPDATE_LEVEL = 32799,
+	MSG_AUTO_WAY_BREAK = 33068,
+	MSG_AUTO_WAY_FINISHED = 33069,
+	SC_ChangeHotkeyState = 33070,
+	SC_ChangeLeftTopSize = 33071,
+	eMsgBreakAny = 33072,
+	eMsgConntratsLear = 33073,
+	eMsgPKModeChanged = 13057,
+	eMsgSListViewLoad = 33074,
+	eOA_AutoFight = 33075,
+	eOA_HorizontalAndVerticalKeyDown = 33076,
+	eUpdateRedPointTip = 32877,
+}

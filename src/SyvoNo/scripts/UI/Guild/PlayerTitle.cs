@@ -1,0 +1,7 @@
+public enum PlayerTitle
+{
+	Request = 100,
+	Member = 101,
+	Leader = 102,
+	Master = 103,
+}

@@ -1,0 +1,4 @@
+public enum TaskNavigation
+{
+	ActuallyMonsterNavigate = 1,
+}

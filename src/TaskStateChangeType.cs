@@ -1,0 +1,4 @@
+public enum TaskStateChangeType
+{
+	CANCEL_FLY = 1,
+}

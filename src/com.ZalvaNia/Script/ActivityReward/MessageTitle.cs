@@ -1,0 +1,4 @@
+public enum MessageTitle
+{
+	MSG_NPCTALK_WINDOW = 13314,
+}

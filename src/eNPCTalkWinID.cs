@@ -1,0 +1,4 @@
+public enum eNPCTalkWinID
+{
+	MOUNT_UP = 308,
+}
