@@ -135,7 +135,11 @@ public class UIButtonMessage : MonoBehaviour
     void Send()
     {
         if (string.IsNullOrEmpty(functionName)) return;
-        if (target == null) target = gameObject;
+        if (target == null)
+        {
+            gameObject.SendMessageUpwards(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+            return;
+        }
         if (!includeChildren)
         {
             target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);

@@ -112,11 +112,7 @@ namespace UnityEngine
                 return null;
             }
             Component c = Component.Create(componentType, this);
-            if (c is MonoBehaviour mb)
-            {
-                Fields.FillSerialized(mb);
-                if (m_live && !mb.m_destroyed) mb.BecomeLive();
-            }
+            if (c is MonoBehaviour mb && m_live) mb.BecomeLive();
             return c;
         }
 

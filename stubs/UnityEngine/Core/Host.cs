@@ -19,7 +19,12 @@ namespace UnityEngine
 
         public static string DataPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "rundata");
 
-        internal static void Report(Exception e) => Console.Error.WriteLine(e.ToString());
+        static readonly HashSet<string> s_reported = new HashSet<string>();
+
+        internal static void Report(Exception e)
+        {
+            if (s_reported.Add(e.GetType().Name + (e.StackTrace ?? "").Split('\n')[0])) Console.Error.WriteLine(e.ToString());
+        }
 
         public static void Tick(float seconds)
         {

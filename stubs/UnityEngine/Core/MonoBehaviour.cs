@@ -64,6 +64,8 @@ namespace UnityEngine
             if (!m_awoken)
             {
                 m_awoken = true;
+                Fields.FillSerialized(this);
+                if (m_destroyed || !m_gameObject.m_live) return;
                 CallLife(Life.Awake);
                 if (m_destroyed || !m_gameObject.m_live) return;
             }

@@ -262,12 +262,12 @@ namespace UnityEngine
             try
             {
                 FillFields(mb, mb.transform, made, 0);
+                foreach (GameObject child in made) child.SetActive(true);
             }
             finally
             {
                 s_chain.RemoveAt(s_chain.Count - 1);
             }
-            foreach (GameObject child in made) child.SetActive(true);
         }
 
         static void FillFields(object target, Transform owner, List<GameObject> made, int depth)

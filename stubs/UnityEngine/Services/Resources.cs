@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -54,18 +55,19 @@ namespace UnityEngine
             if (type == typeof(Object))
             {
                 string file = Find(path, sTextExtensions);
-                return file != null ? new TextAsset(name, File.ReadAllBytes(file)) : Host.CreateAsset(name);
+                return file != null ? new TextAsset(name, File.ReadAllBytes(file)) : Prefab(path, name);
             }
             if (type == typeof(TextAsset))
             {
                 string file = Find(path, sTextExtensions);
                 return file != null ? new TextAsset(name, File.ReadAllBytes(file)) : null;
             }
-            if (type == typeof(GameObject)) return Host.CreateAsset(name);
+            if (type == typeof(GameObject)) return Prefab(path, name);
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract) return null;
-                return Host.CreateAsset(name).AddComponent(type);
+                GameObject prefab = Prefab(path, name);
+                return prefab.GetComponent(type) ?? prefab.AddComponent(type);
             }
             if (type == typeof(Texture) || type == typeof(Texture2D))
             {
@@ -83,6 +85,23 @@ namespace UnityEngine
             Object other = (Object)Activator.CreateInstance(type);
             other.name = name;
             return other;
+        }
+
+        private static GameObject Prefab(string path, string name)
+        {
+            GameObject prefab = Host.CreateAsset(name);
+            string manifest = Path.Combine(DataFolder, "prefabs.json");
+            if (!File.Exists(manifest)) return prefab;
+            using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(manifest)))
+            {
+                if (!doc.RootElement.TryGetProperty(path, out System.Text.Json.JsonElement scripts)) return prefab;
+                foreach (System.Text.Json.JsonElement script in scripts.EnumerateArray())
+                {
+                    Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script.GetString())).FirstOrDefault(t => t != null);
+                    if (type != null) prefab.AddComponent(type);
+                }
+            }
+            return prefab;
         }
 
         private static string Find(string path, string[] extensions)

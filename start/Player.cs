@@ -1,0 +1,174 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+using UnityEngine;
+
+public class Player
+{
+    public const float FrameTime = 1f / 30f;
+
+    public readonly string Root;
+    public string DataPath;
+    public bool Quit;
+
+    public Player(string root)
+    {
+        Root = root;
+        DataPath = Path.Combine(root, "rundata");
+    }
+
+    public static string FindRoot()
+    {
+        for (string dir = Directory.GetCurrentDirectory(); dir != null; dir = Path.GetDirectoryName(dir))
+            if (File.Exists(Path.Combine(dir, "data", "Resources", "config.json"))) return dir;
+        for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
+            if (File.Exists(Path.Combine(dir, "data", "Resources", "config.json"))) return dir;
+        throw new FileNotFoundException("data/Resources/config.json");
+    }
+
+    public void Boot(int webPort = 0)
+    {
+        Host.DataPath = DataPath;
+        Resources.DataFolder = Path.Combine(Root, "data", "Resources");
+        if (webPort == 0)
+        {
+            using (JsonDocument config = JsonDocument.Parse(File.ReadAllText(Path.Combine(Resources.DataFolder, "config.json"))))
+                webPort = config.RootElement.GetProperty("webPort").GetInt32();
+        }
+        string web = "127.0.0.1:" + webPort;
+        Host.HostMap["config.example"] = web;
+        Host.HostMap["127.0.0.1"] = web;
+        AFSDK.Settings = AFSDK.Defaults();
+        AFSDK.Settings["Client_Url"] = "http://" + web + "/gateway/login";
+        AFSDK.Settings["Update_Url"] = "http://" + web + "/update";
+
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>().orthographic = true;
+        new GameObject("Pool");
+        new GameObject("ShadowPool");
+
+        GameObject game = new GameObject("Game");
+        game.SetActive(false);
+        GameMsgReceive gameMsg = game.AddComponent<GameMsgReceive>();
+        XmlDataParse xml = game.AddComponent<XmlDataParse>();
+        game.AddComponent<HookController>();
+
+        GameObject recieveObject = new GameObject("AF_Recieve");
+        recieveObject.SetActive(false);
+        Recieve recieve = recieveObject.AddComponent<Recieve>();
+
+        GameObject ui = new GameObject("UI");
+        ui.SetActive(false);
+        ui.AddComponent<AudioSource>();
+        UIMsgReceive uiMsg = ui.AddComponent<UIMsgReceive>();
+        GameObject uiCamera = new GameObject("Camera");
+        uiCamera.transform.parent = ui.transform;
+        uiCamera.AddComponent<Camera>().orthographic = true;
+        uiMsg._Camera = camera.GetComponent<Camera>();
+        uiMsg._UICamera = uiCamera.AddComponent<UICamera>();
+        uiMsg._xmlDataParse = xml;
+        uiMsg._gameMsgReceive = gameMsg;
+        uiMsg.m_Recieve = recieve;
+        GameObject login = new GameObject("Login");
+        login.transform.parent = ui.transform;
+        login.AddComponent<LoginController>();
+        uiMsg.Login = login.transform;
+        GameObject windows = new GameObject("AfWindowMgr");
+        windows.transform.parent = ui.transform;
+        windows.AddComponent<AfWindowMgr>();
+
+        game.SetActive(true);
+        gameMsg.littleMapCamera.AddComponent<Camera>().orthographic = true;
+        ui.SetActive(true);
+        recieveObject.SetActive(true);
+        foreach (MonoBehaviour script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            if (script.GetType().Name.EndsWith("Sound") && script.GetComponent<AudioSource>() == null) script.gameObject.AddComponent<AudioSource>();
+        Host.Tick(FrameTime);
+        Host.Focus(true);
+    }
+
+    public void Frames(float seconds)
+    {
+        for (float t = 0; t < seconds; t += FrameTime)
+        {
+            Host.Tick(FrameTime);
+            Thread.Sleep((int)(FrameTime * 1000));
+        }
+    }
+
+    public string Command(string line)
+    {
+        string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return "";
+        string arg = words.Length > 1 ? words[1] : null;
+        switch (words[0])
+        {
+            case "click":
+                GameObject button = Find(arg);
+                if (button == null) return "no object " + arg;
+                UICamera.Click(button);
+                break;
+            case "input":
+                GameObject field = Find(arg);
+                UIInput input = field != null ? field.GetComponent<UIInput>() : null;
+                if (input == null) return "no input " + arg;
+                UICamera.Click(field);
+                input.value = words.Length > 2 ? words[2] : "";
+                break;
+            case "key":
+                Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                break;
+            case "wait":
+                Frames(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                return "";
+            case "show":
+                return Show(arg);
+            case "quit":
+                Quit = true;
+                return "";
+            default:
+                return "unknown command " + words[0];
+        }
+        Frames(FrameTime);
+        return "";
+    }
+
+    static GameObject Find(string path)
+    {
+        return path == null ? null : GameObject.Find(path);
+    }
+
+    public static string Show(string path)
+    {
+        StringBuilder screen = new StringBuilder();
+        if (path != null)
+        {
+            GameObject go = Find(path);
+            if (go == null) return "no object " + path;
+            Show(go.transform, 0, screen);
+        }
+        else
+        {
+            foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
+                Show(root, 0, screen);
+        }
+        return screen.ToString();
+    }
+
+    static void Show(Transform t, int depth, StringBuilder screen)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        screen.Append(' ', depth * 2).Append(t.name);
+        UILabel label = t.GetComponent<UILabel>();
+        if (label != null && !string.IsNullOrEmpty(label.text)) screen.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+        UISprite sprite = t.GetComponent<UISprite>();
+        if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) screen.Append(" [").Append(sprite.spriteName).Append(']');
+        screen.AppendLine();
+        for (int i = 0; i < t.childCount; i++)
+            Show(t.GetChild(i), depth + 1, screen);
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+public class GameSession : IDisposable
+{
+    public readonly GameServer.Server Server = GameServer.Server.Start(0, 0);
+    public readonly Player Player = new Player(Player.FindRoot());
+
+    public GameSession()
+    {
+        Host.Reset();
+        Player.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Player.Boot(Server.WebPort);
+    }
+
+    public string Screen(string path = null)
+    {
+        return Player.Show(path);
+    }
+
+    public bool WaitFor(Func<bool> done, float seconds = 20f)
+    {
+        for (float t = 0; t < seconds; t += Player.FrameTime)
+        {
+            if (done()) return true;
+            Host.Tick(Player.FrameTime);
+            Thread.Sleep(3);
+        }
+        return done();
+    }
+
+    public bool WaitForScreen(string text, float seconds = 20f)
+    {
+        return WaitFor(() => Screen().Contains(text), seconds);
+    }
+
+    public void Dispose()
+    {
+        if (Global.mInterClient != null) Global.mInterClient.DestroyTheEnd();
+        Server.Stop();
+        Host.Reset();
+        Directory.Delete(Player.DataPath, true);
+    }
+}
