@@ -287,7 +287,8 @@ namespace UnityEngine
                     child.m_activeSelf = false;
                     GameObject.UpdateLive(child);
                     child.transform.SetParent(owner, false);
-                    object value = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)child.AddComponent(ft);
+                    Resources.Compose(child, f.DeclaringType.Name + "." + f.Name);
+                    object value = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)(child.GetComponent(ft) ?? child.AddComponent(ft));
                     if (value != null) f.SetValue(target, value);
                     made.Add(child);
                 }

@@ -90,18 +90,39 @@ namespace UnityEngine
         private static GameObject Prefab(string path, string name)
         {
             GameObject prefab = Host.CreateAsset(name);
+            Compose(prefab, path);
+            return prefab;
+        }
+
+        internal static void Compose(GameObject go, string key)
+        {
             string manifest = Path.Combine(DataFolder, "prefabs.json");
-            if (!File.Exists(manifest)) return prefab;
+            if (!File.Exists(manifest)) return;
             using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(manifest)))
+                if (doc.RootElement.TryGetProperty(key, out System.Text.Json.JsonElement content)) Compose(go, content);
+        }
+
+        private static void Compose(GameObject go, System.Text.Json.JsonElement content)
+        {
+            bool listOnly = content.ValueKind == System.Text.Json.JsonValueKind.Array;
+            if (listOnly || content.TryGetProperty("scripts", out System.Text.Json.JsonElement scripts))
             {
-                if (!doc.RootElement.TryGetProperty(path, out System.Text.Json.JsonElement scripts)) return prefab;
-                foreach (System.Text.Json.JsonElement script in scripts.EnumerateArray())
+                foreach (System.Text.Json.JsonElement script in (listOnly ? content : scripts).EnumerateArray())
                 {
                     Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script.GetString())).FirstOrDefault(t => t != null);
-                    if (type != null) prefab.AddComponent(type);
+                    if (type != null && go.GetComponent(type) == null) go.AddComponent(type);
                 }
             }
-            return prefab;
+            if (!listOnly && content.TryGetProperty("children", out System.Text.Json.JsonElement children))
+            {
+                foreach (System.Text.Json.JsonProperty child in children.EnumerateObject())
+                {
+                    Transform existing = go.transform.Find(child.Name);
+                    GameObject made = existing != null ? existing.gameObject : new GameObject(child.Name);
+                    made.transform.SetParent(go.transform, false);
+                    Compose(made, child.Value);
+                }
+            }
         }
 
         private static string Find(string path, string[] extensions)
