@@ -104,10 +104,11 @@ namespace UnityEngine
 
         private static void Compose(GameObject go, System.Text.Json.JsonElement content)
         {
+            System.Text.Json.JsonElement scripts = content;
             bool listOnly = content.ValueKind == System.Text.Json.JsonValueKind.Array;
-            if (listOnly || content.TryGetProperty("scripts", out System.Text.Json.JsonElement scripts))
+            if (listOnly || content.TryGetProperty("scripts", out scripts))
             {
-                foreach (System.Text.Json.JsonElement script in (listOnly ? content : scripts).EnumerateArray())
+                foreach (System.Text.Json.JsonElement script in scripts.EnumerateArray())
                 {
                     Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script.GetString())).FirstOrDefault(t => t != null);
                     if (type != null && go.GetComponent(type) == null) go.AddComponent(type);
