@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
@@ -20,12 +22,11 @@ public class Player
         DataPath = Path.Combine(root, "rundata");
     }
 
-    public static string FindRoot()
+    public static string FindRoot([System.Runtime.CompilerServices.CallerFilePath] string source = "")
     {
-        for (string dir = Directory.GetCurrentDirectory(); dir != null; dir = Path.GetDirectoryName(dir))
-            if (File.Exists(Path.Combine(dir, "data", "Resources", "config.json"))) return dir;
-        for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
-            if (File.Exists(Path.Combine(dir, "data", "Resources", "config.json"))) return dir;
+        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, Path.GetDirectoryName(source) })
+            for (string dir = start; dir != null; dir = Path.GetDirectoryName(dir))
+                if (File.Exists(Path.Combine(dir, "data", "Resources", "config.json"))) return dir;
         throw new FileNotFoundException("data/Resources/config.json");
     }
 
@@ -33,6 +34,7 @@ public class Player
     {
         Host.DataPath = DataPath;
         Resources.DataFolder = Path.Combine(Root, "data", "Resources");
+        FreshStatics();
         if (webPort == 0)
         {
             using (JsonDocument config = JsonDocument.Parse(File.ReadAllText(Path.Combine(Resources.DataFolder, "config.json"))))
@@ -46,8 +48,10 @@ public class Player
         AFSDK.Settings["Update_Url"] = "http://" + web + "/update";
 
         GameObject camera = new GameObject("Main Camera");
+        camera.SetActive(false);
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>().orthographic = true;
+        DisplayGround ground = camera.AddComponent<DisplayGround>();
         new GameObject("Pool");
         new GameObject("ShadowPool");
 
@@ -55,7 +59,16 @@ public class Player
         game.SetActive(false);
         GameMsgReceive gameMsg = game.AddComponent<GameMsgReceive>();
         XmlDataParse xml = game.AddComponent<XmlDataParse>();
-        game.AddComponent<HookController>();
+        gameMsg._hookController = game.AddComponent<HookController>();
+        game.AddComponent<VMHotkey>();
+        game.AddComponent<EquipUtilHelper>();
+        gameMsg._xmlDataParse = xml;
+        gameMsg.GameCamera = camera.GetComponent<Camera>();
+        GameObject littleMapCamera = new GameObject("littleMapCamera");
+        littleMapCamera.transform.parent = game.transform;
+        littleMapCamera.AddComponent<Camera>().orthographic = true;
+        gameMsg.littleMapCamera = littleMapCamera;
+        ground.littleMapCamera = littleMapCamera.AddComponent<LittleMapCamera>();
 
         GameObject recieveObject = new GameObject("AF_Recieve");
         recieveObject.SetActive(false);
@@ -72,23 +85,66 @@ public class Player
         uiMsg._UICamera = uiCamera.AddComponent<UICamera>();
         uiMsg._xmlDataParse = xml;
         uiMsg._gameMsgReceive = gameMsg;
+        gameMsg.mUIMsgRec = uiMsg;
+        uiMsg._DisplayGround = ground;
+        uiMsg.GameCameraEffect = camera.AddComponent<CameraEffect>();
+        uiMsg.GameCameraEffect.GameCamera = camera.GetComponent<Camera>();
+        uiMsg.GameCameraEffect.MainPanel = ui.transform;
+        GameObject gamePanel = new GameObject("GamePanel");
+        gamePanel.transform.parent = ui.transform;
+        gamePanel.SetActive(false);
+        uiMsg._GamePanelController = gamePanel.AddComponent<GamePanelController>();
+        GameObject leftTop = new GameObject("LeftTop");
+        leftTop.transform.parent = gamePanel.transform;
+        ground._LeftTopController = leftTop.AddComponent<LeftTopController>();
+        foreach (Type part in new[] { typeof(DownController), typeof(BuffController) })
+        {
+            GameObject partObject = new GameObject(part.Name);
+            partObject.transform.parent = gamePanel.transform;
+            partObject.AddComponent(part);
+        }
         uiMsg.m_Recieve = recieve;
         GameObject login = new GameObject("Login");
         login.transform.parent = ui.transform;
-        login.AddComponent<LoginController>();
+        ground._LoginController = login.AddComponent<LoginController>();
         uiMsg.Login = login.transform;
         GameObject windows = new GameObject("AfWindowMgr");
         windows.transform.parent = ui.transform;
         windows.AddComponent<AfWindowMgr>();
+        GameObject pubHelp = new GameObject("PubHelp");
+        pubHelp.transform.parent = ui.transform;
+        pubHelp.AddComponent<PubHelp>();
+        GameObject itemTip = new GameObject("ItemTipPanel");
+        itemTip.transform.parent = ui.transform;
+        itemTip.AddComponent<ItemTipPanel>();
+        GameObject confirm = new GameObject("ConfirmWindow");
+        confirm.transform.parent = ui.transform;
+        confirm.AddComponent<ConfirmWindow>();
 
+        camera.SetActive(true);
         game.SetActive(true);
-        gameMsg.littleMapCamera.AddComponent<Camera>().orthographic = true;
         ui.SetActive(true);
         recieveObject.SetActive(true);
         foreach (MonoBehaviour script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
             if (script.GetType().Name.EndsWith("Sound") && script.GetComponent<AudioSource>() == null) script.gameObject.AddComponent<AudioSource>();
         Host.Tick(FrameTime);
         Host.Focus(true);
+    }
+
+    static void FreshStatics()
+    {
+        foreach (Type type in typeof(DisplayMap).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters) continue;
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            if (type.TypeInitializer == null) continue;
+            DynamicMethod rerun = new DynamicMethod("cctor", null, Type.EmptyTypes, type, true);
+            ILGenerator il = rerun.GetILGenerator();
+            il.Emit(OpCodes.Call, type.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            ((System.Action)rerun.CreateDelegate(typeof(System.Action)))();
+        }
     }
 
     public void Frames(float seconds)
@@ -120,6 +176,7 @@ public class Player
                 input.value = words.Length > 2 ? words[2] : "";
                 break;
             case "key":
+                AFEngine.MsgDispatch.SendMsg((int)eMsgOperate.SC_ChangeHotkeyState, true);
                 Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
                 break;
             case "wait":
@@ -139,7 +196,17 @@ public class Player
 
     static GameObject Find(string path)
     {
-        return path == null ? null : GameObject.Find(path);
+        GameObject found = path == null ? null : GameObject.Find(path);
+        int cut = path == null ? -1 : path.LastIndexOf('/');
+        GameObject parent = found == null && cut > 0 ? GameObject.Find(path.Substring(0, cut)) : null;
+        if (parent == null) return found;
+        string text = path.Substring(cut + 1);
+        for (int i = 0; i < parent.transform.childCount; i++)
+        {
+            GameObject child = parent.transform.GetChild(i).gameObject;
+            if (child.activeInHierarchy && child.GetComponentsInChildren<UILabel>().Any(label => label.text == text)) return child;
+        }
+        return null;
     }
 
     public static string Show(string path)

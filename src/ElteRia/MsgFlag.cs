@@ -1,11 +1,11 @@
 public enum MsgFlag
 {
-	MsgChatPrivateTalk = 12561,
-	MsgChatFaction = 12577,
-	MsgChatTeam = 12593,
-	MsgChatDefault = 12609,
-	MsgChatHorn = 12625,
-	MsgChatWorld = 12641,
+	MsgChatPrivateTalk = 12562,
+	MsgChatFaction = 12578,
+	MsgChatTeam = 12594,
+	MsgChatDefault = 12610,
+	MsgChatHorn = 12626,
+	MsgChatWorld = 12642,
 	MessageSingleItemOperatedChange = 16134,
 	MessageGetExperienceValue = 16500,
 	MessageGetSkillAtive = 16503,

@@ -199,6 +199,10 @@ namespace InterMsg
                     break;
                 case InterRecEvent.MAP_ENTER:
                     mMap = (InterMap)data;
+                    if (mMainCharacter != null)
+                    {
+                        mMap.mGhosts[mMainCharacter.mID.ToString()] = mMainCharacter;
+                    }
                     break;
                 case InterRecEvent.MAP_MEET:
                     {
@@ -206,6 +210,32 @@ namespace InterMsg
                         if (mMap != null)
                         {
                             mMap.mGhosts[ghost.mID.ToString()] = ghost;
+                        }
+                    }
+                    break;
+                case InterRecEvent.INJURY:
+                case InterRecEvent.DIE:
+                    {
+                        Dictionary<object, object> hit = (Dictionary<object, object>)data;
+                        InterGhost ghost;
+                        if (mMap != null && mMap.mGhosts.TryGetValue(Convert.ToString(hit["srcid"]), out ghost))
+                        {
+                            ghost.mHp = hit.ContainsKey("newhp") ? (int)hit["newhp"] : 0;
+                            if (id == (int)InterRecEvent.DIE)
+                            {
+                                ghost.mDead = 1;
+                            }
+                        }
+                    }
+                    break;
+                case InterRecEvent.PLAYER_STATUS:
+                    {
+                        Dictionary<string, object> change = (Dictionary<string, object>)data;
+                        InterStatus status = (InterStatus)change["status"];
+                        InterGhost ghost;
+                        if (mMap != null && mMap.mGhosts.TryGetValue(Convert.ToString(change["ID"]), out ghost))
+                        {
+                            ghost.mStatus[status.id] = status;
                         }
                     }
                     break;
@@ -246,7 +276,7 @@ namespace InterMsg
                                 mMainCharacter.mItems[position] = item;
                             }
                         }
-                        return new Dictionary<string, int> { { "position", position } };
+                        return new Dictionary<string, int> { { "position", position }, { "show_flags", change.ContainsKey("show_flags") ? (int)change["show_flags"] : 0 } };
                     }
                 case InterRecEvent.ITEM_DESP:
                     foreach (InterItemDef def in (List<InterItemDef>)data)

@@ -2,12 +2,17 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using InterMsg;
 
 namespace GameServer
 {
     public class Handlers
     {
+        private const int FlyShoeTypeId = 19067;
+
         private readonly ServerState mState;
         private readonly Dictionary<InterRequest, Action<Session, Args>> mTable = new Dictionary<InterRequest, Action<Session, Args>>();
 
@@ -92,11 +97,11 @@ namespace GameServer
             }
         }
 
-        private void ItemChanged(Session s, int position)
+        private void ItemChanged(Session s, int position, int gained = 0)
         {
             object item;
             C(s).mItems.TryGetValue(position, out item);
-            s.Send(InterRecEvent.INTER_NOTIFY_ITEM, new Dictionary<string, object> { { "position", position }, { "item", item } });
+            s.Send(InterRecEvent.INTER_NOTIFY_ITEM, new Dictionary<string, object> { { "position", position }, { "item", item }, { "show_flags", gained } });
         }
 
         private void MoneyChanged(Session s, int gameMoney, int vcoin, int gameMoneyBind, int vcoinBind)
@@ -139,7 +144,7 @@ namespace GameServer
             return -1;
         }
 
-        private void PutItem(Session s, InterItem item, int position)
+        private void PutItem(Session s, InterItem item, int position, int gained = 0)
         {
             if (item == null)
             {
@@ -150,7 +155,7 @@ namespace GameServer
                 item.mPosition = position;
                 C(s).mItems[position] = item;
             }
-            ItemChanged(s, position);
+            ItemChanged(s, position, gained);
         }
 
         private void SendItemDefs(Session s, IEnumerable<int> typeIds)
@@ -298,6 +303,19 @@ namespace GameServer
             s.Send(InterRecEvent.CHARACTER_LOAD, ghost);
             EnterMap(s);
             s.Send(InterRecEvent.FRIEND_LIST, Friends(ghost));
+            foreach (KeyValuePair<int, bool> held in TasksOf(s))
+            {
+                TaskDef task = mState.World.Task(held.Key);
+                if (!held.Value && task != null)
+                {
+                    SendTask(s, task, task.label);
+                }
+            }
+            foreach (string function in mState.World.openFunctions)
+            {
+                s.Send(InterRecEvent.INTER_NEW_FUNCTION, new Dictionary<string, object> { { "flag", 2 }, { "Icon", function } });
+            }
+            Answer(s, 0, mState.World.enter);
         }
 
         private void EnterMap(Session s)
@@ -307,6 +325,14 @@ namespace GameServer
             foreach (InterMapConn conn in map.mConn)
             {
                 s.Send(InterRecEvent.MAP_CONN, conn);
+            }
+            List<InterGhost> ghosts;
+            if (mState.World.ghosts.TryGetValue(map.mMap_ID, out ghosts))
+            {
+                foreach (InterGhost ghost in ghosts)
+                {
+                    s.Send(InterRecEvent.MAP_MEET, ghost);
+                }
             }
             foreach (Session other in SameMap(s))
             {
@@ -363,20 +389,103 @@ namespace GameServer
 
         public void Fly(Session s, Args a)
         {
-            string mapId = a.Str(0);
-            if (mState.World.Map(mapId) == null)
+            if (mState.World.Map(a.Str(0)) == null)
             {
                 return;
             }
+            if (a.Int(3) == 1)
+            {
+                UseFlyShoe(s);
+            }
+            MoveTo(s, a.Str(0), a.Int(1), a.Int(2));
+        }
+
+        private void UseFlyShoe(Session s)
+        {
+            for (int i = 0; i < InterItemDef.BagSize(); i++)
+            {
+                InterItem item = ItemAt(s, i);
+                if (item != null && item.mTypeID == FlyShoeTypeId)
+                {
+                    item.mZipNum--;
+                    PutItem(s, item.mZipNum > 0 ? item : null, i);
+                    return;
+                }
+            }
+        }
+
+        private void MoveTo(Session s, string mapId, int x, int y)
+        {
             Broadcast(s, InterRecEvent.MAP_BYE, C(s).mID, true);
             mState.MapOf[C(s).mName] = mapId;
-            Update(s, new Dictionary<string, object> { { "mX", a.Int(1) }, { "mY", a.Int(2) } });
+            Update(s, new Dictionary<string, object> { { "mX", x }, { "mY", y } });
             s.Send(InterRecEvent.MAP_LEAVE, C(s).mID);
             EnterMap(s);
         }
 
+        private void Transfer(Session s, string name)
+        {
+            World.Transfer to = mState.World.transfers.Find(t => t.name == name);
+            if (to != null && mState.World.Map(to.map) != null)
+            {
+                MoveTo(s, to.map, to.x, to.y);
+            }
+        }
+
         public void UseSkill(Session s, Args a)
         {
+            if (!C(s).mSkills.ContainsKey(a.Int(0)))
+            {
+                return;
+            }
+            Dictionary<object, object> use = new Dictionary<object, object>
+            {
+                { "srcid", C(s).mID }, { "skill_type", a.Int(0) }, { "skill_name", string.Empty },
+                { "paramX", a.Int(1) }, { "paramY", a.Int(2) }, { "paramID", a.UInt(3) }, { "resID", 0 }
+            };
+            s.Send(InterRecEvent.USE_SKILL, use);
+            Broadcast(s, InterRecEvent.USE_SKILL, use, true);
+            Strike(s, a.Int(0), a.UInt(3));
+        }
+
+        private void Strike(Session s, int skill, uint targetId)
+        {
+            InterStatus status;
+            if (mState.World.skillStatus.TryGetValue(skill.ToString(), out status))
+            {
+                InterStatus given = new InterStatus { id = status.id, dura = status.dura, param = status.param };
+                C(s).mStatus[given.id] = given;
+                Dictionary<string, object> change = new Dictionary<string, object> { { "ID", C(s).mID }, { "status", given } };
+                s.Send(InterRecEvent.PLAYER_STATUS, change);
+                Broadcast(s, InterRecEvent.PLAYER_STATUS, change, true);
+            }
+            InterGhost target = MonsterOnMap(s, targetId);
+            int damage;
+            if (target == null || target.mDead > 0 || !mState.World.skillDamage.TryGetValue(skill.ToString(), out damage))
+            {
+                return;
+            }
+            target.mHp = Math.Max(0, target.mHp - damage);
+            Dictionary<object, object> hit = new Dictionary<object, object> { { "srcid", target.mID }, { "attacker", (int)C(s).mID }, { "change", -damage } };
+            InterRecEvent answer = InterRecEvent.DIE;
+            if (target.mHp > 0)
+            {
+                answer = InterRecEvent.INJURY;
+                hit["newhp"] = target.mHp;
+                hit["flags"] = 301;
+            }
+            else
+            {
+                target.mDead = 1;
+            }
+            s.Send(answer, hit);
+            Broadcast(s, answer, hit, true);
+        }
+
+        private InterGhost MonsterOnMap(Session s, uint id)
+        {
+            List<InterGhost> ghosts;
+            return mState.World.ghosts.TryGetValue(MapOf(s), out ghosts) ? ghosts.Find(g => g.mID == id && g.mType == 502) : null;
         }
 
         public void ChangeAttackMode(Session s, Args a)
@@ -387,6 +496,18 @@ namespace GameServer
 
         public void PickUp(Session s, Args a)
         {
+            List<InterGhost> ghosts;
+            InterGhost found = mState.World.ghosts.TryGetValue(MapOf(s), out ghosts) ? ghosts.Find(g => g.mID == a.UInt(0) && g.mType == 503) : null;
+            int free = FreeBagSlot(C(s));
+            if (found == null || free < 0)
+            {
+                return;
+            }
+            ghosts.Remove(found);
+            s.Send(InterRecEvent.MAP_BYE, found.mID);
+            Broadcast(s, InterRecEvent.MAP_BYE, found.mID, true);
+            SendItemDefs(s, new List<int> { found.mCloth });
+            PutItem(s, mState.NewItem(found.mCloth, free, 1), free, 1);
         }
 
         public void CollectPlant(Session s, Args a)
@@ -525,10 +646,13 @@ namespace GameServer
 
         public void NpcTalk(Session s, Args a)
         {
+            Transfer(s, a.Str(1));
+            Talk(s, a.UInt(0), a.Str(1));
         }
 
         public void IconTalk(Session s, Args a)
         {
+            Answer(s, 0, Answers(mState.World.icons, a.Str(0), a.Str(2)));
         }
 
         public void ServerScript(Session s, Args a)
@@ -537,6 +661,139 @@ namespace GameServer
 
         public void PlayerTalk(Session s, Args a)
         {
+            Transfer(s, a.Str(1));
+        }
+
+        private InterGhost Npc(Session s, uint id)
+        {
+            List<InterGhost> ghosts;
+            return mState.World.ghosts.TryGetValue(MapOf(s), out ghosts) ? ghosts.Find(g => g.mID == id && g.mType == 500) : null;
+        }
+
+        private static List<NpcAnswer> Answers(Dictionary<string, Dictionary<string, List<NpcAnswer>>> table, string name, string msg)
+        {
+            Dictionary<string, List<NpcAnswer>> talks;
+            List<NpcAnswer> answers;
+            return table.TryGetValue(name, out talks) && talks.TryGetValue(msg, out answers) ? answers : new List<NpcAnswer>();
+        }
+
+        private Dictionary<int, bool> TasksOf(Session s)
+        {
+            Dictionary<int, bool> tasks;
+            if (!mState.Tasks.TryGetValue(C(s).mName, out tasks))
+            {
+                tasks = mState.Tasks[C(s).mName] = new Dictionary<int, bool>();
+            }
+            return tasks;
+        }
+
+        private void Talk(Session s, uint npcId, string msg)
+        {
+            InterGhost npc = Npc(s, npcId);
+            if (npc == null)
+            {
+                return;
+            }
+            string name = npc.mName;
+            Dictionary<int, bool> tasks = TasksOf(s);
+            int taskId;
+            if ((msg.StartsWith("acpt_") || msg.StartsWith("done_")) && int.TryParse(msg.Substring(5), out taskId))
+            {
+                TaskDef task = mState.World.Task(taskId);
+                bool done;
+                bool held = tasks.TryGetValue(taskId, out done);
+                if (task != null && msg[0] == 'a' && task.npc == name && !held)
+                {
+                    tasks[taskId] = false;
+                    SendTask(s, task, task.label);
+                    s.Send((InterRecEvent)UIEvent.ADD_TASK_TIPS, "接受任务：" + task.name);
+                }
+                else if (task != null && msg[0] == 'd' && task.finishNpc == name && held && !done)
+                {
+                    tasks[taskId] = true;
+                    SendItemDefs(s, task.rewards.ConvertAll(r => r.typeId));
+                    Give(s, task.rewards.ConvertAll(r => mState.NewItem(r.typeId, -1, r.count)));
+                    SendTask(s, task, string.Empty);
+                    s.Send((InterRecEvent)UIEvent.ADD_TASK_TIPS, "完成任务：" + task.name);
+                    Talk(s, npcId, "100");
+                }
+                return;
+            }
+            if (msg == "100")
+            {
+                foreach (TaskDef task in mState.World.tasks)
+                {
+                    bool done;
+                    bool held = tasks.TryGetValue(task.id, out done);
+                    if ((held && !done && task.finishNpc == name) || (!held && task.npc == name))
+                    {
+                        Answer(s, npcId, new List<NpcAnswer> { new NpcAnswer { talk = TaskDialog(task, held ? "done" : "acpt") } });
+                        return;
+                    }
+                }
+            }
+            Answer(s, npcId, Answers(mState.World.talks, name, msg));
+        }
+
+        private static readonly JsonSerializerOptions PlainJson = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+        private string TaskDialog(TaskDef task, string stat)
+        {
+            JsonArray rewards = new JsonArray();
+            foreach (World.StartItem reward in task.rewards)
+            {
+                InterItemDef def = mState.World.Item(reward.typeId);
+                rewards.Add(new JsonObject { { "img", "i/" + reward.typeId + ".png" }, { "name", def == null ? string.Empty : def.mName }, { "num", reward.count.ToString() } });
+            }
+            JsonObject root = new JsonObject
+            {
+                { "title", task.name }, { "content", stat == "acpt" ? task.offer : task.finish },
+                { "task", new JsonObject { { "id", task.id.ToString() }, { "stat", stat } } }, { "reward", rewards }
+            };
+            return new JsonObject { { "taskroot", root } }.ToJsonString(PlainJson);
+        }
+
+        private void SendTask(Session s, TaskDef task, string label)
+        {
+            string desp = string.Empty;
+            if (label.Length > 0)
+            {
+                JsonObject taskdesp = new JsonObject { { "label", new JsonObject { { "text", label } } } };
+                desp = new JsonObject { { "taskdesp", taskdesp } }.ToJsonString(PlainJson);
+            }
+            s.Send(InterRecEvent.INTER_NOTIFY_TASK, new InterTask { mTaskID = task.id, mName = task.name, mShortDesp = desp });
+        }
+
+        private void Answer(Session s, uint npcId, List<NpcAnswer> answers)
+        {
+            foreach (NpcAnswer answer in answers)
+            {
+                if (answer.talk != null)
+                {
+                    s.Send((InterRecEvent)UIEvent.CHECK_PLAYER_TALK, new Dictionary<object, object> { { "msg", "[far_npc:talk_" + npcId + "]" + answer.talk }, { "seed", 0 } });
+                }
+                if (answer.window != 0)
+                {
+                    s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", answer.msg } });
+                }
+                if (answer.countdown != null)
+                {
+                    s.Send(InterRecEvent.FB_COUNT_DOWN, new Dictionary<object, object> { { "limittime", answer.countdown.Value }, { "msg", answer.msg } });
+                }
+                if (answer.vcoin != 0)
+                {
+                    MoneyChanged(s, 0, -answer.vcoin, 0, 0);
+                }
+                if (answer.item != 0)
+                {
+                    SendItemDefs(s, new[] { answer.item });
+                    Give(s, new List<InterItem> { mState.NewItem(answer.item, -1, answer.count) });
+                }
+                if (answer.push != 0)
+                {
+                    s.Send(InterRecEvent.SEVEN_DAY_WINDOWN, answer.push);
+                }
+            }
         }
 
         private Dictionary<object, object> Shop(int page)
@@ -572,7 +829,7 @@ namespace GameServer
                 return;
             }
             MoneyChanged(s, vcoin ? 0 : -cost, vcoin ? -cost : 0, 0, 0);
-            PutItem(s, mState.NewItem(good.type_id, free, count * Math.Max(1, good.number)), free);
+            PutItem(s, mState.NewItem(good.type_id, free, count * Math.Max(1, good.number)), free, count * Math.Max(1, good.number));
         }
 
         public void NpcRepair(Session s, Args a)
@@ -642,40 +899,48 @@ namespace GameServer
             }
         }
 
+        private string ItemLink(Session s, int position)
+        {
+            InterItem item = ItemAt(s, position);
+            InterItemDef def = item == null ? null : mState.World.Item(item.mTypeID);
+            return def == null ? string.Empty : "[url=event:local_tipitm_" + def.mName + "," + def.mTypeID + "," + def.mQuality + "]";
+        }
+
         public void NormalChat(Session s, Args a)
         {
-            Chat(s, InterRecEvent.CHAT_NORMAL, InterRecEvent.CHAT_NORMAL_NOTIFY, SameMap(s), a.Str(0));
+            Chat(s, InterRecEvent.CHAT_NORMAL, InterRecEvent.CHAT_NORMAL_NOTIFY, SameMap(s), a.Str(0) + ItemLink(s, a.Int(1)));
         }
 
         public void WorldChat(Session s, Args a)
         {
-            Chat(s, InterRecEvent.CHAT_WORLD, InterRecEvent.CHAT_WORLD_NOTIFY, Others(s), a.Str(0));
+            Chat(s, InterRecEvent.CHAT_WORLD, InterRecEvent.CHAT_WORLD_NOTIFY, Others(s), a.Str(0) + ItemLink(s, a.Int(1)));
         }
 
         public void HornChat(Session s, Args a)
         {
-            Chat(s, InterRecEvent.CHAT_HORN, InterRecEvent.CHAT_HORN_NOTIFY, Others(s), a.Str(0));
+            Chat(s, InterRecEvent.CHAT_HORN, InterRecEvent.CHAT_HORN_NOTIFY, Others(s), a.Str(0) + ItemLink(s, a.Int(1)));
         }
 
         public void GroupChat(Session s, Args a)
         {
             int group = C(s).mGroupID;
-            Chat(s, InterRecEvent.CHAT_GROUP, InterRecEvent.CHAT_GROUP_NOTIFY, group == 0 ? new List<Session>() : new List<Session>(Others(s)).FindAll(o => o.Character.mGroupID == group), a.Str(0));
+            Chat(s, InterRecEvent.CHAT_GROUP, InterRecEvent.CHAT_GROUP_NOTIFY, group == 0 ? new List<Session>() : new List<Session>(Others(s)).FindAll(o => o.Character.mGroupID == group), a.Str(0) + ItemLink(s, a.Int(1)));
         }
 
         public void GuildChat(Session s, Args a)
         {
             string guild = C(s).mGuildName;
-            Chat(s, InterRecEvent.CHAT_GUILD, InterRecEvent.CHAT_GUILD_NOTIFY, guild.Length == 0 ? new List<Session>() : new List<Session>(Others(s)).FindAll(o => o.Character.mGuildName == guild), a.Str(0));
+            Chat(s, InterRecEvent.CHAT_GUILD, InterRecEvent.CHAT_GUILD_NOTIFY, guild.Length == 0 ? new List<Session>() : new List<Session>(Others(s)).FindAll(o => o.Character.mGuildName == guild), a.Str(0) + ItemLink(s, a.Int(1)));
         }
 
         public void PrivateChat(Session s, Args a)
         {
             Session target = mState.Online(a.Str(0));
-            s.Send(InterRecEvent.CHAT_PRIVATE, new Dictionary<object, object> { { "msg", a.Str(1) }, { "targetname", a.Str(0) } });
+            string text = a.Str(1) + ItemLink(s, a.Int(2));
+            s.Send(InterRecEvent.CHAT_PRIVATE, new Dictionary<object, object> { { "msg", text }, { "targetname", a.Str(0) } });
             if (target != null)
             {
-                target.Send(InterRecEvent.CHAT_PRIVATE_NOTIFY, new Dictionary<object, object> { { "name", C(s).mName }, { "msg", a.Str(1) }, { "vipflag", C(s).mVip > 0 ? 1 : 0 } });
+                target.Send(InterRecEvent.CHAT_PRIVATE_NOTIFY, new Dictionary<object, object> { { "name", C(s).mName }, { "msg", text }, { "vipflag", C(s).mVip > 0 ? 1 : 0 } });
             }
         }
 
@@ -980,7 +1245,7 @@ namespace GameServer
                 int free = FreeBagSlot(C(s));
                 if (free >= 0)
                 {
-                    PutItem(s, item, free);
+                    PutItem(s, item, free, item.mZipNum);
                 }
             }
         }

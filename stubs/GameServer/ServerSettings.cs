@@ -56,9 +56,9 @@ namespace GameServer
             return value == null ? fallback : value.ToString();
         }
 
-        public static string FindConfig()
+        public static string FindConfig([System.Runtime.CompilerServices.CallerFilePath] string source = "")
         {
-            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, Path.GetDirectoryName(source) })
             {
                 DirectoryInfo dir = new DirectoryInfo(start);
                 while (dir != null)

@@ -1,4 +1,4 @@
-// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, guilds and who is online.
+// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, guilds and who is online.
 using System;
 using System.Collections.Generic;
 using InterMsg;
@@ -13,6 +13,7 @@ namespace GameServer
         public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
         public readonly Dictionary<string, string> Tokens = new Dictionary<string, string>();
         public readonly Dictionary<string, List<Mail>> Mails = new Dictionary<string, List<Mail>>();
+        public readonly Dictionary<string, Dictionary<int, bool>> Tasks = new Dictionary<string, Dictionary<int, bool>>();
         public readonly Dictionary<string, InterGuild> Guilds = new Dictionary<string, InterGuild>();
         public readonly Dictionary<string, string> MapOf = new Dictionary<string, string>();
         public readonly List<Session> Sessions = new List<Session>();
@@ -82,6 +83,10 @@ namespace GameServer
             ghost.mDir = 4;
             ghost.mAttackMode = 101;
             ghost.mNameColor = 0xffffff;
+            foreach (KeyValuePair<string, int> attribute in start.attributes)
+            {
+                typeof(InterGhost).GetField(attribute.Key).SetValue(ghost, attribute.Value);
+            }
             foreach (World.StartItem item in start.items)
             {
                 ghost.mItems[item.position] = NewItem(item.typeId, item.position, item.count);
@@ -105,6 +110,11 @@ namespace GameServer
                 mails.Add(mail);
             }
             Mails[name] = mails;
+            Tasks[name] = new Dictionary<int, bool>();
+            foreach (int task in start.tasks)
+            {
+                Tasks[name][task] = false;
+            }
             return ghost;
         }
 

@@ -139,10 +139,9 @@ namespace GameServer
                 switch (func)
                 {
                     case "getServerInfo":
-                        return Json(ServerInfo());
+                        return Json(ServerInfo(Zone(Get(fields, "zoneid"))));
                     case "getServerList":
-                        JsonObject list = new JsonObject { { "nav", new JsonArray(mState.World.zone.ContainsKey("nav") ? mState.World.zone["nav"] : "推荐") }, { "list", new JsonObject { { "sublist0", new JsonArray(ServerInfo()) } } } };
-                        return ByteArray.ZInput(Encoding.UTF8.GetBytes(list.ToJsonString()), false);
+                        return ByteArray.ZInput(Encoding.UTF8.GetBytes(ServerList().ToJsonString()), false);
                     case "getNoticeList":
                         return Json(Bulletins());
                     default:
@@ -183,11 +182,42 @@ namespace GameServer
             return mState.IssueToken(user);
         }
 
-        private JsonObject ServerInfo()
+        private Dictionary<string, string> Zone(string zoneid)
+        {
+            foreach (Dictionary<string, string> zone in mState.World.zones)
+            {
+                if (zone.ContainsKey("zoneid") && zone["zoneid"] == zoneid)
+                {
+                    return zone;
+                }
+            }
+            return mState.World.zone;
+        }
+
+        private JsonObject ServerList()
+        {
+            JsonArray nav = new JsonArray();
+            JsonObject list = new JsonObject();
+            List<string> names = new List<string>();
+            foreach (Dictionary<string, string> zone in mState.World.zones)
+            {
+                string name = zone.ContainsKey("nav") ? zone["nav"] : string.Empty;
+                if (!names.Contains(name))
+                {
+                    names.Add(name);
+                    nav.Add(name);
+                    list["sublist" + (names.Count - 1)] = new JsonArray();
+                }
+                list["sublist" + names.IndexOf(name)].AsArray().Add(ServerInfo(zone));
+            }
+            return new JsonObject { { "nav", nav }, { "list", list } };
+        }
+
+        private JsonObject ServerInfo(Dictionary<string, string> zone)
         {
             string web = "http://" + mState.Settings.Host + ":" + mPort;
             JsonObject info = new JsonObject();
-            foreach (KeyValuePair<string, string> pair in mState.World.zone)
+            foreach (KeyValuePair<string, string> pair in zone)
             {
                 if (pair.Key != "nav")
                 {

@@ -1,4 +1,4 @@
-// Stand-in for the game servers' data: the zone, the start of a new character, maps, item/skill/mount definitions and the shop, read from world.json.
+// Stand-in for the game servers' data: the zone and the server list, the start of a new character, maps, item/skill/mount definitions and the shop, read from world.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,6 +37,16 @@ namespace GameServer
             public List<StartItem> items = new List<StartItem>();
             public Dictionary<string, List<int>> skills = new Dictionary<string, List<int>>();
             public List<StartMail> mails = new List<StartMail>();
+            public List<int> tasks = new List<int>();
+            public Dictionary<string, int> attributes = new Dictionary<string, int>();
+        }
+
+        public class Transfer
+        {
+            public string name = string.Empty;
+            public string map = string.Empty;
+            public int x;
+            public int y;
         }
 
         public class Bulletin
@@ -49,17 +59,27 @@ namespace GameServer
         }
 
         public Dictionary<string, string> zone = new Dictionary<string, string>();
+        public List<Dictionary<string, string>> zones = new List<Dictionary<string, string>>();
         public string version = "1.0.0";
         public int maxCharacters = 3;
         public StartState start = new StartState();
         public List<InterMap> maps = new List<InterMap>();
+        public Dictionary<string, List<InterGhost>> ghosts = new Dictionary<string, List<InterGhost>>();
         public List<InterItemDef> items = new List<InterItemDef>();
         public List<InterSkillDef> skills = new List<InterSkillDef>();
         public List<InterMountDef> mounts = new List<InterMountDef>();
         public InterNPC shop = new InterNPC();
         public Dictionary<string, int> clientState = new Dictionary<string, int>();
         public Dictionary<string, List<string>> skillTips = new Dictionary<string, List<string>>();
+        public Dictionary<string, int> skillDamage = new Dictionary<string, int>();
+        public Dictionary<string, InterStatus> skillStatus = new Dictionary<string, InterStatus>();
         public List<Bulletin> bulletins = new List<Bulletin>();
+        public Dictionary<string, Dictionary<string, List<NpcAnswer>>> talks = new Dictionary<string, Dictionary<string, List<NpcAnswer>>>();
+        public Dictionary<string, Dictionary<string, List<NpcAnswer>>> icons = new Dictionary<string, Dictionary<string, List<NpcAnswer>>>();
+        public List<TaskDef> tasks = new List<TaskDef>();
+        public List<Transfer> transfers = new List<Transfer>();
+        public List<string> openFunctions = new List<string>();
+        public List<NpcAnswer> enter = new List<NpcAnswer>();
 
         public static World Load(string path)
         {
@@ -83,6 +103,11 @@ namespace GameServer
         public InterMap Map(string mapId)
         {
             return maps.Find(m => m.mMap_ID == mapId);
+        }
+
+        public TaskDef Task(int id)
+        {
+            return tasks.Find(t => t.id == id);
         }
     }
 }

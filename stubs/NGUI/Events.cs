@@ -1,4 +1,4 @@
-// Stand-in for NGUI's event classes: UICamera (event state, Notify, host Click), UIEventListener, UIButtonMessage, EventDelegate.
+// Stand-in for NGUI's event classes: UICamera (event state, Notify, host Click), UIEventListener, UIButtonMessage, EventDelegate (an inspector parameter written as Method(value)).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -150,6 +150,7 @@ public class UIButtonMessage : MonoBehaviour
     }
 }
 
+[Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
@@ -183,12 +184,30 @@ public class EventDelegate
     Callback Resolve()
     {
         if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return null;
+        int open = mMethodName.IndexOf('(');
+        if (open > 0 && mMethodName.EndsWith(")")) return ResolveWithParameter(mMethodName.Substring(0, open), mMethodName.Substring(open + 1, mMethodName.Length - open - 2));
         for (Type t = mTarget.GetType(); t != null; t = t.BaseType)
         {
             MethodInfo mi = t.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
             if (mi != null && mi.ReturnType == typeof(void)) return (Callback)Delegate.CreateDelegate(typeof(Callback), mTarget, mi);
         }
         Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()");
+        return null;
+    }
+
+    Callback ResolveWithParameter(string name, string parameter)
+    {
+        MonoBehaviour target = mTarget;
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (mi.Name != name || mi.GetParameters().Length != 1) continue;
+                object value = Convert.ChangeType(parameter, mi.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+                return () => mi.Invoke(target, new[] { value });
+            }
+        }
+        Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName);
         return null;
     }
 

@@ -45,7 +45,7 @@ public class tk2dSprite : MonoBehaviour
         int id = newCollection == null ? -1 : newCollection.GetSpriteIdByName(spriteName, -1);
         if (id < 0)
         {
-            Debug.LogError("SetSprite - Sprite not found in collection: " + spriteName);
+            if (newCollection != null && newCollection.spriteDefinitions.Length > 0) Debug.LogError("SetSprite - Sprite not found in collection: " + spriteName);
             return false;
         }
         SetSprite(newCollection, id);

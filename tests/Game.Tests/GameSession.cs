@@ -26,7 +26,7 @@ public class GameSession : IDisposable
         {
             if (done()) return true;
             Host.Tick(Player.FrameTime);
-            Thread.Sleep(3);
+            Thread.Sleep(10);
         }
         return done();
     }
@@ -34,6 +34,17 @@ public class GameSession : IDisposable
     public bool WaitForScreen(string text, float seconds = 20f)
     {
         return WaitFor(() => Screen().Contains(text), seconds);
+    }
+
+    public bool EnterWorld(string name)
+    {
+        if (!WaitForScreen("本地一区")) return false;
+        Player.Command("click UI/Login/login/mStartFunction");
+        if (!WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
+        Player.Command("input UI/Login/characterpanel/CreatName " + name);
+        Player.Command("key Return");
+        Player.Command("click UI/Login/characterpanel/EnterGameButton");
+        return WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name));
     }
 
     public void Dispose()

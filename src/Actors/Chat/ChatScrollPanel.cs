@@ -63,6 +63,8 @@ public class ChatScrollPanel : MonoBehaviour, ChatEventHandler{
 		if (!chatScrollView.IsEmpty ()) {
 			ChatMsg chatMsg=ChatMsgMgr.CreateChatMsg(type,msg);
 			chatScrollView.AddChatMsg (chatMsg);
+		} else if (this.type == 8) {
+			ShowAll (new string[1] { msg }, new int[1] { type });
 		} else {
 			Show (type, new string[1] { msg });
 		}

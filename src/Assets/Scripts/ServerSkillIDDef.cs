@@ -1,5 +1,5 @@
 public enum ServerSkillIDDef
 {
 	SK_FIRESHIELD = 200,
-	SK_CHONGZHUANG = 201,
+	SK_CHONGZHUANG = 105,
 }

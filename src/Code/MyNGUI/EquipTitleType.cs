@@ -1,6 +1,6 @@
 public enum EquipTitleType
 {
+	DownArrow = 0,
 	UpArrow = 1,
-	DownArrow = 2,
-	Unavailable = 3,
+	Unavailable = 2,
 }

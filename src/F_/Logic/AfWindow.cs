@@ -367,6 +367,7 @@ public class AfWindow : MonoBehaviour
             path = menuItem.GetSubPath(msgValid.submenu);
         }
         //打开界面
+        afContent.SetWhichMenu(msgValid);
         if (msgValid != null)
         {
             afContent.ShowPanel(path, msgValid.param);

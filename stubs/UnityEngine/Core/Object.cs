@@ -187,7 +187,7 @@ namespace UnityEngine
         }
     }
 
-    static class Fields
+    static partial class Fields
     {
         static readonly Dictionary<Type, FieldInfo[]> s_fields = new Dictionary<Type, FieldInfo[]>();
 
@@ -239,10 +239,20 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(t);
-                foreach (object e in (IList)v) list.Add(RemapOne(e, map));
+                foreach (object e in (IList)v) list.Add(e != null && !(e is Object) && e.GetType().IsDefined(typeof(SerializableAttribute), false) ? CopySerializable(e, map) : RemapOne(e, map));
                 return list;
             }
             return v;
+        }
+
+        static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        static object CopySerializable(object e, Dictionary<object, object> map)
+        {
+            object copy = s_memberwiseClone.Invoke(e, null);
+            foreach (FieldInfo f in e.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(copy, RemapOne(f.GetValue(copy), map));
+            return copy;
         }
 
         static readonly List<Type> s_chain = new List<Type>();
@@ -274,8 +284,28 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Of(target.GetType()))
             {
-                if (!Serialized(f) || f.GetValue(target) != null) continue;
+                if (!Serialized(f)) continue;
                 Type ft = f.FieldType;
+                object current = f.GetValue(target);
+                System.Text.Json.JsonElement? entry = Resources.Entry(f.DeclaringType.Name + "." + f.Name);
+                if ((current == null || (current is IList empty && empty.Count == 0)) && entry != null
+                    && entry.Value.ValueKind == System.Text.Json.JsonValueKind.Array && (ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))))
+                {
+                    f.SetValue(target, Items(f, entry.Value, owner, made));
+                    continue;
+                }
+                if (current != null || (entry != null && entry.Value.ValueKind == System.Text.Json.JsonValueKind.Null)) continue;
+                if (entry == null && !FromStandIn(ft) && typeof(MonoBehaviour).IsAssignableFrom(ft) && SceneManager(ft) is Component manager)
+                {
+                    f.SetValue(target, manager);
+                    continue;
+                }
+                if (entry != null && entry.Value.ValueKind == System.Text.Json.JsonValueKind.String && Ref(owner, entry.Value.GetString()) is Transform shared
+                    && (ft == typeof(GameObject) || ft == typeof(Transform) || typeof(Component).IsAssignableFrom(ft)))
+                {
+                    f.SetValue(target, ft == typeof(GameObject) ? shared.gameObject : ft == typeof(Transform) ? shared : (object)(shared.GetComponent(ft) ?? shared.gameObject.AddComponent(ft)));
+                    continue;
+                }
                 if (ft == typeof(string)) f.SetValue(target, "");
                 else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
@@ -290,7 +320,7 @@ namespace UnityEngine
                     Resources.Compose(child, f.DeclaringType.Name + "." + f.Name);
                     object value = ft == typeof(GameObject) ? child : ft == typeof(Transform) ? child.transform : (object)(child.GetComponent(ft) ?? child.AddComponent(ft));
                     if (value != null) f.SetValue(target, value);
-                    made.Add(child);
+                    if (!Resources.Inactive(entry)) made.Add(child);
                 }
                 else if (ft.IsClass && depth < 2 && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft)
                     && ft.Assembly != typeof(object).Assembly && ft.GetConstructor(Type.EmptyTypes) != null)
@@ -300,6 +330,64 @@ namespace UnityEngine
                     FillFields(value, owner, made, depth + 1);
                 }
             }
+        }
+    }
+
+    static partial class Fields
+    {
+        static Component SceneManager(Type type)
+        {
+            foreach (GameObject root in Host.s_roots.ToArray())
+                if (root.activeInHierarchy && root.GetComponent(type) is Component found) return found;
+            return null;
+        }
+
+        static Transform Ref(Transform owner, string path)
+        {
+            if (path.StartsWith("@")) return (Resources.Load(path.Substring(1), typeof(GameObject)) as GameObject)?.transform;
+            if (path.StartsWith("/")) return GameObject.Find(path)?.transform;
+            return At(owner, path);
+        }
+
+        static Transform At(Transform from, string path)
+        {
+            foreach (string part in path.Split('/'))
+            {
+                if (from == null) return null;
+                if (part == "..") from = from.parent;
+                else if (part.Length > 0 && part != ".") from = from.Find(part);
+            }
+            return from;
+        }
+
+        static object Items(FieldInfo f, System.Text.Json.JsonElement items, Transform owner, List<GameObject> made)
+        {
+            Type et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+            var list = new List<object>();
+            foreach (System.Text.Json.JsonElement item in items.EnumerateArray())
+            {
+                string name = f.Name + list.Count;
+                if (item.ValueKind == System.Text.Json.JsonValueKind.String && At(owner, item.GetString()) is Transform found)
+                    list.Add(et == typeof(GameObject) ? found.gameObject : et == typeof(Transform) ? found : (object)found.GetComponent(et));
+                else if (et == typeof(GameObject) || et == typeof(Transform) || typeof(Component).IsAssignableFrom(et))
+                {
+                    var child = new GameObject(name);
+                    child.m_activeSelf = false;
+                    GameObject.UpdateLive(child);
+                    child.transform.SetParent(owner, false);
+                    Resources.Compose(child, item);
+                    list.Add(et == typeof(GameObject) ? child : et == typeof(Transform) ? child.transform : (object)(child.GetComponent(et) ?? (et.IsAbstract ? null : child.AddComponent(et))));
+                    if (!Resources.Inactive(item)) made.Add(child);
+                }
+                else list.Add(typeof(Object).IsAssignableFrom(et) ? Resources.Load(name, et) : null);
+            }
+            IList value = f.FieldType.IsArray ? Array.CreateInstance(et, list.Count) : (IList)Activator.CreateInstance(f.FieldType);
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (f.FieldType.IsArray) value[i] = list[i];
+                else value.Add(list[i]);
+            }
+            return value;
         }
     }
 

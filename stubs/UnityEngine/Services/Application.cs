@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application, Screen, SystemInfo and their enums: an Android phone whose files live under Host.DataPath.
+// Stand-in for Unity's Application, Screen, SystemInfo and their enums: an Android phone whose files live under Host.DataPath (streaming assets: the game's shipped data/StreamingAssets).
 using System;
 using System.IO;
 
@@ -36,7 +36,7 @@ namespace UnityEngine
         public static string persistentDataPath => Folder("persistent", true);
         public static string temporaryCachePath => Folder("cache", true);
         public static string dataPath => Folder("data", false);
-        public static string streamingAssetsPath => Folder("StreamingAssets", false);
+        public static string streamingAssetsPath => Path.Combine(Path.GetDirectoryName(Resources.DataFolder.TrimEnd('/', '\\')), "StreamingAssets");
 
         public static void Quit()
         {

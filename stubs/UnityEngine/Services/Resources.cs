@@ -90,20 +90,35 @@ namespace UnityEngine
         private static GameObject Prefab(string path, string name)
         {
             GameObject prefab = Host.CreateAsset(name);
-            Compose(prefab, path);
+            Compose(prefab, Entry(path) != null ? path : name);
             return prefab;
         }
 
         internal static void Compose(GameObject go, string key)
         {
-            string manifest = Path.Combine(DataFolder, "prefabs.json");
-            if (!File.Exists(manifest)) return;
-            using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(manifest)))
-                if (doc.RootElement.TryGetProperty(key, out System.Text.Json.JsonElement content)) Compose(go, content);
+            System.Text.Json.JsonElement? content = Entry(key);
+            if (content != null) Compose(go, content.Value);
         }
 
-        private static void Compose(GameObject go, System.Text.Json.JsonElement content)
+        private static System.Text.Json.JsonDocument sManifest;
+        private static string sManifestStamp;
+
+        internal static System.Text.Json.JsonElement? Entry(string key)
         {
+            string manifest = Path.Combine(DataFolder, "prefabs.json");
+            if (!File.Exists(manifest)) return null;
+            string stamp = manifest + File.GetLastWriteTimeUtc(manifest).Ticks;
+            if (stamp != sManifestStamp)
+            {
+                sManifest = System.Text.Json.JsonDocument.Parse(File.ReadAllText(manifest));
+                sManifestStamp = stamp;
+            }
+            return sManifest.RootElement.TryGetProperty(key, out System.Text.Json.JsonElement content) ? content : null;
+        }
+
+        internal static void Compose(GameObject go, System.Text.Json.JsonElement content)
+        {
+            if (content.ValueKind == System.Text.Json.JsonValueKind.String) return;
             System.Text.Json.JsonElement scripts = content;
             bool listOnly = content.ValueKind == System.Text.Json.JsonValueKind.Array;
             if (listOnly || content.TryGetProperty("scripts", out scripts))
@@ -124,6 +139,46 @@ namespace UnityEngine
                     Compose(made, child.Value);
                 }
             }
+            if (Inactive(content)) go.SetActive(false);
+            if (!listOnly && content.TryGetProperty("values", out System.Text.Json.JsonElement values))
+            {
+                foreach (System.Text.Json.JsonProperty value in values.EnumerateObject())
+                {
+                    int dot = value.Name.LastIndexOf('.');
+                    Component script = dot > 0 ? go.GetComponent(value.Name.Substring(0, dot)) : null;
+                    System.Reflection.FieldInfo field = script == null ? null : script.GetType().GetField(value.Name.Substring(dot + 1));
+                    if (field != null) field.SetValue(script, Value(go, field.FieldType, value.Value));
+                }
+            }
+        }
+
+        internal static bool Inactive(System.Text.Json.JsonElement? content)
+        {
+            return content != null && content.Value.ValueKind == System.Text.Json.JsonValueKind.Object
+                && content.Value.TryGetProperty("active", out System.Text.Json.JsonElement active) && active.ValueKind == System.Text.Json.JsonValueKind.False;
+        }
+
+        private static object Value(GameObject go, Type type, System.Text.Json.JsonElement value)
+        {
+            if (type == typeof(string)) return value.GetString();
+            if (type == typeof(bool)) return value.GetBoolean();
+            if (type.IsEnum) return Enum.Parse(type, value.GetString());
+            if (type.IsPrimitive) return Convert.ChangeType(value.GetDouble(), type);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(type);
+                foreach (System.Text.Json.JsonElement item in value.ValueKind == System.Text.Json.JsonValueKind.Array ? value.EnumerateArray().ToArray() : new[] { value })
+                    list.Add(Value(go, type.GetGenericArguments()[0], item));
+                return list;
+            }
+            string call = value.GetString();
+            int dot = call.LastIndexOf('.');
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                Component target = t.gameObject.GetComponent(call.Substring(0, dot));
+                if (target != null) return Activator.CreateInstance(type, target, call.Substring(dot + 1));
+            }
+            return null;
         }
 
         private static string Find(string path, string[] extensions)

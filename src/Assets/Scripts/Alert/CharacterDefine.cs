@@ -2,8 +2,8 @@ public static class CharacterDefine
 {
 	public enum ENTITY_TYPE
 	{
-		ENTITY_TYPE_SKILL = 1,
-		ENTITY_TYPE_ITEM = 2,
+		ENTITY_TYPE_SKILL = 32807,
+		ENTITY_TYPE_ITEM = 32805,
 	}
 
 	public enum INVENTORY_TYPE

@@ -487,7 +487,7 @@ public class XmlDataParse : MonoBehaviour
 		return parts[parts.Length - 1];
 	}
 
-	private static string TaskLabelText(string desp)
+	public static string TaskLabelText(string desp)
 	{
 		if (string.IsNullOrEmpty(desp) || !desp.TrimStart().StartsWith("{"))
 		{

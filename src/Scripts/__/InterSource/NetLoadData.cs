@@ -71,7 +71,7 @@ namespace InterSource
                 {
                     loadCompleted(obj, param);
                 }
-                return obj;
+                return null;
             }
 
             LoadInfo info = new LoadInfo(url, WWWEnum.WWW_UNITY, (int)StaticData.SourceLoderType.ASSET);

@@ -171,7 +171,8 @@ public class AFUIManager
 				return null;
 			}
 		}
-		GameObject go = new GameObject(name);
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
+		go.name = name;
 		Transform root = parent != null ? parent : mRoot;
 		if (root != null)
 		{
@@ -180,7 +181,7 @@ public class AFUIManager
 		}
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localScale = Vector3.one;
-		if (type != null)
+		if (type != null && go.GetComponent(type) == null)
 		{
 			go.AddComponent(type);
 		}

@@ -23,7 +23,7 @@ public class RewardItem : MonoBehaviour
 		EquipUtil.GetDesp(typeID, OnGetDesp, typeID);
 	}
 
-	public void AutoSetData(string iconPath, string number, string name)
+	public void AutoSetData(string iconPath, string name, string number)
 	{
 		ClearData();
 		SetNumber(number);

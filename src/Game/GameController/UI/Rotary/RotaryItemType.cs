@@ -1,5 +1,5 @@
 public enum RotaryItemType
 {
-	SKILL = 1,
-	ITEM = 2,
+	SKILL = 32807,
+	ITEM = 32805,
 }

@@ -1,4 +1,4 @@
-public class SkillSettingIconData
+public struct SkillSettingIconData
 {
     public int id;
     public int type;

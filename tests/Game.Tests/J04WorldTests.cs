@@ -1,0 +1,45 @@
+using Xunit;
+
+public class J04WorldTests
+{
+    [Fact]
+    public void EnteringShowsTheMapItsNpcsMonstersThePlayerAndTheMainUi()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("张三丰"));
+            Assert.True(game.WaitForScreen("mTextName \"鹿 Lv2\""));
+            Assert.True(game.WaitForScreen("labelName \"张三丰\""));
+            string screen = game.Screen();
+            Assert.Contains("mTextName \"张三丰 Lv.1\"", screen);
+            Assert.Contains("mTextName \"药店老板\"", screen);
+            Assert.Contains("mTextName \"铁匠\"", screen);
+            Assert.Contains("mTextName \"鸡 Lv1\"", screen);
+            Assert.Contains("mTextName \"比奇森林\"", screen);
+            Assert.Contains("Label_MapName \"比奇城\"", screen);
+            string ui = game.Screen("UI/GamePanel/LeftTop");
+            Assert.Contains("labelName \"张三丰\"", ui);
+            Assert.Contains("labelLevel \"1\"", ui);
+            Assert.True(game.WaitFor(() => DisplayMap.mBlockData != null));
+            Assert.Equal(128, DisplayMap.mLogicWidth);
+            Assert.False(DisplayMap.mBlockData[60, 60]);
+        }
+    }
+
+    [Fact]
+    public void ChangingMapsClearsTheOldMapsObjectsAndShowsTheNewOnes()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("张三丰"));
+            Assert.True(game.WaitForScreen("mTextName \"金创药(小)\""));
+            Global.mInterClient.Fly("bqsl", 20, 20, 0, string.Empty, 0);
+            Assert.True(game.WaitForScreen("mTextName \"稻草人 Lv3\""));
+            Assert.True(game.WaitForScreen("Label_MapName \"比奇森林\""));
+            string screen = game.Screen();
+            Assert.DoesNotContain("mTextName \"药店老板\"", screen);
+            Assert.DoesNotContain("mTextName \"金创药(小)\"", screen);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<DisplayGameObjectMain>());
+        }
+    }
+}

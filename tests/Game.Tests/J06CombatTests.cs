@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AFEngine;
+using InterMsg;
+using UnityEngine;
+using Xunit;
+
+public class J06CombatTests
+{
+    static bool EnterAsMage(GameSession game, string name)
+    {
+        if (!game.WaitForScreen("本地一区")) return false;
+        game.Player.Command("click UI/Login/login/mStartFunction");
+        if (!game.WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
+        game.Player.Command("click UI/Login/characterpanel/ShowJobButton1");
+        game.Player.Command("input UI/Login/characterpanel/CreatName " + name);
+        game.Player.Command("key Return");
+        game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
+        return game.WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name))
+            && game.WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100);
+    }
+
+    static RotaryButton AttackButton()
+    {
+        return GameObject.Find("UI/Rotary/AttackButton").GetComponent<RotaryButton>();
+    }
+
+    static InterGhost Ghost(uint id)
+    {
+        return Global.mInterClient.mMap.mGhosts[id.ToString()];
+    }
+
+    [Fact]
+    public void AttackButtonWalksToTheNearestMonsterHitsItAndItDies()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(EnterAsMage(game, "法师甲"));
+            Assert.True(game.WaitFor(() => !AttackButton().mCDBegin));
+            Assert.Equal("", game.Player.Command("click UI/Rotary/AttackButton"));
+
+            DisplayObjectPlayer monster = (DisplayObjectPlayer)DisplayMap.mTarget.AttackTarget;
+            Assert.Equal(502, monster.mObjectType);
+            string name = "mTextName \"" + monster.mTextName.text + "\"";
+            Assert.Contains(name, game.Screen("Game/otherPlayerParent"));
+            int maxHp = Ghost(monster.mParam).mMaxHp;
+            Assert.True(game.WaitForScreen("Label \"-12\""));
+            Assert.Contains("HP \"" + (maxHp - 12) + "/" + maxHp + "\"", game.Screen());
+            Assert.Equal(maxHp - 12, monster.mCurHp);
+
+            Assert.True(game.WaitForScreen("DieEffect(Clone)"));
+            Assert.Equal(DisplayObjectPlayer.STATE_DIE, monster.mState);
+            Assert.Equal(1, Ghost(monster.mParam).mDead);
+            Assert.True(game.WaitFor(() => !game.Screen("Game/otherPlayerParent").Contains(name), 1));
+            InterGhost served = game.Server.State.World.ghosts["bqc"].Find(g => g.mID == monster.mParam);
+            Assert.Equal(0, served.mHp);
+            Assert.True(Math.Abs(DisplayMap.mTarget.mLogicPositionX - monster.mLogicPositionX) <= 1);
+        }
+    }
+
+    [Fact]
+    public void AttackingWhileCoolingDownOrTabbingWithNoMonsterInRangeGivesTheCodesMessages()
+    {
+        using (GameSession game = new GameSession())
+        {
+            List<string> alerts = new List<string>();
+            Action<object> alert = text => alerts.Add((string)text);
+            MsgDispatch.AddListener(MsgID.S2C_COMM_MSG, alert);
+            try
+            {
+                Assert.True(EnterAsMage(game, "法师乙"));
+                Assert.True(AttackButton().mCDBegin);
+                game.Player.Command("click UI/Rotary/AttackButton");
+                Assert.Contains("技能冷却中", alerts);
+
+                game.Player.Command("click UI/Rotary/AttackButton/TabMonster");
+                Assert.Contains("当前没有可选目标", alerts);
+            }
+            finally
+            {
+                MsgDispatch.RemoveListener(MsgID.S2C_COMM_MSG, alert);
+            }
+        }
+    }
+
+    [Fact]
+    public void MagicShieldFromASkillButtonShowsItsBuffIcon()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(EnterAsMage(game, "法师丙"));
+            MsgDispatch.SendMsg((int)UIEvent.ADD_ROTARY, new Dictionary<string, int>
+            {
+                { "Type_Id", 412 }, { "Item_Pos", -1 }, { "Button_Type", (int)RotaryItemType.SKILL }, { "IconID", 412 }, { "Button_Pos", 0 }, { "Cover", 1 }
+            }, false);
+            RotaryButton shield = Global.uiMsgReceive.Rotary.ButtonTrans[0];
+            Assert.True(game.WaitFor(() => !shield.mCDBegin));
+            game.Player.Command("click UI/Rotary/ButtonRotary_1/up");
+
+            Assert.True(game.WaitForScreen("buff_0 [buff0]"));
+            Assert.True(DisplayMap.mTarget.mMofadun);
+            InterStatus status = (InterStatus)Global.mInterClient.mMainCharacter.mStatus[0];
+            Assert.Equal(60, status.dura);
+            Assert.True(game.WaitFor(() => game.Screen("Game/Hero(Clone)").Contains("MoFaDun")));
+        }
+    }
+}

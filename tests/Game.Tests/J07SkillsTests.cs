@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using AFEngine;
+using UnityEngine;
+using Xunit;
+
+public class J07SkillsTests
+{
+    const string Menu = "UI/AfWindowMgr/FullShield(Clone)/Whole/";
+
+    static bool EnterAsMage(GameSession game, string name)
+    {
+        if (!game.WaitForScreen("本地一区")) return false;
+        game.Player.Command("click UI/Login/login/mStartFunction");
+        if (!game.WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
+        game.Player.Command("click UI/Login/characterpanel/ShowJobButton1");
+        game.Player.Command("input UI/Login/characterpanel/CreatName " + name);
+        game.Player.Command("key Return");
+        game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
+        return game.WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name))
+            && game.WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100);
+    }
+
+    sealed class Heard : IDisposable
+    {
+        public readonly List<string> Items = new List<string>();
+        readonly int mId;
+        readonly Action<object> mListener;
+
+        public Heard(int id, Func<object, string> text)
+        {
+            mId = id;
+            mListener = param => Items.Add(text(param));
+            MsgDispatch.AddListener(id, mListener);
+        }
+
+        public void Dispose()
+        {
+            MsgDispatch.RemoveListener(mId, mListener);
+        }
+    }
+
+    static string UsedSkill(object param)
+    {
+        Dictionary<object, object> use = (Dictionary<object, object>)param;
+        return use["srcid"] + ":" + use["skill_type"];
+    }
+
+    [Fact]
+    public void SkillsWindowListsTheSkillsAndAShortcutSetInTheSettingsUsesTheSkill()
+    {
+        using (GameSession game = new GameSession())
+        using (Heard used = new Heard(12882, UsedSkill))
+        using (Heard alerts = new Heard(MsgID.S2C_COMM_MSG, text => (string)text))
+        {
+            Assert.True(EnterAsMage(game, "法师技"));
+            string me = Global.mInterClient.mMainCharacter.mID + ":";
+
+            Assert.Equal("", game.Player.Command("click UI/GamePanel/DownController/buttons/JiNeng"));
+            Assert.True(game.WaitForScreen("4_Item怒雷天噬"));
+            string list = game.Screen(Menu + "AfMenuContent/skill(Clone)/itemGrid");
+            Assert.Contains("4_Item怒雷天噬\n    labelName \"怒雷天噬\"\n    labelLevel \"[ddc69c]Lv.[-][ff9d08]1[-]\"", list.Replace("\r", ""));
+            Assert.Contains("labelName \"小炎球术\"\n    labelLevel \"[ff0000]3级可学习[-]\"", list.Replace("\r", ""));
+
+            Assert.Equal("", game.Player.Command("click " + Menu + "AfMenuContent/skill(Clone)/itemGrid/4_Item怒雷天噬"));
+            Assert.True(game.WaitForScreen("mCurSkillTips \"发出火球攻击目标\""));
+            Assert.Contains("mCurSkillState \"1\"", game.Screen(Menu + "AfMenuContent"));
+
+            Assert.Equal("", game.Player.Command("click " + Menu + "AfMenuBg/items/快捷设置"));
+            string settings = Menu + "AfMenuContent/skillsettingpanel(Clone)/";
+            Assert.True(game.WaitFor(() => GameObject.Find(settings + "pageParent/page(Clone)/smallPage1/left") != null));
+            Assert.Equal("", game.Player.Command("click " + settings + "itemGrid/怒雷天噬"));
+            Assert.Equal("", game.Player.Command("click " + settings + "pageParent/page(Clone)/smallPage1/left"));
+            RotaryButton shortcut = Global.uiMsgReceive.Rotary.ButtonTrans[0];
+            Assert.Equal(405, shortcut.ButtonID);
+            Assert.StartsWith("405;32807;", RotaryContrillers.RotaryDetailString);
+
+            string path = "UI/Rotary/" + shortcut.transform.parent.name + "/" + shortcut.name;
+            game.Player.Command("click " + path);
+            Assert.Contains("技能冷却中", alerts.Items);
+            Assert.DoesNotContain(me + "405", used.Items);
+
+            Assert.Equal("", game.Player.Command("click " + Menu + "AfMenuBg/closeBtnSprite"));
+            Assert.True(game.WaitFor(() => !shortcut.mCDBegin));
+            Assert.Equal("", game.Player.Command("click " + path));
+            Assert.True(game.WaitFor(() => used.Items.Contains(me + "405"), 5));
+        }
+    }
+
+    [Fact]
+    public void HotkeyUsesTheJobsSkillButNotWithoutTheMagicItNeeds()
+    {
+        using (GameSession game = new GameSession())
+        using (Heard used = new Heard(12882, UsedSkill))
+        using (Heard alerts = new Heard(MsgID.S2C_COMM_MSG, text => (string)text))
+        {
+            Assert.True(EnterAsMage(game, "法师键"));
+            string me = Global.mInterClient.mMainCharacter.mID + ":";
+
+            Global.mInterClient.mMainCharacter.mMp = 7;
+            game.Player.Command("key Alpha2");
+            Assert.Contains("您的魔法值不足。", alerts.Items);
+            game.Player.Command("wait 0.5");
+            Assert.DoesNotContain(me + "405", used.Items);
+
+            Global.mInterClient.mMainCharacter.mMp = 8;
+            game.Player.Command("key Alpha2");
+            Assert.True(game.WaitFor(() => used.Items.Contains(me + "405"), 5));
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AFEngine;
+using InterMsg;
+using UnityEngine;
+using Xunit;
+
+public class J08HookTests
+{
+    const string Hook = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mHookSettingPanel/";
+
+    static bool EnterAsWarrior(GameSession game, string name)
+    {
+        if (!game.WaitForScreen("本地一区")) return false;
+        game.Player.Command("click UI/Login/login/mStartFunction");
+        if (!game.WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
+        game.Player.Command("click UI/Login/characterpanel/ShowJobButton0");
+        game.Player.Command("input UI/Login/characterpanel/CreatName " + name);
+        game.Player.Command("key Return");
+        game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
+        return game.WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name))
+            && game.WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100);
+    }
+
+    sealed class Heard : IDisposable
+    {
+        public readonly List<object> Items = new List<object>();
+        readonly int mId;
+        readonly Action<object> mListener;
+
+        public Heard(int id)
+        {
+            mId = id;
+            mListener = param => Items.Add(param);
+            MsgDispatch.AddListener(id, mListener);
+        }
+
+        public void Dispose()
+        {
+            MsgDispatch.RemoveListener(mId, mListener);
+        }
+    }
+
+    static bool HitMonster(Heard used)
+    {
+        uint me = Global.mInterClient.mMainCharacter.mID;
+        return used.Items.Cast<Dictionary<object, object>>().Any(u => (uint)u["srcid"] == me && ((uint)u["paramID"] == 201 || (uint)u["paramID"] == 202));
+    }
+
+    static int Count(int typeId)
+    {
+        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mTypeID == typeId).Sum(i => i.mZipNum);
+    }
+
+    [Fact]
+    public void HookButtonPicksUpAndFightsByItselfUntilPressedAgain()
+    {
+        using (GameSession game = new GameSession())
+        using (Heard used = new Heard(12882))
+        {
+            Assert.True(EnterAsWarrior(game, "战士挂"));
+            int potions = Count(10001);
+            Assert.DoesNotContain("zdzhandouz", game.Screen("UI/_AutoActTip"));
+
+            Assert.Equal("", game.Player.Command("click Game/mHookButtonSP"));
+            Assert.True(game.WaitFor(() => DisplayMap.mAutoFightState == 1, 2));
+            Assert.True(game.WaitFor(() => game.Screen("UI/_AutoActTip").Contains("mActTips [zdzhandouz]"), 1));
+            Assert.Contains("mHookingEffect", game.Screen("Game"));
+
+            Assert.True(game.WaitFor(() => Count(10001) == potions + 1));
+            Assert.False(Global.mInterClient.mMap.mGhosts.ContainsKey("301"));
+            Assert.True(game.WaitFor(() => HitMonster(used)));
+
+            Assert.Equal("", game.Player.Command("click Game/mHookButtonSP"));
+            Assert.Equal(0, DisplayMap.mAutoFightState);
+            Assert.True(game.WaitFor(() => !game.Screen("UI/_AutoActTip").Contains("zdzhandouz"), 1));
+            Assert.DoesNotContain("mHookingEffect", game.Screen("Game"));
+        }
+    }
+
+    [Fact]
+    public void HookPanelSwitchesAreKeptAndTurnedOffOnesStopPickingUpAndFinding()
+    {
+        using (GameSession game = new GameSession())
+        using (Heard used = new Heard(12882))
+        using (Heard alerts = new Heard(MsgID.S2C_COMM_MSG))
+        {
+            Assert.True(EnterAsWarrior(game, "战士设"));
+            Assert.Equal("", game.Player.Command("click UI/GamePanel/DownController/buttons/SheZhi"));
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mBgList2") != null));
+            Assert.Equal("", game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mBgList2"));
+            Assert.Contains("Select", game.Screen(Hook + "hook8"));
+
+            game.Player.Command("click " + Hook + "hook8");
+            game.Player.Command("click " + Hook + "PickUp_White");
+            game.Player.Command("click " + Hook + "SaveButton");
+            Assert.Equal(0, PlayerPrefs.GetInt("hook8"));
+            Assert.Equal(0, PlayerPrefs.GetInt("pickUp_White"));
+            Assert.Equal(1, PlayerPrefs.GetInt("hook9"));
+
+            game.Player.Command("click " + Hook + "SelectHPButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(Hook + "HPMPItemTran/10042_太阳水") != null));
+            game.Player.Command("click " + Hook + "HPMPItemTran/10042_太阳水");
+            Assert.Contains("药品数量不足！", alerts.Items);
+            Assert.Equal(0, GameObject.Find("Game").GetComponent<HookController>().UseHPItemID);
+
+            game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuBg/closeBtnSprite");
+            game.Player.Command("click UI/GamePanel/DownController/buttons/SheZhi");
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mBgList2") != null));
+            game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mBgList2");
+            Assert.DoesNotContain("Select", game.Screen(Hook + "hook8"));
+            Assert.Contains("Select", game.Screen(Hook + "hook9"));
+            game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuBg/closeBtnSprite");
+
+            int x = DisplayMap.mTarget.mLogicPositionX;
+            game.Player.Command("click Game/mHookButtonSP");
+            Assert.True(game.WaitFor(() => DisplayMap.mAutoFightState == 1, 2));
+            Assert.False(game.WaitFor(() => HitMonster(used) || DisplayMap.mTarget.mLogicPositionX != x, 4));
+            Assert.True(Global.mInterClient.mMap.mGhosts.ContainsKey("301"));
+        }
+    }
+}

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AFEngine;
+using InterMsg;
+using UnityEngine;
+using Xunit;
+
+public class J10NpcTaskTests
+{
+    static int Carried(int typeId)
+    {
+        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mTypeID == typeId).Sum(i => i.mZipNum);
+    }
+
+    static void ClickLink(string labelPath, string url)
+    {
+        UILabel label = GameObject.Find(labelPath).GetComponent<UILabel>();
+        for (float y = label.height; y > -label.height; y -= 2)
+            for (float x = -label.width; x < label.width; x += 2)
+                if (label.GetUrlAtPosition(new Vector2(x, y)) == url)
+                {
+                    UICamera.Click(label.gameObject, label.transform.TransformPoint(new Vector3(x, y, 0)));
+                    return;
+                }
+        throw new Exception("no link " + url + " in " + label.text);
+    }
+
+    static void FinishFirstTask(GameSession game)
+    {
+        Assert.True(game.WaitForScreen("拜访药店老板"));
+        game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
+        Assert.True(game.WaitForScreen("Label \"完成奖励\""));
+        game.Player.Command("click UI/_dialogController/mButtonContent");
+        Assert.True(game.WaitForScreen("Label \"领取任务\""));
+    }
+
+    [Fact]
+    public void TaskNpcFinishesAndGivesTasksThatTheTaskListAndTaskPanelFollow()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("甲"));
+            Assert.True(game.WaitForScreen("Task0 \"[url=event:local_goto_bqc_55_58_药店老板]拜访药店老板[/url]\""));
+            game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
+            Assert.True(game.WaitForScreen("Label \"完成奖励\""));
+            string dialog = game.Screen("UI/_dialogController");
+            Assert.Contains("mNpcNameLabel \"药店老板\"", dialog);
+            Assert.Contains("mTaskNameLab \"主线·拜访药店老板\"", dialog);
+            Assert.Contains("你就是新来的少侠吧", dialog);
+            Assert.Contains("mNameLabel \"金创药(小)\"", dialog);
+
+            game.Player.Command("click UI/_dialogController/mButtonContent");
+            Assert.True(game.WaitForScreen("TaskLabel \"完成任务：主线·拜访药店老板\""));
+            Assert.True(game.WaitForScreen("Label \"领取任务\""));
+            Assert.Contains("城东的副本使者正在招募勇士", game.Screen("UI/_dialogController"));
+            Assert.Equal(10, Carried(10001));
+
+            game.Player.Command("click UI/_dialogController/mButtonContent");
+            Assert.True(game.WaitForScreen("TaskLabel \"接受任务：主线·地宫历练\""));
+            Assert.True(game.WaitForScreen("Task0 \"[url=event:local_goto_bqc_66_62_副本使者]找副本使者[/url]\""));
+            Assert.Null(GameObject.Find("UI/_dialogController"));
+
+            game.Player.Command("click UI/_MiniTaskController/mButtonMore");
+            Assert.True(game.WaitForScreen("taskpanel"));
+            string panel = game.Screen("UI/Windows/taskpanel");
+            Assert.Contains("mNameLabel \"主线·地宫历练\"", panel);
+            Assert.Contains("mDespLabel \"[url=event:local_goto_bqc_66_62_副本使者]找副本使者[/url]\"", panel);
+            game.Player.Command("click UI/Windows/taskpanel/GoButton");
+            Assert.True(game.WaitForScreen("地宫就在此处"));
+            Assert.DoesNotContain("taskpanel", game.Screen("UI/Windows"));
+            game.Player.Command("click UI/_dialogController/mButtonContent");
+            Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
+            Assert.Contains("mButton1 \"进入副本\"", game.Screen("UI/Windows/dungeonspanel"));
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/_MiniTaskController/_TaskLabelData/Task0").GetComponent<UILabel>().text == string.Empty));
+        }
+    }
+
+    [Fact]
+    public void DialogLinksAndTheCheckedChoiceSendTheirTalkAndTheAnswerShows()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("乙"));
+            FinishFirstTask(game);
+            int potions = Carried(10001);
+            ClickLink("UI/_dialogController/ListLabel", "event:talk_gift");
+            Assert.True(game.WaitForScreen("拿好了，路上小心。"));
+            Assert.True(game.WaitFor(() => Carried(10001) == potions + 2));
+
+            ClickLink("UI/_dialogController/ListLabel", "event:local_goto_bqc_64_56_铁匠");
+            Assert.True(game.WaitForScreen("mTitleLabel \"铁匠铺\""));
+            GameObject special = GameObject.Find("UI/_NewDialogControllerSpecial");
+            UICamera.Click(special.GetComponentsInChildren<DialogCheckBox>().First(b => b.Label.text == "布衣").gameObject);
+            UICamera.Click(special.GetComponentInChildren<NewDialogButton>().gameObject);
+            Assert.True(game.WaitForScreen("布衣拿好，穿上挡挡风寒。"));
+            Assert.Null(GameObject.Find("UI/_NewDialogControllerSpecial"));
+            Assert.True(game.WaitFor(() => Carried(30001) == 2));
+            Assert.Equal(1, Carried(20001));
+        }
+    }
+
+    [Fact]
+    public void DungeonPanelSweepsToTheStatisticsAndEntersWithACountDown()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("丙"));
+            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_66_62_副本使者");
+            Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
+            string panel = game.Screen("UI/Windows/dungeonspanel");
+            Assert.Contains("mDungeonsInfo \"地宫深处妖物横行，少侠可敢一探？\"", panel);
+            Assert.Contains("mDungeonsCountInfo \"今日剩余次数：3\"", panel);
+            Assert.Contains("mNameLabel \"木剑\"", panel);
+            Assert.Contains("mButton4 \"扫荡\"", panel);
+
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton4");
+            Assert.True(game.WaitForScreen("ButtonFont \"双倍领取\""));
+            Assert.Contains("NeedVcoin \"20\"", game.Screen("UI/Windows/fbstatistics"));
+            int potions = Carried(10001);
+            game.Player.Command("click UI/Windows/fbstatistics/Button1");
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/fbstatistics") == null));
+            Assert.True(game.WaitFor(() => Carried(10001) == potions + 2));
+
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
+            Assert.True(game.WaitForScreen("time \"04:59\""));
+            Assert.Null(GameObject.Find("UI/Windows/dungeonspanel"));
+            Assert.True(game.WaitForScreen("mTime \"04:57\""));
+        }
+    }
+
+    [Fact]
+    public void TaskButtonPressedFarFromTheNpcIsRefused()
+    {
+        using (GameSession game = new GameSession())
+        {
+            List<object> alerts = new List<object>();
+            Action<object> alert = alerts.Add;
+            MsgDispatch.AddListener(MsgID.S2C_COMM_MSG, alert);
+            Assert.True(game.EnterWorld("丁"));
+            Assert.True(game.WaitForScreen("拜访药店老板"));
+            game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
+            Assert.True(game.WaitForScreen("Label \"完成奖励\""));
+            XmlDataParse.mInstance.GotoTheTarget("event:local_GPS_bqc_64_66");
+            Assert.True(game.WaitFor(() => DisplayMap.mTarget.mLogicPositionY > 64));
+            game.Player.Command("click UI/_dialogController/mButtonContent");
+            Assert.Contains("距离太远了！", alerts);
+            Assert.Null(GameObject.Find("UI/_dialogController"));
+            game.Player.Command("wait 1");
+            Assert.Contains("拜访药店老板", game.Screen("UI/_MiniTaskController/_TaskLabelData"));
+            Assert.False(game.Server.State.Tasks["丁"][101]);
+            MsgDispatch.RemoveListener(MsgID.S2C_COMM_MSG, alert);
+        }
+    }
+}

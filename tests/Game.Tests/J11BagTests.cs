@@ -1,0 +1,164 @@
+using System.Collections.Generic;
+using System.Linq;
+using AFEngine;
+using InterMsg;
+using UnityEngine;
+using Xunit;
+
+public class J11BagTests
+{
+    const string Bag = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/equip(Clone)";
+    const string Tip = "UI/ItemTipPanel";
+    const string NumberPanel = Bag + "/otherPanelTran/SelectNumberPanel(Clone)";
+
+    static GameSession OpenBag()
+    {
+        GameSession game = new GameSession();
+        Assert.True(game.EnterWorld("bagger"));
+        game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
+        Assert.True(game.WaitFor(() => GameObject.Find(Bag + "/ItemPanel/Item4") != null));
+        return game;
+    }
+
+    static string ItemPath(int typeId)
+    {
+        EquipSpr item = GameObject.Find(Bag + "/ItemPanel").GetComponentsInChildren<EquipSpr>().First(spr => spr.it.mTypeID == typeId);
+        return Bag + "/ItemPanel/" + item.name;
+    }
+
+    static bool InBag(int typeId)
+    {
+        return GameObject.Find(Bag + "/ItemPanel").GetComponentsInChildren<EquipSpr>().Any(spr => spr.it.mTypeID == typeId);
+    }
+
+    static List<InterItem> Items(int typeId)
+    {
+        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == typeId).OrderBy(it => it.mPosition).ToList();
+    }
+
+    static int PositionOf(int typeId)
+    {
+        return Items(typeId).Select(it => it.mPosition).DefaultIfEmpty(int.MinValue).First();
+    }
+
+    [Fact]
+    public void BagMenuShowsTheItemsAndUsingOneFromItsTipChangesTheBag()
+    {
+        using (GameSession game = OpenBag())
+        {
+            string bag = game.Screen(Bag + "/ItemPanel");
+            Assert.Contains("TheLabel \"5\"", bag);
+            Assert.Contains("mEquipTitle [jiantou_shang]", bag);
+
+            game.Player.Command("click " + ItemPath(10001));
+            Assert.True(game.WaitForScreen("mLabel_Item_Name0 \"金创药(小)\""));
+            string tip = game.Screen(Tip);
+            Assert.Contains("\"数量: 5\"", tip);
+            Assert.Contains("\"恢复少量生命\"", tip);
+
+            game.Player.Command("click " + Tip + "/ButtonGrid/0_UseButton");
+            Assert.True(game.WaitFor(() => Items(10001)[0].mZipNum == 4));
+            Assert.True(game.WaitFor(() => game.Screen(ItemPath(10001)).Contains("TheLabel \"4\"")));
+        }
+    }
+
+    [Fact]
+    public void SplittingAStackTakesACountThatTheNumberPanelKeepsWithinTheStack()
+    {
+        using (GameSession game = OpenBag())
+        {
+            game.Player.Command("click " + ItemPath(10002));
+            game.Player.Command("click " + Tip + "/ButtonGrid/2_DivideButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(NumberPanel) != null));
+            Assert.Contains("title \"拆分物品\"", game.Screen(NumberPanel));
+
+            game.Player.Command("click " + NumberPanel + "/CutButton");
+            Assert.Contains("number \"1\"", game.Screen(NumberPanel));
+            for (int i = 0; i < 6; i++)
+            {
+                game.Player.Command("click " + NumberPanel + "/AddButton");
+            }
+            Assert.Contains("number \"4\"", game.Screen(NumberPanel));
+
+            game.Player.Command("click " + NumberPanel + "/EnterButton");
+            Assert.True(game.WaitFor(() => Items(10002).Count == 2));
+            Assert.Equal(new[] { 1, 4 }, Items(10002).Select(it => it.mZipNum));
+            Assert.Null(GameObject.Find(NumberPanel));
+            Assert.True(game.WaitFor(() => game.Screen(Bag + "/ItemPanel").Contains("TheLabel \"4\"")));
+        }
+    }
+
+    [Fact]
+    public void DiscardingAsksFirstAndTheBagIsNotSortedWhileItAsks()
+    {
+        using (GameSession game = OpenBag())
+        {
+            game.Player.Command("click " + ItemPath(20001));
+            game.Player.Command("click " + Tip + "/ButtonGrid/0_EquipButton");
+            Assert.True(game.WaitFor(() => PositionOf(20001) == -4));
+            Assert.True(game.WaitFor(() => !InBag(20001)));
+
+            game.Player.Command("click " + ItemPath(10002));
+            game.Player.Command("click " + Tip + "/ButtonGrid/3_DiscardButton");
+            Assert.True(game.WaitForScreen("Tips \"[FFFF00]是否丢弃物品？[-]\""));
+            game.Player.Command("click " + Bag + "/ArrangeButton");
+            game.Player.Command("wait 1");
+            Assert.Equal(4, PositionOf(19067));
+
+            game.Player.Command("click UI/ConfirmWindow/mContent/CancelButton");
+            game.Player.Command("wait 1");
+            Assert.Single(Items(10002));
+            game.Player.Command("click " + Bag + "/ArrangeButton");
+            Assert.True(game.WaitFor(() => PositionOf(19067) == 2));
+
+            game.Player.Command("click " + ItemPath(10002));
+            game.Player.Command("click " + Tip + "/ButtonGrid/3_DiscardButton");
+            game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
+            Assert.True(game.WaitFor(() => Items(10002).Count == 0));
+            Assert.True(game.WaitFor(() => !InBag(10002)));
+        }
+    }
+
+    [Fact]
+    public void ANewBetterEquipmentOpensTheChangeTipWhichWearsIt()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("bagger"));
+            Global.mInterClient.NpcBuy(1, 0, 2, 3, 20001, 1);
+            Assert.True(game.WaitForScreen("NAME \"木剑\""));
+            Assert.Contains("ZHANDOULI \"+20\"", game.Screen("UI/Windows/changitemtipspanel"));
+            game.Player.Command("click UI/Windows/changitemtipspanel/PubItemPrefab(Clone)");
+            Assert.True(game.WaitForScreen("mLabel_Item_Name0 \"木剑\""));
+
+            game.Player.Command("click UI/Windows/changitemtipspanel/ChangeButton");
+            Assert.True(game.WaitFor(() => PositionOf(20001) == -4));
+            Assert.Null(GameObject.Find("UI/Windows/changitemtipspanel"));
+
+            Global.mInterClient.NpcBuy(1, 0, 2, 3, 20001, 1);
+            Assert.True(game.WaitFor(() => Items(20001).Count == 3));
+            game.Player.Command("wait 1");
+            Assert.Null(GameObject.Find("UI/Windows/changitemtipspanel"));
+        }
+    }
+
+    [Fact]
+    public void ItemRecommendationUsesAnItemTheBagHolds()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("bagger"));
+            Dictionary<object, object> window = new Dictionary<object, object> { { "windowid", 111 }, { "talkid", 500 }, { "msg", "药品推荐#恢复生命#10001_x,10002_x?" } };
+            MsgDispatch.SendMsg((int)InterRecEvent.NPC_TALK_WINDOW, window);
+            Assert.True(game.WaitForScreen("itemNameLeft \"金创药(小)\""));
+            Assert.Contains("labelActionLeft \"使用\"", game.Screen("UI/Windows/itemrecommendpanel"));
+
+            game.Player.Command("click UI/Windows/itemrecommendpanel/LeftButton");
+            Assert.True(game.WaitFor(() => Items(10001)[0].mZipNum == 4));
+            Assert.Null(GameObject.Find("UI/Windows/itemrecommendpanel"));
+
+            MsgDispatch.SendMsg((int)UIEvent.ADD_EQUIP_TIPS, "获得新装备");
+            Assert.True(game.WaitForScreen("EquipTipLabel \"获得新装备\""));
+        }
+    }
+}
