@@ -171,6 +171,12 @@ public class Player
             case "input":
                 GameObject field = Find(arg);
                 UIInput input = field != null ? field.GetComponent<UIInput>() : null;
+                UISlider slider = field != null ? field.GetComponent<UISlider>() : null;
+                if (slider != null && words.Length > 2)
+                {
+                    Drag(slider, float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture));
+                    break;
+                }
                 if (input == null) return "no input " + arg;
                 UICamera.Click(field);
                 input.value = words.Length > 2 ? words[2] : "";
@@ -192,6 +198,18 @@ public class Player
         }
         Frames(FrameTime);
         return "";
+    }
+
+    void Drag(UISlider slider, float value)
+    {
+        UICamera.Notify(slider.gameObject, "OnPress", true);
+        float from = slider.value;
+        for (int step = 1; step <= 3; step++)
+        {
+            slider.value = from + (value - from) * step / 3;
+            Frames(FrameTime);
+        }
+        UICamera.Notify(slider.gameObject, "OnPress", false);
     }
 
     static GameObject Find(string path)

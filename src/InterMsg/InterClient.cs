@@ -271,6 +271,14 @@ namespace InterMsg
                             {
                                 mMainCharacter.mItems.Remove(position);
                             }
+                            else if (mMainCharacter.mItems.ContainsKey(position) && ((InterItem)mMainCharacter.mItems[position]).mTypeID == item.mTypeID)
+                            {
+                                InterItem held = (InterItem)mMainCharacter.mItems[position];
+                                foreach (System.Reflection.FieldInfo field in typeof(InterItem).GetFields())
+                                {
+                                    field.SetValue(held, field.GetValue(item));
+                                }
+                            }
                             else
                             {
                                 mMainCharacter.mItems[position] = item;
@@ -300,6 +308,26 @@ namespace InterMsg
                         mMountDesp[def.mTypeID] = def;
                     }
                     break;
+                case InterRecEvent.MOUNT_EXP_CHANGE:
+                    if (mMainCharacter != null)
+                    {
+                        mMainCharacter.mMountSystem = (MountSystem)data;
+                    }
+                    break;
+                case InterRecEvent.NOTIFY_MOUNT_SHOP_DATA:
+                    if (mMainCharacter != null)
+                    {
+                        mMainCharacter.mMountShopInfoDic[0] = (MountShopInfo)data;
+                    }
+                    break;
+                case InterRecEvent.ACTIVATED_MOUNT:
+                    if (mMainCharacter != null)
+                    {
+                        InterMount mount = (InterMount)data;
+                        mMainCharacter.mMounts[mount.mMountDefID] = mount;
+                        mMainCharacter.mMountSystem.mActivatedMount = mount.mMountDefID;
+                    }
+                    break;
                 case InterRecEvent.GAME_MONEY_CHANGE:
                     if (mMainCharacter != null)
                     {
@@ -319,6 +347,12 @@ namespace InterMsg
                 case InterRecEvent.CLIENT_STATE:
                     SetFields(this, (Dictionary<string, object>)data);
                     break;
+                case InterRecEvent.EXPERIENCE_CHANGE:
+                    if (mMainCharacter != null)
+                    {
+                        mMainCharacter.mExperience += (int)((Dictionary<object, object>)data)["ExperienceChangeValue"];
+                    }
+                    break;
                 case InterRecEvent.FRIEND_LIST:
                     if (mMainCharacter != null)
                     {
@@ -333,6 +367,7 @@ namespace InterMsg
                     break;
                 case InterRecEvent.GUILD_INFO:
                 case InterRecEvent.GUILD_MEMBERS:
+                case InterRecEvent.GET_GUILD_INFO:
                     {
                         InterGuild guild = (InterGuild)data;
                         mGuildList[guild.mName] = guild;

@@ -44,6 +44,8 @@ namespace InterMsg
         INTER_TRADE_INFO = 16183,
         PLAYER_STATUS = 16194,
         IF_VIP = 16266,
+        OPERATOR_MOUNT = 16376,
+        MOUNT_EXP_CHANGE = 16379,
         SKILL_DESP = 16386,
         ITEM_DESP = 16400,
         MOUNT_DESP = 16401,
@@ -81,8 +83,13 @@ namespace InterMsg
         CHART_INFO = 16433,
         CHART_PLAYER_FACADE = 16434,
         CLIENT_STATE = 16436,
+        EXPERIENCE_CHANGE = 16500,
         SKILL_DEFS = 16437,
+        VCOIN_SHOP = 16505,
+        NOTIFY_MOUNT_SHOP_DATA = 16507,
+        ACTIVATED_MOUNT = 16508,
         MAIL_REMOVE = 16509,
-        MAIL_CHANGE_PACK = 16510
+        MAIL_CHANGE_PACK = 16510,
+        GET_GUILD_INFO = 16511
     }
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using InterMsg;
 
 namespace GameServer
@@ -284,6 +285,10 @@ namespace GameServer
             {
                 types.Add(good.type_id);
             }
+            foreach (List<InterGoods> goods in mState.World.npcShops.Values)
+            {
+                types.AddRange(goods.ConvertAll(g => g.type_id));
+            }
             SendItemDefs(s, types);
             s.Send(InterRecEvent.SKILL_DEFS, mState.World.skills);
             s.Send(InterRecEvent.MOUNT_DESP, mState.World.mounts);
@@ -298,6 +303,8 @@ namespace GameServer
                 links[each.mMap_ID] = each.mConn.ConvertAll(c => c.mDesMapID);
             }
             clientState["mMiniMapConn"] = links;
+            clientState["mVcoinShopNpcID"] = mState.World.shop.mID;
+            clientState["mEnable_Window"] = new Dictionary<string, object> { { "windownid", mState.World.enabledWindows } };
             s.Send(InterRecEvent.CLIENT_STATE, clientState);
             s.Send(InterRecEvent.ENTER_GAME, 100);
             s.Send(InterRecEvent.CHARACTER_LOAD, ghost);
@@ -480,6 +487,32 @@ namespace GameServer
             }
             s.Send(answer, hit);
             Broadcast(s, answer, hit, true);
+            if (answer == InterRecEvent.DIE && target.mExperience > 0)
+            {
+                GainExperience(s, target.mExperience);
+            }
+        }
+
+        private void GainExperience(Session s, int exp)
+        {
+            InterGhost c = C(s);
+            c.mExperience += exp;
+            s.Send(InterRecEvent.EXPERIENCE_CHANGE, new Dictionary<object, object> { { "ExperienceChangeValue", exp }, { "Multiple", 1000 } });
+            while (c.mExperienceNext > 0 && c.mExperience >= c.mExperienceNext)
+            {
+                Update(s, new Dictionary<string, object> { { "mLevel", c.mLevel + 1 }, { "mExperience", c.mExperience - c.mExperienceNext } });
+                Dictionary<object, object> effect = new Dictionary<object, object>
+                {
+                    { "srcid", c.mID }, { "skill_type", 602 }, { "skill_name", string.Empty }, { "paramX", c.mX }, { "paramY", c.mY }, { "paramID", c.mID }, { "resID", 0 }
+                };
+                s.Send(InterRecEvent.USE_SKILL, effect);
+                Broadcast(s, InterRecEvent.USE_SKILL, effect, true);
+                List<NpcAnswer> reached;
+                if (mState.World.levelUp.TryGetValue(c.mLevel.ToString(), out reached))
+                {
+                    Answer(s, 0, reached);
+                }
+            }
         }
 
         private InterGhost MonsterOnMap(Session s, uint id)
@@ -652,11 +685,104 @@ namespace GameServer
 
         public void IconTalk(Session s, Args a)
         {
+            if (a.Str(0) == "gemstoneInlay")
+            {
+                s.Send((InterRecEvent)16502, mState.World.gemBars);
+            }
+            if (a.Str(0) == "equipbreakdown")
+            {
+                BreakDown(s, a.Str(2));
+            }
+            if (a.Str(0) == "TalismanSystem")
+            {
+                Talisman(s, a.Str(2));
+            }
+            if (a.Str(0) == "MountSystem")
+            {
+                MountTalk(s, a.Str(2));
+            }
+            if (a.Str(0) == "PrayEquipt")
+            {
+                PrayRule pray = mState.World.pray;
+                SendItemDefs(s, new[] { pray.goldItem, pray.stone });
+                s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 309 }, { "talkid", 100 }, { "srcid", 0u }, { "msg", pray.goldItem + "x" + pray.gold + "," + pray.stone + "x" + pray.stones + "?" } });
+            }
             Answer(s, 0, Answers(mState.World.icons, a.Str(0), a.Str(2)));
+        }
+
+        private void Talisman(Session s, string msg)
+        {
+            InterItem fabao = ItemAt(s, -100);
+            TalismanRule rule = mState.World.talisman;
+            if (fabao == null)
+            {
+                s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 303 }, { "talkid", 0 }, { "srcid", 0u }, { "msg", "-1" } });
+                return;
+            }
+            int gold = msg == "nup" ? rule.gold : 0;
+            int vcoin = msg == "suppre" ? rule.vcoin : 0;
+            if ((gold > 0 || vcoin > 0) && C(s).mGameMoney >= gold && C(s).mVCoin >= vcoin)
+            {
+                MoneyChanged(s, -gold, -vcoin, 0, 0);
+                fabao.mItemexp += gold > 0 ? rule.exp : rule.proExp;
+                for (; fabao.mItemexp >= rule.next; fabao.mItemexp -= rule.next)
+                {
+                    fabao.mTalisman_level++;
+                    fabao.mTalisman_hp += rule.hp;
+                    fabao.mTalisman_ac += rule.defence;
+                    fabao.mTalisman_acm += rule.defence;
+                    fabao.mTalisman_mac += rule.defence;
+                    fabao.mTalisman_macm += rule.defence;
+                    fabao.mTalisman_dc += rule.attack;
+                    fabao.mTalisman_dcm += rule.attack;
+                    fabao.mTalisman_mc += rule.attack;
+                    fabao.mTalisman_mcm += rule.attack;
+                    fabao.mTalisman_sc += rule.attack;
+                    fabao.mTalisman_scm += rule.attack;
+                }
+                PutItem(s, fabao, -100);
+            }
+            int job = C(s).mJob;
+            int attack = (job == 101 ? fabao.mTalisman_mc : job == 102 ? fabao.mTalisman_sc : fabao.mTalisman_dc) + rule.attack;
+            int attackMax = (job == 101 ? fabao.mTalisman_mcm : job == 102 ? fabao.mTalisman_scm : fabao.mTalisman_dcm) + rule.attack;
+            string state = string.Join("_", fabao.mTalisman_level, fabao.mItemexp, rule.next, rule.gold + "金币", rule.vcoin + "元宝", 0)
+                + "#" + (fabao.mTalisman_level + 1) + "=" + string.Join("_", fabao.mTalisman_hp + rule.hp, attack, attackMax,
+                fabao.mTalisman_ac + rule.defence, fabao.mTalisman_acm + rule.defence, fabao.mTalisman_mac + rule.defence, fabao.mTalisman_macm + rule.defence) + "?";
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 303 }, { "talkid", 0 }, { "srcid", 0u }, { "msg", state } });
+        }
+
+        private void BreakDown(Session s, string msg)
+        {
+            string[] parts = msg.Split('_');
+            int bigPosition;
+            if (parts.Length != 2 || !int.TryParse(parts[0], out bigPosition))
+            {
+                return;
+            }
+            int broken = 0;
+            for (int i = 0; i < parts[1].Length; i++)
+            {
+                InterItem item = ItemAt(s, bigPosition * 1000 + i);
+                if (parts[1][i] == '1' && item != null && InterItemDef.IsEquipment(item.mTypeID))
+                {
+                    PutItem(s, null, item.mPosition);
+                    broken++;
+                }
+            }
+            if (broken > 0 && mState.World.breakdown.typeId != 0)
+            {
+                SendItemDefs(s, new[] { mState.World.breakdown.typeId });
+                Give(s, new List<InterItem> { mState.NewItem(mState.World.breakdown.typeId, -1, mState.World.breakdown.count * broken) });
+            }
         }
 
         public void ServerScript(Session s, Args a)
         {
+            List<NpcAnswer> answers;
+            if (mState.World.scripts.TryGetValue(a.Str(0), out answers))
+            {
+                Answer(s, 0, answers);
+            }
         }
 
         public void PlayerTalk(Session s, Args a)
@@ -766,6 +892,16 @@ namespace GameServer
 
         private void Answer(Session s, uint npcId, List<NpcAnswer> answers)
         {
+            HashSet<string> claimed;
+            if (!mState.Claims.TryGetValue(C(s).mName, out claimed))
+            {
+                claimed = mState.Claims[C(s).mName] = new HashSet<string>();
+            }
+            NpcAnswer claim = answers.Find(a => a.claim != null);
+            if (claim != null && !claimed.Add(claim.claim))
+            {
+                answers = answers.FindAll(a => a.window != 0);
+            }
             foreach (NpcAnswer answer in answers)
             {
                 if (answer.talk != null)
@@ -774,7 +910,8 @@ namespace GameServer
                 }
                 if (answer.window != 0)
                 {
-                    s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", answer.msg } });
+                    string msg = Regex.Replace(answer.msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) ? m.Groups[3].Value : m.Groups[2].Value);
+                    s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
                 }
                 if (answer.countdown != null)
                 {
@@ -793,27 +930,69 @@ namespace GameServer
                 {
                     s.Send(InterRecEvent.SEVEN_DAY_WINDOWN, answer.push);
                 }
+                if (answer.shop)
+                {
+                    OpenShop(s, npcId, 0);
+                }
+                if (answer.function != null)
+                {
+                    s.Send(InterRecEvent.INTER_NEW_FUNCTION, new Dictionary<string, object> { { "flag", 1 }, { "Icon", answer.function } });
+                }
+                if (answer.activate != 0)
+                {
+                    s.Send((InterRecEvent)UIEvent.ADD_ACTIVATE_TIPS, answer.activate);
+                }
+                if (answer.notice != null)
+                {
+                    s.Send(InterRecEvent.INTER_NOTIFY_ARP, new Dictionary<object, object> { { "msg", answer.notice }, { "lv", 1 }, { "flags", 0 } });
+                }
+                if (answer.invite != null)
+                {
+                    s.Send((InterRecEvent)UIEvent.CHECK_PLAYER_TALK, new Dictionary<object, object> { { "msg", "<confirm_game>" + answer.invite }, { "seed", (int)npcId } });
+                }
+                if (answer.exp != 0)
+                {
+                    GainExperience(s, answer.exp);
+                }
             }
         }
 
-        private Dictionary<object, object> Shop(int page)
+        private Dictionary<object, object> Shop(uint srcId, int page, List<InterGoods> goods)
         {
-            return new Dictionary<object, object> { { "srcid", mState.World.shop.mID }, { "page", page }, { "data", mState.World.shop.mNpcGoods } };
+            return new Dictionary<object, object> { { "srcid", srcId }, { "page", page }, { "msg", string.Empty }, { "data", goods } };
+        }
+
+        private List<InterGoods> GoodsOf(Session s, uint shopId)
+        {
+            if (shopId == mState.World.shop.mID)
+            {
+                return mState.World.shop.mNpcGoods;
+            }
+            InterGhost npc = Npc(s, shopId);
+            List<InterGoods> goods;
+            return npc != null && mState.World.npcShops.TryGetValue(npc.mName, out goods) ? goods : null;
+        }
+
+        private void OpenShop(Session s, uint shopId, int page)
+        {
+            List<InterGoods> goods = GoodsOf(s, shopId);
+            if (goods != null)
+            {
+                s.Send(InterRecEvent.PLAYER_NOTIFY_NPC_SHOP, Shop(shopId, page, goods));
+            }
         }
 
         public void NpcShop(Session s, Args a)
         {
-            if (a.UInt(0) == mState.World.shop.mID)
-            {
-                s.Send(InterRecEvent.VCOIN_SHOP_LIST, Shop(a.Int(1)));
-            }
+            OpenShop(s, a.UInt(0), a.Int(1));
         }
 
         public void NpcBuy(Session s, Args a)
         {
-            InterGoods good = mState.World.shop.mNpcGoods.Find(g => g.good_id == a.Int(3) && g.type_id == a.Int(4));
+            List<InterGoods> goods = GoodsOf(s, a.UInt(0));
+            InterGoods good = goods == null ? null : goods.Find(g => g.good_id == a.Int(3) && g.type_id == a.Int(4));
             int count = Math.Max(1, a.Int(5));
-            if (a.UInt(0) != mState.World.shop.mID || good == null)
+            if (good == null)
             {
                 return;
             }
@@ -829,7 +1008,7 @@ namespace GameServer
                 return;
             }
             MoneyChanged(s, vcoin ? 0 : -cost, vcoin ? -cost : 0, 0, 0);
-            PutItem(s, mState.NewItem(good.type_id, free, count * Math.Max(1, good.number)), free, count * Math.Max(1, good.number));
+            PutItem(s, mState.NewItem(good.type_id, free, count), free, count);
         }
 
         public void NpcRepair(Session s, Args a)
@@ -857,7 +1036,12 @@ namespace GameServer
                     continue;
                 }
                 InterItemDef def = mState.World.Item(item.mTypeID);
-                earned += def == null ? 0 : def.mPrice * Math.Max(1, item.mZipNum);
+                int price = def == null ? 0 : def.mPrice / 3;
+                if (InterItemDef.IsEquipment(item.mTypeID) && item.mDuraMax > 0)
+                {
+                    price = price * item.mDuration / item.mDuraMax;
+                }
+                earned += Math.Max(1, price) * Math.Max(1, item.mZipNum);
                 PutItem(s, null, position);
             }
             if (earned > 0)
@@ -868,7 +1052,17 @@ namespace GameServer
 
         public void VcoinShopList(Session s, Args a)
         {
-            s.Send(InterRecEvent.VCOIN_SHOP_LIST, Shop(a.Int(1)));
+            Dictionary<object, object> shop = Shop(mState.World.shop.mID, a.Int(0), mState.World.shop.mNpcGoods);
+            if (a.Int(1) != 0 && a.Int(0) == 0)
+            {
+                s.Send(InterRecEvent.VCOIN_SHOP, shop);
+                return;
+            }
+            s.Send(InterRecEvent.VCOIN_SHOP_LIST, shop);
+            if (a.Int(1) == 0)
+            {
+                s.Send(InterRecEvent.PLAYER_NOTIFY_NPC_SHOP, shop);
+            }
         }
 
         public void FreshVcoin(Session s, Args a)
@@ -878,6 +1072,13 @@ namespace GameServer
 
         public void ReqToBuyVip(Session s, Args a)
         {
+            if (C(s).mVCoin < mState.World.vipPrice)
+            {
+                return;
+            }
+            MoneyChanged(s, 0, -mState.World.vipPrice, 0, 0);
+            Update(s, new Dictionary<string, object> { { "mVip", C(s).mVip + mState.World.vipSeconds } });
+            s.Send(InterRecEvent.VIP_CHANGE, new Dictionary<object, object> { { "level", C(s).mVip } });
         }
 
         public void GetVipinfo(Session s, Args a)
@@ -1349,7 +1550,8 @@ namespace GameServer
         {
             return new Dictionary<object, object>
             {
-                { "nick_name", c.mName }, { "title", title }, { "level", c.mLevel }, { "rebornlevel", c.mRebornLevel }, { "donation", c.MemberDonation }, { "lasttime", 0 }
+                { "nick_name", c.mName }, { "title", title }, { "level", c.mLevel }, { "rebornlevel", c.mRebornLevel }, { "donation", c.MemberDonation }, { "lasttime", 0 },
+                { "job", c.mJob }, { "gender", c.mGender }
             };
         }
 
@@ -1376,6 +1578,7 @@ namespace GameServer
             if (mState.Guilds.TryGetValue(a.Str(0), out guild))
             {
                 SendGuild(s, guild);
+                s.Send(InterRecEvent.GET_GUILD_INFO, guild);
             }
         }
 
@@ -1509,6 +1712,7 @@ namespace GameServer
                 guild.mEnteringMembers.Remove(name);
                 if (title > 0)
                 {
+                    title = (int)PlayerTitle.Member;
                     guild.mRealMembers[name] = Member(c, title);
                     c.mGuildName = guild.mName;
                 }
@@ -1517,6 +1721,7 @@ namespace GameServer
             {
                 if (title > 0)
                 {
+                    title = title == 1 ? (int)PlayerTitle.Leader : title;
                     ((Dictionary<object, object>)guild.mRealMembers[name])["title"] = title;
                 }
                 else
@@ -1554,7 +1759,8 @@ namespace GameServer
             {
                 all.AddRange(account.Characters);
             }
-            Comparison<InterGhost> order = (x, y) => y.mLevel != x.mLevel ? y.mLevel.CompareTo(x.mLevel) : string.CompareOrdinal(x.mName, y.mName);
+            Func<InterGhost, int> score = c => type == 106 ? c.mAllce : c.mLevel;
+            Comparison<InterGhost> order = (x, y) => score(y) != score(x) ? score(y).CompareTo(score(x)) : string.CompareOrdinal(x.mName, y.mName);
             if (type >= 101 && type <= 103)
             {
                 all = all.FindAll(c => c.mJob == type - 1);
@@ -1565,7 +1771,7 @@ namespace GameServer
             {
                 chart.Add(new Dictionary<object, object>
                 {
-                    { "DDType", type }, { "DDPage", a.Int(1) }, { "DDName", all[i].mName }, { "DDJob", all[i].mJob }, { "DDRebornLevel", all[i].mRebornLevel }, { "DDParam", all[i].mLevel }
+                    { "DDType", type }, { "DDPage", a.Int(1) }, { "DDName", all[i].mName }, { "DDJob", all[i].mJob }, { "DDRebornLevel", all[i].mRebornLevel }, { "DDParam", score(all[i]) }
                 });
             }
             s.Send(InterRecEvent.CLIENT_STATE, new Dictionary<string, object> { { "mChartMyRank", all.IndexOf(C(s)) + 1 } });
@@ -1586,18 +1792,315 @@ namespace GameServer
 
         public void OperatorMount(Session s, Args a)
         {
+            if (a.Int(0) == 1 && a.Int(1) != 0)
+            {
+                if (C(s).IsMountActivated(a.Int(1)))
+                {
+                    ActivateMount(s, a.Int(1));
+                }
+                return;
+            }
+            Dictionary<string, int> state = new Dictionary<string, int> { { "id", (int)C(s).mID }, { "flags", a.Int(0) == 1 ? 0 : 1 } };
+            s.Send(InterRecEvent.OPERATOR_MOUNT, state);
+            Broadcast(s, InterRecEvent.OPERATOR_MOUNT, state, true);
+        }
+
+        private void MountTalk(Session s, string msg)
+        {
+            MountRule rule = mState.World.mount;
+            switch (msg)
+            {
+                case "1":
+                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(1, rule.GradeOf(C(s)).ToString()));
+                    break;
+                case "3":
+                case "4":
+                    GradeUp(s, msg == "4");
+                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(2, GradeInfo(C(s))));
+                    break;
+                case "2":
+                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(2, GradeInfo(C(s))));
+                    break;
+                case "200":
+                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(200, rule.GradeOf(C(s)).ToString()));
+                    break;
+                case "300":
+                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(300, rule.feedItem + "_1_" + rule.feed10 + "_" + rule.feed50));
+                    break;
+                case "5":
+                case "2000":
+                    s.Send(InterRecEvent.NOTIFY_MOUNT_SHOP_DATA, new MountShopInfo { goodList = rule.shop });
+                    break;
+                case "3000":
+                    Feed(s, 1, 0);
+                    break;
+                case "3001":
+                    Feed(s, 10, rule.feed10);
+                    break;
+                case "3002":
+                    Feed(s, 50, rule.feed50);
+                    break;
+            }
+        }
+
+        private Dictionary<object, object> MountWindow(int talkId, string msg)
+        {
+            return new Dictionary<object, object> { { "windowid", 45 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg + "?" } };
+        }
+
+        private string GradeInfo(InterGhost c)
+        {
+            List<MountRule.Grade> grades = mState.World.mount.grades;
+            int grade = mState.World.mount.GradeOf(c);
+            if (grade == 0)
+            {
+                return "0_0_0";
+            }
+            MountRule.Grade now = grades[grade - 1];
+            return grade + "_" + now.mount + "_" + (grade < grades.Count ? grades[grade].mount + "_" + now.item + "_" + now.count + "_" + now.vcoin : "0");
+        }
+
+        private void GradeUp(Session s, bool vcoinForLacking)
+        {
+            List<MountRule.Grade> grades = mState.World.mount.grades;
+            int grade = mState.World.mount.GradeOf(C(s));
+            if (grade == 0 || grade >= grades.Count)
+            {
+                return;
+            }
+            MountRule.Grade now = grades[grade - 1];
+            int lacking = Math.Max(0, now.count - BagCount(s, now.item));
+            if (lacking > 0 && (!vcoinForLacking || C(s).mVCoin < now.vcoin))
+            {
+                return;
+            }
+            TakeFromBag(s, now.item, now.count - lacking);
+            if (lacking > 0)
+            {
+                MoneyChanged(s, 0, -now.vcoin, 0, 0);
+            }
+            ActivateMount(s, grades[grade].mount);
+        }
+
+        private void Feed(Session s, int times, int vcoin)
+        {
+            MountRule rule = mState.World.mount;
+            MountSystem mount = C(s).mMountSystem;
+            if (vcoin == 0 ? BagCount(s, rule.feedItem) >= 1 : C(s).mVCoin >= vcoin)
+            {
+                if (vcoin == 0)
+                {
+                    TakeFromBag(s, rule.feedItem, 1);
+                }
+                else
+                {
+                    MoneyChanged(s, 0, -vcoin, 0, 0);
+                }
+                mount.mNowExp += times * rule.feedExp;
+                while (mount.mNowExp >= mount.mNextExp && mount.mLevel < rule.levels.Count)
+                {
+                    mount.mNowExp -= mount.mNextExp;
+                    mount.mLevel++;
+                }
+                Update(s, new Dictionary<string, object> { { "mMountShowInfo", rule.Show(C(s), mState.World.mounts) } });
+            }
+            s.Send(InterRecEvent.MOUNT_EXP_CHANGE, mount);
+        }
+
+        private void ActivateMount(Session s, int mountDefId)
+        {
+            InterGhost c = C(s);
+            InterMount mount;
+            if (!c.mMounts.TryGetValue(mountDefId, out mount))
+            {
+                mount = c.mMounts[mountDefId] = new InterMount { mMountDefID = mountDefId };
+            }
+            c.mMountSystem.mActivatedMount = mountDefId;
+            s.Send(InterRecEvent.ACTIVATED_MOUNT, mount);
+            InterMountDef def = mState.World.mounts.Find(d => d.mTypeID == mountDefId);
+            Update(s, new Dictionary<string, object> { { "mMount", def == null ? 0 : def.mResource_id }, { "mMountShowInfo", mState.World.mount.Show(c, mState.World.mounts) } });
+            s.Send(InterRecEvent.PLAYER_CHANGE, c.mID);
         }
 
         public void UpgradeEquip(Session s, Args a)
         {
+            InterItem item = ItemAt(s, a.Int(0));
+            if (item == null)
+            {
+                return;
+            }
+            UpgradeRule rule = mState.World.upgrade;
+            int stone = rule.stone + item.mUpgradeCount;
+            int lacking = Math.Max(0, rule.stones - BagCount(s, stone));
+            switch (a.Int(2))
+            {
+                case 2:
+                    s.Send(InterRecEvent.NPC_TALK_WINDOW, UpgradeWindow(10, UpgradeParams(s, item, 0)));
+                    return;
+                case 0:
+                case 4:
+                    string after = UpgradeParams(s, item, 1) + "," + stone + "," + rule.stones + "," + rule.goldItem + "," + rule.gold + "," + NeedLevel(item) + ",100";
+                    s.Send(InterRecEvent.NPC_TALK_WINDOW, UpgradeWindow(0, lacking > 0 ? after + "," + lacking * rule.stonePrice : after));
+                    return;
+            }
+            int vcoin = a.Int(2) == 5 ? lacking * rule.stonePrice : 0;
+            bool enough = (lacking == 0 || (vcoin > 0 && C(s).mVCoin >= vcoin)) && C(s).mGameMoney >= rule.gold;
+            if (enough)
+            {
+                TakeFromBag(s, stone, rule.stones - lacking);
+                MoneyChanged(s, -rule.gold, -vcoin, 0, 0);
+                item.mUpgradeCount++;
+                item.mComat_effectiveness += rule.power;
+                item.mStrongAc += rule.defence;
+                item.mStrongAcMax += rule.defence;
+                int job = C(s).mJob;
+                item.mStrongDc += job == 100 ? rule.attack : 0;
+                item.mStrongDcMax += job == 100 ? rule.attack : 0;
+                item.mStrongMc += job == 101 ? rule.attack : 0;
+                item.mStrongMcMax += job == 101 ? rule.attack : 0;
+                item.mStrongSc += job == 102 ? rule.attack : 0;
+                item.mStrongScMax += job == 102 ? rule.attack : 0;
+                PutItem(s, item, item.mPosition);
+            }
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, UpgradeWindow(1, enough ? "1?" : "0?"));
+        }
+
+        private int NeedLevel(InterItem item)
+        {
+            InterItemDef def = mState.World.Item(item.mTypeID);
+            return def == null ? 0 : def.mNeedParam;
+        }
+
+        private Dictionary<object, object> UpgradeWindow(int talkId, string msg)
+        {
+            return new Dictionary<object, object> { { "windowid", 50 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } };
+        }
+
+        private string UpgradeParams(Session s, InterItem item, int levels)
+        {
+            UpgradeRule rule = mState.World.upgrade;
+            int job = C(s).mJob;
+            int attack = job == 101 ? item.mStrongMc : job == 102 ? item.mStrongSc : item.mStrongDc;
+            int attackMax = job == 101 ? item.mStrongMcMax : job == 102 ? item.mStrongScMax : item.mStrongDcMax;
+            return string.Join(",", item.mComat_effectiveness + levels * rule.power, item.mStrongHp,
+                item.mStrongAc + levels * rule.defence, item.mStrongAcMax + levels * rule.defence, item.mStrongMac, item.mStrongMacMax,
+                attack + levels * rule.attack, attackMax + levels * rule.attack);
+        }
+
+        private int BagCount(Session s, int typeId)
+        {
+            int count = 0;
+            foreach (object value in C(s).mItems.Values)
+            {
+                InterItem item = (InterItem)value;
+                if (item.mTypeID == typeId && InterItemDef.IsPosInBag(item.mPosition))
+                {
+                    count += item.mZipNum;
+                }
+            }
+            return count;
+        }
+
+        private void TakeFromBag(Session s, int typeId, int count)
+        {
+            foreach (object value in new List<object>(C(s).mItems.Values))
+            {
+                InterItem item = (InterItem)value;
+                if (count > 0 && item.mTypeID == typeId && InterItemDef.IsPosInBag(item.mPosition))
+                {
+                    int taken = Math.Min(count, item.mZipNum);
+                    item.mZipNum -= taken;
+                    count -= taken;
+                    PutItem(s, item.mZipNum > 0 ? item : null, item.mPosition);
+                }
+            }
         }
 
         public void EquipPrayerUpgrade(Session s, Args a)
         {
+            InterItem item = ItemAt(s, a.Int(0));
+            InterItemDef def = item == null ? null : mState.World.Item(item.mTypeID);
+            if (def == null || def.mCanPray <= 0)
+            {
+                return;
+            }
+            PrayRule rule = mState.World.pray;
+            HashSet<int> locks;
+            string key = C(s).mName + "/" + item.mPosition;
+            if (!mState.PrayLocks.TryGetValue(key, out locks))
+            {
+                locks = mState.PrayLocks[key] = new HashSet<int>();
+            }
+            int index = a.Int(1);
+            if (index != 0)
+            {
+                if (index > 0 && index <= 4)
+                {
+                    locks.Add(index);
+                }
+                locks.Remove(-index);
+                s.Send(InterRecEvent.NPC_TALK_WINDOW, PrayWindow(0, locks.Count * rule.lockPrice + "?"));
+                return;
+            }
+            int vcoin = locks.Count * rule.lockPrice;
+            if (C(s).mGameMoney >= rule.gold && BagCount(s, rule.stone) >= rule.stones && C(s).mVCoin >= vcoin)
+            {
+                TakeFromBag(s, rule.stone, rule.stones);
+                MoneyChanged(s, -rule.gold, -vcoin, 0, 0);
+                for (int slot = 1; slot <= 4; slot++)
+                {
+                    if (!locks.Contains(slot))
+                    {
+                        FieldInfo flags = typeof(InterItem).GetField("mWashPrayflags" + slot);
+                        int star = (int)flags.GetValue(item) % 100 % def.mCanPray + 1;
+                        flags.SetValue(item, (2 * slot - 1) * 100 + star);
+                        typeof(InterItem).GetField("mWashPrayAdd" + slot).SetValue(item, star);
+                    }
+                }
+                PutItem(s, item, item.mPosition);
+            }
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, PrayWindow(1, "?"));
+        }
+
+        private Dictionary<object, object> PrayWindow(int talkId, string msg)
+        {
+            return new Dictionary<object, object> { { "windowid", 309 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } };
         }
 
         public void ExtractUpgradeStone(Session s, Args a)
         {
+            InterItem item = ItemAt(s, a.Int(0));
+            ExtractRule rule = mState.World.extract;
+            if (item == null || item.mUpgradeCount <= 0)
+            {
+                return;
+            }
+            int stone = rule.stone + item.mUpgradeCount;
+            if (a.Int(2) == 0)
+            {
+                SendItemDefs(s, new[] { rule.goldItem, stone });
+                s.Send(InterRecEvent.NPC_TALK_WINDOW, ExtractWindow(2, string.Join("_", rule.rate, rule.goldItem, rule.gold, rule.level, stone) + "?"));
+                return;
+            }
+            bool enough = C(s).mGameMoney + C(s).mGameMoneyBind >= rule.gold && FreeBagSlot(C(s)) >= 0;
+            if (enough)
+            {
+                int bind = Math.Min(rule.gold, C(s).mGameMoneyBind);
+                MoneyChanged(s, bind - rule.gold, 0, -bind, 0);
+                InterItemDef def = mState.World.Item(item.mTypeID);
+                item.mComat_effectiveness = def == null ? 0 : def.mComatEffectiveness;
+                item.mUpgradeCount = 0;
+                item.mStrongHp = item.mStrongAc = item.mStrongAcMax = item.mStrongMac = item.mStrongMacMax = 0;
+                item.mStrongDc = item.mStrongDcMax = item.mStrongMc = item.mStrongMcMax = item.mStrongSc = item.mStrongScMax = 0;
+                PutItem(s, item, item.mPosition);
+                Give(s, new List<InterItem> { mState.NewItem(stone, -1, 1) });
+            }
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, ExtractWindow(3, enough ? "1?" : "0?"));
+        }
+
+        private Dictionary<object, object> ExtractWindow(int talkId, string msg)
+        {
+            return new Dictionary<object, object> { { "windowid", 302 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } };
         }
 
         public void SuperEquipComposite(Session s, Args a)
@@ -1610,10 +2113,53 @@ namespace GameServer
 
         public void DoGemStoneInlay(Session s, Args a)
         {
+            int bar = a.Int(4);
+            if (mState.World.gemBars.Find(b => b.mPosID == bar) == null)
+            {
+                return;
+            }
+            EquipGemInfo holes = GemHoles(s, bar);
+            for (int hole = 0; hole < 4; hole++)
+            {
+                InterItem gem = ItemAt(s, a.Int(hole));
+                FieldInfo slot = typeof(EquipGemInfo).GetField("mHoldItemId" + (hole + 1));
+                if (gem == null || !InterItemDef.IsGemStone(gem.mTypeID) || (int)slot.GetValue(holes) != 0)
+                {
+                    continue;
+                }
+                slot.SetValue(holes, gem.mTypeID);
+                gem.mZipNum--;
+                PutItem(s, gem.mZipNum > 0 ? gem : null, gem.mPosition);
+            }
+            Update(s, new Dictionary<string, object> { { "mEquipGemInfoDic", C(s).mEquipGemInfoDic } });
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 306 }, { "talkid", 1 }, { "srcid", 0u }, { "msg", "10?" } });
+        }
+
+        private EquipGemInfo GemHoles(Session s, int bar)
+        {
+            EquipGemInfo holes;
+            if (!C(s).mEquipGemInfoDic.TryGetValue(bar, out holes))
+            {
+                holes = new EquipGemInfo();
+                C(s).mEquipGemInfoDic[bar] = holes;
+            }
+            return holes;
         }
 
         public void DestroyStone(Session s, Args a)
         {
+            int bar = a.Int(0);
+            FieldInfo slot = typeof(EquipGemInfo).GetField("mHoldItemId" + a.Int(1));
+            int free = FreeBagSlot(C(s));
+            if (slot == null || free < 0 || !C(s).mEquipGemInfoDic.ContainsKey(bar) || (int)slot.GetValue(GemHoles(s, bar)) == 0)
+            {
+                return;
+            }
+            int gem = (int)slot.GetValue(GemHoles(s, bar));
+            slot.SetValue(GemHoles(s, bar), 0);
+            PutItem(s, mState.NewItem(gem, free, 1), free);
+            Update(s, new Dictionary<string, object> { { "mEquipGemInfoDic", C(s).mEquipGemInfoDic } });
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 306 }, { "talkid", 2 }, { "srcid", 0u }, { "msg", "10?" } });
         }
 
         public void GetFromTreasuresDepot(Session s, Args a)

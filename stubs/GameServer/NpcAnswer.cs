@@ -1,4 +1,5 @@
-// Stand-in for one answer of the game server to an NPC or icon talk, read from world.json: a dialog, an NPC window, a dungeon count-down, an item, a price in vcoin or a window pushed to the player.
+// Stand-in for one answer of the game server to an NPC or icon talk or to a level reached, read from world.json: a dialog, an NPC window, a dungeon count-down, an item, a price in vcoin, experience, a window pushed to the player, the NPC's shop, a new function, a skill activated, a system notice or an invitation; a claim (a gift given once, its later claims answer only the windows).
+// A window's msg may hold {gift:A|B}: A while the character has not claimed that gift, B after.
 namespace GameServer
 {
     public class NpcAnswer
@@ -12,5 +13,12 @@ namespace GameServer
         public int count = 1;
         public int vcoin;
         public int push;
+        public bool shop;
+        public string claim;
+        public int exp;
+        public string function;
+        public int activate;
+        public string notice;
+        public string invite;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, guilds and who is online.
+// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, guilds and who is online.
 using System;
 using System.Collections.Generic;
 using InterMsg;
@@ -14,6 +14,8 @@ namespace GameServer
         public readonly Dictionary<string, string> Tokens = new Dictionary<string, string>();
         public readonly Dictionary<string, List<Mail>> Mails = new Dictionary<string, List<Mail>>();
         public readonly Dictionary<string, Dictionary<int, bool>> Tasks = new Dictionary<string, Dictionary<int, bool>>();
+        public readonly Dictionary<string, HashSet<string>> Claims = new Dictionary<string, HashSet<string>>();
+        public readonly Dictionary<string, HashSet<int>> PrayLocks = new Dictionary<string, HashSet<int>>();
         public readonly Dictionary<string, InterGuild> Guilds = new Dictionary<string, InterGuild>();
         public readonly Dictionary<string, string> MapOf = new Dictionary<string, string>();
         public readonly List<Session> Sessions = new List<Session>();
@@ -89,7 +91,9 @@ namespace GameServer
             }
             foreach (World.StartItem item in start.items)
             {
-                ghost.mItems[item.position] = NewItem(item.typeId, item.position, item.count);
+                InterItem startItem = NewItem(item.typeId, item.position, item.count);
+                startItem.mUpgradeCount = item.upgrade;
+                ghost.mItems[item.position] = startItem;
             }
             List<int> skills;
             if (start.skills.TryGetValue(job.ToString(), out skills))
@@ -99,6 +103,7 @@ namespace GameServer
                     ghost.mSkills[skill] = new InterSkill { mTypeID = skill, mLevel = 1 };
                 }
             }
+            World.mount.Start(ghost, World.mounts);
             List<Mail> mails = new List<Mail>();
             foreach (World.StartMail startMail in start.mails)
             {

@@ -1,4 +1,4 @@
-// Stand-in for the game's web servers on 127.0.0.1: address.json, check.html, the login switch, server info and list, bulletins, the gateway login that returns a token, the update check and cpid for charging.
+// Stand-in for the game's web servers on 127.0.0.1: address.json, check.html, the login switch, server info and list, bulletins, the gateway login that returns a token, the update check, the open level of the combat power analysis and cpid for charging.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -163,6 +163,10 @@ namespace GameServer
             if (path == GatewayPath)
             {
                 return Encoding.UTF8.GetBytes(Gateway(fields));
+            }
+            if (path.EndsWith("/Detect/openlevel.txt"))
+            {
+                return Encoding.UTF8.GetBytes(mState.World.openLevel);
             }
             if (path.Contains("update"))
             {

@@ -1,4 +1,4 @@
-// Stand-in for the game servers' data: the zone and the server list, the start of a new character, maps, item/skill/mount definitions and the shop, read from world.json.
+// Stand-in for the game servers' data: the zone and the server list, the start of a new character, maps, item/skill/mount definitions and the shops, read from world.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +14,7 @@ namespace GameServer
             public int typeId;
             public int position;
             public int count = 1;
+            public int upgrade;
         }
 
         public class StartMail
@@ -68,7 +69,12 @@ namespace GameServer
         public List<InterItemDef> items = new List<InterItemDef>();
         public List<InterSkillDef> skills = new List<InterSkillDef>();
         public List<InterMountDef> mounts = new List<InterMountDef>();
+        public MountRule mount = new MountRule();
         public InterNPC shop = new InterNPC();
+        public Dictionary<string, List<InterGoods>> npcShops = new Dictionary<string, List<InterGoods>>();
+        public int vipPrice;
+        public List<int> enabledWindows = new List<int>();
+        public int vipSeconds;
         public Dictionary<string, int> clientState = new Dictionary<string, int>();
         public Dictionary<string, List<string>> skillTips = new Dictionary<string, List<string>>();
         public Dictionary<string, int> skillDamage = new Dictionary<string, int>();
@@ -80,6 +86,15 @@ namespace GameServer
         public List<Transfer> transfers = new List<Transfer>();
         public List<string> openFunctions = new List<string>();
         public List<NpcAnswer> enter = new List<NpcAnswer>();
+        public Dictionary<string, List<NpcAnswer>> levelUp = new Dictionary<string, List<NpcAnswer>>();
+        public Dictionary<string, List<NpcAnswer>> scripts = new Dictionary<string, List<NpcAnswer>>();
+        public string openLevel = string.Empty;
+        public UpgradeRule upgrade = new UpgradeRule();
+        public TalismanRule talisman = new TalismanRule();
+        public ExtractRule extract = new ExtractRule();
+        public PrayRule pray = new PrayRule();
+        public List<EquipBarGemInfo> gemBars = new List<EquipBarGemInfo>();
+        public StartItem breakdown = new StartItem();
 
         public static World Load(string path)
         {

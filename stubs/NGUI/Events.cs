@@ -1,4 +1,4 @@
-// Stand-in for NGUI's event classes: UICamera (event state, Notify, host Click), UIEventListener, UIButtonMessage, EventDelegate (an inspector parameter written as Method(value)).
+// Stand-in for NGUI's event classes: UICamera (event state, Notify, host Click), UIEventListener, UIButtonMessage, EventDelegate (an inspector parameter written as Method(value), or Method(path) for a component under the target).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -203,7 +203,9 @@ public class EventDelegate
             foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (mi.Name != name || mi.GetParameters().Length != 1) continue;
-                object value = Convert.ChangeType(parameter, mi.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+                Type type = mi.GetParameters()[0].ParameterType;
+                object value = typeof(Component).IsAssignableFrom(type) ? (object)target.transform.Find(parameter).GetComponent(type)
+                    : Convert.ChangeType(parameter, type, System.Globalization.CultureInfo.InvariantCulture);
                 return () => mi.Invoke(target, new[] { value });
             }
         }

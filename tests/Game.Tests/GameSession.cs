@@ -8,10 +8,10 @@ public class GameSession : IDisposable
     public readonly GameServer.Server Server = GameServer.Server.Start(0, 0);
     public readonly Player Player = new Player(Player.FindRoot());
 
-    public GameSession()
+    public GameSession(string dataPath = null)
     {
         Host.Reset();
-        Player.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Player.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Player.Boot(Server.WebPort);
     }
 

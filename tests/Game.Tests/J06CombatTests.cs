@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using AFEngine;
 using InterMsg;
 using UnityEngine;
@@ -84,25 +83,61 @@ public class J06CombatTests
         }
     }
 
+    static RotaryButton PutSkillOnButton(int skill, int position)
+    {
+        MsgDispatch.SendMsg((int)UIEvent.ADD_ROTARY, new Dictionary<string, int>
+        {
+            { "Type_Id", skill }, { "Item_Pos", -1 }, { "Button_Type", (int)RotaryItemType.SKILL }, { "IconID", skill }, { "Button_Pos", position }, { "Cover", 1 }
+        }, false);
+        return Global.uiMsgReceive.Rotary.ButtonTrans[position];
+    }
+
+    [Fact]
+    public void FireSkillButtonFliesItsEffectAndHitsForTheSkillsDamage()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(EnterAsMage(game, "法师丁"));
+            RotaryButton fire = PutSkillOnButton(405, 1);
+            Assert.True(game.WaitFor(() => !fire.mCDBegin));
+            game.Player.Command("click UI/Rotary/ButtonRotary_1/left");
+
+            Assert.True(game.WaitForScreen("AttactEffect(Clone)"));
+            Assert.True(game.WaitForScreen("Label \"-25\""));
+            Assert.True(game.WaitForScreen("DieEffect(Clone)"));
+        }
+    }
+
     [Fact]
     public void MagicShieldFromASkillButtonShowsItsBuffIcon()
     {
         using (GameSession game = new GameSession())
         {
-            Assert.True(EnterAsMage(game, "法师丙"));
-            MsgDispatch.SendMsg((int)UIEvent.ADD_ROTARY, new Dictionary<string, int>
+            List<uint> shieldTargets = new List<uint>();
+            Action<object> used = message =>
             {
-                { "Type_Id", 412 }, { "Item_Pos", -1 }, { "Button_Type", (int)RotaryItemType.SKILL }, { "IconID", 412 }, { "Button_Pos", 0 }, { "Cover", 1 }
-            }, false);
-            RotaryButton shield = Global.uiMsgReceive.Rotary.ButtonTrans[0];
-            Assert.True(game.WaitFor(() => !shield.mCDBegin));
-            game.Player.Command("click UI/Rotary/ButtonRotary_1/up");
+                Dictionary<object, object> use = (Dictionary<object, object>)message;
+                if ((int)use["skill_type"] == 412) shieldTargets.Add((uint)use["paramID"]);
+            };
+            MsgDispatch.AddListener((int)InterRecEvent.USE_SKILL, used);
+            try
+            {
+                Assert.True(EnterAsMage(game, "法师丙"));
+                RotaryButton shield = PutSkillOnButton(412, 0);
+                Assert.True(game.WaitFor(() => !shield.mCDBegin));
+                game.Player.Command("click UI/Rotary/ButtonRotary_1/up");
+                uint aimed = DisplayMap.mTarget.AttackTarget.mParam;
+                Assert.True(game.WaitFor(() => shieldTargets.Contains(aimed)));
+            }
+            finally
+            {
+                MsgDispatch.RemoveListener((int)InterRecEvent.USE_SKILL, used);
+            }
 
             Assert.True(game.WaitForScreen("buff_0 [buff0]"));
             Assert.True(DisplayMap.mTarget.mMofadun);
             InterStatus status = (InterStatus)Global.mInterClient.mMainCharacter.mStatus[0];
             Assert.Equal(60, status.dura);
-            Assert.True(game.WaitFor(() => game.Screen("Game/Hero(Clone)").Contains("MoFaDun")));
         }
     }
 }

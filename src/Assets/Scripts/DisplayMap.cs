@@ -156,8 +156,8 @@ public class DisplayMap
 	//表现模式类型 限制技能只能放一次
 	public static int mMallState = 0;//0显示战士 1显示魔法师  2显示道士 -1显示NPC
 	public const int MALL_STATE_GOLD = 0;
-	public const int MALL_STATE_GUILD = 1;
-	public const int MALL_STATE_NPC = -1;
+	public const int MALL_STATE_GUILD = 2;
+	public const int MALL_STATE_NPC = 1;
 	public const int gridPixelWidth = DisplayGround.mCellWidth;
 	public const int gridPixelHeight = DisplayGround.mCellHeight;
 	public enum SKILL_PHASE { SKILL_NONE, SKILL_TARGET, SKILL_WAITTING }

@@ -262,7 +262,7 @@ namespace UnityEngine
         static bool Serialized(FieldInfo f) =>
             !FromStandIn(f.DeclaringType) && !f.IsStatic && !f.IsLiteral && !f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
-            && !f.IsDefined(typeof(HideInInspector), true);
+            && (!f.IsDefined(typeof(HideInInspector), true) || Resources.Entry(f.DeclaringType.Name + "." + f.Name) != null);
 
         internal static void FillSerialized(MonoBehaviour mb)
         {

@@ -148,6 +148,8 @@ namespace UnityEngine
                     Component script = dot > 0 ? go.GetComponent(value.Name.Substring(0, dot)) : null;
                     System.Reflection.FieldInfo field = script == null ? null : script.GetType().GetField(value.Name.Substring(dot + 1));
                     if (field != null) field.SetValue(script, Value(go, field.FieldType, value.Value));
+                    System.Reflection.PropertyInfo property = script == null || field != null ? null : script.GetType().GetProperty(value.Name.Substring(dot + 1));
+                    if (property != null && property.CanWrite) property.SetValue(script, Value(go, property.PropertyType, value.Value));
                 }
             }
         }
@@ -170,6 +172,13 @@ namespace UnityEngine
                 foreach (System.Text.Json.JsonElement item in value.ValueKind == System.Text.Json.JsonValueKind.Array ? value.EnumerateArray().ToArray() : new[] { value })
                     list.Add(Value(go, type.GetGenericArguments()[0], item));
                 return list;
+            }
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                Transform at = go.transform;
+                foreach (string part in value.GetString().Split('/'))
+                    at = at == null || part == "." ? at : part == ".." ? at.parent : at.Find(part);
+                return at == null ? null : type == typeof(GameObject) ? at.gameObject : type == typeof(Transform) ? (object)at : at.GetComponent(type);
             }
             string call = value.GetString();
             int dot = call.LastIndexOf('.');

@@ -12,6 +12,7 @@ public class LittleMap : MonoBehaviour
 	public UIGrid mIconGrid;
 	public UILabel mActivityNumLabel;
 	public GameObject mActivityRedPoint;
+	public GameObject mActivityButton;
 
 	[HideInInspector]
 	public bool LeaveGuide = false;
@@ -21,6 +22,7 @@ public class LittleMap : MonoBehaviour
 	void Awake()
 	{
 		UIEventListener.Get(mLeaveButton).onClick = OnLeaveButtonClick;
+		UIEventListener.Get(mActivityButton).onClick = OnActivityButtonClick;
 	}
 
 	public void Init()
@@ -87,6 +89,12 @@ public class LittleMap : MonoBehaviour
 			GuideTip.Instance.CloseGuide(false);
 		}
 		LeaveGuide = false;
+	}
+
+	private void OnActivityButtonClick(GameObject go)
+	{
+		Global.OpenCloseSound();
+		AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg(null, null, null, "menu_activity"));
 	}
 
 	private void OnLeaveButtonClick(GameObject go)

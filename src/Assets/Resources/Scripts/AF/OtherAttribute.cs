@@ -194,7 +194,7 @@ public class OtherAttribute : CustomBehavior {
 		statArr.Add(_itemBuild);
 	}
 	
-	public void Stat_Click(int id)
+	public void StatClick(int id)
 	{
 		AttributeUtil au = new AttributeUtil();
 		statTipLabel.text = au.GetStatTest(id, this.interGhost);

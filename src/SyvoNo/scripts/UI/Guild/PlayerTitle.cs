@@ -1,7 +1,7 @@
 public enum PlayerTitle
 {
-	Request = 100,
-	Member = 101,
-	Leader = 102,
-	Master = 103,
+	Request = 101,
+	Member = 102,
+	Leader = 200,
+	Master = 1000,
 }

@@ -1,0 +1,238 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using AFEngine;
+using InterMsg;
+using UnityEngine;
+using Xunit;
+
+public class J13ForgeTests
+{
+    const string Window = "UI/AfWindowMgr/FullShield(Clone)/Whole";
+    const string Content = Window + "/AfMenuContent";
+    const string QiangHua = Content + "/newqianghua(Clone)";
+    const string XiangQian = Content + "/xiangqian(Clone)";
+    const string BreakDown = Content + "/onekeybreakdownpanel(Clone)";
+    const string FaBao = Content + "/fabao(Clone)";
+    const string BoLi = Content + "/boli(Clone)";
+    const string XiLian = Content + "/newxilian(Clone)";
+    const int Alert = 32834;
+
+    static GameSession Enter(params int[] typeIdPositionCount)
+    {
+        GameSession game = new GameSession();
+        for (int i = 0; i < typeIdPositionCount.Length; i += 3)
+        {
+            game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = typeIdPositionCount[i], position = typeIdPositionCount[i + 1], count = typeIdPositionCount[i + 2] });
+        }
+        Assert.True(game.EnterWorld("铸剑师"));
+        return game;
+    }
+
+    static List<string> Alerts()
+    {
+        List<string> alerts = new List<string>();
+        MsgDispatch.AddListener(Alert, p => alerts.Add((string)p));
+        return alerts;
+    }
+
+    static InterItem ServerItem(GameSession game, int position)
+    {
+        object item;
+        return game.Server.State.FindCharacter("铸剑师").mItems.TryGetValue(position, out item) ? (InterItem)item : null;
+    }
+
+    static int Count(int typeId)
+    {
+        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == typeId && it.mPosition >= 0).Sum(it => it.mZipNum);
+    }
+
+    static SevenDayItem RightItem(string name)
+    {
+        return GameObject.Find(QiangHua + "/RightItemsTran").GetComponentsInChildren<SevenDayItem>().FirstOrDefault(it => it.Name != null && it.Name.text == name);
+    }
+
+    [Fact]
+    public void EnhancingAWornWeaponRaisesItsLevelAndAttributesOnScreen()
+    {
+        using (GameSession game = Enter(20001, -4, 1, 18001, 5, 3))
+        {
+            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
+            Assert.True(game.WaitFor(() => GameObject.Find(QiangHua) != null && RightItem("木剑") != null));
+            Assert.True(game.WaitForScreen("AfterParam6 \"1\""));
+            string screen = game.Screen(QiangHua);
+            Assert.Contains("BeforeParam0 \"+20\"", screen);
+            Assert.Contains("BeforeParam6 \"0\"", screen);
+            Assert.Contains("AfterParam0 \"+30\"", screen);
+            Assert.Contains("Num \"[ffffff]3[-]/1\"", screen);
+            Assert.Contains("Num \"[ffffff]2k[-]/100\"", screen);
+
+            game.Player.Command("click " + QiangHua + "/QiangHuaButton");
+            Assert.True(game.WaitFor(() => RightItem("木剑").UpGradeCount.text == "+1"));
+            Assert.True(game.WaitForScreen("AfterParam6 \"2\""));
+            screen = game.Screen(QiangHua);
+            Assert.Contains("BeforeParam6 \"1\"", screen);
+            Assert.Contains("Star(Clone) [xing1]", screen);
+            Assert.Equal(1, ServerItem(game, -4).mUpgradeCount);
+            Assert.Equal(2, Count(18001));
+            Assert.Equal(1900, Global.mInterClient.mMainCharacter.mGameMoney);
+        }
+    }
+
+    [Fact]
+    public void WithoutTheStoneTheCodeOffersToBuyItAndOnlyBuyingEnhances()
+    {
+        using (GameSession game = Enter(20001, -4, 1))
+        {
+            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
+            Assert.True(game.WaitForScreen("AutoBuyStoneLabel1 \"20 [ebdcb8]购买[-]\""));
+            string screen = game.Screen(QiangHua);
+            Assert.Contains("AutoBuyStoneLabel \"[00b1ff]一级强化石[-][ebdcb8]不足，消耗[-]\"", screen);
+            Assert.Contains("Num \"[ff0000]0[-]/1\"", screen);
+
+            game.Player.Command("click " + QiangHua + "/QiangHuaButton");
+            game.WaitFor(() => false, 1);
+            Assert.Equal(0, ServerItem(game, -4).mUpgradeCount);
+            Assert.Equal(string.Empty, RightItem("木剑").UpGradeCount.text);
+
+            game.Player.Command("click " + QiangHua + "/AutoBuyStoneObj/AutoBuyStoneButton");
+            game.Player.Command("click " + QiangHua + "/QiangHuaButton");
+            Assert.True(game.WaitFor(() => RightItem("木剑").UpGradeCount.text == "+1"));
+            Assert.Equal(80, Global.mInterClient.mMainCharacter.mVCoin);
+        }
+    }
+
+    [Fact]
+    public void AGemPutInTheWeaponBarsHoleShowsThereAndComesOutAgain()
+    {
+        using (GameSession game = Enter(20001, -4, 1, 130003, 5, 2))
+        {
+            List<string> alerts = Alerts();
+            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
+            game.Player.Command("click " + Window + "/AfMenuBg/items/镶嵌");
+            Assert.True(game.WaitForScreen("labelEquipBarName \"武器·装备栏\""));
+            Assert.True(game.WaitFor(() => game.Screen(XiangQian + "/Gems3").Contains("labelNeedLevel \"Lv.40\"")));
+
+            game.Player.Command("click " + XiangQian + "/InlayButton");
+            Assert.Contains("请先正确放入宝石", alerts);
+
+            game.Player.Command("click " + XiangQian + "/Gems1");
+            Assert.True(game.WaitForScreen("label \"一级攻击宝石 x2\""));
+            game.Player.Command("click " + XiangQian + "/gemsPopup/grid/130003");
+            game.Player.Command("click " + XiangQian + "/InlayButton");
+            Assert.True(game.WaitFor(() => alerts.Contains("镶嵌宝石成功")));
+            string hole = game.Screen(XiangQian + "/Gems1");
+            Assert.Contains("gemName \"攻击:\"", hole);
+            Assert.Contains("gemNum \"1-2\"", hole);
+            Assert.Contains("digoutBtn", hole);
+            Assert.Equal(1, Count(130003));
+            Assert.Equal(130003, Global.mInterClient.mMainCharacter.mEquipGemInfoDic[10004].mHoldItemId2);
+
+            game.Player.Command("click " + XiangQian + "/Gems1/digoutBtn");
+            game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
+            Assert.True(game.WaitFor(() => alerts.Contains("摘取宝石成功")));
+            Assert.DoesNotContain("gemName \"攻击:\"", game.Screen(XiangQian + "/Gems1"));
+            Assert.Equal(2, Count(130003));
+        }
+    }
+
+    [Fact]
+    public void BreakingDownTheSelectedEquipmentTakesItFromTheBagAndGivesStones()
+    {
+        using (GameSession game = Enter())
+        {
+            List<string> alerts = Alerts();
+            game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
+            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/equip(Clone)/OneKeyBreakDownButton") != null));
+            game.Player.Command("click " + Content + "/equip(Clone)/OneKeyBreakDownButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(BreakDown) != null));
+            Assert.Equal(2, GameObject.Find(BreakDown + "/itemTransform").GetComponentsInChildren<OneKeyBreakDownItem>().Count(it => it.GetInterItem() != null));
+
+            game.Player.Command("click " + BreakDown + "/breakDownBtnTran");
+            Assert.Contains("你未选中装备，无法分解", alerts);
+
+            game.Player.Command("click " + BreakDown + "/allToggle");
+            game.Player.Command("click " + BreakDown + "/breakDownBtnTran");
+            Assert.Contains("Tips \"确定分解选中的物品吗？\"", game.Screen("UI/ConfirmWindow"));
+            game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
+            Assert.True(game.WaitFor(() => Count(20001) == 0 && Count(30001) == 0 && Count(18001) == 2));
+            Assert.True(game.WaitFor(() => GameObject.Find(BreakDown + "/itemTransform").GetComponentsInChildren<OneKeyBreakDownItem>().All(it => it.GetInterItem() == null)));
+            Assert.DoesNotContain("icon", game.Screen(BreakDown + "/itemTransform"));
+        }
+    }
+
+    [Fact]
+    public void RefiningTheWornArtifactRaisesItsLevel()
+    {
+        using (GameSession game = Enter(500001, -100, 1))
+        {
+            AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg("炼器"));
+            Assert.True(game.WaitForScreen("Exp \"0 / 100\""));
+            Assert.Contains("NextParam0 \"10\"", game.Screen(FaBao));
+            game.Player.Command("click " + FaBao + "/CommonJLButton");
+            Assert.True(game.WaitForScreen("Exp \"50 / 100\""));
+            game.Player.Command("click " + FaBao + "/CommonJLButton");
+            Assert.True(game.WaitForScreen("CurParam0 \"10\""));
+            string screen = game.Screen(FaBao);
+            Assert.Contains("Exp \"0 / 100\"", screen);
+            Assert.Contains("NextLevel2 [2]", screen);
+            Assert.Equal(1, ServerItem(game, -100).mTalisman_level);
+        }
+    }
+
+    [Fact]
+    public void WithoutAWornArtifactTheArtifactMenuSaysSo()
+    {
+        using (GameSession game = Enter())
+        {
+            List<string> alerts = Alerts();
+            AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg("炼器"));
+            Assert.True(game.WaitFor(() => alerts.Contains("无炼器或未正确穿戴炼器")));
+            Assert.DoesNotContain("Exp \"", game.Screen(FaBao));
+        }
+    }
+    [Fact]
+    public void StrippingAnEnhancedWeaponResetsItAndGivesItsStone()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = 20001, position = 5, upgrade = 5 });
+            Assert.True(game.EnterWorld("铸剑师"));
+            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
+            game.Player.Command("click " + Window + "/AfMenuBg/items/剥离");
+            Assert.True(game.WaitForScreen("SuccessLabel \"100%\""));
+            string screen = game.Screen(BoLi + "/LeftItemsTran");
+            Assert.Contains("UpGradeCount \"+5\"", screen);
+            Assert.Contains("Num \"[ffffff]2k[-] / 500\"", screen);
+
+            game.Player.Command("click " + BoLi + "/BoLiButton");
+            Assert.True(game.WaitFor(() => Count(18105) == 1));
+            Assert.True(game.WaitFor(() => !game.Screen(BoLi + "/RightItemsTran").Contains("木剑")));
+            Assert.Equal(0, ServerItem(game, 5).mUpgradeCount);
+            Assert.Equal(1500, Global.mInterClient.mMainCharacter.mGameMoney);
+        }
+    }
+
+    [Fact]
+    public void AWashKeepsTheLockedAttributeAndChargesTheLock()
+    {
+        using (GameSession game = Enter(20001, -4, 1, 18001, 5, 2))
+        {
+            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
+            game.Player.Command("click " + Window + "/AfMenuBg/items/洗炼");
+            Assert.True(game.WaitForScreen("CanPrayLabel \"(各属性最高可洗炼至3星)\""));
+            game.Player.Command("click " + XiLian + "/XiLianButton");
+            Assert.True(game.WaitFor(() => game.Screen(XiLian + "/ParamTran").Contains("mTypeLabel \"血量\"")));
+            Assert.Equal(4, Regex.Matches(game.Screen(XiLian + "/ParamTran"), "mPointLabel \"\\+ 1\"").Count);
+
+            game.Player.Command("click " + XiLian + "/ParamTran/Param(Clone)/LockButton");
+            Assert.True(game.WaitForScreen("NeedYuanBao \"10\""));
+            game.Player.Command("click " + XiLian + "/XiLianButton");
+            Assert.True(game.WaitFor(() => Regex.Matches(game.Screen(XiLian + "/ParamTran"), "mPointLabel \"\\+ 2\"").Count == 3));
+            Assert.Single(Regex.Matches(game.Screen(XiLian + "/ParamTran"), "mPointLabel \"\\+ 1\""));
+            Assert.Equal(101, ServerItem(game, -4).mWashPrayflags1);
+            Assert.Equal(90, Global.mInterClient.mMainCharacter.mVCoin);
+            Assert.Equal(0, Count(18001));
+        }
+    }
+}

@@ -1,0 +1,132 @@
+using InterMsg;
+using UnityEngine;
+using Xunit;
+
+public class J14MountTests
+{
+    const string Menu = "UI/AfWindowMgr/FullShield(Clone)/Whole";
+    const string Mount = Menu + "/AfMenuContent/mountpanel(Clone)";
+    const string Train = Menu + "/AfMenuContent/mounttrainpanel(Clone)";
+    const string Gradeup = Menu + "/AfMenuContent/mountgradeuppanel(Clone)";
+    const string Appearance = Menu + "/AfMenuContent/mountappearancepanel(Clone)";
+
+    static GameSession OpenMounts()
+    {
+        GameSession game = new GameSession();
+        Assert.True(game.EnterWorld("rider"));
+        game.Player.Command("click UI/GamePanel/DownController/buttons/ZuoQi");
+        Assert.True(game.WaitFor(() => game.Screen(Mount).Contains("levelGrade \"1\"")));
+        return game;
+    }
+
+    static InterGhost ServerRider(GameSession game)
+    {
+        return game.Server.State.FindCharacter("rider");
+    }
+
+    static void ClickAppearance(GameSession game, int index)
+    {
+        UICamera.Click(GameObject.Find(Appearance + "/itemGrid").transform.GetChild(index).gameObject);
+        game.Player.Command("wait 0.2");
+    }
+
+    [Fact]
+    public void MountMenuShowsTheRiddenMountAndItsButtonGetsOffAndOnThroughTheServer()
+    {
+        using (GameSession game = OpenMounts())
+        {
+            string panel = game.Screen(Mount);
+            Assert.Contains("labelName \"白马\"", panel);
+            Assert.Contains("labelInfo \"普通坐骑\"", panel);
+            Assert.Contains("labelLevel \"1\"", panel);
+            Assert.Contains("upHp \"60\"", panel);
+            Assert.Contains("spriteOperation [xiama]", panel);
+            Assert.True(DisplayMap.mTarget.IsOnMount());
+
+            game.Player.Command("click " + Mount + "/spriteOperation");
+            Assert.True(game.WaitFor(() => !DisplayMap.mTarget.mSetectMount && !DisplayMap.mTarget.IsOnMount()));
+            Assert.Contains("spriteOperation [qicheng]", game.Screen(Mount));
+
+            game.Player.Command("click " + Mount + "/spriteOperation");
+            Assert.True(game.WaitFor(() => DisplayMap.mTarget.mSetectMount && DisplayMap.mTarget.IsOnMount()));
+            Assert.Contains("spriteOperation [xiama]", game.Screen(Mount));
+        }
+    }
+
+    [Fact]
+    public void FeedingPaysTheBagOrVcoinAndRaisesTheLevelOnlyWhenPaid()
+    {
+        using (GameSession game = OpenMounts())
+        {
+            game.Player.Command("click " + Mount + "/喂养");
+            Assert.True(game.WaitForScreen("labelCost10 \"20\""));
+            Assert.Contains("labelCost1 \"[ff0000]0[-]/[ffffff]1[-]\"", game.Screen(Train));
+
+            game.Player.Command("click " + Train + "/喂养1次");
+            game.Player.Command("wait 1");
+            Assert.Contains("labelExp \"0/300\"", game.Screen(Train));
+
+            game.Player.Command("click " + Train + "/喂养10次");
+            Assert.True(game.WaitForScreen("labelExp \"200/300\""));
+            string train = game.Screen(Train);
+            Assert.Contains("labelLevel \"2\"", train);
+            Assert.Contains("labelHpLeft \"20\"", train);
+            Assert.Contains("labelHpRight \"30\"", train);
+            Assert.Equal(80, ServerRider(game).mVCoin);
+            Assert.Equal(2, ServerRider(game).mMountSystem.mLevel);
+
+            game.Player.Command("click " + Menu + "/AfMenuBg/items/坐骑");
+            Assert.True(game.WaitFor(() => game.Screen(Mount).Contains("labelLevel \"2\"")));
+            Assert.Contains("upHp \"70\"", game.Screen(Mount));
+        }
+    }
+
+    [Fact]
+    public void GradeUpNeedsTheMaterialsOrTheVcoinOptionAndTheAppearanceSwitchesOnlyToOwnedMounts()
+    {
+        using (GameSession game = OpenMounts())
+        {
+            game.Player.Command("click " + Menu + "/AfMenuBg/items/坐骑进阶");
+            Assert.True(game.WaitForScreen("labelNameRight \"赤兔\""));
+            Assert.Contains("labelCost \"[ff0000]0[-]/[ffffff]1[-]\"", game.Screen(Gradeup));
+
+            game.Player.Command("click " + Gradeup + "/buttonGradeUp");
+            game.Player.Command("wait 1");
+            Assert.Contains("labelNameLeft \"白马\"", game.Screen(Gradeup));
+            Assert.Equal(1001, Global.mInterClient.mMainCharacter.mMountSystem.mActivatedMount);
+
+            game.Player.Command("click " + Gradeup + "/toggleAutoCost");
+            game.Player.Command("click " + Gradeup + "/buttonGradeUp");
+            Assert.True(game.WaitForScreen("labelNameLeft \"赤兔\""));
+            string gradeup = game.Screen(Gradeup);
+            Assert.Contains("labelGradeLeft \"2\"", gradeup);
+            Assert.Contains("labelNameRight \"乌骓\"", gradeup);
+            Assert.Contains("labelCostYuanBao \"60[E1D2B0]提升[-]\"", gradeup);
+            Assert.Equal(70, ServerRider(game).mVCoin);
+            Assert.Equal(1002, Global.mInterClient.mMainCharacter.mMountSystem.mActivatedMount);
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mMount == 4));
+
+            game.Player.Command("click " + Menu + "/AfMenuBg/items/坐骑幻形");
+            Assert.True(game.WaitFor(() => GameObject.Find(Appearance + "/itemGrid/item(Clone)") != null));
+            string[] items = game.Screen(Appearance + "/itemGrid").Split("item(Clone)");
+            Assert.Contains("[yijihuo]", items[1]);
+            Assert.Contains("equiping", items[2]);
+            Assert.Contains("[weijihuo]", items[3]);
+
+            ClickAppearance(game, 2);
+            string locked = game.Screen(Appearance);
+            Assert.Contains("labelName \"乌骓\"", locked);
+            Assert.Contains("labelGetWay \"坐骑3阶可激活\"", locked);
+            Assert.DoesNotContain("switchButton", locked);
+
+            ClickAppearance(game, 0);
+            game.Player.Command("click " + Appearance + "/switchButton");
+            Assert.True(game.WaitFor(() => ServerRider(game).mMountSystem.mActivatedMount == 1001));
+            Assert.True(game.WaitFor(() => !game.Screen(Appearance).Contains("switchButton")));
+            items = game.Screen(Appearance + "/itemGrid").Split("item(Clone)");
+            Assert.Contains("equiping", items[1]);
+            Assert.DoesNotContain("equiping", items[2]);
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mMount == 1));
+        }
+    }
+}

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AFEngine;
+using InterMsg;
+using UnityEngine;
+using Xunit;
+
+public class J15ShopTests
+{
+    const string Window = "UI/AfWindowMgr/FullShield(Clone)/Whole";
+    const string Content = Window + "/AfMenuContent";
+    const string Shop = Content + "/portableshop(Clone)";
+    const string Mall = Content + "/mall(Clone)";
+
+    static int Carried(int typeId)
+    {
+        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mPosition >= 0 && i.mTypeID == typeId).Sum(i => i.mZipNum);
+    }
+
+    static InterGhost Me()
+    {
+        return Global.mInterClient.mMainCharacter;
+    }
+
+    static void Click<T>(string under, Func<T, bool> which, Func<T, GameObject> button) where T : Component
+    {
+        UICamera.Click(button(GameObject.Find(under).GetComponentsInChildren<T>().First(which)));
+    }
+
+    [Fact]
+    public void PortableShopFromTheBagSellsTheCheckedItemsAndBuysItsGoods()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("行商"));
+            game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
+            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/equip(Clone)/PortableButton") != null));
+            game.Player.Command("click " + Content + "/equip(Clone)/PortableButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(Shop + "/mSellPanel/ItemPanel/Item4") != null));
+            Assert.Null(GameObject.Find(Shop + "/mLoadingPanel"));
+            Assert.Contains("titleLbl \"随身商店\"", game.Screen(Window));
+
+            Click<EquipSpr>(Shop + "/mSellPanel/ItemPanel", s => s.it.mTypeID == 10001, s => s.gameObject);
+            Click<EquipSpr>(Shop + "/mSellPanel/ItemPanel", s => s.it.mTypeID == 10002, s => s.gameObject);
+            Assert.Contains("SellLabel \"30\"", game.Screen(Shop + "/mSellPanel"));
+            game.Player.Command("click " + Shop + "/OneKeySellButton");
+            Assert.True(game.WaitForScreen("mGameMoney \"2030\""));
+            Assert.True(game.WaitFor(() => GameObject.Find(Shop + "/mSellPanel/ItemPanel/Item3") == null));
+            Assert.Equal(0, Carried(10001));
+            Assert.Equal(0, Carried(10002));
+            Assert.Equal(1, Carried(20001));
+
+            game.Player.Command("click " + Shop + "/mBuyPanelButton");
+            Assert.True(game.WaitForScreen("mItemName \"木剑\""));
+            string goods = game.Screen(Shop + "/mBuyPanel");
+            Assert.Contains("mItemName \"金创药(小)\"", goods);
+            Assert.Contains("mItemPrice \"10\"", goods);
+            Assert.Contains("mItemPrice \"5\"", goods);
+            Assert.Null(GameObject.Find(Shop + "/mSellPanel"));
+
+            Click<PortableShopBuyItem>(Shop + "/mBuyPanel", b => b.mItemName.text == "金创药(小)", b => b.transform.Find("BuyButton").gameObject);
+            game.Player.Command("click " + Shop + "/mBuyNumPanel/AddButton");
+            string number = game.Screen(Shop + "/mBuyNumPanel");
+            Assert.Contains("Name \"金创药(小)\"", number);
+            Assert.Contains("Num \"2\"", number);
+            Assert.Contains("Total \"20\"", number);
+            game.Player.Command("click " + Shop + "/mBuyNumPanel/BuyButton");
+            Assert.True(game.WaitForScreen("mGameMoney \"2010\""));
+            Assert.True(game.WaitFor(() => Carried(10001) == 2));
+            Assert.Null(GameObject.Find(Shop + "/mBuyNumPanel"));
+        }
+    }
+
+    [Fact]
+    public void NpcShopOpensUnderTheNpcsNameAndRefusesWhatTheGoldCannotPay()
+    {
+        using (GameSession game = new GameSession())
+        {
+            List<string> alerts = new List<string>();
+            Action<object> alert = text => alerts.Add((string)text);
+            MsgDispatch.AddListener(MsgID.S2C_COMM_MSG, alert);
+            try
+            {
+                Assert.True(game.EnterWorld("买药"));
+                XmlDataParse.mInstance.ParseLinkText("event:talk_shop", "药店老板");
+                Assert.True(game.WaitFor(() => GameObject.Find(Mall + "/NpcShopUI/NpcList/Item3") != null));
+                Assert.True(game.Screen(Window).Contains("titleLbl \"药店老板\""), game.Screen(Window));
+                string goods = game.Screen(Mall + "/NpcShopUI/NpcList");
+                Assert.Contains("mNameLabel \"万年雪霜\"", goods);
+                Assert.Contains("mSpriceLabel \"3000\"", goods);
+                Assert.Null(GameObject.Find(Mall + "/MallUI"));
+
+                game.Player.Command("click " + Mall + "/NpcShopUI/NpcList/Item3/BuyButton");
+                Assert.Contains("Name \"万年雪霜\"", game.Screen(Mall + "/BuyPanel"));
+                game.Player.Command("click " + Mall + "/BuyPanel/SureButton");
+                Assert.Contains("金币不足，购买失败！", alerts);
+                Assert.Null(GameObject.Find(Mall + "/BuyPanel"));
+
+                game.Player.Command("click " + Mall + "/NpcShopUI/NpcList/Item2/BuyButton");
+                game.Player.Command("click " + Mall + "/BuyPanel/PlusButton");
+                Assert.Contains("Total \"120\"", game.Screen(Mall + "/BuyPanel"));
+                game.Player.Command("click " + Mall + "/BuyPanel/SureButton");
+                Assert.True(game.WaitForScreen("JinBi \"1880\""));
+                Assert.True(game.WaitFor(() => Carried(10042) == 2));
+                Assert.Equal(0, Carried(10057));
+            }
+            finally
+            {
+                MsgDispatch.RemoveListener(MsgID.S2C_COMM_MSG, alert);
+            }
+        }
+    }
+
+    [Fact]
+    public void MallKeyListsTheVcoinShopAndPaysInVcoin()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("逛街"));
+            game.Player.Command("key M");
+            Assert.True(game.WaitFor(() => GameObject.Find(Mall + "/MallUI/MallList/Grid/Item2") != null));
+            Assert.Contains("titleLbl \"商城\"", game.Screen(Window));
+            string sword = game.Screen(Mall + "/MallUI/MallList/Grid/Item2");
+            Assert.Contains("mNameLabel \"木剑\"", sword);
+            Assert.Contains("mSpriceLabel \"5\"", sword);
+            Assert.Contains("mPriceTypeSP [yuanbao]", sword);
+
+            game.Player.Command("click " + Mall + "/MallUI/MallList/Grid/Item2/BuyButton");
+            game.Player.Command("click " + Mall + "/BuyPanel/PlusButton");
+            game.Player.Command("click " + Mall + "/BuyPanel/SureButton");
+            Assert.True(game.WaitForScreen("YuanBao \"90\""));
+            Assert.True(game.WaitFor(() => Carried(20001) == 3));
+            Assert.Equal(2000, Me().mGameMoney);
+        }
+    }
+
+    [Fact]
+    public void VipStateComesFromTheServerAndBuyingItOrRechargingWithoutVcoinGetsNothing()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Server.State.World.enter.Add(new GameServer.NpcAnswer { push = 220 });
+            Assert.True(game.EnterWorld("贵宾"));
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/vipalertpanel") != null));
+            Assert.True(game.WaitForScreen("VipButtonBg [vip_h_me]"));
+            game.Player.Command("click UI/Windows/vipalertpanel/XuFeiButton");
+            Assert.True(game.WaitForScreen("VipButtonBg [vip_l_me]"));
+            Assert.Equal(40, Me().mVCoin);
+            Assert.Null(GameObject.Find("UI/Windows/vipalertpanel"));
+
+            MsgDispatch.SendMsg((int)UIEvent.BUY_VIP_PANEL, 2);
+            Assert.True(game.WaitForScreen("Label \"立即购买\""));
+            game.Player.Command("click UI/Windows/BuyVIP(Clone)/Button");
+            string buy = game.Screen("UI/Windows/BuyVIP(Clone)");
+            Assert.Contains("Label \"亲,您的元宝不足[ff0000]100[-]，点击去充值元宝吧!\"", buy);
+            Assert.Contains("Label \"立即充值\"", buy);
+            game.Player.Command("click UI/Windows/BuyVIP(Clone)/CancelButton");
+            Assert.Null(GameObject.Find("UI/Windows/BuyVIP(Clone)"));
+
+            game.Player.Command("click UI/GamePanel/LeftTop/VipButtonBg");
+            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/vip(Clone)/Page1") != null));
+            Assert.Contains("titleLbl \"VIP福利\"", game.Screen(Window));
+            game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
+
+            AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg("充值"));
+            Assert.True(game.WaitForScreen("mMoneyLabel \"￥30.00\""));
+            Assert.Contains("mYuanBaoLabel \"300\"", game.Screen(Content + "/chongzhi(Clone)/RightPanel/CZPrefab1"));
+            game.Player.Command("wait 0.2");
+            game.Player.Command("click " + Content + "/chongzhi(Clone)/RightPanel/CZPrefab1");
+            Assert.True(game.WaitFor(() => AFSDK.GetValue("Game_Charge_Cpid").Length > 0));
+            Assert.Equal("300", AFSDK.GetValue("Game_Charge_CoinNum"));
+            game.Player.Command("wait 1");
+            Assert.Equal(40, Me().mVCoin);
+            Assert.False(Global.uiMsgReceive.JiaZai.activeSelf);
+        }
+    }
+}

@@ -1,0 +1,113 @@
+using System.Collections.Generic;
+using System.Linq;
+using AFEngine;
+using InterMsg;
+using UnityEngine;
+using Xunit;
+
+public class J19MainUiTests
+{
+    const string Tips = "UI/_ChatMessage";
+
+    static GameSession InWorld(string name)
+    {
+        GameSession game = new GameSession();
+        Assert.True(game.EnterWorld(name));
+        Assert.True(game.WaitFor(() => DisplayMap.mGround.initflag == 2));
+        return game;
+    }
+
+    [Fact]
+    public void AHotkeyForAFunctionAboveThePlayersLevelShowsTheAlertAsATipThatFades()
+    {
+        using (GameSession game = InWorld("张三丰"))
+        {
+            game.Player.Command("key X");
+            Assert.True(game.WaitFor(() => game.Screen(Tips).Contains("Label \"勋章功能 30 级开启，赶快去升级吧！\""), 3));
+            Assert.True(game.WaitFor(() => !game.Screen(Tips).Contains("TipPanel"), 8));
+        }
+    }
+
+    [Fact]
+    public void KillingAMonsterFillsTheExperienceBar()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.WaitForScreen("本地一区"));
+            game.Player.Command("click UI/Login/login/mStartFunction");
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null));
+            game.Player.Command("click UI/Login/characterpanel/ShowJobButton1");
+            game.Player.Command("input UI/Login/characterpanel/CreatName 法师丙");
+            game.Player.Command("key Return");
+            game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
+            Assert.True(game.WaitFor(() => DisplayMap.mGround != null && DisplayMap.mGround.initflag == 2));
+            Assert.DoesNotContain("%", game.Screen("UI/GamePanel/experiencePanel"));
+
+            for (int i = 0; i < 8 && Global.mInterClient.mMainCharacter.mExperience == 0; i++)
+            {
+                game.Player.Command("click UI/Rotary/AttackButton");
+                game.WaitFor(() => Global.mInterClient.mMainCharacter.mExperience > 0, 2);
+            }
+            Assert.True(game.WaitFor(() => game.Screen("UI/GamePanel/experiencePanel").Contains("tip \"30%\"")));
+            Assert.Equal(30, game.Server.State.Online("法师丙").Character.mExperience);
+        }
+    }
+
+    [Fact]
+    public void TheCampfireOpensTheToastPanelWithItsWinesAndDrinkingStartsTheWinesCountDown()
+    {
+        using (GameSession game = InWorld("烤火"))
+        {
+            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_52_62_篝火");
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/toastpanel/wineGrid/Wine(Clone)") != null));
+            string panel = game.Screen("UI/Windows/toastpanel");
+            Assert.Contains("labelRemainCount \"5\"", panel);
+            Assert.Contains("name \"金创药(小)\"", panel);
+            Assert.Contains("exp \"+120 经验\"", panel);
+            Assert.Contains("haveNum \"5\"", panel);
+
+            game.Player.Command("click UI/Windows/toastpanel/wineGrid/Wine(Clone)/DrinkButton");
+            Assert.True(game.WaitFor(() => game.Screen("UI/Windows/toastpanel/wineGrid").Contains("drinkButtonText \"0:59\""), 3));
+            Assert.Contains("drinkButtonText \"喝！\"", game.Screen("UI/Windows/toastpanel/wineGrid"));
+
+            game.Player.Command("click UI/Windows/toastpanel/CloseButton");
+            Assert.Null(GameObject.Find("UI/Windows/toastpanel"));
+        }
+    }
+
+    [Fact]
+    public void TheGuideOfARecommendedItemClosesWithTheActionItPointsAt()
+    {
+        using (GameSession game = InWorld("向导"))
+        {
+            Dictionary<object, object> window = new Dictionary<object, object> { { "windowid", 111 }, { "talkid", 500 }, { "msg", "药品推荐#恢复生命#10001_guide,10002_x?" } };
+            MsgDispatch.SendMsg((int)InterRecEvent.NPC_TALK_WINDOW, window);
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/AfWindowMgr/GuideTips(Clone)/mArrowTran/mArrow") != null));
+            Assert.Equal(GameObject.Find("UI/Windows/itemrecommendpanel/labelActionLeft").transform.position, GuideTip.Instance.transform.position);
+
+            game.Player.Command("click UI/AfWindowMgr/GuideTips(Clone)/BG");
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Any(it => it.mTypeID == 10001 && it.mZipNum == 4)));
+            Assert.Null(GameObject.Find("UI/Windows/itemrecommendpanel"));
+            Assert.Null(GameObject.Find("UI/AfWindowMgr/GuideTips(Clone)"));
+        }
+    }
+
+    [Fact]
+    public void TheLittleMapButtonPutsTheMapPanelAwayAndBack()
+    {
+        using (GameSession game = InWorld("地图"))
+        {
+            Assert.Contains("Label_MapName \"比奇城\"", game.Screen("UI/littleMap"));
+            Transform shop = GameObject.Find("UI/littleMap/shop").transform;
+            float home = shop.localPosition.x;
+
+            game.Player.Command("click UI/littleMap/InOutButton");
+            Assert.True(game.WaitFor(() => Mathf.Abs(shop.localPosition.x - home - 350f) < 0.01f, 2));
+            Assert.False(LittleMap.mapEmergy);
+
+            game.Player.Command("click UI/littleMap/InOutButton");
+            Assert.True(game.WaitFor(() => Mathf.Abs(shop.localPosition.x - home) < 0.01f, 2));
+            Assert.True(LittleMap.mapEmergy);
+        }
+    }
+}
