@@ -123,8 +123,8 @@ public class Player
 
         camera.SetActive(true);
         game.SetActive(true);
-        ui.SetActive(true);
         recieveObject.SetActive(true);
+        ui.SetActive(true);
         foreach (MonoBehaviour script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
             if (script.GetType().Name.EndsWith("Sound") && script.GetComponent<AudioSource>() == null) script.gameObject.AddComponent<AudioSource>();
         Host.Tick(FrameTime);

@@ -9,7 +9,7 @@ public enum eMsgOperate
 	MSG_UPDATE_LEVEL = 32799,
 	MSG_AUTO_WAY_BREAK = 33068,
 	MSG_AUTO_WAY_FINISHED = 33069,
-	SC_ChangeHotkeyState = 33070,
+	SC_ChangeHotkeyState = 32820,
 	SC_ChangeLeftTopSize = 33071,
 	eMsgBreakAny = 33072,
 	eMsgConntratsLear = 33073,

@@ -500,13 +500,14 @@ namespace GameServer
             s.Send(InterRecEvent.EXPERIENCE_CHANGE, new Dictionary<object, object> { { "ExperienceChangeValue", exp }, { "Multiple", 1000 } });
             while (c.mExperienceNext > 0 && c.mExperience >= c.mExperienceNext)
             {
+                s.Send(InterRecEvent.EXPERIENCE_CHANGE, new Dictionary<object, object> { { "ExperienceChangeValue", -c.mExperienceNext }, { "Multiple", 1000 } });
                 Update(s, new Dictionary<string, object> { { "mLevel", c.mLevel + 1 }, { "mExperience", c.mExperience - c.mExperienceNext } });
                 Dictionary<object, object> effect = new Dictionary<object, object>
                 {
-                    { "srcid", c.mID }, { "skill_type", 602 }, { "skill_name", string.Empty }, { "paramX", c.mX }, { "paramY", c.mY }, { "paramID", c.mID }, { "resID", 0 }
+                    { "ownerID", c.mID }, { "skill_type", 602 }, { "skill_name", string.Empty }, { "paramX", c.mX }, { "paramY", c.mY }, { "paramID", c.mID }, { "resID", 0 }
                 };
-                s.Send(InterRecEvent.USE_SKILL, effect);
-                Broadcast(s, InterRecEvent.USE_SKILL, effect, true);
+                s.Send((InterRecEvent)16199, effect);
+                Broadcast(s, (InterRecEvent)16199, effect, true);
                 List<NpcAnswer> reached;
                 if (mState.World.levelUp.TryGetValue(c.mLevel.ToString(), out reached))
                 {
@@ -924,7 +925,18 @@ namespace GameServer
                 if (answer.item != 0)
                 {
                     SendItemDefs(s, new[] { answer.item });
-                    Give(s, new List<InterItem> { mState.NewItem(answer.item, -1, answer.count) });
+                    if (answer.position != null)
+                    {
+                        PutItem(s, mState.NewItem(answer.item, answer.position.Value, answer.count), answer.position.Value);
+                    }
+                    else
+                    {
+                        Give(s, new List<InterItem> { mState.NewItem(answer.item, -1, answer.count) });
+                    }
+                }
+                if (answer.def != 0)
+                {
+                    SendItemDefs(s, new[] { answer.def });
                 }
                 if (answer.push != 0)
                 {
@@ -938,9 +950,14 @@ namespace GameServer
                 {
                     s.Send(InterRecEvent.INTER_NEW_FUNCTION, new Dictionary<string, object> { { "flag", 1 }, { "Icon", answer.function } });
                 }
-                if (answer.activate != 0)
+                if (answer.ui != 0)
                 {
-                    s.Send((InterRecEvent)UIEvent.ADD_ACTIVATE_TIPS, answer.activate);
+                    s.Send((InterRecEvent)answer.ui, answer.param);
+                }
+                if (answer.reborn)
+                {
+                    Update(s, new Dictionary<string, object> { { "mRebornLevel", C(s).mRebornLevel + 1 } });
+                    s.Send((InterRecEvent)UIEvent.NEW_REBORNATTRIBUTE_CHANGE, C(s).mID);
                 }
                 if (answer.notice != null)
                 {

@@ -1,4 +1,4 @@
-// Stand-in for one answer of the game server to an NPC or icon talk or to a level reached, read from world.json: a dialog, an NPC window, a dungeon count-down, an item, a price in vcoin, experience, a window pushed to the player, the NPC's shop, a new function, a skill activated, a system notice or an invitation; a claim (a gift given once, its later claims answer only the windows).
+// Stand-in for one answer of the game server to an NPC or icon talk or to a level reached, read from world.json: a dialog, an NPC window, a dungeon count-down, an item (to the bag or to a worn position), an item's description, a price in vcoin, experience, a window pushed to the player, the NPC's shop, a new function, a UI message with a number, a system notice, an invitation or a rebirth; a claim (a gift given once, its later claims answer only the windows).
 // A window's msg may hold {gift:A|B}: A while the character has not claimed that gift, B after.
 namespace GameServer
 {
@@ -11,13 +11,17 @@ namespace GameServer
         public int? countdown;
         public int item;
         public int count = 1;
+        public int? position;
+        public int def;
         public int vcoin;
         public int push;
         public bool shop;
         public string claim;
         public int exp;
         public string function;
-        public int activate;
+        public int ui;
+        public int param;
+        public bool reborn;
         public string notice;
         public string invite;
     }

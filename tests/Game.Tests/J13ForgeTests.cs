@@ -235,4 +235,27 @@ public class J13ForgeTests
             Assert.Equal(0, Count(18001));
         }
     }
+
+    [Fact]
+    public void TheSpiritPanelShowsThePlayersSpiritLevelsAndWornSpiritEquipment()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Server.State.World.items.Add(new InterItemDef { mTypeID = 150001, mName = "元神法器", mIconID = 150001, mQuality = 3, mOverLay = 1 });
+            game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = 150001, position = Spirit.POS_Fa_Qi, count = 1, upgrade = 2 });
+            game.Server.State.World.start.attributes["yuanshenlevel"] = 3;
+            game.Server.State.World.start.attributes["yuanshenhplevel"] = 2;
+            Assert.True(game.EnterWorld("铸剑师"));
+
+            game.Player.Command("click UI/GamePanel/DownController/buttons/JueSe");
+            game.Player.Command("wait 1");
+            game.Player.Command("click " + Window + "/AfMenuBg/items/元神");
+            Assert.True(game.WaitForScreen("labelLevel \"3\""));
+            Assert.True(game.WaitForScreen("ItemEffect [Yellow0]"));
+            string screen = game.Screen(Content + "/spirit(Clone)");
+            Assert.Contains("labelHpLevel \"2\"", screen);
+            Assert.False(GameObject.Find(Content + "/spirit(Clone)/equip3").transform.Find("empty").gameObject.activeSelf);
+            Assert.True(GameObject.Find(Content + "/spirit(Clone)/equip1").transform.Find("empty").gameObject.activeSelf);
+        }
+    }
 }

@@ -8,20 +8,55 @@ using Xunit;
 public class J16ActivityTests
 {
     const string Window = "UI/AfWindowMgr/FullShield(Clone)/Whole";
+    const string Menu = Window + "/AfMenuBg/items/";
     const string Content = Window + "/AfMenuContent";
     const string KaiFu = Content + "/kaifuhuodong(Clone)";
+    const string Gifts = Content + "/sevenday(Clone)/ListItem";
 
     static int Carried(int typeId)
     {
         return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mPosition >= 0 && i.mTypeID == typeId).Sum(i => i.mZipNum);
     }
 
+    static bool Shown(GameSession game, string path)
+    {
+        return !game.Screen(path).StartsWith("no object");
+    }
+
+    static GameSession InWorld(string name)
+    {
+        GameSession game = new GameSession();
+        Assert.True(game.EnterWorld(name));
+        return game;
+    }
+
+    static void OpenActivity(GameSession game, string menu)
+    {
+        game.Player.Command("click UI/littleMap/mActivityButton");
+        Assert.True(game.WaitFor(() => Shown(game, Menu + menu)));
+        game.Player.Command("click " + Menu + menu);
+        Assert.True(game.WaitFor(() => game.Screen(Window + "/AfMenuBg").Contains("titleLbl \"" + menu + "\"")));
+    }
+
+    static bool Claimable(string gift)
+    {
+        GameObject button = GameObject.Find(Gifts + "/" + gift + "/LQButton");
+        return button.GetComponent<Collider>().enabled && button.transform.Find("LQButtonBG").GetComponent<UISprite>().spriteName == "lvanniu";
+    }
+
+    static void ClaimLevelGift(GameSession game, string level, int newLevel)
+    {
+        OpenActivity(game, "等级礼包");
+        Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/" + level) != null));
+        game.Player.Command("click " + Gifts + "/" + level + "/LQButton");
+        Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mLevel == newLevel));
+    }
+
     [Fact]
     public void TheActivityButtonOpensTheOpenServerGiftsWhoseClaimPutsTheItemsInTheBagOnce()
     {
-        using (GameSession game = new GameSession())
+        using (GameSession game = InWorld("开服"))
         {
-            Assert.True(game.EnterWorld("开服"));
             game.Player.Command("click UI/littleMap/mActivityButton");
             Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mTop").Contains("LQButtonFont \"领取\"")));
             string menu = game.Screen(Window + "/AfMenuBg");
@@ -43,6 +78,130 @@ public class J16ActivityTests
             game.WaitFor(() => false, 1);
             Assert.Equal(2, Carried(19066));
             Assert.Equal(5, Carried(19065));
+        }
+    }
+
+    [Fact]
+    public void ALevelGiftOpensAtItsLevelAndReachingALevelShowsTheNewFunctionAndTheMedal()
+    {
+        using (GameSession game = InWorld("等级"))
+        {
+            game.Player.Command("click UI/GamePanel/DownController/buttons/JueSe");
+            Assert.True(game.WaitFor(() => Shown(game, Menu + "勋章")));
+            game.Player.Command("click " + Menu + "勋章");
+            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/medal(Clone)") != null));
+            game.WaitFor(() => false, 0.5f);
+            Assert.Null(GameObject.Find(Content + "/medal(Clone)/mMedalPanel"));
+
+            OpenActivity(game, "等级礼包");
+            Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/10") != null));
+            Assert.True(Claimable("1"));
+            Assert.False(Claimable("2"));
+            Assert.False(Claimable("10"));
+            game.Player.Command("click " + Gifts + "/1/LQButton");
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mLevel == 2));
+            Assert.True(game.WaitFor(() => Carried(10001) == 10));
+            Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/1") == null));
+            Assert.True(game.WaitForScreen("labelLevel \"2\""));
+            Assert.True(game.WaitFor(() => game.Screen("UI/Windows").Contains("NameLabel \"普通攻击\"")));
+            Assert.Contains("mName [xunzhang]", game.Screen("UI/Windows/newfunctiontipsspecial"));
+            game.Player.Command("click UI/Windows/newfunctiontipsspecial/mCollider");
+            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage").Contains("Label \"获得一级荣誉勋章\"")));
+
+            OpenActivity(game, "等级礼包");
+            Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/10") != null));
+            Assert.Null(GameObject.Find(Gifts + "/1"));
+            Assert.True(Claimable("2"));
+            Assert.False(Claimable("10"));
+
+            game.Player.Command("click UI/GamePanel/DownController/buttons/JueSe");
+            Assert.True(game.WaitFor(() => Shown(game, Menu + "勋章")));
+            game.Player.Command("click " + Menu + "勋章");
+            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/medal(Clone)/mMedalPanel") != null));
+            string medal = game.Screen(Content + "/medal(Clone)");
+            Assert.Contains("mLabel_CurMedalName \"[00b1ff]一级荣誉勋章[-]\"", medal);
+            Assert.Contains("mLabel_NextMedalHPUp \"(+50)\"", medal);
+            Assert.Contains("labelDesc \"[ffc700]升级条件:功勋100[-]\"", medal);
+        }
+    }
+
+    [Fact]
+    public void WhenEveryOnlineGiftIsClaimedTheListSaysSo()
+    {
+        using (GameSession game = InWorld("在线"))
+        {
+            OpenActivity(game, "在线奖励");
+            Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/60") != null));
+            Assert.Contains("Font2 \"1\"", game.Screen(Gifts + "/60"));
+            game.Player.Command("click " + Gifts + "/0/LQButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/0") == null));
+            game.Player.Command("click " + Gifts + "/60/LQButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/60") == null));
+            Assert.True(game.WaitFor(() => Carried(10042) == 2));
+
+            List<string> alerts = new List<string>();
+            MsgDispatch.AddListener(MsgID.S2C_COMM_MSG, p => alerts.Add((string)p));
+            game.Player.Command("click " + Menu + "开服活动");
+            Assert.True(game.WaitFor(() => GameObject.Find(KaiFu) != null));
+            game.Player.Command("click " + Menu + "在线奖励");
+            Assert.True(game.WaitFor(() => alerts.Contains("所有奖励均已领取！")));
+            Assert.Empty(GameObject.Find(Gifts).GetComponentsInChildren<SevenDayObj>());
+            Assert.Equal(2, Carried(10042));
+        }
+    }
+
+    [Fact]
+    public void OpenServerButtonsOpenTheActivitiesTheServerPushes()
+    {
+        using (GameSession game = InWorld("限时"))
+        {
+            OpenActivity(game, "开服活动");
+            Assert.True(game.WaitFor(() => Shown(game, KaiFu + "/mButtonGrid/限时活动")));
+            game.Player.Command("click " + KaiFu + "/mButtonGrid/限时活动");
+            string recharge = Content + "/rechargeactivity(Clone)";
+            Assert.True(game.WaitFor(() => game.Screen(recharge).Contains("labelText \"单笔充值300元\"")));
+            Assert.Contains("titleLbl \"限时活动\"", game.Screen(Window + "/AfMenuBg"));
+            Assert.True(game.WaitFor(() => game.Screen(recharge + "/rechargeRowTran").Contains("mNameLabel \"裁决之杖\"")));
+            game.Player.Command("click " + recharge + "/rechargeButtonItemTran/累计充值");
+            Assert.True(game.WaitFor(() => game.Screen(recharge).Contains("labelText \"累计充值500元\"")));
+            Assert.Contains("spriteBg [zianniu]", game.Screen(recharge + "/rechargeButtonItemTran/累计充值"));
+
+            OpenActivity(game, "开服活动");
+            Assert.True(game.WaitFor(() => Shown(game, KaiFu + "/mButtonGrid/七日充值")));
+            game.Player.Command("click " + KaiFu + "/mButtonGrid/七日充值");
+            Assert.True(game.WaitFor(() => game.Screen(Window + "/AfMenuBg").Contains("titleLbl \"七日充值\"")));
+            Assert.True(game.WaitFor(() => game.Screen(Gifts).Contains("LQButtonFont \"未开启\"")));
+            Assert.Null(GameObject.Find(Window + "/AfMenuBg/listBorader"));
+        }
+    }
+
+    [Fact]
+    public void AtLevelThreeTheActivityNoticeAndTheInvitationsComeAndTheRebirthInvitationRebirths()
+    {
+        using (GameSession game = InWorld("转生"))
+        {
+            ClaimLevelGift(game, "1", 2);
+            ClaimLevelGift(game, "2", 3);
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/hdtspanel") != null, 5));
+            string notice = game.Screen("UI/Windows/hdtspanel");
+            Assert.Contains("mTitle \"双倍烤火！\"", notice);
+            Assert.Contains("Content \"比奇城双倍烤火开始了，速去篝火旁取暖！\"", notice);
+            Assert.NotNull(GameObject.Find("UI/Windows/hdtspanel/Items/mGrid/19066"));
+            game.Player.Command("click UI/Windows/hdtspanel/立即前往");
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/hdtspanel") == null));
+            Assert.Equal("bqc", DisplayMap.mLastFindMap);
+            Assert.Equal(60, DisplayMap.mLastFindMapX);
+
+            game.Player.Command("click UI/GamePanel/mJYLIcon");
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/jylpanel") != null));
+            string invites = game.Screen("UI/Windows/jylpanel");
+            Assert.Contains("labelNumber \"[ff0000]2[-]/10\"", invites);
+            Assert.Contains("labelDesc \"邀请你参加皇城争霸\"", invites);
+            UICamera.Click(GameObject.FindObjectsOfType<JYLItem>().First(i => i.labelName.text.StartsWith("转生使者")).gameObject);
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/zhuanshengsuccessprefab") != null));
+            Assert.Null(GameObject.Find("UI/Windows/jylpanel"));
+            Assert.Equal(1, Global.mInterClient.mMainCharacter.mRebornLevel);
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/zhuanshengsuccessprefab") == null, 6));
         }
     }
 }

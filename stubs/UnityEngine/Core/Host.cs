@@ -28,6 +28,7 @@ namespace UnityEngine
 
         public static void Tick(float seconds)
         {
+            DestroyDue();
             Time.Advance(seconds);
             s_behaviours.RemoveAll(b => b.m_destroyed);
             MonoBehaviour[] all = s_behaviours.ToArray();
@@ -53,6 +54,13 @@ namespace UnityEngine
             foreach (MonoBehaviour b in all)
                 if (b.m_started && b.Running) b.CallLife(b.Life.LateUpdate);
             RunCoroutines(Coroutine.Phase.EndOfFrame);
+            DestroyDue();
+            Input.EndFrame();
+        }
+
+        // A Destroy made between frames (a host command) ends with the frame it belongs to, before the next frame's Update.
+        static void DestroyDue()
+        {
             for (int pass = 0; pass < 8; pass++)
             {
                 var due = s_pendingDestroys.Where(p => p.Value <= Time.time).ToList();
@@ -61,7 +69,6 @@ namespace UnityEngine
                 foreach (KeyValuePair<Object, float> p in due)
                     if (!p.Key.m_destroyed) p.Key.DestroyNow();
             }
-            Input.EndFrame();
         }
 
         static void RunCoroutines(Coroutine.Phase phase)
