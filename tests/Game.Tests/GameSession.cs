@@ -36,15 +36,17 @@ public class GameSession : IDisposable
         return WaitFor(() => Screen().Contains(text), seconds);
     }
 
-    public bool EnterWorld(string name)
+    public bool EnterWorld(string name, int job = -1)
     {
         if (!WaitForScreen("本地一区")) return false;
         Player.Command("click UI/Login/login/mStartFunction");
         if (!WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
+        if (job >= 0) Player.Command("click UI/Login/characterpanel/ShowJobButton" + job);
         Player.Command("input UI/Login/characterpanel/CreatName " + name);
         Player.Command("key Return");
         Player.Command("click UI/Login/characterpanel/EnterGameButton");
-        return WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name));
+        return WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name))
+            && (job < 0 || WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100));
     }
 
     public void Dispose()

@@ -7,19 +7,6 @@ using Xunit;
 
 public class J06CombatTests
 {
-    static bool EnterAsMage(GameSession game, string name)
-    {
-        if (!game.WaitForScreen("本地一区")) return false;
-        game.Player.Command("click UI/Login/login/mStartFunction");
-        if (!game.WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
-        game.Player.Command("click UI/Login/characterpanel/ShowJobButton1");
-        game.Player.Command("input UI/Login/characterpanel/CreatName " + name);
-        game.Player.Command("key Return");
-        game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
-        return game.WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name))
-            && game.WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100);
-    }
-
     static RotaryButton AttackButton()
     {
         return GameObject.Find("UI/Rotary/AttackButton").GetComponent<RotaryButton>();
@@ -35,7 +22,7 @@ public class J06CombatTests
     {
         using (GameSession game = new GameSession())
         {
-            Assert.True(EnterAsMage(game, "法师甲"));
+            Assert.True(game.EnterWorld("法师甲", 1));
             Assert.True(game.WaitFor(() => !AttackButton().mCDBegin));
             Assert.Equal("", game.Player.Command("click UI/Rotary/AttackButton"));
 
@@ -68,7 +55,7 @@ public class J06CombatTests
             MsgDispatch.AddListener(MsgID.S2C_COMM_MSG, alert);
             try
             {
-                Assert.True(EnterAsMage(game, "法师乙"));
+                Assert.True(game.EnterWorld("法师乙", 1));
                 Assert.True(AttackButton().mCDBegin);
                 game.Player.Command("click UI/Rotary/AttackButton");
                 Assert.Contains("技能冷却中", alerts);
@@ -97,7 +84,7 @@ public class J06CombatTests
     {
         using (GameSession game = new GameSession())
         {
-            Assert.True(EnterAsMage(game, "法师丁"));
+            Assert.True(game.EnterWorld("法师丁", 1));
             RotaryButton fire = PutSkillOnButton(405, 1);
             Assert.True(game.WaitFor(() => !fire.mCDBegin));
             game.Player.Command("click UI/Rotary/ButtonRotary_1/left");
@@ -122,7 +109,7 @@ public class J06CombatTests
             MsgDispatch.AddListener((int)InterRecEvent.USE_SKILL, used);
             try
             {
-                Assert.True(EnterAsMage(game, "法师丙"));
+                Assert.True(game.EnterWorld("法师丙", 1));
                 RotaryButton shield = PutSkillOnButton(412, 0);
                 Assert.True(game.WaitFor(() => !shield.mCDBegin));
                 game.Player.Command("click UI/Rotary/ButtonRotary_1/up");

@@ -8,19 +8,6 @@ public class J07SkillsTests
 {
     const string Menu = "UI/AfWindowMgr/FullShield(Clone)/Whole/";
 
-    static bool EnterAsMage(GameSession game, string name)
-    {
-        if (!game.WaitForScreen("本地一区")) return false;
-        game.Player.Command("click UI/Login/login/mStartFunction");
-        if (!game.WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
-        game.Player.Command("click UI/Login/characterpanel/ShowJobButton1");
-        game.Player.Command("input UI/Login/characterpanel/CreatName " + name);
-        game.Player.Command("key Return");
-        game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
-        return game.WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name))
-            && game.WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100);
-    }
-
     sealed class Heard : IDisposable
     {
         public readonly List<string> Items = new List<string>();
@@ -53,7 +40,7 @@ public class J07SkillsTests
         using (Heard used = new Heard(12882, UsedSkill))
         using (Heard alerts = new Heard(MsgID.S2C_COMM_MSG, text => (string)text))
         {
-            Assert.True(EnterAsMage(game, "法师技"));
+            Assert.True(game.EnterWorld("法师技", 1));
             string me = Global.mInterClient.mMainCharacter.mID + ":";
 
             Assert.Equal("", game.Player.Command("click UI/GamePanel/DownController/buttons/JiNeng"));
@@ -94,7 +81,7 @@ public class J07SkillsTests
         using (Heard used = new Heard(12882, UsedSkill))
         using (Heard alerts = new Heard(MsgID.S2C_COMM_MSG, text => (string)text))
         {
-            Assert.True(EnterAsMage(game, "法师键"));
+            Assert.True(game.EnterWorld("法师键", 1));
             string me = Global.mInterClient.mMainCharacter.mID + ":";
 
             Global.mInterClient.mMainCharacter.mMp = 7;

@@ -10,19 +10,6 @@ public class J08HookTests
 {
     const string Hook = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mHookSettingPanel/";
 
-    static bool EnterAsWarrior(GameSession game, string name)
-    {
-        if (!game.WaitForScreen("本地一区")) return false;
-        game.Player.Command("click UI/Login/login/mStartFunction");
-        if (!game.WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
-        game.Player.Command("click UI/Login/characterpanel/ShowJobButton0");
-        game.Player.Command("input UI/Login/characterpanel/CreatName " + name);
-        game.Player.Command("key Return");
-        game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
-        return game.WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name))
-            && game.WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100);
-    }
-
     sealed class Heard : IDisposable
     {
         public readonly List<object> Items = new List<object>();
@@ -59,7 +46,7 @@ public class J08HookTests
         using (GameSession game = new GameSession())
         using (Heard used = new Heard(12882))
         {
-            Assert.True(EnterAsWarrior(game, "战士挂"));
+            Assert.True(game.EnterWorld("战士挂", 0));
             int potions = Count(10001);
             Assert.DoesNotContain("zdzhandouz", game.Screen("UI/_AutoActTip"));
 
@@ -86,7 +73,7 @@ public class J08HookTests
         using (Heard used = new Heard(12882))
         using (Heard alerts = new Heard(MsgID.S2C_COMM_MSG))
         {
-            Assert.True(EnterAsWarrior(game, "战士设"));
+            Assert.True(game.EnterWorld("战士设", 0));
             Assert.Equal("", game.Player.Command("click UI/GamePanel/DownController/buttons/SheZhi"));
             Assert.True(game.WaitFor(() => GameObject.Find("UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mBgList2") != null));
             Assert.Equal("", game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mBgList2"));

@@ -176,6 +176,39 @@ public class J16ActivityTests
     }
 
     [Fact]
+    public void TheBossPushOpensTheBossListWhoseTabsFilterAndWhoseStateShowsRefreshedOrTheCountDown()
+    {
+        using (GameSession game = InWorld("首领"))
+        {
+            OpenActivity(game, "开服活动");
+            Assert.True(game.WaitFor(() => Shown(game, KaiFu + "/mButtonGrid/BOSS挑战")));
+            game.Player.Command("click " + KaiFu + "/mButtonGrid/BOSS挑战");
+            Assert.True(game.WaitFor(() => game.Screen("UI/Windows").Contains("Label \"去试试看\"")));
+            game.Player.Command("click UI/Windows/equipquickpush/buttonGet");
+            string boss = Content + "/boss(Clone)";
+            Assert.True(game.WaitFor(() => GameObject.Find(boss) != null));
+            Assert.Contains("titleLbl \"BOSS\"", game.Screen(Window + "/AfMenuBg"));
+
+            game.Player.Command("click " + boss + "/JYButton");
+            Assert.True(game.WaitFor(() => game.Screen(boss).Contains("mBossTime \"已刷新\"")));
+            string elite = game.Screen(boss);
+            Assert.Contains("BossName \"稻草人\"", elite);
+            Assert.Contains("BossName \"鹿王\"", elite);
+            Assert.DoesNotContain("七煞魔君", elite);
+            Assert.Contains("JYButton [zuoan_hong]", elite);
+            game.Player.Command("click " + boss + "/BossItemTran/1");
+            Assert.True(game.WaitFor(() => game.Screen(boss).Contains("mBossTime \"00:59:")));
+
+            game.Player.Command("click " + boss + "/SJButton");
+            Assert.True(game.WaitFor(() => game.Screen(boss).Contains("mBossName \"七煞魔君\"")));
+            Assert.Contains("mBossTime \"每日20:00\"", game.Screen(boss));
+            game.Player.Command("click " + boss + "/GoButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(Window) == null));
+            Assert.Equal("bqc", DisplayMap.mLastFindMap);
+        }
+    }
+
+    [Fact]
     public void AtLevelThreeTheActivityNoticeAndTheInvitationsComeAndTheRebirthInvitationRebirths()
     {
         using (GameSession game = InWorld("转生"))
