@@ -2126,6 +2126,40 @@ namespace GameServer
 
         public void DoGemStoneFusion(Session s, Args a)
         {
+            int typeId = a.Int(4);
+            int count = Math.Max(1, a.Int(7));
+            int stones = 0;
+            for (int i = 0; i < 4; i++)
+            {
+                InterItem stone = ItemAt(s, a.Int(i));
+                if (stone != null && stone.mTypeID == typeId - 1)
+                {
+                    stones++;
+                }
+            }
+            int have = 0;
+            foreach (object value in C(s).mItems.Values)
+            {
+                InterItem item = (InterItem)value;
+                have += item.mTypeID == typeId - 1 && InterItemDef.IsPosInBag(item.mPosition) ? item.mZipNum : 0;
+            }
+            bool enough = stones == FusionNeed(typeId) && have >= stones * count && FreeBagSlot(C(s)) >= 0;
+            if (enough)
+            {
+                TakeFromBag(s, typeId - 1, stones * count);
+                Give(s, new List<InterItem> { mState.NewItem(typeId, -1, count) });
+            }
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 48 }, { "talkid", 1 }, { "srcid", 0u }, { "msg", enough ? "1?" : "0?" } });
+        }
+
+        private int FusionNeed(int typeId)
+        {
+            Dictionary<string, int> state = mState.World.clientState;
+            if (typeId >= 130000 && typeId <= 139000)
+            {
+                return state["mGemStoneFusionNum"];
+            }
+            return typeId > 10845 && typeId < 10900 ? state["mFeatherFusionNum"] : state["mUpStoneFusionNum"];
         }
 
         public void DoGemStoneInlay(Session s, Args a)

@@ -16,6 +16,7 @@ public class J13ForgeTests
     const string FaBao = Content + "/fabao(Clone)";
     const string BoLi = Content + "/boli(Clone)";
     const string XiLian = Content + "/newxilian(Clone)";
+    const string HeCheng = Content + "/newhecheng(Clone)";
     const int Alert = 32834;
 
     static GameSession Enter(params int[] typeIdPositionCount)
@@ -201,9 +202,8 @@ public class J13ForgeTests
             game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
             game.Player.Command("click " + Window + "/AfMenuBg/items/剥离");
             Assert.True(game.WaitForScreen("SuccessLabel \"100%\""));
-            string screen = game.Screen(BoLi + "/LeftItemsTran");
-            Assert.Contains("UpGradeCount \"+5\"", screen);
-            Assert.Contains("Num \"[ffffff]2k[-] / 500\"", screen);
+            Assert.True(game.WaitFor(() => game.Screen(BoLi + "/LeftItemsTran").Contains("UpGradeCount \"+5\"")));
+            Assert.Contains("Num \"[ffffff]2k[-] / 500\"", game.Screen(BoLi + "/LeftItemsTran"));
 
             game.Player.Command("click " + BoLi + "/BoLiButton");
             Assert.True(game.WaitFor(() => Count(18105) == 1));
@@ -233,6 +233,36 @@ public class J13ForgeTests
             Assert.Equal(101, ServerItem(game, -4).mWashPrayflags1);
             Assert.Equal(90, Global.mInterClient.mMainCharacter.mVCoin);
             Assert.Equal(0, Count(18001));
+        }
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    [Fact]
+    public void FusingThreeLowerStonesGivesTheHigherStone()
+    {
+        using (GameSession game = Enter(14001, 10, 3))
+        {
+            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
+            game.Player.Command("click " + Window + "/AfMenuBg/items/合成");
+            Assert.True(game.WaitForScreen("OtherButtonLabel \"材料列表 (1)\""));
+            DropDownMenu stones = null;
+            Assert.True(game.WaitFor(() => (stones = GameObject.Find(HeCheng + "/RightItemsTran").GetComponentsInChildren<DropDownMenu>().FirstOrDefault(m => m.mMainMenuLabel.text.StartsWith("强化石"))) != null));
+            Assert.Equal("强化石 [00ff00](1)[-]", stones.mMainMenuLabel.text);
+
+            game.Player.Command("click " + PathOf(stones.transform) + "/MainButton");
+            DropDownSubMenu sub = stones.GetComponentsInChildren<DropDownSubMenu>().First(it => it.mID == 14002);
+            Assert.True(game.WaitFor(() => sub.mSubMenuLabel.text == "[f100ff]二级合成强化石[-] [00ff00](1)[-]"));
+            game.Player.Command("click " + PathOf(sub.transform));
+            Assert.True(game.WaitForScreen("SuccessLabel \"100%\""));
+
+            game.Player.Command("click " + HeCheng + "/HeChengButton");
+            Assert.True(game.WaitFor(() => Count(14002) == 1 && Count(14001) == 0));
+            Assert.True(game.WaitFor(() => sub.mSubMenuLabel.text == "[f100ff]二级合成强化石[-]"));
+            Assert.Equal(3, Regex.Matches(game.Screen(HeCheng), "Num \"0/1\"").Count);
         }
     }
 
