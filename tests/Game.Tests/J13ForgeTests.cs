@@ -30,6 +30,15 @@ public class J13ForgeTests
         return game;
     }
 
+    static void OpenForgeTab(GameSession game, string tab)
+    {
+        bool enhanceAnswered = false;
+        MsgDispatch.AddListener((int)MsgID.MsgID_NpcTalk_Window, p => enhanceAnswered |= (int)((Dictionary<object, object>)p)["windowid"] == 48);
+        game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
+        Assert.True(game.WaitFor(() => enhanceAnswered));
+        game.Player.Command("click " + Window + "/AfMenuBg/items/" + tab);
+    }
+
     static List<string> Alerts()
     {
         List<string> alerts = new List<string>();
@@ -109,8 +118,7 @@ public class J13ForgeTests
         using (GameSession game = Enter(20001, -4, 1, 130003, 5, 2))
         {
             List<string> alerts = Alerts();
-            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
-            game.Player.Command("click " + Window + "/AfMenuBg/items/镶嵌");
+            OpenForgeTab(game, "镶嵌");
             Assert.True(game.WaitForScreen("labelEquipBarName \"武器·装备栏\""));
             Assert.True(game.WaitFor(() => game.Screen(XiangQian + "/Gems3").Contains("labelNeedLevel \"Lv.40\"")));
 
@@ -199,8 +207,7 @@ public class J13ForgeTests
         {
             game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = 20001, position = 5, upgrade = 5 });
             Assert.True(game.EnterWorld("铸剑师"));
-            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
-            game.Player.Command("click " + Window + "/AfMenuBg/items/剥离");
+            OpenForgeTab(game, "剥离");
             Assert.True(game.WaitForScreen("SuccessLabel \"100%\""));
             Assert.True(game.WaitFor(() => game.Screen(BoLi + "/LeftItemsTran").Contains("UpGradeCount \"+5\"")));
             Assert.Contains("Num \"[ffffff]2k[-] / 500\"", game.Screen(BoLi + "/LeftItemsTran"));
@@ -218,8 +225,7 @@ public class J13ForgeTests
     {
         using (GameSession game = Enter(20001, -4, 1, 18001, 5, 2))
         {
-            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
-            game.Player.Command("click " + Window + "/AfMenuBg/items/洗炼");
+            OpenForgeTab(game, "洗炼");
             Assert.True(game.WaitForScreen("CanPrayLabel \"(各属性最高可洗炼至3星)\""));
             game.Player.Command("click " + XiLian + "/XiLianButton");
             Assert.True(game.WaitFor(() => game.Screen(XiLian + "/ParamTran").Contains("mTypeLabel \"血量\"")));
@@ -246,8 +252,7 @@ public class J13ForgeTests
     {
         using (GameSession game = Enter(14001, 10, 3))
         {
-            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
-            game.Player.Command("click " + Window + "/AfMenuBg/items/合成");
+            OpenForgeTab(game, "合成");
             Assert.True(game.WaitForScreen("OtherButtonLabel \"材料列表 (1)\""));
             DropDownMenu stones = null;
             Assert.True(game.WaitFor(() => (stones = GameObject.Find(HeCheng + "/RightItemsTran").GetComponentsInChildren<DropDownMenu>().FirstOrDefault(m => m.mMainMenuLabel.text.StartsWith("强化石"))) != null));
