@@ -346,6 +346,10 @@ namespace InterMsg
                     break;
                 case InterRecEvent.CLIENT_STATE:
                     SetFields(this, (Dictionary<string, object>)data);
+                    if (((Dictionary<string, object>)data).ContainsKey("shenqi"))
+                    {
+                        InterItemDef.shenqi = (Dictionary<int, Dictionary<string, int>>)((Dictionary<string, object>)data)["shenqi"];
+                    }
                     break;
                 case InterRecEvent.EXPERIENCE_CHANGE:
                     if (mMainCharacter != null)

@@ -304,6 +304,7 @@ namespace GameServer
             }
             clientState["mMiniMapConn"] = links;
             clientState["mVcoinShopNpcID"] = mState.World.shop.mID;
+            clientState["shenqi"] = mState.World.shenqi;
             clientState["mEnable_Window"] = new Dictionary<string, object> { { "windownid", mState.World.enabledWindows } };
             s.Send(InterRecEvent.CLIENT_STATE, clientState);
             s.Send(InterRecEvent.ENTER_GAME, 100);
@@ -611,6 +612,10 @@ namespace GameServer
             InterItem other = ItemAt(s, to);
             PutItem(s, moving, to);
             PutItem(s, other, from);
+            if (from / 1000 == 2 || from / 1000 == 3)
+            {
+                s.Send((InterRecEvent)16501, from);
+            }
         }
 
         public void UndressItem(Session s, Args a)
@@ -637,23 +642,28 @@ namespace GameServer
                     bag.Add(item);
                 }
             }
-            bag.Sort((x, y) => x.mTypeID != y.mTypeID ? x.mTypeID.CompareTo(y.mTypeID) : x.mPosition.CompareTo(y.mPosition));
-            HashSet<int> touched = new HashSet<int>();
-            foreach (InterItem item in bag)
+            foreach (int position in Repack(s, bag, 0))
+            {
+                ItemChanged(s, position);
+            }
+        }
+
+        private SortedSet<int> Repack(Session s, List<InterItem> items, int first)
+        {
+            items.Sort((x, y) => x.mTypeID != y.mTypeID ? x.mTypeID.CompareTo(y.mTypeID) : x.mPosition.CompareTo(y.mPosition));
+            SortedSet<int> touched = new SortedSet<int>();
+            foreach (InterItem item in items)
             {
                 touched.Add(item.mPosition);
                 C(s).mItems.Remove(item.mPosition);
             }
-            for (int i = 0; i < bag.Count; i++)
+            for (int i = 0; i < items.Count; i++)
             {
-                bag[i].mPosition = i;
-                C(s).mItems[i] = bag[i];
-                touched.Add(i);
+                items[i].mPosition = first + i;
+                C(s).mItems[items[i].mPosition] = items[i];
+                touched.Add(items[i].mPosition);
             }
-            foreach (int position in touched)
-            {
-                ItemChanged(s, position);
-            }
+            return touched;
         }
 
         public void GetItemDesp(Session s, Args a)
@@ -694,6 +704,10 @@ namespace GameServer
             {
                 BreakDown(s, a.Str(2));
             }
+            if (a.Str(0) == "TreasureDig")
+            {
+                TreasureDig(s, a.Str(2));
+            }
             if (a.Str(0) == "TalismanSystem")
             {
                 Talisman(s, a.Str(2));
@@ -708,7 +722,32 @@ namespace GameServer
                 SendItemDefs(s, new[] { pray.goldItem, pray.stone });
                 s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 309 }, { "talkid", 100 }, { "srcid", 0u }, { "msg", pray.goldItem + "x" + pray.gold + "," + pray.stone + "x" + pray.stones + "?" } });
             }
+            if (a.Str(0) == "luckwheel")
+            {
+                LuckWheel(s, a.Str(2));
+            }
             Answer(s, 0, Answers(mState.World.icons, a.Str(0), a.Str(2)));
+        }
+
+        private void LuckWheel(Session s, string talkId)
+        {
+            LuckWheelState wheel = mState.LuckWheel(C(s).mName);
+            if (talkId == "100")
+            {
+                s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 60 }, { "talkid", 1 }, { "srcid", 0u }, { "msg", mState.World.luckWheel.picture + "_" + wheel.draws + "?" } });
+            }
+            if (talkId != "102")
+            {
+                return;
+            }
+            foreach (World.StartItem prize in wheel.pending)
+            {
+                SendItemDefs(s, new[] { prize.typeId });
+                Give(s, new List<InterItem> { mState.NewItem(prize.typeId, -1, prize.count) });
+                s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 60 }, { "talkid", 10 }, { "srcid", 0u }, { "msg", prize.typeId + "_" + prize.count + "?" } });
+            }
+            wheel.pending.Clear();
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 60 }, { "talkid", 2 }, { "srcid", 0u }, { "msg", wheel.draws + "?" } });
         }
 
         private void Talisman(Session s, string msg)
@@ -899,9 +938,17 @@ namespace GameServer
                 claimed = mState.Claims[C(s).mName] = new HashSet<string>();
             }
             NpcAnswer claim = answers.Find(a => a.claim != null);
-            if (claim != null && !claimed.Add(claim.claim))
+            if ((claim == null || !claimed.Contains(claim.claim)) && answers.Exists(a => a.vcoin > C(s).mVCoin))
             {
-                answers = answers.FindAll(a => a.window != 0);
+                answers = new List<NpcAnswer> { new NpcAnswer { notice = "您当前元宝不足，请充值！" } };
+            }
+            else if (claim != null && !claimed.Add(claim.claim))
+            {
+                answers = answers.FindAll(a => a.window != 0 && !a.once);
+                if (claim.taken != null)
+                {
+                    answers.Add(new NpcAnswer { notice = claim.taken });
+                }
             }
             foreach (NpcAnswer answer in answers)
             {
@@ -911,8 +958,12 @@ namespace GameServer
                 }
                 if (answer.window != 0)
                 {
-                    string msg = Regex.Replace(answer.msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) ? m.Groups[3].Value : m.Groups[2].Value);
+                    string msg = Claimed(answer.msg, claimed);
                     s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
+                }
+                if (answer.gift != 0)
+                {
+                    s.Send((InterRecEvent)GiftBagMessage.OPEN_GIFT_WINDOW, new Dictionary<object, object> { { "type", answer.gift }, { "itemname", answer.msg } });
                 }
                 if (answer.countdown != null)
                 {
@@ -972,6 +1023,12 @@ namespace GameServer
                     GainExperience(s, answer.exp);
                 }
             }
+        }
+
+        private static string Claimed(string msg, HashSet<string> claimed)
+        {
+            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) ? m.Groups[3].Value : m.Groups[2].Value);
+            return resolved == msg ? msg : Claimed(resolved, claimed);
         }
 
         private Dictionary<object, object> Shop(uint srcId, int page, List<InterGoods> goods)
@@ -1105,6 +1162,7 @@ namespace GameServer
 
         public void GetGift(Session s, Args a)
         {
+            Answer(s, 0, Answers(mState.World.icons, "GetGift", a.Str(0)));
         }
 
         private void Chat(Session s, InterRecEvent echo, InterRecEvent notify, IEnumerable<Session> to, string text)
@@ -2122,6 +2180,38 @@ namespace GameServer
 
         public void SuperEquipComposite(Session s, Args a)
         {
+            InterItem item = ItemAt(s, a.Int(0));
+            int target = Math.Abs(a.Int(6));
+            Dictionary<string, int> from;
+            Dictionary<string, int> to;
+            if (item == null || !mState.World.shenqi.TryGetValue(item.mTypeID, out from) || !mState.World.shenqi.TryGetValue(target, out to)
+                || to["level"] <= from["level"])
+            {
+                return;
+            }
+            RefineRule rule = mState.World.refine;
+            int need = rule.perLevel * (to["level"] - from["level"]);
+            InterItemDef def = mState.World.Item(target);
+            if (a.Int(6) < 0)
+            {
+                SendItemDefs(s, new[] { target, rule.stone });
+                s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(201, string.Join(",", target, def.mComatEffectiveness, rule.stone, need) + "?"));
+                return;
+            }
+            bool enough = BagCount(s, rule.stone) >= need;
+            if (enough)
+            {
+                TakeFromBag(s, rule.stone, need);
+                item.mTypeID = target;
+                item.mComat_effectiveness = def.mComatEffectiveness;
+                PutItem(s, item, item.mPosition);
+            }
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(200, enough ? "1?" : "0?"));
+        }
+
+        private Dictionary<object, object> RefineWindow(int talkId, string msg)
+        {
+            return new Dictionary<object, object> { { "windowid", 59 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } };
         }
 
         public void DoGemStoneFusion(Session s, Args a)
@@ -2215,14 +2305,125 @@ namespace GameServer
 
         public void GetFromTreasuresDepot(Session s, Args a)
         {
+            foreach (InterItem item in DepotItems(s, a.Int(1)))
+            {
+                int from = item.mPosition;
+                int free = FreeBagSlot(C(s));
+                if (free < 0)
+                {
+                    return;
+                }
+                if (a.Int(0) == 0 || a.Int(0) == from)
+                {
+                    PutItem(s, item, free);
+                    PutDepotItem(s, null, from);
+                }
+            }
         }
 
         public void RecoverEquipmentFromTreasuresDepot(Session s, Args a)
         {
+            int held = DepotItems(s, a.Int(0)).Count;
+            if (held == 0)
+            {
+                return;
+            }
+            List<World.StartItem> rewards = mState.World.treasure.recover;
+            string[] counts = new string[4];
+            for (int i = 0; i < counts.Length; i++)
+            {
+                counts[i] = (i < rewards.Count ? rewards[i].count * held : 0).ToString();
+            }
+            TreasureWindow(s, 3, string.Join("_", counts) + "_Recover" + a.Int(0) + "?");
         }
 
         public void SortTreasureDepot(Session s, Args a)
         {
+            List<InterItem> held = DepotItems(s, a.Int(0));
+            foreach (int position in Repack(s, held, a.Int(0) * 1000))
+            {
+                ItemChanged(s, position);
+                s.Send((InterRecEvent)16501, position);
+            }
+        }
+
+        private List<InterItem> DepotItems(Session s, int depot)
+        {
+            List<InterItem> held = new List<InterItem>();
+            for (int i = 0; (depot == 2 || depot == 3) && i < 49; i++)
+            {
+                if (ItemAt(s, depot * 1000 + i) != null)
+                {
+                    held.Add(ItemAt(s, depot * 1000 + i));
+                }
+            }
+            return held;
+        }
+
+        private void PutDepotItem(Session s, InterItem item, int position)
+        {
+            PutItem(s, item, position);
+            s.Send((InterRecEvent)16501, position);
+        }
+
+        private void TreasureWindow(Session s, int talkId, string msg)
+        {
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 54 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } });
+        }
+
+        private void TreasureDig(Session s, string msg)
+        {
+            TreasureRule rule = mState.World.treasure;
+            if (msg == "100" || msg == "200")
+            {
+                TreasureRule.Pool shown = msg == "100" ? rule.equip : rule.gem;
+                TreasureWindow(s, msg == "100" ? 0 : 1, shown.one + "_" + shown.ten + ";" + string.Join("_", shown.items) + "?");
+                return;
+            }
+            if (msg.StartsWith("Recover"))
+            {
+                int depot;
+                int.TryParse(msg.Substring("Recover".Length), out depot);
+                List<InterItem> held = DepotItems(s, depot);
+                foreach (InterItem item in held)
+                {
+                    PutDepotItem(s, null, item.mPosition);
+                }
+                if (held.Count > 0)
+                {
+                    SendItemDefs(s, rule.recover.ConvertAll(r => r.typeId));
+                    Give(s, rule.recover.ConvertAll(r => mState.NewItem(r.typeId, -1, r.count * held.Count)));
+                }
+                return;
+            }
+            TreasureRule.Pool pool = msg.EndsWith("Equip") ? rule.equip : rule.gem;
+            int count = msg.StartsWith("Ten") ? 10 : 1;
+            int cost = count == 1 ? pool.one : pool.ten;
+            List<int> free = new List<int>();
+            for (int i = 0; i < 98; i++)
+            {
+                int position = i < 49 ? 2000 + i : 3000 + i - 49;
+                if (ItemAt(s, position) == null)
+                {
+                    free.Add(position);
+                }
+            }
+            if ((!msg.StartsWith("One") && !msg.StartsWith("Ten")) || pool.items.Count == 0 || free.Count < count || C(s).mVCoin < cost)
+            {
+                return;
+            }
+            MoneyChanged(s, 0, -cost, 0, 0);
+            List<int> won = new List<int>();
+            for (int i = 0; i < count; i++)
+            {
+                won.Add(pool.items[(98 - free.Count + i) % pool.items.Count]);
+            }
+            SendItemDefs(s, won);
+            for (int i = 0; i < count; i++)
+            {
+                PutItem(s, mState.NewItem(won[i], free[i], 1), free[i]);
+            }
+            TreasureWindow(s, 2, string.Join("_", won) + "?");
         }
     }
 }

@@ -11,6 +11,7 @@ namespace GameServer
         public int GamePort = 7000;
         public int WebPort = 8080;
         public string ServerKey = string.Empty;
+        public string LuckWheelKey = "YOUR_SIGN_KEY";
 
         public static ServerSettings Load(string[] args)
         {

@@ -1,4 +1,4 @@
-// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, guilds and who is online.
+// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, lottery wheels, guilds and who is online.
 using System;
 using System.Collections.Generic;
 using InterMsg;
@@ -16,6 +16,8 @@ namespace GameServer
         public readonly Dictionary<string, Dictionary<int, bool>> Tasks = new Dictionary<string, Dictionary<int, bool>>();
         public readonly Dictionary<string, HashSet<string>> Claims = new Dictionary<string, HashSet<string>>();
         public readonly Dictionary<string, HashSet<int>> PrayLocks = new Dictionary<string, HashSet<int>>();
+        public readonly Dictionary<string, LuckWheelState> LuckWheels = new Dictionary<string, LuckWheelState>();
+        public readonly List<string> LuckWheelWins = new List<string>();
         public readonly Dictionary<string, InterGuild> Guilds = new Dictionary<string, InterGuild>();
         public readonly Dictionary<string, string> MapOf = new Dictionary<string, string>();
         public readonly List<Session> Sessions = new List<Session>();
@@ -45,6 +47,16 @@ namespace GameServer
         public int NextGroupId()
         {
             return mNextGroup++;
+        }
+
+        public LuckWheelState LuckWheel(string name)
+        {
+            LuckWheelState wheel;
+            if (!LuckWheels.TryGetValue(name, out wheel))
+            {
+                wheel = LuckWheels[name] = new LuckWheelState { draws = World.luckWheel.draws };
+            }
+            return wheel;
         }
 
         public InterGhost FindCharacter(string name)

@@ -1,4 +1,4 @@
-// Stand-in for the game's web servers on 127.0.0.1: address.json, check.html, the login switch, server info and list, bulletins, the gateway login that returns a token, the update check, the open level of the combat power analysis and cpid for charging.
+// Stand-in for the game's web servers on 127.0.0.1: address.json, check.html, the login switch, server info and list, bulletins, the gateway login that returns a token, the update check, the lottery wheel's draw, records and latest wins, the open level of the combat power analysis and cpid for charging.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -164,6 +164,13 @@ namespace GameServer
             {
                 return Encoding.UTF8.GetBytes(Gateway(fields));
             }
+            if (path.StartsWith("/choujiang/"))
+            {
+                lock (mState.Lock)
+                {
+                    return LuckWheel(path, fields);
+                }
+            }
             if (path.EndsWith("/Detect/openlevel.txt"))
             {
                 return Encoding.UTF8.GetBytes(mState.World.openLevel);
@@ -173,6 +180,49 @@ namespace GameServer
                 return Json(new JsonObject { { "info", new JsonObject { { "version", mState.World.version }, { "description", string.Empty }, { "url", new JsonArray() } } } });
             }
             return null;
+        }
+
+        private byte[] LuckWheel(string path, Dictionary<string, string> fields)
+        {
+            if (path == "/choujiang/new.txt")
+            {
+                return Encoding.UTF8.GetBytes(string.Join("\n", mState.LuckWheelWins));
+            }
+            string name = Get(fields, "playername");
+            Account account;
+            bool known = mState.Accounts.TryGetValue(Get(fields, "account"), out account) && account.Characters.Exists(c => c.mName == name);
+            if (path == "/choujiang/my.php")
+            {
+                JsonArray records = new JsonArray();
+                foreach (KeyValuePair<string, string> record in known ? mState.LuckWheel(name).records : new List<KeyValuePair<string, string>>())
+                {
+                    records.Add(new JsonObject { { "time", record.Key }, { "msg", record.Value } });
+                }
+                return Json(new JsonObject { { "record", records } });
+            }
+            if (path != "/choujiang/cj.php")
+            {
+                return null;
+            }
+            string sign = Md5Hex(Get(fields, "account") + name + Get(fields, "zoneid") + Get(fields, "tstamp") + mState.Settings.LuckWheelKey).ToUpperInvariant();
+            if (!known || sign != Get(fields, "sign"))
+            {
+                return Json(new JsonObject { { "code", 0 } });
+            }
+            LuckWheelState wheel = mState.LuckWheel(name);
+            if (wheel.draws <= 0)
+            {
+                return Json(new JsonObject { { "code", 1 } });
+            }
+            List<World.StartItem> prizes = mState.World.luckWheel.prizes;
+            int id = Random.Shared.Next(prizes.Count) + 1;
+            World.StartItem prize = prizes[id - 1];
+            wheel.draws--;
+            wheel.pending.Add(prize);
+            string won = "抽中" + mState.World.Item(prize.typeId).mName + "x" + prize.count;
+            wheel.records.Insert(0, new KeyValuePair<string, string>(DateTime.Now.ToString("MM-dd HH:mm "), won));
+            mState.LuckWheelWins.Insert(0, name + won);
+            return Json(new JsonObject { { "code", 2 }, { "id", id } });
         }
 
         private string Gateway(Dictionary<string, string> fields)

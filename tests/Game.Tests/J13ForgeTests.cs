@@ -30,7 +30,7 @@ public class J13ForgeTests
         return game;
     }
 
-    static void OpenForgeTab(GameSession game, string tab)
+    internal static void OpenForgeTab(GameSession game, string tab)
     {
         bool enhanceAnswered = false;
         MsgDispatch.AddListener((int)MsgID.MsgID_NpcTalk_Window, p => enhanceAnswered |= (int)((Dictionary<object, object>)p)["windowid"] == 48);

@@ -13,24 +13,24 @@ public class J16ActivityTests
     const string KaiFu = Content + "/kaifuhuodong(Clone)";
     const string Gifts = Content + "/sevenday(Clone)/ListItem";
 
-    static int Carried(int typeId)
+    internal static int Carried(int typeId)
     {
         return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mPosition >= 0 && i.mTypeID == typeId).Sum(i => i.mZipNum);
     }
 
-    static bool Shown(GameSession game, string path)
+    internal static bool Shown(GameSession game, string path)
     {
         return !game.Screen(path).StartsWith("no object");
     }
 
-    static GameSession InWorld(string name)
+    internal static GameSession InWorld(string name)
     {
         GameSession game = new GameSession();
         Assert.True(game.EnterWorld(name));
         return game;
     }
 
-    static void OpenActivity(GameSession game, string menu)
+    internal static void OpenActivity(GameSession game, string menu)
     {
         game.Player.Command("click UI/littleMap/mActivityButton");
         Assert.True(game.WaitFor(() => Shown(game, Menu + menu)));

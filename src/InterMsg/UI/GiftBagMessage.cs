@@ -1,4 +1,4 @@
 public enum GiftBagMessage
 {
-	OPEN_GIFT_WINDOW = 13314,
+	OPEN_GIFT_WINDOW = 16279,
 }

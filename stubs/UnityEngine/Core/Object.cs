@@ -367,7 +367,8 @@ namespace UnityEngine
             foreach (System.Text.Json.JsonElement item in items.EnumerateArray())
             {
                 string name = f.Name + list.Count;
-                if (item.ValueKind == System.Text.Json.JsonValueKind.String && At(owner, item.GetString()) is Transform found)
+                if (item.ValueKind == System.Text.Json.JsonValueKind.Null) list.Add(null);
+                else if (item.ValueKind == System.Text.Json.JsonValueKind.String && At(owner, item.GetString()) is Transform found)
                     list.Add(et == typeof(GameObject) ? found.gameObject : et == typeof(Transform) ? found : (object)found.GetComponent(et));
                 else if (et == typeof(GameObject) || et == typeof(Transform) || typeof(Component).IsAssignableFrom(et))
                 {

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Linq;
+using AFEngine;
+using InterMsg;
+using Xunit;
+
+public class J13RefineTests
+{
+    const string Window = "UI/AfWindowMgr/FullShield(Clone)/Whole";
+    const string JingLian = Window + "/AfMenuContent/jinglian(Clone)";
+    const int Stone = 19100;
+
+    static GameSession Enter(params int[] typeIdPositionCount)
+    {
+        GameSession game = new GameSession();
+        for (int i = 0; i < typeIdPositionCount.Length; i += 3)
+        {
+            game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = typeIdPositionCount[i], position = typeIdPositionCount[i + 1], count = typeIdPositionCount[i + 2] });
+        }
+        Assert.True(game.EnterWorld("精炼师", 0));
+        return game;
+    }
+
+    static List<string> OpenRefine(GameSession game)
+    {
+        List<string> answers = new List<string>();
+        MsgDispatch.AddListener((int)MsgID.MsgID_NpcTalk_Window, p =>
+        {
+            Dictionary<object, object> msg = (Dictionary<object, object>)p;
+            if ((int)msg["windowid"] == 59 && (int)msg["talkid"] == 200)
+            {
+                answers.Add((string)msg["msg"]);
+            }
+        });
+        J13ForgeTests.OpenForgeTab(game, "精炼");
+        return answers;
+    }
+
+    static int ServerType(GameSession game)
+    {
+        return ((InterItem)game.Server.State.FindCharacter("精炼师").mItems[10]).mTypeID;
+    }
+
+    static int Stones()
+    {
+        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == Stone).Sum(it => it.mZipNum);
+    }
+
+    [Fact]
+    public void RefiningTheArtifactSpendsTheShardsAndShowsTheNextLevel()
+    {
+        using (GameSession game = Enter(430001, 10, 1, Stone, 12, 3))
+        {
+            OpenRefine(game);
+            Assert.True(game.WaitFor(() => game.Screen(JingLian).Contains("Num \"[ffffff]3[-]/2\"")));
+            string screen = game.Screen(JingLian);
+            Assert.Contains("Name \"神龙之刃·一阶\"", screen);
+            Assert.Contains("mName \"神龙之刃·二阶\"", screen);
+            Assert.Contains("BeforeParam2 \"20\"", screen);
+            Assert.Contains("AfterParam2 \"30\"", screen);
+
+            game.Player.Command("click " + JingLian + "/JingLianButton");
+            Assert.True(game.WaitFor(() => game.Screen(JingLian).Contains("Num \"[ff0000]1[-]/2\"")));
+            screen = game.Screen(JingLian);
+            Assert.Contains("Name \"神龙之刃·二阶\"", screen);
+            Assert.Contains("BeforeParam2 \"30\"", screen);
+            Assert.Contains("mName \"神龙之刃·三阶\"", screen);
+            Assert.Equal(430002, ServerType(game));
+            Assert.Equal(1, Stones());
+        }
+    }
+
+    [Fact]
+    public void TooFewShardsLeaveTheArtifactAsItWas()
+    {
+        using (GameSession game = Enter(430001, 10, 1, Stone, 12, 1))
+        {
+            List<string> answers = OpenRefine(game);
+            Assert.True(game.WaitFor(() => game.Screen(JingLian).Contains("Num \"[ff0000]1[-]/2\"")));
+            game.Player.Command("click " + JingLian + "/JingLianButton");
+            Assert.True(game.WaitFor(() => answers.Count > 0));
+            Assert.Equal("0?", answers[0]);
+            Assert.Contains("Name \"神龙之刃·一阶\"", game.Screen(JingLian));
+            Assert.Equal(430001, ServerType(game));
+            Assert.Equal(1, Stones());
+        }
+    }
+
+    [Fact]
+    public void TheArmourTabListsTheArmourInsteadOfTheArtifact()
+    {
+        using (GameSession game = Enter(430001, 10, 1, 420001, 11, 1))
+        {
+            OpenRefine(game);
+            Assert.True(game.WaitFor(() => game.Screen(JingLian + "/RightItemsTran").Contains("Name \"神龙之刃·一阶\"")));
+            Assert.DoesNotContain("神龙战甲", game.Screen(JingLian + "/RightItemsTran"));
+
+            game.Player.Command("click " + JingLian + "/SJButtonBG");
+            Assert.True(game.WaitFor(() => game.Screen(JingLian + "/RightItemsTran").Contains("Name \"神龙战甲·一阶\"")));
+            string screen = game.Screen(JingLian);
+            Assert.DoesNotContain("神龙之刃", screen);
+            Assert.Contains("SJButtonBG [xuanzhong]", screen);
+            Assert.Contains("BeforeParam1 \"血量\"", screen);
+        }
+    }
+}
