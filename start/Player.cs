@@ -181,6 +181,18 @@ public class Player
                 UICamera.Click(field);
                 input.value = words.Length > 2 ? words[2] : "";
                 break;
+            case "drag":
+                GameObject held = Find(arg);
+                string[] by = words.Length > 2 ? words[2].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
+                if (held == null || by.Length < 3) return "no object " + arg;
+                Vector3 at = UICamera.currentCamera.WorldToScreenPoint(held.transform.position);
+                UICamera.lastEventPosition = at;
+                UICamera.Notify(held, "OnPress", true);
+                UICamera.lastEventPosition = at + new Vector3(float.Parse(by[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(by[1], System.Globalization.CultureInfo.InvariantCulture), 0);
+                UICamera.Notify(held, "OnDrag", Vector2.zero);
+                Frames(float.Parse(by[2], System.Globalization.CultureInfo.InvariantCulture));
+                UICamera.Notify(held, "OnPress", false);
+                break;
             case "key":
                 AFEngine.MsgDispatch.SendMsg((int)eMsgOperate.SC_ChangeHotkeyState, true);
                 Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));

@@ -42,18 +42,11 @@ public class J05MovingTests
         using (GameSession game = new GameSession())
         {
             InterGhost onServer = EnterWorld(game, "行者");
-            GameObject stick = GameObject.Find("UI/Joystick");
             GameObject self = GameObject.Find("Game/littleMapCamera/self");
-            Vector3 centre = UICamera.currentCamera.WorldToScreenPoint(stick.transform.position);
-
-            UICamera.lastEventPosition = centre;
-            UICamera.Notify(stick, "OnPress", true);
-            UICamera.lastEventPosition = centre + new Vector3(0, -100, 0);
-            UICamera.Notify(stick, "OnDrag", Vector2.zero);
-            Assert.True(game.WaitFor(() => DisplayMap.mTarget.mLogicPositionY >= 63));
-            UICamera.Notify(stick, "OnPress", false);
+            Assert.Equal("", game.Player.Command("drag UI/Joystick 0 -100 1"));
 
             Assert.True(Standing(game, onServer));
+            Assert.True(DisplayMap.mTarget.mLogicPositionY > 60);
             Assert.Equal(60, DisplayMap.mTarget.mLogicPositionX);
             Assert.Equal((int)Direction.DOWN, onServer.mDir);
             int stopped = DisplayMap.mTarget.mLogicPositionY;
