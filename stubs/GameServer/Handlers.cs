@@ -1012,7 +1012,7 @@ namespace GameServer
                 }
                 if (answer.notice != null)
                 {
-                    s.Send(InterRecEvent.INTER_NOTIFY_ARP, new Dictionary<object, object> { { "msg", answer.notice }, { "lv", 1 }, { "flags", 0 } });
+                    s.Send(InterRecEvent.INTER_NOTIFY_ARP, new Dictionary<object, object> { { "msg", answer.notice }, { "lv", answer.lv }, { "flags", 0 } });
                 }
                 if (answer.invite != null)
                 {

@@ -23,6 +23,7 @@ namespace GameServer
         public int param;
         public bool reborn;
         public string notice;
+        public int lv = 1;
         public string invite;
         public int gift;
         public string taken;

@@ -1,4 +1,4 @@
-// Stand-in for the game's web servers on 127.0.0.1: address.json, check.html, the login switch, server info and list, bulletins, the gateway login that returns a token, the update check, the lottery wheel's draw, records and latest wins, the open level of the combat power analysis and cpid for charging.
+// Stand-in for the game's web servers on 127.0.0.1: address.json, check.html, the login switch, server info and list, bulletins, the gateway login that returns a token, the update check, the lottery wheel's draw, records and latest wins, the open level of the combat power analysis, the recharge ranking and cpid for charging.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -144,6 +144,11 @@ namespace GameServer
                         return ByteArray.ZInput(Encoding.UTF8.GetBytes(ServerList().ToJsonString()), false);
                     case "getNoticeList":
                         return Json(Bulletins());
+                    case "getTopList":
+                        lock (mState.Lock)
+                        {
+                            return Json(TopList(Get(fields, "account")));
+                        }
                     default:
                         return Json(new JsonArray());
                 }
@@ -285,6 +290,28 @@ namespace GameServer
             info["host"] = mState.Settings.Host;
             info["errormsg"] = string.Empty;
             return info;
+        }
+
+        private JsonObject TopList(string login)
+        {
+            Account account;
+            mState.Accounts.TryGetValue(login, out account);
+            JsonArray data = new JsonArray();
+            string myRank = "未上榜";
+            foreach (Dictionary<string, string> entry in mState.World.topList)
+            {
+                JsonObject row = new JsonObject();
+                foreach (KeyValuePair<string, string> pair in entry)
+                {
+                    row[pair.Key] = pair.Value;
+                }
+                data.Add(row);
+                if (account != null && account.Characters.Exists(c => c.mName == entry["chrname"]))
+                {
+                    myRank = data.Count.ToString();
+                }
+            }
+            return new JsonObject { { "status", 1 }, { "next_refresh", mState.World.topListRefresh }, { "my_rank", myRank }, { "data", data } };
         }
 
         private JsonArray Bulletins()

@@ -80,6 +80,8 @@ namespace GameServer
         public Dictionary<string, int> skillDamage = new Dictionary<string, int>();
         public Dictionary<string, InterStatus> skillStatus = new Dictionary<string, InterStatus>();
         public List<Bulletin> bulletins = new List<Bulletin>();
+        public List<Dictionary<string, string>> topList = new List<Dictionary<string, string>>();
+        public int topListRefresh;
         public Dictionary<string, Dictionary<string, List<NpcAnswer>>> talks = new Dictionary<string, Dictionary<string, List<NpcAnswer>>>();
         public Dictionary<string, Dictionary<string, List<NpcAnswer>>> icons = new Dictionary<string, Dictionary<string, List<NpcAnswer>>>();
         public List<TaskDef> tasks = new List<TaskDef>();

@@ -66,7 +66,7 @@ public class J16ActivityTests
             Assert.Contains("mParamTypeLabel \"坐骑等阶：\"", top);
             Assert.Contains("Num \"5\"", top);
             Assert.Contains("ButtonBG [zianniu]", game.Screen(KaiFu + "/mButtonGrid/坐骑进阶"));
-            Assert.Contains("LQButtonBG [huianniu]", game.Screen(KaiFu + "/mObjGrid/01"));
+            Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mObjGrid/01").Contains("LQButtonBG [huianniu]")));
 
             game.Player.Command("click " + KaiFu + "/mTop/LQButton");
             Assert.True(game.WaitFor(() => Carried(19066) == 2 && Carried(19065) == 5));

@@ -84,4 +84,38 @@ public class J16GiftTests
             Assert.Equal(2, Carried(19066));
         }
     }
+
+    [Fact]
+    public void TheUltimateSkillPackNamesItsBookAndIsRefusedWhenTheVcoinIsShort()
+    {
+        using (GameSession game = InWorld("技能"))
+        {
+            const string Pack = Content + "/zjjn(Clone)";
+            OpenActivity(game, "终极技能");
+            Assert.True(game.WaitFor(() => game.Screen(Pack).Contains("Name \"终极技能书\"")));
+            Assert.Contains("Money \"200\"", game.Screen(Pack));
+
+            game.Player.Command("click " + Pack + "/LQButton");
+            Assert.True(Noticed(game, "您当前元宝不足，请充值！"));
+            Assert.Equal(0, Carried(19201));
+            Assert.Equal(100, Global.mInterClient.mMainCharacter.mVCoin);
+        }
+    }
+
+    [Fact]
+    public void TheSupremeMemberPackShowsItsItemsAndStaysUnpaid()
+    {
+        using (GameSession game = InWorld("会员"))
+        {
+            const string Pack = Content + "/zzhy(Clone)";
+            OpenActivity(game, "至尊会员");
+            Assert.True(game.WaitFor(() => game.Screen(Pack + "/Item").Contains("Num \"10\"")));
+            Assert.Contains("Num \"5\"", game.Screen(Pack + "/Item"));
+
+            game.Player.Command("click " + Pack + "/LQButton");
+            game.WaitFor(() => false, 1);
+            Assert.Equal(0, Carried(310002));
+            Assert.Equal(0, Carried(10057));
+        }
+    }
 }
