@@ -1,4 +1,4 @@
-// Stand-in for the game's Android SDK (Java class com.brivania.library.AFSDK): a settings table, a login that answers through UnitySendMessage, a billing that never reports a payment.
+// Stand-in for the game's Android SDK (Java classes com.brivania.library.AFSDK and SupportClass): a settings table (the app version among them), a login that answers through UnitySendMessage, a billing that never reports a payment.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         public const string ClassName = "com.brivania.library.AFSDK";
         public const string ReceiverName = "AF_Recieve";
+        public const string SupportClassName = "com.brivania.library.SupportClass";
 
         public static Dictionary<string, string> Settings = Defaults();
 
@@ -22,7 +23,8 @@ namespace UnityEngine
                 ["SDK_LOGIN_EXTRA"] = "",
                 ["From_Id"] = "1",
                 ["Channel"] = "af",
-                ["LoginUid"] = "10001"
+                ["LoginUid"] = "10001",
+                ["Version"] = "1.0.0"
             };
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AndroidJavaObject and AndroidJavaClass: calls on com.brivania.library.AFSDK go to the AFSDK stand-in, other Java classes do nothing.
+// Stand-in for Unity's AndroidJavaObject and AndroidJavaClass: calls on com.brivania.library.AFSDK go to the AFSDK stand-in, SupportClass answers the app version from it, other Java classes do nothing.
 using System;
 using System.Globalization;
 
@@ -25,6 +25,7 @@ namespace UnityEngine
 
         private object Invoke(string methodName, object[] args)
         {
+            if (mClassName == AFSDK.SupportClassName && methodName == "A_GetVersion") return AFSDK.GetValue("Version");
             return mClassName == AFSDK.ClassName ? AFSDK.Call(methodName, args ?? new object[0]) : null;
         }
 
