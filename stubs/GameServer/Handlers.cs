@@ -2181,6 +2181,11 @@ namespace GameServer
         public void SuperEquipComposite(Session s, Args a)
         {
             InterItem item = ItemAt(s, a.Int(0));
+            if (item != null && mState.World.jinjie.ContainsKey(item.mTypeID))
+            {
+                Advance(s, a, item);
+                return;
+            }
             int target = Math.Abs(a.Int(6));
             Dictionary<string, int> from;
             Dictionary<string, int> to;
@@ -2207,6 +2212,39 @@ namespace GameServer
                 PutItem(s, item, item.mPosition);
             }
             s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(200, enough ? "1?" : "0?"));
+        }
+
+        private void Advance(Session s, Args a, InterItem item)
+        {
+            int next = mState.World.jinjie[item.mTypeID];
+            InterItemDef nextDef = mState.World.Item(next);
+            SendItemDefs(s, new[] { next });
+            if (a.Int(6) != mState.World.Item(item.mTypeID).mCanFusion)
+            {
+                s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(100, next + "_" + nextDef.mComatEffectiveness + "?"));
+                return;
+            }
+            HashSet<int> materials = new HashSet<int>();
+            for (int i = 1; i <= 4; i++)
+            {
+                if (a.Int(i) != item.mPosition && ItemAt(s, a.Int(i)) != null)
+                {
+                    materials.Add(a.Int(i));
+                }
+            }
+            if (materials.Count < 4)
+            {
+                s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(1, "0?"));
+                return;
+            }
+            foreach (int position in materials)
+            {
+                PutItem(s, null, position);
+            }
+            item.mTypeID = next;
+            item.mComat_effectiveness = nextDef.mComatEffectiveness;
+            PutItem(s, item, item.mPosition);
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(0, "1?"));
         }
 
         private Dictionary<object, object> RefineWindow(int talkId, string msg)

@@ -101,6 +101,7 @@ namespace GameServer
         public TreasureRule treasure = new TreasureRule();
         public Dictionary<int, Dictionary<string, int>> shenqi = new Dictionary<int, Dictionary<string, int>>();
         public RefineRule refine = new RefineRule();
+        public Dictionary<int, int> jinjie = new Dictionary<int, int>();
 
         public static World Load(string path)
         {

@@ -242,7 +242,7 @@ public class J13ForgeTests
         }
     }
 
-    static string PathOf(Transform t)
+    internal static string PathOf(Transform t)
     {
         return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     }

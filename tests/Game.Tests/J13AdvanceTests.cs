@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Linq;
+using AFEngine;
+using InterMsg;
+using UnityEngine;
+using Xunit;
+
+public class J13AdvanceTests
+{
+    const string Content = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent";
+    const string JinJie = Content + "/jinjie(Clone)";
+    const string Wing = Content + "/mountandwing(Clone)";
+    const int Alert = 32834;
+
+    static GameSession Enter(int level, params int[] typeIdPositions)
+    {
+        GameSession game = new GameSession();
+        game.Server.State.World.start.level = level;
+        for (int i = 0; i < typeIdPositions.Length; i += 2)
+        {
+            game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = typeIdPositions[i], position = typeIdPositions[i + 1] });
+        }
+        Assert.True(game.EnterWorld("进阶师"));
+        return game;
+    }
+
+    static List<InterItem> ServerItems(GameSession game, int typeId)
+    {
+        return game.Server.State.FindCharacter("进阶师").mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == typeId).ToList();
+    }
+
+    static void ChooseMainEquipment(GameSession game)
+    {
+        J13ForgeTests.OpenForgeTab(game, "进阶");
+        SevenDayItem right = null;
+        Assert.True(game.WaitFor(() => (right = GameObject.Find(JinJie + "/RightItemsTran")?.GetComponentsInChildren<SevenDayItem>().FirstOrDefault(it => it.TypeID == 20011)) != null));
+        game.Player.Command("click " + J13ForgeTests.PathOf(right.transform));
+        Assert.True(game.WaitForScreen("Name \"青铜剑\""));
+    }
+
+    [Fact]
+    public void TheWornWingLevelsUpThroughTheLevelUpButton()
+    {
+        using (GameSession game = Enter(60, 310001, -62))
+        {
+            game.Player.Command("click UI/GamePanel/DownController/buttons/ChiBang");
+            Assert.True(game.WaitFor(() => game.Screen(Wing).Contains("wingNeedNumber1 \"[ff0000]0[-]/[ffffff]1[-]\"")));
+            Assert.Contains("title \"中级翅膀\"", game.Screen(Wing));
+
+            game.Player.Command("click " + Wing + "/LevelUpButton");
+            Assert.True(game.WaitFor(() => ((InterItem)Global.mInterClient.mMainCharacter.mItems[-62]).mTypeID == 310002));
+            Assert.Equal(-62, ServerItems(game, 310002).Single().mPosition);
+            Assert.Empty(ServerItems(game, 310001));
+        }
+    }
+
+    [Fact]
+    public void FourIdenticalMaterialsAdvanceTheMainEquipmentToItsNextGrade()
+    {
+        using (GameSession game = Enter(1, 20011, 10, 20011, 11, 20011, 12, 20011, 13, 20011, 14))
+        {
+            ChooseMainEquipment(game);
+            game.Player.Command("click " + JinJie + "/OneKeyButton");
+            Assert.True(game.WaitFor(() => game.Screen(JinJie + "/LeftItemsTran").Contains("Name \"精良青铜剑\"")));
+
+            game.Player.Command("click " + JinJie + "/JinJieButton");
+            GameObject effect = null;
+            Assert.True(game.WaitFor(() => (effect = GameObject.Find(JinJie + "/TeXiao")) != null));
+            Assert.Single(ServerItems(game, 20012));
+            Assert.Empty(ServerItems(game, 20011));
+            Assert.True(game.WaitFor(() => !Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Any(it => it.mTypeID == 20011)));
+            Assert.True(game.WaitFor(() => !effect.activeSelf));
+            Assert.DoesNotContain("青铜剑\"", game.Screen(JinJie + "/RightItemsTran"));
+        }
+    }
+
+    [Fact]
+    public void ThreeMaterialsAreNotEnoughAndNothingIsSent()
+    {
+        using (GameSession game = Enter(1, 20011, 10, 20011, 11, 20011, 12, 20011, 13))
+        {
+            List<string> alerts = new List<string>();
+            MsgDispatch.AddListener(Alert, p => alerts.Add((string)p));
+            ChooseMainEquipment(game);
+            game.Player.Command("click " + JinJie + "/OneKeyButton");
+            Assert.Contains("材料不足", alerts);
+            game.Player.Command("click " + JinJie + "/JinJieButton");
+            Assert.Contains("材料不足，无法合成", alerts);
+            game.WaitFor(() => false, 1);
+            Assert.Equal(4, ServerItems(game, 20011).Count);
+        }
+    }
+}
