@@ -648,6 +648,11 @@ namespace GameServer
             }
         }
 
+        private void TalkWindow(Session s, int windowId, int talkId, string msg)
+        {
+            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", windowId }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } });
+        }
+
         private SortedSet<int> Repack(Session s, List<InterItem> items, int first)
         {
             items.Sort((x, y) => x.mTypeID != y.mTypeID ? x.mTypeID.CompareTo(y.mTypeID) : x.mPosition.CompareTo(y.mPosition));
@@ -720,7 +725,7 @@ namespace GameServer
             {
                 PrayRule pray = mState.World.pray;
                 SendItemDefs(s, new[] { pray.goldItem, pray.stone });
-                s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 309 }, { "talkid", 100 }, { "srcid", 0u }, { "msg", pray.goldItem + "x" + pray.gold + "," + pray.stone + "x" + pray.stones + "?" } });
+                TalkWindow(s, 309, 100, pray.goldItem + "x" + pray.gold + "," + pray.stone + "x" + pray.stones + "?");
             }
             if (a.Str(0) == "luckwheel")
             {
@@ -734,7 +739,7 @@ namespace GameServer
             LuckWheelState wheel = mState.LuckWheel(C(s).mName);
             if (talkId == "100")
             {
-                s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 60 }, { "talkid", 1 }, { "srcid", 0u }, { "msg", mState.World.luckWheel.picture + "_" + wheel.draws + "?" } });
+                TalkWindow(s, 60, 1, mState.World.luckWheel.picture + "_" + wheel.draws + "?");
             }
             if (talkId != "102")
             {
@@ -744,10 +749,10 @@ namespace GameServer
             {
                 SendItemDefs(s, new[] { prize.typeId });
                 Give(s, new List<InterItem> { mState.NewItem(prize.typeId, -1, prize.count) });
-                s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 60 }, { "talkid", 10 }, { "srcid", 0u }, { "msg", prize.typeId + "_" + prize.count + "?" } });
+                TalkWindow(s, 60, 10, prize.typeId + "_" + prize.count + "?");
             }
             wheel.pending.Clear();
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 60 }, { "talkid", 2 }, { "srcid", 0u }, { "msg", wheel.draws + "?" } });
+            TalkWindow(s, 60, 2, wheel.draws + "?");
         }
 
         private void Talisman(Session s, string msg)
@@ -756,7 +761,7 @@ namespace GameServer
             TalismanRule rule = mState.World.talisman;
             if (fabao == null)
             {
-                s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 303 }, { "talkid", 0 }, { "srcid", 0u }, { "msg", "-1" } });
+                TalkWindow(s, 303, 0, "-1");
                 return;
             }
             int gold = msg == "nup" ? rule.gold : 0;
@@ -788,7 +793,7 @@ namespace GameServer
             string state = string.Join("_", fabao.mTalisman_level, fabao.mItemexp, rule.next, rule.gold + "金币", rule.vcoin + "元宝", 0)
                 + "#" + (fabao.mTalisman_level + 1) + "=" + string.Join("_", fabao.mTalisman_hp + rule.hp, attack, attackMax,
                 fabao.mTalisman_ac + rule.defence, fabao.mTalisman_acm + rule.defence, fabao.mTalisman_mac + rule.defence, fabao.mTalisman_macm + rule.defence) + "?";
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 303 }, { "talkid", 0 }, { "srcid", 0u }, { "msg", state } });
+            TalkWindow(s, 303, 0, state);
         }
 
         private void BreakDown(Session s, string msg)
@@ -1886,21 +1891,21 @@ namespace GameServer
             switch (msg)
             {
                 case "1":
-                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(1, rule.GradeOf(C(s)).ToString()));
+                    TalkWindow(s, 45, 1, rule.GradeOf(C(s)).ToString() + "?");
                     break;
                 case "3":
                 case "4":
                     GradeUp(s, msg == "4");
-                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(2, GradeInfo(C(s))));
+                    TalkWindow(s, 45, 2, GradeInfo(C(s)) + "?");
                     break;
                 case "2":
-                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(2, GradeInfo(C(s))));
+                    TalkWindow(s, 45, 2, GradeInfo(C(s)) + "?");
                     break;
                 case "200":
-                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(200, rule.GradeOf(C(s)).ToString()));
+                    TalkWindow(s, 45, 200, rule.GradeOf(C(s)).ToString() + "?");
                     break;
                 case "300":
-                    s.Send(InterRecEvent.NPC_TALK_WINDOW, MountWindow(300, rule.feedItem + "_1_" + rule.feed10 + "_" + rule.feed50));
+                    TalkWindow(s, 45, 300, rule.feedItem + "_1_" + rule.feed10 + "_" + rule.feed50 + "?");
                     break;
                 case "5":
                 case "2000":
@@ -1918,10 +1923,6 @@ namespace GameServer
             }
         }
 
-        private Dictionary<object, object> MountWindow(int talkId, string msg)
-        {
-            return new Dictionary<object, object> { { "windowid", 45 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg + "?" } };
-        }
 
         private string GradeInfo(InterGhost c)
         {
@@ -2010,12 +2011,12 @@ namespace GameServer
             switch (a.Int(2))
             {
                 case 2:
-                    s.Send(InterRecEvent.NPC_TALK_WINDOW, UpgradeWindow(10, UpgradeParams(s, item, 0)));
+                    TalkWindow(s, 50, 10, UpgradeParams(s, item, 0));
                     return;
                 case 0:
                 case 4:
                     string after = UpgradeParams(s, item, 1) + "," + stone + "," + rule.stones + "," + rule.goldItem + "," + rule.gold + "," + NeedLevel(item) + ",100";
-                    s.Send(InterRecEvent.NPC_TALK_WINDOW, UpgradeWindow(0, lacking > 0 ? after + "," + lacking * rule.stonePrice : after));
+                    TalkWindow(s, 50, 0, lacking > 0 ? after + "," + lacking * rule.stonePrice : after);
                     return;
             }
             int vcoin = a.Int(2) == 5 ? lacking * rule.stonePrice : 0;
@@ -2037,7 +2038,7 @@ namespace GameServer
                 item.mStrongScMax += job == 102 ? rule.attack : 0;
                 PutItem(s, item, item.mPosition);
             }
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, UpgradeWindow(1, enough ? "1?" : "0?"));
+            TalkWindow(s, 50, 1, enough ? "1?" : "0?");
         }
 
         private int NeedLevel(InterItem item)
@@ -2046,10 +2047,6 @@ namespace GameServer
             return def == null ? 0 : def.mNeedParam;
         }
 
-        private Dictionary<object, object> UpgradeWindow(int talkId, string msg)
-        {
-            return new Dictionary<object, object> { { "windowid", 50 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } };
-        }
 
         private string UpgradeParams(Session s, InterItem item, int levels)
         {
@@ -2114,7 +2111,7 @@ namespace GameServer
                     locks.Add(index);
                 }
                 locks.Remove(-index);
-                s.Send(InterRecEvent.NPC_TALK_WINDOW, PrayWindow(0, locks.Count * rule.lockPrice + "?"));
+                TalkWindow(s, 309, 0, locks.Count * rule.lockPrice + "?");
                 return;
             }
             int vcoin = locks.Count * rule.lockPrice;
@@ -2134,13 +2131,9 @@ namespace GameServer
                 }
                 PutItem(s, item, item.mPosition);
             }
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, PrayWindow(1, "?"));
+            TalkWindow(s, 309, 1, "?");
         }
 
-        private Dictionary<object, object> PrayWindow(int talkId, string msg)
-        {
-            return new Dictionary<object, object> { { "windowid", 309 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } };
-        }
 
         public void ExtractUpgradeStone(Session s, Args a)
         {
@@ -2154,7 +2147,7 @@ namespace GameServer
             if (a.Int(2) == 0)
             {
                 SendItemDefs(s, new[] { rule.goldItem, stone });
-                s.Send(InterRecEvent.NPC_TALK_WINDOW, ExtractWindow(2, string.Join("_", rule.rate, rule.goldItem, rule.gold, rule.level, stone) + "?"));
+                TalkWindow(s, 302, 2, string.Join("_", rule.rate, rule.goldItem, rule.gold, rule.level, stone) + "?");
                 return;
             }
             bool enough = C(s).mGameMoney + C(s).mGameMoneyBind >= rule.gold && FreeBagSlot(C(s)) >= 0;
@@ -2170,13 +2163,9 @@ namespace GameServer
                 PutItem(s, item, item.mPosition);
                 Give(s, new List<InterItem> { mState.NewItem(stone, -1, 1) });
             }
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, ExtractWindow(3, enough ? "1?" : "0?"));
+            TalkWindow(s, 302, 3, enough ? "1?" : "0?");
         }
 
-        private Dictionary<object, object> ExtractWindow(int talkId, string msg)
-        {
-            return new Dictionary<object, object> { { "windowid", 302 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } };
-        }
 
         public void SuperEquipComposite(Session s, Args a)
         {
@@ -2200,7 +2189,7 @@ namespace GameServer
             if (a.Int(6) < 0)
             {
                 SendItemDefs(s, new[] { target, rule.stone });
-                s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(201, string.Join(",", target, def.mComatEffectiveness, rule.stone, need) + "?"));
+                TalkWindow(s, 59, 201, string.Join(",", target, def.mComatEffectiveness, rule.stone, need) + "?");
                 return;
             }
             bool enough = BagCount(s, rule.stone) >= need;
@@ -2211,7 +2200,7 @@ namespace GameServer
                 item.mComat_effectiveness = def.mComatEffectiveness;
                 PutItem(s, item, item.mPosition);
             }
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(200, enough ? "1?" : "0?"));
+            TalkWindow(s, 59, 200, enough ? "1?" : "0?");
         }
 
         private void Advance(Session s, Args a, InterItem item)
@@ -2221,7 +2210,7 @@ namespace GameServer
             SendItemDefs(s, new[] { next });
             if (a.Int(6) != mState.World.Item(item.mTypeID).mCanFusion)
             {
-                s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(100, next + "_" + nextDef.mComatEffectiveness + "?"));
+                TalkWindow(s, 59, 100, next + "_" + nextDef.mComatEffectiveness + "?");
                 return;
             }
             HashSet<int> materials = new HashSet<int>();
@@ -2234,7 +2223,7 @@ namespace GameServer
             }
             if (materials.Count < 4)
             {
-                s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(1, "0?"));
+                TalkWindow(s, 59, 1, "0?");
                 return;
             }
             foreach (int position in materials)
@@ -2244,13 +2233,9 @@ namespace GameServer
             item.mTypeID = next;
             item.mComat_effectiveness = nextDef.mComatEffectiveness;
             PutItem(s, item, item.mPosition);
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, RefineWindow(0, "1?"));
+            TalkWindow(s, 59, 0, "1?");
         }
 
-        private Dictionary<object, object> RefineWindow(int talkId, string msg)
-        {
-            return new Dictionary<object, object> { { "windowid", 59 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } };
-        }
 
         public void DoGemStoneFusion(Session s, Args a)
         {
@@ -2277,7 +2262,7 @@ namespace GameServer
                 TakeFromBag(s, typeId - 1, stones * count);
                 Give(s, new List<InterItem> { mState.NewItem(typeId, -1, count) });
             }
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 48 }, { "talkid", 1 }, { "srcid", 0u }, { "msg", enough ? "1?" : "0?" } });
+            TalkWindow(s, 48, 1, enough ? "1?" : "0?");
         }
 
         private int FusionNeed(int typeId)
@@ -2311,7 +2296,7 @@ namespace GameServer
                 PutItem(s, gem.mZipNum > 0 ? gem : null, gem.mPosition);
             }
             Update(s, new Dictionary<string, object> { { "mEquipGemInfoDic", C(s).mEquipGemInfoDic } });
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 306 }, { "talkid", 1 }, { "srcid", 0u }, { "msg", "10?" } });
+            TalkWindow(s, 306, 1, "10?");
         }
 
         private EquipGemInfo GemHoles(Session s, int bar)
@@ -2338,7 +2323,7 @@ namespace GameServer
             slot.SetValue(GemHoles(s, bar), 0);
             PutItem(s, mState.NewItem(gem, free, 1), free);
             Update(s, new Dictionary<string, object> { { "mEquipGemInfoDic", C(s).mEquipGemInfoDic } });
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 306 }, { "talkid", 2 }, { "srcid", 0u }, { "msg", "10?" } });
+            TalkWindow(s, 306, 2, "10?");
         }
 
         public void GetFromTreasuresDepot(Session s, Args a)
@@ -2372,7 +2357,7 @@ namespace GameServer
             {
                 counts[i] = (i < rewards.Count ? rewards[i].count * held : 0).ToString();
             }
-            TreasureWindow(s, 3, string.Join("_", counts) + "_Recover" + a.Int(0) + "?");
+            TalkWindow(s, 54, 3, string.Join("_", counts) + "_Recover" + a.Int(0) + "?");
         }
 
         public void SortTreasureDepot(Session s, Args a)
@@ -2390,9 +2375,10 @@ namespace GameServer
             List<InterItem> held = new List<InterItem>();
             for (int i = 0; (depot == 2 || depot == 3) && i < 49; i++)
             {
-                if (ItemAt(s, depot * 1000 + i) != null)
+                InterItem item = ItemAt(s, depot * 1000 + i);
+                if (item != null)
                 {
-                    held.Add(ItemAt(s, depot * 1000 + i));
+                    held.Add(item);
                 }
             }
             return held;
@@ -2404,10 +2390,6 @@ namespace GameServer
             s.Send((InterRecEvent)16501, position);
         }
 
-        private void TreasureWindow(Session s, int talkId, string msg)
-        {
-            s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", 54 }, { "talkid", talkId }, { "srcid", 0u }, { "msg", msg } });
-        }
 
         private void TreasureDig(Session s, string msg)
         {
@@ -2415,7 +2397,7 @@ namespace GameServer
             if (msg == "100" || msg == "200")
             {
                 TreasureRule.Pool shown = msg == "100" ? rule.equip : rule.gem;
-                TreasureWindow(s, msg == "100" ? 0 : 1, shown.one + "_" + shown.ten + ";" + string.Join("_", shown.items) + "?");
+                TalkWindow(s, 54, msg == "100" ? 0 : 1, shown.one + "_" + shown.ten + ";" + string.Join("_", shown.items) + "?");
                 return;
             }
             if (msg.StartsWith("Recover"))
@@ -2461,7 +2443,7 @@ namespace GameServer
             {
                 PutItem(s, mState.NewItem(won[i], free[i], 1), free[i]);
             }
-            TreasureWindow(s, 2, string.Join("_", won) + "?");
+            TalkWindow(s, 54, 2, string.Join("_", won) + "?");
         }
     }
 }
