@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using InterMsg;
 using UnityEngine;
 
 public class GameSession : IDisposable
@@ -13,6 +15,16 @@ public class GameSession : IDisposable
         Host.Reset();
         Player.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Player.Boot(Server.WebPort);
+    }
+
+    public static int Carried(int typeId)
+    {
+        return Owned(typeId, true);
+    }
+
+    public static int Owned(int typeId, bool inBagOnly = false)
+    {
+        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mTypeID == typeId && (!inBagOnly || i.mPosition >= 0)).Sum(i => i.mZipNum);
     }
 
     public string Screen(string path = null)

@@ -5,6 +5,7 @@ using AFEngine;
 using InterMsg;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 public class J08HookTests
 {
@@ -35,11 +36,6 @@ public class J08HookTests
         return used.Items.Cast<Dictionary<object, object>>().Any(u => (uint)u["srcid"] == me && ((uint)u["paramID"] == 201 || (uint)u["paramID"] == 202));
     }
 
-    static int Count(int typeId)
-    {
-        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mTypeID == typeId).Sum(i => i.mZipNum);
-    }
-
     [Fact]
     public void HookButtonPicksUpAndFightsByItselfUntilPressedAgain()
     {
@@ -47,7 +43,7 @@ public class J08HookTests
         using (Heard used = new Heard(12882))
         {
             Assert.True(game.EnterWorld("战士挂", 0));
-            int potions = Count(10001);
+            int potions = Owned(10001);
             Assert.DoesNotContain("zdzhandouz", game.Screen("UI/_AutoActTip"));
 
             Assert.Equal("", game.Player.Command("click Game/mHookButtonSP"));
@@ -55,7 +51,7 @@ public class J08HookTests
             Assert.True(game.WaitFor(() => game.Screen("UI/_AutoActTip").Contains("mActTips [zdzhandouz]"), 1));
             Assert.Contains("mHookingEffect", game.Screen("Game"));
 
-            Assert.True(game.WaitFor(() => Count(10001) == potions + 1));
+            Assert.True(game.WaitFor(() => Owned(10001) == potions + 1));
             Assert.False(Global.mInterClient.mMap.mGhosts.ContainsKey("301"));
             Assert.True(game.WaitFor(() => HitMonster(used)));
 

@@ -5,14 +5,10 @@ using AFEngine;
 using InterMsg;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 public class J10NpcTaskTests
 {
-    static int Carried(int typeId)
-    {
-        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mTypeID == typeId).Sum(i => i.mZipNum);
-    }
-
     static void ClickLink(string labelPath, string url)
     {
         UILabel label = GameObject.Find(labelPath).GetComponent<UILabel>();
@@ -54,7 +50,7 @@ public class J10NpcTaskTests
             Assert.True(game.WaitForScreen("TaskLabel \"完成任务：主线·拜访药店老板\""));
             Assert.True(game.WaitForScreen("Label \"领取任务\""));
             Assert.Contains("城东的副本使者正在招募勇士", game.Screen("UI/_dialogController"));
-            Assert.Equal(10, Carried(10001));
+            Assert.Equal(10, Owned(10001));
 
             game.Player.Command("click UI/_dialogController/mButtonContent");
             Assert.True(game.WaitForScreen("TaskLabel \"接受任务：主线·地宫历练\""));
@@ -83,10 +79,10 @@ public class J10NpcTaskTests
         {
             Assert.True(game.EnterWorld("乙"));
             FinishFirstTask(game);
-            int potions = Carried(10001);
+            int potions = Owned(10001);
             ClickLink("UI/_dialogController/ListLabel", "event:talk_gift");
             Assert.True(game.WaitForScreen("拿好了，路上小心。"));
-            Assert.True(game.WaitFor(() => Carried(10001) == potions + 2));
+            Assert.True(game.WaitFor(() => Owned(10001) == potions + 2));
 
             ClickLink("UI/_dialogController/ListLabel", "event:local_goto_bqc_64_56_铁匠");
             Assert.True(game.WaitForScreen("mTitleLabel \"铁匠铺\""));
@@ -95,8 +91,8 @@ public class J10NpcTaskTests
             UICamera.Click(special.GetComponentInChildren<NewDialogButton>().gameObject);
             Assert.True(game.WaitForScreen("布衣拿好，穿上挡挡风寒。"));
             Assert.Null(GameObject.Find("UI/_NewDialogControllerSpecial"));
-            Assert.True(game.WaitFor(() => Carried(30001) == 2));
-            Assert.Equal(1, Carried(20001));
+            Assert.True(game.WaitFor(() => Owned(30001) == 2));
+            Assert.Equal(1, Owned(20001));
         }
     }
 
@@ -117,10 +113,10 @@ public class J10NpcTaskTests
             game.Player.Command("click UI/Windows/dungeonspanel/mButton4");
             Assert.True(game.WaitForScreen("ButtonFont \"双倍领取\""));
             Assert.Contains("NeedVcoin \"20\"", game.Screen("UI/Windows/fbstatistics"));
-            int potions = Carried(10001);
+            int potions = Owned(10001);
             game.Player.Command("click UI/Windows/fbstatistics/Button1");
             Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/fbstatistics") == null));
-            Assert.True(game.WaitFor(() => Carried(10001) == potions + 2));
+            Assert.True(game.WaitFor(() => Owned(10001) == potions + 2));
 
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("time \"04:59\""));

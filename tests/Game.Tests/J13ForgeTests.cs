@@ -5,6 +5,7 @@ using AFEngine;
 using InterMsg;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 public class J13ForgeTests
 {
@@ -52,11 +53,6 @@ public class J13ForgeTests
         return game.Server.State.FindCharacter("铸剑师").mItems.TryGetValue(position, out item) ? (InterItem)item : null;
     }
 
-    static int Count(int typeId)
-    {
-        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == typeId && it.mPosition >= 0).Sum(it => it.mZipNum);
-    }
-
     static SevenDayItem RightItem(string name)
     {
         return GameObject.Find(QiangHua + "/RightItemsTran").GetComponentsInChildren<SevenDayItem>().FirstOrDefault(it => it.Name != null && it.Name.text == name);
@@ -84,7 +80,7 @@ public class J13ForgeTests
             Assert.Contains("BeforeParam6 \"1\"", screen);
             Assert.Contains("Star(Clone) [xing1]", screen);
             Assert.Equal(1, ServerItem(game, -4).mUpgradeCount);
-            Assert.Equal(2, Count(18001));
+            Assert.Equal(2, Carried(18001));
             Assert.Equal(1900, Global.mInterClient.mMainCharacter.mGameMoney);
         }
     }
@@ -134,14 +130,14 @@ public class J13ForgeTests
             Assert.Contains("gemName \"攻击:\"", hole);
             Assert.Contains("gemNum \"1-2\"", hole);
             Assert.Contains("digoutBtn", hole);
-            Assert.Equal(1, Count(130003));
+            Assert.Equal(1, Carried(130003));
             Assert.Equal(130003, Global.mInterClient.mMainCharacter.mEquipGemInfoDic[10004].mHoldItemId2);
 
             game.Player.Command("click " + XiangQian + "/Gems1/digoutBtn");
             game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
             Assert.True(game.WaitFor(() => alerts.Contains("摘取宝石成功")));
             Assert.DoesNotContain("gemName \"攻击:\"", game.Screen(XiangQian + "/Gems1"));
-            Assert.Equal(2, Count(130003));
+            Assert.Equal(2, Carried(130003));
         }
     }
 
@@ -164,7 +160,7 @@ public class J13ForgeTests
             game.Player.Command("click " + BreakDown + "/breakDownBtnTran");
             Assert.Contains("Tips \"确定分解选中的物品吗？\"", game.Screen("UI/ConfirmWindow"));
             game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
-            Assert.True(game.WaitFor(() => Count(20001) == 0 && Count(30001) == 0 && Count(18001) == 2));
+            Assert.True(game.WaitFor(() => Carried(20001) == 0 && Carried(30001) == 0 && Carried(18001) == 2));
             Assert.True(game.WaitFor(() => GameObject.Find(BreakDown + "/itemTransform").GetComponentsInChildren<OneKeyBreakDownItem>().All(it => it.GetInterItem() == null)));
             Assert.DoesNotContain("icon", game.Screen(BreakDown + "/itemTransform"));
         }
@@ -213,7 +209,7 @@ public class J13ForgeTests
             Assert.Contains("Num \"[ffffff]2k[-] / 500\"", game.Screen(BoLi + "/LeftItemsTran"));
 
             game.Player.Command("click " + BoLi + "/BoLiButton");
-            Assert.True(game.WaitFor(() => Count(18105) == 1));
+            Assert.True(game.WaitFor(() => Carried(18105) == 1));
             Assert.True(game.WaitFor(() => !game.Screen(BoLi + "/RightItemsTran").Contains("木剑")));
             Assert.Equal(0, ServerItem(game, 5).mUpgradeCount);
             Assert.Equal(1500, Global.mInterClient.mMainCharacter.mGameMoney);
@@ -238,7 +234,7 @@ public class J13ForgeTests
             Assert.Single(Regex.Matches(game.Screen(XiLian + "/ParamTran"), "mPointLabel \"\\+ 1\""));
             Assert.Equal(101, ServerItem(game, -4).mWashPrayflags1);
             Assert.Equal(90, Global.mInterClient.mMainCharacter.mVCoin);
-            Assert.Equal(0, Count(18001));
+            Assert.Equal(0, Carried(18001));
         }
     }
 
@@ -265,7 +261,7 @@ public class J13ForgeTests
             Assert.True(game.WaitForScreen("SuccessLabel \"100%\""));
 
             game.Player.Command("click " + HeCheng + "/HeChengButton");
-            Assert.True(game.WaitFor(() => Count(14002) == 1 && Count(14001) == 0));
+            Assert.True(game.WaitFor(() => Carried(14002) == 1 && Carried(14001) == 0));
             Assert.True(game.WaitFor(() => sub.mSubMenuLabel.text == "[f100ff]二级合成强化石[-]"));
             Assert.Equal(3, Regex.Matches(game.Screen(HeCheng), "Num \"0/1\"").Count);
         }

@@ -5,6 +5,7 @@ using AFEngine;
 using InterMsg;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 public class J15ShopTests
 {
@@ -12,11 +13,6 @@ public class J15ShopTests
     const string Content = Window + "/AfMenuContent";
     const string Shop = Content + "/portableshop(Clone)";
     const string Mall = Content + "/mall(Clone)";
-
-    static int Carried(int typeId)
-    {
-        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mPosition >= 0 && i.mTypeID == typeId).Sum(i => i.mZipNum);
-    }
 
     static InterGhost Me()
     {

@@ -4,6 +4,7 @@ using AFEngine;
 using InterMsg;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 public class J16ActivityTests
 {
@@ -12,11 +13,6 @@ public class J16ActivityTests
     const string Content = Window + "/AfMenuContent";
     const string KaiFu = Content + "/kaifuhuodong(Clone)";
     const string Gifts = Content + "/sevenday(Clone)/ListItem";
-
-    internal static int Carried(int typeId)
-    {
-        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(i => i.mPosition >= 0 && i.mTypeID == typeId).Sum(i => i.mZipNum);
-    }
 
     internal static bool Shown(GameSession game, string path)
     {

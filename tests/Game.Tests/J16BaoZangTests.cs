@@ -3,6 +3,7 @@ using AFEngine;
 using InterMsg;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 using static J16ActivityTests;
 
 public class J16BaoZangTests

@@ -2,6 +2,7 @@ using System.Linq;
 using InterMsg;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 using static J16ActivityTests;
 
 public class J16SignInTests

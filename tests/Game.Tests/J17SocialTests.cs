@@ -8,6 +8,7 @@ using AFEngine;
 using InterMsg;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 public class J17SocialTests
 {
@@ -61,11 +62,6 @@ public class J17SocialTests
         AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg(menu));
     }
 
-    static int Count(int typeId)
-    {
-        return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == typeId).Sum(it => it.mZipNum);
-    }
-
     [Fact]
     public void RankingsFriendsTeamMailGuildAndTradeWorkBetweenTwoPlayers()
     {
@@ -100,9 +96,9 @@ public class J17SocialTests
                 game.Player.Command("click " + Menu + "邮件");
                 Assert.True(game.WaitForScreen("mEmailContentLab \"欢迎来到本地一区。\""));
                 Assert.Contains("mNameLabel \"金创药(小)\"", game.Screen(Content + "/emailcontroller(Clone)/mRewardTran"));
-                int potions = Count(10001);
+                int potions = Owned(10001);
                 game.Player.Command("click " + Content + "/emailcontroller(Clone)/mLingquButton");
-                Assert.True(game.WaitFor(() => Count(10001) == potions + 10));
+                Assert.True(game.WaitFor(() => Owned(10001) == potions + 10));
                 Assert.True(game.WaitFor(() => GameObject.Find(Content + "/emailcontroller(Clone)/mYiLingquButton") != null));
 
                 OpenMenu(game, "公会列表");
@@ -147,7 +143,7 @@ public class J17SocialTests
                 peer.Client.TradeSubmit();
                 Assert.True(game.WaitFor(() => GameObject.Find(Window) == null));
                 Assert.Equal(2000 - 500 + 300, Global.mInterClient.mMainCharacter.mGameMoney);
-                Assert.Equal(0, Count(20001));
+                Assert.Equal(0, Owned(20001));
             }
         }
     }
