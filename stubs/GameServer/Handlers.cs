@@ -360,11 +360,23 @@ namespace GameServer
         private void Move(Session s, Args a, InterRecEvent notify)
         {
             InterGhost c = C(s);
+            InterMapConn gate = mState.World.Map(MapOf(s)).mConn.Find(g => OnGate(g, a.Int(1), a.Int(2)) && !OnGate(g, c.mX, c.mY));
             c.mDir = a.Int(0);
             c.mX = a.Int(1);
             c.mY = a.Int(2);
             s.Send(InterRecEvent.RES_RUN, new Dictionary<object, object> { { "dir", c.mDir }, { "newx", c.mX }, { "newy", c.mY }, { "moveStep", a.Int(3) } });
             Broadcast(s, notify, new Dictionary<object, object> { { "srcid", c.mID }, { "dir", c.mDir }, { "newx", c.mX }, { "newy", c.mY } }, true);
+            InterMap to = gate == null ? null : mState.World.Map(gate.mDesMapID);
+            InterMapConn back = to == null ? null : to.mConn.Find(g => g.mDesMapID == MapOf(s));
+            if (back != null)
+            {
+                MoveTo(s, to.mMap_ID, back.mFromX, back.mFromY);
+            }
+        }
+
+        private static bool OnGate(InterMapConn gate, int x, int y)
+        {
+            return (gate.mFromX - x) * (gate.mFromX - x) + (gate.mFromY - y) * (gate.mFromY - y) <= 1;
         }
 
         public void Walk(Session s, Args a)
@@ -445,6 +457,16 @@ namespace GameServer
             if (!C(s).mSkills.ContainsKey(a.Int(0)))
             {
                 return;
+            }
+            InterSkillDef def = mState.World.skills.Find(d => d.mTypeID == a.Int(0));
+            int mp = def == null ? 0 : def.spell_def + def.spell * (((InterSkill)C(s).mSkills[a.Int(0)]).mLevel + 1) / 4;
+            if (C(s).mMp < mp)
+            {
+                return;
+            }
+            if (mp > 0)
+            {
+                Update(s, new Dictionary<string, object> { { "mMp", C(s).mMp - mp } });
             }
             Dictionary<object, object> use = new Dictionary<object, object>
             {
@@ -568,7 +590,29 @@ namespace GameServer
                 InterItem worn = ItemAt(s, slot);
                 PutItem(s, item, slot);
                 PutItem(s, worn, position);
+                SendAttributes(s);
             }
+        }
+
+        private void SendAttributes(Session s)
+        {
+            Dictionary<string, object> fields = new Dictionary<string, object>();
+            foreach (KeyValuePair<string, int> attribute in mState.World.start.attributes)
+            {
+                string name = attribute.Key == "mAllce" ? "mComatEffectiveness" : attribute.Key.StartsWith("mMax") ? "m" + attribute.Key.Substring(4) + "Max" : attribute.Key;
+                FieldInfo field = typeof(InterItemDef).GetField(name);
+                int value = attribute.Value;
+                foreach (object item in C(s).mItems.Values)
+                {
+                    InterItemDef def = mState.World.Item(((InterItem)item).mTypeID);
+                    if (field != null && def != null && ((InterItem)item).mPosition < 0)
+                    {
+                        value += (int)field.GetValue(def);
+                    }
+                }
+                fields[attribute.Key] = value;
+            }
+            Update(s, fields);
         }
 
         public void DropItem(Session s, Args a)
@@ -629,6 +673,7 @@ namespace GameServer
             }
             PutItem(s, null, position);
             PutItem(s, item, free);
+            SendAttributes(s);
         }
 
         public void SortItem(Session s, Args a)
@@ -942,8 +987,22 @@ namespace GameServer
             {
                 claimed = mState.Claims[C(s).mName] = new HashSet<string>();
             }
+            Dictionary<string, int> spent;
+            if (!mState.Spent.TryGetValue(C(s).mName, out spent))
+            {
+                spent = mState.Spent[C(s).mName] = new Dictionary<string, int>();
+            }
+            NpcAnswer spend = answers.Find(a => a.spend != null);
             NpcAnswer claim = answers.Find(a => a.claim != null);
-            if ((claim == null || !claimed.Contains(claim.claim)) && answers.Exists(a => a.vcoin > C(s).mVCoin))
+            if (spend != null && Left(spent, spend.spend) <= 0)
+            {
+                answers = new List<NpcAnswer> { new NpcAnswer { notice = spend.taken } };
+            }
+            else if (spend != null)
+            {
+                spent[spend.spend] = spent.GetValueOrDefault(spend.spend) + 1;
+            }
+            else if ((claim == null || !claimed.Contains(claim.claim)) && answers.Exists(a => a.vcoin > C(s).mVCoin))
             {
                 answers = new List<NpcAnswer> { new NpcAnswer { notice = "您当前元宝不足，请充值！" } };
             }
@@ -963,7 +1022,7 @@ namespace GameServer
                 }
                 if (answer.window != 0)
                 {
-                    string msg = Claimed(answer.msg, claimed);
+                    string msg = Regex.Replace(Claimed(answer.msg, claimed), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
                     s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
                 }
                 if (answer.gift != 0)
@@ -1027,7 +1086,16 @@ namespace GameServer
                 {
                     GainExperience(s, answer.exp);
                 }
+                if (answer.transfer != null)
+                {
+                    Transfer(s, answer.transfer);
+                }
             }
+        }
+
+        private int Left(Dictionary<string, int> spent, string name)
+        {
+            return mState.World.times.GetValueOrDefault(name) - spent.GetValueOrDefault(name);
         }
 
         private static string Claimed(string msg, HashSet<string> claimed)
@@ -1460,9 +1528,10 @@ namespace GameServer
         public void TradeAddGameMoney(Session s, Args a)
         {
             Session partner = Partner(s);
-            if (partner != null && a.Int(0) >= 0 && a.Int(0) <= C(s).mGameMoney)
+            int total = C(s).mTradeGameMoney + a.Int(0);
+            if (partner != null && total >= 0 && total <= C(s).mGameMoney)
             {
-                C(s).mTradeGameMoney = a.Int(0);
+                C(s).mTradeGameMoney = total;
                 TradeInfo(s);
                 TradeInfo(partner);
             }
@@ -1471,9 +1540,10 @@ namespace GameServer
         public void TradeAddVcoin(Session s, Args a)
         {
             Session partner = Partner(s);
-            if (partner != null && a.Int(0) >= 0 && a.Int(0) <= C(s).mVCoin)
+            int total = C(s).mTradeVcoin + a.Int(0);
+            if (partner != null && total >= 0 && total <= C(s).mVCoin)
             {
-                C(s).mTradeVcoin = a.Int(0);
+                C(s).mTradeVcoin = total;
                 TradeInfo(s);
                 TradeInfo(partner);
             }

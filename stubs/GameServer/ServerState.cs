@@ -1,4 +1,4 @@
-// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, lottery wheels, guilds and who is online.
+// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, daily times spent, lottery wheels, guilds and who is online.
 using System;
 using System.Collections.Generic;
 using InterMsg;
@@ -15,6 +15,7 @@ namespace GameServer
         public readonly Dictionary<string, List<Mail>> Mails = new Dictionary<string, List<Mail>>();
         public readonly Dictionary<string, Dictionary<int, bool>> Tasks = new Dictionary<string, Dictionary<int, bool>>();
         public readonly Dictionary<string, HashSet<string>> Claims = new Dictionary<string, HashSet<string>>();
+        public readonly Dictionary<string, Dictionary<string, int>> Spent = new Dictionary<string, Dictionary<string, int>>();
         public readonly Dictionary<string, HashSet<int>> PrayLocks = new Dictionary<string, HashSet<int>>();
         public readonly Dictionary<string, LuckWheelState> LuckWheels = new Dictionary<string, LuckWheelState>();
         public readonly List<string> LuckWheelWins = new List<string>();

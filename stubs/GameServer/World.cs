@@ -102,6 +102,7 @@ namespace GameServer
         public Dictionary<int, Dictionary<string, int>> shenqi = new Dictionary<int, Dictionary<string, int>>();
         public RefineRule refine = new RefineRule();
         public Dictionary<int, int> jinjie = new Dictionary<int, int>();
+        public Dictionary<string, int> times = new Dictionary<string, int>();
 
         public static World Load(string path)
         {

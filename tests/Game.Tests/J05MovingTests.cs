@@ -145,4 +145,23 @@ public class J05MovingTests
             Assert.DoesNotContain("transfercontroller", game.Screen());
         }
     }
+
+    [Fact]
+    public void WalkingOntoAGateTakesThePlayerToItsOtherEnd()
+    {
+        using (GameSession game = new GameSession())
+        {
+            InterGhost onServer = EnterWorld(game, "行者");
+            game.Player.Command("drag UI/Joystick 0 100 6.7");
+            Assert.True(Standing(game, onServer));
+            Assert.True(Mathf.Abs(onServer.mY - 40) <= 1);
+
+            game.Player.Command("drag UI/Joystick -100 0 14");
+            Assert.True(LittleMapShows(game, "比奇森林"));
+            Assert.True(Standing(game, onServer));
+            Assert.Equal("bqsl", Global.mInterClient.mMap.mMap_ID);
+            Assert.Equal("bqsl", game.Server.State.MapOf["行者"]);
+            Assert.True(Mathf.Abs(onServer.mX - 20) <= 1 && onServer.mY == 20);
+        }
+    }
 }

@@ -68,6 +68,8 @@ public class J12EquipTests
             Assert.DoesNotContain("positionName", game.Screen(Attribute + "/WeaponIcon"));
             Assert.DoesNotContain("positionName", game.Screen(Attribute + "/ClothingIcon"));
             Assert.Contains("positionName", game.Screen(Attribute + "/HatIcon"));
+            Assert.Contains("DC \"3-8\"", game.Screen(Attribute));
+            Assert.Contains("Power \"65\"", game.Screen(Attribute));
 
             game.Player.Command("click " + Attribute + "/WeaponIcon");
             Assert.True(game.WaitForScreen("mLabel_Item_Name0 \"木剑\""));
@@ -75,6 +77,8 @@ public class J12EquipTests
             Assert.True(game.WaitFor(() => PositionOf(20001) >= 0));
             Assert.True(game.WaitFor(() => game.Screen(Attribute + "/WeaponIcon").Contains("positionName")));
             Assert.DoesNotContain("positionName", game.Screen(Attribute + "/ClothingIcon"));
+            Assert.True(game.WaitForScreen("DC \"1-3\""));
+            Assert.Equal(45, game.Server.State.FindCharacter("甲").mAllce);
         }
     }
 
