@@ -127,4 +127,33 @@ public class J06CombatTests
             Assert.Equal(60, status.dura);
         }
     }
+
+    [Fact]
+    public void SkillsSpendTheirMpUntilTheHotkeySaysThereIsNotEnough()
+    {
+        using (GameSession game = new GameSession())
+        {
+            List<string> alerts = new List<string>();
+            Action<object> alert = text => alerts.Add((string)text);
+            MsgDispatch.AddListener(MsgID.S2C_COMM_MSG, alert);
+            try
+            {
+                Assert.True(game.EnterWorld("法师戊", 1));
+                game.Player.Command("key Alpha0");
+                Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mMp == 72));
+                for (int i = 0; i < 10; i++)
+                {
+                    game.Player.Command("wait 1.5");
+                    game.Player.Command("key Alpha0");
+                }
+                Assert.Equal(new[] { "您的魔法值不足。" }, alerts);
+                Assert.Equal(0, Global.mInterClient.mMainCharacter.mMp);
+                Assert.Equal(0, game.Server.State.FindCharacter("法师戊").mMp);
+            }
+            finally
+            {
+                MsgDispatch.RemoveListener(MsgID.S2C_COMM_MSG, alert);
+            }
+        }
+    }
 }

@@ -97,7 +97,7 @@ public class J10NpcTaskTests
     }
 
     [Fact]
-    public void DungeonPanelSweepsToTheStatisticsAndEntersWithACountDown()
+    public void DungeonPanelSweepsAndEntersTheDungeonMapUntilTheDailyCountIsSpent()
     {
         using (GameSession game = new GameSession())
         {
@@ -121,7 +121,23 @@ public class J10NpcTaskTests
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("time \"04:59\""));
             Assert.Null(GameObject.Find("UI/Windows/dungeonspanel"));
+            Assert.True(game.WaitForScreen("Label_MapName \"地宫\""));
             Assert.True(game.WaitForScreen("mTime \"04:57\""));
+
+            game.Player.Command("click UI/littleMap/mLeaveButton");
+            Assert.True(game.WaitForScreen("Label_MapName \"比奇城\""));
+            Assert.DoesNotContain("mTime", game.Screen());
+            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_66_62_副本使者");
+            Assert.True(game.WaitForScreen("mDungeonsCountInfo \"今日剩余次数：1\""));
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
+            Assert.True(game.WaitForScreen("Label_MapName \"地宫\""));
+            game.Player.Command("click UI/littleMap/mLeaveButton");
+            Assert.True(game.WaitForScreen("Label_MapName \"比奇城\""));
+            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_66_62_副本使者");
+            Assert.True(game.WaitForScreen("mDungeonsCountInfo \"今日剩余次数：0\""));
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
+            Assert.True(game.WaitForScreen("今日副本次数已用完"));
+            Assert.Equal("bqc", Global.mInterClient.mMap.mMap_ID);
         }
     }
 

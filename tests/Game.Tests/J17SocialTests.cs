@@ -137,12 +137,24 @@ public class J17SocialTests
                 peer.Client.TradeAddGameMoney(300);
                 Assert.True(game.WaitForScreen("mPlayerGameMoney \"300\""));
                 Assert.True(game.WaitForScreen("mMainGameMoney \"500\""));
+                game.Player.Command("click " + Trade + "/InputMoney");
+                game.Player.Command("input " + Trade + "/AddPanel/Input 800");
+                game.Player.Command("click " + Trade + "/AddPanel/EnterButton");
+                Assert.True(game.WaitForScreen("mMainGameMoney \"800\""));
+                foreach (string ingots in new[] { "30", "50" })
+                {
+                    game.Player.Command("click " + Trade + "/InputCoin");
+                    game.Player.Command("input " + Trade + "/AddPanel/Input " + ingots);
+                    game.Player.Command("click " + Trade + "/AddPanel/EnterButton");
+                    Assert.True(game.WaitForScreen("mMainVCoin \"" + ingots + "\""));
+                }
                 Assert.NotNull(GameObject.Find(Trade + "/ItemPanel/Item2"));
                 game.Player.Command("click " + Trade + "/enterButton");
                 game.WaitFor(() => false, 0.5f);
                 peer.Client.TradeSubmit();
                 Assert.True(game.WaitFor(() => GameObject.Find(Window) == null));
-                Assert.Equal(2000 - 500 + 300, Global.mInterClient.mMainCharacter.mGameMoney);
+                Assert.Equal(2000 - 800 + 300, Global.mInterClient.mMainCharacter.mGameMoney);
+                Assert.Equal(100 - 50, Global.mInterClient.mMainCharacter.mVCoin);
                 Assert.Equal(0, Owned(20001));
             }
         }
