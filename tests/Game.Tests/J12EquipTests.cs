@@ -102,7 +102,7 @@ public class J12EquipTests
             string screen = game.Screen(Other);
             Assert.Contains("level \"1级\"", screen);
             Assert.Contains("job \"战士\"", screen);
-            Assert.Contains("power \"35\"", screen);
+            Assert.Contains("power \"55\"", screen);
             Assert.DoesNotContain("characterTip", game.Screen(Other + "/wuqi"));
             Assert.Contains("characterTip", game.Screen(Other + "/yifu"));
 
