@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -166,7 +167,8 @@ public class Player
             case "click":
                 GameObject button = Find(arg);
                 if (button == null) return "no object " + arg;
-                UICamera.Click(button);
+                if (words.Length > 2) return ClickText(button, words[2]);
+                if (!UICamera.Click(button)) return "disabled " + arg;
                 break;
             case "input":
                 GameObject field = Find(arg);
@@ -194,7 +196,6 @@ public class Player
                 UICamera.Notify(held, "OnPress", false);
                 break;
             case "key":
-                AFEngine.MsgDispatch.SendMsg((int)eMsgOperate.SC_ChangeHotkeyState, true);
                 Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
                 break;
             case "wait":
@@ -222,6 +223,28 @@ public class Player
             Frames(FrameTime);
         }
         UICamera.Notify(slider.gameObject, "OnPress", false);
+    }
+
+    string ClickText(GameObject go, string text)
+    {
+        UILabel label = go.GetComponent<UILabel>();
+        if (label == null) return "no label " + go.name;
+        SortedDictionary<int, Vector2[]> glyphs = new SortedDictionary<int, Vector2[]>();
+        for (float y = label.height; y > -label.height; y -= 2)
+            for (float x = -label.width; x < label.width; x += 2)
+            {
+                int index = label.GetCharacterIndexAtPosition(new Vector2(x, y));
+                if (index < 0) continue;
+                if (!glyphs.ContainsKey(index)) glyphs[index] = new[] { new Vector2(x, y), new Vector2(x, y) };
+                glyphs[index][1] = new Vector2(x, y);
+            }
+        string shown = new string(glyphs.Keys.Select(i => label.processedText[i]).ToArray());
+        int at = shown.IndexOf(text, StringComparison.Ordinal);
+        if (at < 0) return "no text " + text + " in " + go.name;
+        Vector2[] box = glyphs.Values.ElementAt(at);
+        if (!UICamera.Click(go, label.transform.TransformPoint((box[0] + box[1]) / 2))) return "disabled " + go.name;
+        Frames(FrameTime);
+        return "";
     }
 
     static GameObject Find(string path)

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's event classes: UICamera (event state, Notify, host Click), UIEventListener, UIButtonMessage, EventDelegate (an inspector parameter written as Method(value), or Method(path) for a component under the target).
+// Stand-in for NGUI's event classes: UICamera (event state, Notify, host Click that reaches only an enabled collider), UIEventListener, UIButtonMessage, EventDelegate (an inspector parameter written as Method(value), or Method(path) for a component under the target).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -75,14 +75,15 @@ public class UICamera : MonoBehaviour
         else go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
     }
 
-    public static void Click(GameObject go)
+    public static bool Click(GameObject go)
     {
-        if (go != null) Click(go, go.transform.position);
+        return go != null && Click(go, go.transform.position);
     }
 
-    public static void Click(GameObject go, Vector3 worldPos)
+    public static bool Click(GameObject go, Vector3 worldPos)
     {
-        if (go == null) return;
+        Collider collider = go != null ? go.GetComponent<Collider>() : null;
+        if (go == null || (collider != null && !collider.enabled)) return false;
         currentTouchID = -1;
         currentTouch = mouse;
         mouse.clickNotification = ClickNotification.Always;
@@ -93,6 +94,7 @@ public class UICamera : MonoBehaviour
         Notify(go, "OnPress", true);
         Notify(go, "OnPress", false);
         if (mouse.clickNotification != ClickNotification.None) Notify(go, "OnClick", null);
+        return true;
     }
 }
 

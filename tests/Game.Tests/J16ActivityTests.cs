@@ -94,6 +94,7 @@ public class J16ActivityTests
             Assert.True(Claimable("1"));
             Assert.False(Claimable("2"));
             Assert.False(Claimable("10"));
+            Assert.Equal("disabled " + Gifts + "/2/LQButton", game.Player.Command("click " + Gifts + "/2/LQButton"));
             game.Player.Command("click " + Gifts + "/1/LQButton");
             Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mLevel == 2));
             Assert.True(game.WaitFor(() => Carried(10001) == 10));

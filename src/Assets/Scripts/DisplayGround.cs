@@ -906,6 +906,7 @@ public class DisplayGround : MonoBehaviour
                 AFUIManager.GetInstance().Close("loading");
 
             MsgDispatch.SendMsg(32923, null, true);
+            MsgDispatch.SendMsg(32820, true);
 
             GamePanelController.couldShow = true;
             //发消息关闭人物选择界面

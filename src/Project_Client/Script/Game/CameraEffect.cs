@@ -115,6 +115,7 @@ public class CameraEffect : MonoBehaviour
         {
             mMapLoading.StopLoading();
         }
+        AFEngine.MsgDispatch.SendMsg(32820, true);
     }
 
     public void DestroyMapLoading()
