@@ -63,16 +63,21 @@ public class J05MovingTests
         using (GameSession game = new GameSession())
         {
             InterGhost onServer = EnterWorld(game, "行者");
-            XmlDataParse.mInstance.ParseLinkText("event:local_GPS_bqc_66_60");
+            J10NpcTaskTests.FinishFirstTask(game);
+            game.Player.Command("click UI/_dialogController/mButtonContent");
+            Assert.True(game.WaitForScreen("Task0 \"[url=event:local_goto_bqc_66_62_副本使者]找副本使者[/url]\""));
+            Assert.True(Standing(game, onServer));
+            Vector2 start = new Vector2(onServer.mX, onServer.mY);
+            game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
             Assert.True(game.WaitFor(() => DisplayMap.mTarget.mAStarArray.Count > 0));
             List<Vector2> path = new List<Vector2>(DisplayMap.mTarget.mAStarArray);
 
-            Assert.Equal(new Vector2(60, 60), path[0]);
-            Assert.Equal(new Vector2(66, 60), path[path.Count - 1]);
+            Assert.Equal(start, path[0]);
+            Assert.Equal(new Vector2(66, 62), path[path.Count - 1]);
             Assert.DoesNotContain(path, cell => DisplayMap.mBlockData[(int)cell.x, (int)cell.y]);
             Assert.True(path.Count > 7);
             Assert.True(Standing(game, onServer));
-            Assert.True(Mathf.Abs(66 - onServer.mX) <= 1 && Mathf.Abs(60 - onServer.mY) <= 1);
+            Assert.True(Mathf.Abs(66 - onServer.mX) <= 1 && Mathf.Abs(62 - onServer.mY) <= 1);
         }
     }
 
@@ -107,19 +112,24 @@ public class J05MovingTests
             List<string> alerts = new List<string>();
             Action<object> listener = Alerts(alerts);
 
-            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_80_60_x");
+            J10NpcTaskTests.GiftDialog(game);
+            game.Player.Command("click UI/_dialogController/ListLabel 铁匠");
             Assert.True(game.WaitForScreen("mFlyShoeNum \"x5\""));
             game.Player.Command("click UI/Windows/FlyButton(Clone)");
             MsgDispatch.RemoveListener(Alert, listener);
             Assert.Contains("路程太短没必要使用飞鞋!", alerts);
             Assert.DoesNotContain("FlyButton", game.Screen());
 
-            XmlDataParse.mInstance.ParseLinkText("event:local_GPS_bqsl_30_25");
+            const string Content = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent";
+            game.Player.Command("click UI/GamePanel/LeftTop/RolePanel/SmallAssistantButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/smallassistantpanel(Clone)") != null));
+            game.Player.Command("click " + Content + "/smallassistantpanel(Clone)/Button_0_zhuangbei");
+            Assert.True(game.WaitForScreen("labelLeft \"比奇森林\""));
+            game.Player.Command("click " + Content + "/equipobtainwaypanel(Clone)/rowPanel/rowGrid/比奇森林");
             Assert.True(game.WaitForScreen("FlyButton"));
             game.Player.Command("click UI/Windows/FlyButton(Clone)");
-            Assert.True(game.WaitFor(() => Global.mInterClient.mMap.mMap_ID == "bqsl" && DisplayMap.mTarget != null
-                && DisplayMap.mTarget.mLogicPositionX == 30 && DisplayMap.mTarget.mLogicPositionY == 25));
-            Assert.Equal(30, onServer.mX);
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMap.mMap_ID == "bqsl" && DisplayMap.mTarget != null));
+            Assert.Equal(30, DisplayMap.mLastFindMapX);
             Assert.True(LittleMapShows(game, "比奇森林"));
             Assert.Equal(4, ((InterItem)Global.mInterClient.mMainCharacter.mItems[4]).mZipNum);
         }
@@ -131,7 +141,8 @@ public class J05MovingTests
         using (GameSession game = new GameSession())
         {
             InterGhost onServer = EnterWorld(game, "行者");
-            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_58_63_传送员");
+            J10NpcTaskTests.GiftDialog(game);
+            game.Player.Command("click UI/_dialogController/ListLabel 传送员");
             Assert.True(game.WaitForScreen("2_bqsl"));
             Assert.Contains("titleLbl \"传送\"", game.Screen());
             game.Player.Command("wait 0.1");

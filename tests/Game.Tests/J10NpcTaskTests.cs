@@ -9,26 +9,20 @@ using static GameSession;
 
 public class J10NpcTaskTests
 {
-    static void ClickLink(string labelPath, string url)
-    {
-        UILabel label = GameObject.Find(labelPath).GetComponent<UILabel>();
-        for (float y = label.height; y > -label.height; y -= 2)
-            for (float x = -label.width; x < label.width; x += 2)
-                if (label.GetUrlAtPosition(new Vector2(x, y)) == url)
-                {
-                    UICamera.Click(label.gameObject, label.transform.TransformPoint(new Vector3(x, y, 0)));
-                    return;
-                }
-        throw new Exception("no link " + url + " in " + label.text);
-    }
-
-    static void FinishFirstTask(GameSession game)
+    internal static void FinishFirstTask(GameSession game)
     {
         Assert.True(game.WaitForScreen("拜访药店老板"));
         game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
         Assert.True(game.WaitForScreen("Label \"完成奖励\""));
         game.Player.Command("click UI/_dialogController/mButtonContent");
         Assert.True(game.WaitForScreen("Label \"领取任务\""));
+    }
+
+    internal static void GiftDialog(GameSession game)
+    {
+        FinishFirstTask(game);
+        Assert.Equal("", game.Player.Command("click UI/_dialogController/ListLabel 领取新手药品"));
+        Assert.True(game.WaitForScreen("拿好了，路上小心。"));
     }
 
     [Fact]
@@ -80,11 +74,11 @@ public class J10NpcTaskTests
             Assert.True(game.EnterWorld("乙"));
             FinishFirstTask(game);
             int potions = Owned(10001);
-            ClickLink("UI/_dialogController/ListLabel", "event:talk_gift");
+            Assert.Equal("", game.Player.Command("click UI/_dialogController/ListLabel 领取新手药品"));
             Assert.True(game.WaitForScreen("拿好了，路上小心。"));
             Assert.True(game.WaitFor(() => Owned(10001) == potions + 2));
 
-            ClickLink("UI/_dialogController/ListLabel", "event:local_goto_bqc_64_56_铁匠");
+            Assert.Equal("", game.Player.Command("click UI/_dialogController/ListLabel 铁匠"));
             Assert.True(game.WaitForScreen("mTitleLabel \"铁匠铺\""));
             GameObject special = GameObject.Find("UI/_NewDialogControllerSpecial");
             UICamera.Click(special.GetComponentsInChildren<DialogCheckBox>().First(b => b.Label.text == "布衣").gameObject);
@@ -93,6 +87,19 @@ public class J10NpcTaskTests
             Assert.Null(GameObject.Find("UI/_NewDialogControllerSpecial"));
             Assert.True(game.WaitFor(() => Owned(30001) == 2));
             Assert.Equal(1, Owned(20001));
+        }
+    }
+
+    [Fact]
+    public void TheGiftAnswersLinkToTheSpiritHall()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("丁"));
+            GiftDialog(game);
+            Assert.Equal("", game.Player.Command("click UI/_dialogController/ListLabel 元神殿堂"));
+            Assert.True(game.WaitForScreen("titleLbl \"元神殿堂\""));
+            Assert.Contains("mTongguanLabel \"0\"", game.Screen("UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/spritetower(Clone)"));
         }
     }
 

@@ -79,7 +79,8 @@ public class J15ShopTests
             try
             {
                 Assert.True(game.EnterWorld("买药"));
-                XmlDataParse.mInstance.ParseLinkText("event:talk_shop", "药店老板");
+                J10NpcTaskTests.FinishFirstTask(game);
+                game.Player.Command("click UI/_dialogController/ListLabel 购买药品");
                 Assert.True(game.WaitFor(() => GameObject.Find(Mall + "/NpcShopUI/NpcList/Item3") != null));
                 Assert.True(game.Screen(Window).Contains("titleLbl \"药店老板\""), game.Screen(Window));
                 string goods = game.Screen(Mall + "/NpcShopUI/NpcList");

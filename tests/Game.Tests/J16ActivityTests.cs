@@ -206,6 +206,18 @@ public class J16ActivityTests
     }
 
     [Fact]
+    public void TalkingToTheRebirthEnvoyOpensTheRebirthMenu()
+    {
+        using (GameSession game = InWorld("转生使"))
+        {
+            J10NpcTaskTests.GiftDialog(game);
+            game.Player.Command("click UI/_dialogController/ListLabel 转生使者");
+            Assert.True(game.WaitFor(() => game.Screen(Window + "/AfMenuBg").Contains("titleLbl \"转生使者\"")));
+            Assert.NotNull(GameObject.Find(Content + "/zhuanshengpanel(Clone)"));
+        }
+    }
+
+    [Fact]
     public void AtLevelThreeTheActivityNoticeAndTheInvitationsComeAndTheRebirthInvitationRebirths()
     {
         using (GameSession game = InWorld("转生"))

@@ -58,13 +58,14 @@ public class J19MainUiTests
     {
         using (GameSession game = InWorld("烤火"))
         {
-            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_52_62_篝火");
+            J10NpcTaskTests.GiftDialog(game);
+            game.Player.Command("click UI/_dialogController/ListLabel 篝火");
             Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/toastpanel/wineGrid/Wine(Clone)") != null));
             string panel = game.Screen("UI/Windows/toastpanel");
             Assert.Contains("labelRemainCount \"5\"", panel);
             Assert.Contains("name \"金创药(小)\"", panel);
             Assert.Contains("exp \"+120 经验\"", panel);
-            Assert.Contains("haveNum \"5\"", panel);
+            Assert.Contains("haveNum \"12\"", panel);
 
             game.Player.Command("click UI/Windows/toastpanel/wineGrid/Wine(Clone)/DrinkButton");
             Assert.True(game.WaitFor(() => game.Screen("UI/Windows/toastpanel/wineGrid").Contains("drinkButtonText \"0:59\""), 3));
