@@ -94,6 +94,7 @@ public class J16ActivityTests
             Assert.True(Claimable("1"));
             Assert.False(Claimable("2"));
             Assert.False(Claimable("10"));
+            Assert.Equal("disabled " + Gifts + "/2/LQButton", game.Player.Command("click " + Gifts + "/2/LQButton"));
             game.Player.Command("click " + Gifts + "/1/LQButton");
             Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mLevel == 2));
             Assert.True(game.WaitFor(() => Carried(10001) == 10));
@@ -201,6 +202,18 @@ public class J16ActivityTests
             game.Player.Command("click " + boss + "/GoButton");
             Assert.True(game.WaitFor(() => GameObject.Find(Window) == null));
             Assert.Equal("bqc", DisplayMap.mLastFindMap);
+        }
+    }
+
+    [Fact]
+    public void TalkingToTheRebirthEnvoyOpensTheRebirthMenu()
+    {
+        using (GameSession game = InWorld("转生使"))
+        {
+            J10NpcTaskTests.GiftDialog(game);
+            game.Player.Command("click UI/_dialogController/ListLabel 转生使者");
+            Assert.True(game.WaitFor(() => game.Screen(Window + "/AfMenuBg").Contains("titleLbl \"转生使者\"")));
+            Assert.NotNull(GameObject.Find(Content + "/zhuanshengpanel(Clone)"));
         }
     }
 
