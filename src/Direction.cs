@@ -1,11 +1,11 @@
 public enum Direction
 {
 	UP = 0,
-	RIGHT_UP = 1,
-	RIGHT = 2,
-	RIGHT_DOWN = 3,
+	LEFT_UP = 1,
+	LEFT = 2,
+	LEFT_DOWN = 3,
 	DOWN = 4,
-	LEFT_DOWN = 5,
-	LEFT = 6,
-	LEFT_UP = 7,
+	RIGHT_DOWN = 5,
+	RIGHT = 6,
+	RIGHT_UP = 7,
 }

@@ -54,6 +54,15 @@ public class J05MovingTests
             Assert.Equal(stopped, DisplayMap.mTarget.mLogicPositionY);
             Assert.Equal(DisplayMap.mTarget.transform.position.x, self.transform.position.x, 2);
             Assert.Equal(DisplayMap.mTarget.transform.position.y, self.transform.position.y, 2);
+
+            foreach (int[] drag in new[] { new[] { 100, 0, 1, 0 }, new[] { 0, 100, 0, -1 }, new[] { -100, 0, -1, 0 } })
+            {
+                int x = DisplayMap.mTarget.mLogicPositionX, y = DisplayMap.mTarget.mLogicPositionY;
+                game.Player.Command("drag UI/Joystick " + drag[0] + " " + drag[1] + " 0.5");
+                Assert.True(Standing(game, onServer));
+                Assert.Equal(Math.Sign(DisplayMap.mTarget.mLogicPositionX - x), drag[2]);
+                Assert.Equal(Math.Sign(DisplayMap.mTarget.mLogicPositionY - y), drag[3]);
+            }
         }
     }
 
