@@ -29,6 +29,16 @@ public class J12EquipTests
         }
     }
 
+    static void CheckFromRanking(GameSession game, string name)
+    {
+        string ranking = Content + "/ranking(Clone)";
+        game.Player.Command("click UI/GamePanel/DownController/buttons/PaiHang");
+        Assert.True(game.WaitFor(() => GameObject.Find(ranking) != null && GameObject.Find(ranking).GetComponentsInChildren<RankData>().Any(r => r.playerName.text == name)));
+        game.Player.Command("click " + ranking + "/grid/" + GameObject.Find(ranking).GetComponentsInChildren<RankData>().First(r => r.playerName.text == name).name);
+        game.Player.Command("click " + ranking + "/OperatePanel/CheckButton");
+        Assert.True(game.WaitForScreen("nameLbl \"" + name + "\""));
+    }
+
     static int PositionOf(int typeId)
     {
         return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == typeId).Select(it => it.mPosition).DefaultIfEmpty(int.MinValue).First();
@@ -93,8 +103,7 @@ public class J12EquipTests
             Assert.True(game.WaitFor(() => game.Server.State.FindCharacter("李四")?.mItems.ContainsKey(-4) == true));
             game.Server.State.FindCharacter("李四").mGameMoney = 200000;
 
-            AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg("角色信息", "属性", "李四"));
-            Assert.True(game.WaitForScreen("nameLbl \"李四\""));
+            CheckFromRanking(game, "李四");
             string screen = game.Screen(Other);
             Assert.Contains("level \"1级\"", screen);
             Assert.Contains("job \"战士\"", screen);
@@ -111,6 +120,10 @@ public class J12EquipTests
 
             game.Player.Command("click " + Window + "/AfSubMenu/itemsParent/元神");
             Assert.True(game.WaitFor(() => game.Screen(Content + "/otherspirit(Clone)").Contains("nameLbl \"李四\"")));
+
+            game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
+            CheckFromRanking(game, "李四");
+            Assert.True(game.WaitFor(() => !game.Screen(Other + "/wuqi").Contains("characterTip")));
             other.DestroyTheEnd();
         }
     }

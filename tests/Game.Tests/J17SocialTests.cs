@@ -77,6 +77,8 @@ public class J17SocialTests
                 Assert.Contains("playerClasses \"法师\"", chart);
                 Assert.Contains("MyPoint \"2\"", chart);
                 game.Player.Command("click " + Ranking + "/grid/1_乙");
+                Assert.NotNull(GameObject.Find(Ranking + "/grid/1_乙/BG1"));
+                Assert.Null(GameObject.Find(Ranking + "/grid/2_甲/BG1"));
                 game.Player.Command("click " + Ranking + "/OperatePanel/AddFriendButton");
                 Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mFriends.ContainsKey("乙")));
 

@@ -69,6 +69,30 @@ public class J18SettingsTests
     }
 
     [Fact]
+    public void SwitchingCharacterReturnsToTheListAndSwitchingAccountSignsInAgain()
+    {
+        using (GameSession game = OpenSettings())
+        {
+            game.Player.Command("click " + Panel + "/ChangeRoleButton");
+            Assert.True(game.WaitFor(() => game.Screen("UI/Login/characterpanel").Contains("CharName \"setter\"")));
+            game.Player.Command("click UI/Login/characterpanel/mChars1");
+            game.Player.Command("input UI/Login/characterpanel/CreatName other");
+            game.Player.Command("key Return");
+            game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
+            Assert.True(game.WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith("other")));
+
+            game.Player.Command("click UI/GamePanel/DownController/buttons/SheZhi");
+            Assert.True(game.WaitFor(() => GameObject.Find(Panel + "/ChangeAccountButton") != null));
+            game.Player.Command("click " + Panel + "/ChangeAccountButton");
+            Assert.True(game.WaitForScreen("本地一区"));
+            game.Player.Command("click UI/Login/login/mStartFunction");
+            Assert.True(game.WaitFor(() => game.Screen("UI/Login/characterpanel").Contains("CharName \"other\"")));
+            game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
+            Assert.True(game.WaitFor(() => DisplayMap.mTarget != null && GameObject.Find("UI/Login/characterpanel") == null));
+        }
+    }
+
+    [Fact]
     public void MusicTogglesAreExclusivePairsAndBothOffSilenceEverything()
     {
         using (GameSession game = OpenSettings())

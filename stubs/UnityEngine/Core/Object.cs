@@ -206,7 +206,8 @@ namespace UnityEngine
         internal static void Copy(Component from, Component to)
         {
             foreach (FieldInfo f in Of(from.GetType()))
-                if (!typeof(Delegate).IsAssignableFrom(f.FieldType))
+                if (!typeof(Delegate).IsAssignableFrom(f.FieldType) && (FromStandIn(f.DeclaringType)
+                    || ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && (f.Attributes & FieldAttributes.NotSerialized) == 0)))
                     f.SetValue(to, f.GetValue(from));
         }
 

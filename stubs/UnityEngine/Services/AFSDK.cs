@@ -1,4 +1,4 @@
-// Stand-in for the game's Android SDK (Java classes com.brivania.library.AFSDK and SupportClass): a settings table (the app version among them), a login that answers through UnitySendMessage, a billing that never reports a payment.
+// Stand-in for the game's Android SDK (Java classes com.brivania.library.AFSDK and SupportClass): a settings table (the app version among them), a login (and a switch of account, which signs in again) that answers through UnitySendMessage, a billing that never reports a payment.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +39,7 @@ namespace UnityEngine
                     if (key != null) Settings[key] = Arg(args, 1) ?? "";
                     return null;
                 case "AF_Login":
+                case "AF_SwitchAccount":
                     SendLater("U3D_LoginResult", GetValue("LoginUid"));
                     return null;
                 default:

@@ -1304,6 +1304,7 @@ public class UIMsgReceive : MonoBehaviour
 		    case BackStateFromGame.BACK_STATE_SELECTCHAR:
                 mBackState = BackStateFromGame.BACK_STATE_NONE;
                 CleanSelectCharData();
+                MsgDispatch.SendMsg(MsgID.MsgID_connectServer);
                 break;
 		    case BackStateFromGame.BACK_STATE_CONNECTAGAIN:
                 break;
