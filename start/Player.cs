@@ -73,6 +73,8 @@ public class Player
         GameObject recieveObject = new GameObject("AF_Recieve");
         recieveObject.SetActive(false);
         Recieve recieve = recieveObject.AddComponent<Recieve>();
+        recieveObject.AddComponent<AndroidNotification>();
+        new GameObject("MapArrow").AddComponent<MapArrowController>();
 
         GameObject ui = new GameObject("UI");
         ui.SetActive(false);
@@ -97,7 +99,7 @@ public class Player
         GameObject leftTop = new GameObject("LeftTop");
         leftTop.transform.parent = gamePanel.transform;
         ground._LeftTopController = leftTop.AddComponent<LeftTopController>();
-        foreach (Type part in new[] { typeof(DownController), typeof(BuffController) })
+        foreach (Type part in new[] { typeof(DownController), typeof(BuffController), typeof(CheckSystem), typeof(FBTaskPanel) })
         {
             GameObject partObject = new GameObject(part.Name);
             partObject.transform.parent = gamePanel.transform;

@@ -180,6 +180,11 @@ namespace GameServer
             {
                 return Encoding.UTF8.GetBytes(mState.World.openLevel);
             }
+            string webFile;
+            if (mState.World.webFiles.TryGetValue(path, out webFile))
+            {
+                return Encoding.UTF8.GetBytes(webFile);
+            }
             if (path.Contains("update"))
             {
                 return Json(new JsonObject { { "info", new JsonObject { { "version", mState.World.version }, { "description", string.Empty }, { "url", new JsonArray() } } } });

@@ -91,6 +91,7 @@ namespace GameServer
         public Dictionary<string, List<NpcAnswer>> levelUp = new Dictionary<string, List<NpcAnswer>>();
         public Dictionary<string, List<NpcAnswer>> scripts = new Dictionary<string, List<NpcAnswer>>();
         public string openLevel = string.Empty;
+        public Dictionary<string, string> webFiles = new Dictionary<string, string>();
         public UpgradeRule upgrade = new UpgradeRule();
         public TalismanRule talisman = new TalismanRule();
         public ExtractRule extract = new ExtractRule();

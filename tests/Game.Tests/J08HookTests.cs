@@ -9,6 +9,7 @@ using static GameSession;
 
 public class J08HookTests
 {
+    const string Detect = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/smallassistantpanel(Clone)/Detect";
     const string Hook = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mHookSettingPanel/";
 
     sealed class Heard : IDisposable
@@ -101,6 +102,42 @@ public class J08HookTests
             Assert.True(game.WaitFor(() => DisplayMap.mAutoFightState == 1, 2));
             Assert.False(game.WaitFor(() => HitMonster(used) || DisplayMap.mTarget.mLogicPositionX != x, 4));
             Assert.True(Global.mInterClient.mMap.mGhosts.ContainsKey("301"));
+        }
+    }
+
+    [Fact]
+    public void CombatPowerAnalysisScoresTheCharacterAndARowsButtonLeadsToWhereItImproves()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("检测"));
+            game.Player.Command("click UI/GamePanel/LeftTop/RolePanel/SmallAssistantButton");
+            Assert.True(game.WaitForScreen("mPointLabel \"50\""));
+            string detect = game.Screen(Detect);
+            Assert.Contains("NameLabel \"锻造\"", detect);
+            Assert.Contains("mEvent \"去获取\"", detect);
+            Assert.Contains("mEvent \"已完成\"", detect);
+            Assert.Contains("mTitle \"强化\"", detect);
+
+            game.Player.Command("click " + Detect + "/BasicTran/Obj(Clone)/mEvent");
+            Assert.True(game.WaitForScreen("新来的少侠，挑一件趁手的装备吧。", 30));
+        }
+    }
+
+    [Fact]
+    public void AListedConsumableArrivingOffersItsUseAndUsesItWhenTheCountDownEnds()
+    {
+        using (GameSession game = new GameSession())
+        {
+            game.Server.State.World.webFiles["/asset/csby/data/txt/tipitem/date.txt"] = "10002,";
+            Assert.True(game.EnterWorld("提示"));
+            J16ActivityTests.OpenActivity(game, "等级礼包");
+            Assert.True(game.WaitFor(() => GameObject.Find(J16ActivityTests.Gifts + "/1") != null));
+            game.Player.Command("click " + J16ActivityTests.Gifts + "/1/LQButton");
+            Assert.True(game.WaitFor(() => Carried(10002) == 10));
+            Assert.True(game.WaitForScreen("ButtonFont \"使用 [00ff00](5S)[-]\""));
+            Assert.True(game.WaitFor(() => game.Screen("UI/GamePanel/CheckSystem/ItemName").Contains("魔法药(小)")));
+            Assert.True(game.WaitFor(() => Carried(10002) < 10));
         }
     }
 }

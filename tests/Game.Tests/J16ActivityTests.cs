@@ -12,7 +12,7 @@ public class J16ActivityTests
     const string Menu = Window + "/AfMenuBg/items/";
     const string Content = Window + "/AfMenuContent";
     const string KaiFu = Content + "/kaifuhuodong(Clone)";
-    const string Gifts = Content + "/sevenday(Clone)/ListItem";
+    internal const string Gifts = Content + "/sevenday(Clone)/ListItem";
 
     internal static bool Shown(GameSession game, string path)
     {
