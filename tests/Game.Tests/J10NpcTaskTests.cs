@@ -122,6 +122,12 @@ public class J10NpcTaskTests
             Assert.True(game.WaitForScreen("time \"04:59\""));
             Assert.Null(GameObject.Find("UI/Windows/dungeonspanel"));
             Assert.True(game.WaitForScreen("mTime \"04:57\""));
+            string fbTask = game.Screen("UI/GamePanel/FBTaskPanel/content");
+            Assert.Contains("labelDesc \"[deb608]击败地宫守卫[-]\"", fbTask);
+            Assert.Contains("labelProgress \"[00ff00]0/[-]10\"", fbTask);
+            Assert.Contains("labelTitle \"[deb608]通关奖励:[-]\"", fbTask);
+            Assert.Contains("label \"[deb608]剩余时间:   [-]04:5", fbTask);
+            Assert.Null(GameObject.Find("UI/_MiniTaskController"));
         }
     }
 

@@ -117,6 +117,10 @@ public class J13ForgeTests
             OpenForgeTab(game, "镶嵌");
             Assert.True(game.WaitForScreen("labelEquipBarName \"武器·装备栏\""));
             Assert.True(game.WaitFor(() => game.Screen(XiangQian + "/Gems3").Contains("labelNeedLevel \"Lv.40\"")));
+            game.Player.Command("click " + XiangQian + "/StatusButton");
+            string titles = game.Screen(XiangQian + "/displayPanelTransform");
+            Assert.Contains("label \"当前进度     无称号\"", titles);
+            Assert.Contains("label \"全身10\"", titles);
 
             game.Player.Command("click " + XiangQian + "/InlayButton");
             Assert.Contains("请先正确放入宝石", alerts);

@@ -32,22 +32,23 @@ public class J16RankingTests
     }
 
     [Fact]
-    public void ReachingLevelTwoShowsTheNewFunctionNoticeWhichClosesOnlyOnceItStopsMoving()
+    public void ReachingLevelTwoShowsTheNewFunctionNoticeWhichClosesOnlyOnceItStopsMovingAndWhoseLinkShowsTheItem()
     {
         using (GameSession game = J16ActivityTests.InWorld("预告"))
         {
             J16ActivityTests.OpenActivity(game, "等级礼包");
             Assert.True(game.WaitFor(() => GameObject.Find(Content + "/sevenday(Clone)/ListItem/1") != null));
             game.Player.Command("click " + Content + "/sevenday(Clone)/ListItem/1/LQButton");
-            Assert.True(game.WaitFor(() => game.Screen(Notices).Contains("label \"28级可获得坐骑雪豹\"")));
+            Assert.True(game.WaitFor(() => game.Screen(Notices).Contains("label \"28级可获得坐骑雪豹，进阶需[url=event:local_item_坐骑进阶丹]坐骑进阶丹[/url]\"")));
             Assert.Contains("icon [Mount]", game.Screen(Notices));
 
             GameObject notice = GameObject.Find(Notices + "/NewFunctionNotice(Clone)");
             game.Player.Command("click " + Notices + "/NewFunctionNotice(Clone)");
             Assert.NotNull(GameObject.Find(Notices + "/NewFunctionNotice(Clone)"));
             Assert.True(game.WaitFor(() => notice.GetComponent<iTween>() == null));
-            game.Player.Command("click " + Notices + "/NewFunctionNotice(Clone)");
+            game.Player.Command("click " + Notices + "/NewFunctionNotice(Clone)/label");
             Assert.True(game.WaitFor(() => GameObject.Find(Notices) == null));
+            Assert.True(game.WaitFor(() => game.Screen("UI/ItemTipPanel").Contains("坐骑进阶丹")));
         }
     }
 }
