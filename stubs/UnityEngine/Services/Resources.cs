@@ -173,6 +173,7 @@ namespace UnityEngine
                     list.Add(Value(go, type.GetGenericArguments()[0], item));
                 return list;
             }
+            if (typeof(Object).IsAssignableFrom(type) && value.GetString().StartsWith("@")) return Load(value.GetString().Substring(1), type);
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 Transform at = go.transform;
