@@ -102,7 +102,12 @@ public class J10NpcTaskTests
         using (GameSession game = new GameSession())
         {
             Assert.True(game.EnterWorld("丙"));
-            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_66_62_副本使者");
+            FinishFirstTask(game);
+            game.Player.Command("click UI/_dialogController/mButtonContent");
+            Assert.True(game.WaitForScreen("找副本使者[/url]\""));
+            game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
+            Assert.True(game.WaitForScreen("Label \"完成奖励\""));
+            game.Player.Command("click UI/_dialogController/mButtonContent");
             Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
             string panel = game.Screen("UI/Windows/dungeonspanel");
             Assert.Contains("mDungeonsInfo \"地宫深处妖物横行，少侠可敢一探？\"", panel);
