@@ -135,6 +135,12 @@ public class J10NpcTaskTests
             Assert.Null(GameObject.Find("UI/Windows/dungeonspanel"));
             Assert.True(game.WaitForScreen("Label_MapName \"地宫\""));
             Assert.True(game.WaitForScreen("mTime \"04:57\""));
+            string fbTask = game.Screen("UI/GamePanel/FBTaskPanel/content");
+            Assert.Contains("labelDesc \"[deb608]击败地宫守卫[-]\"", fbTask);
+            Assert.Contains("labelProgress \"[00ff00]0/[-]10\"", fbTask);
+            Assert.Contains("labelTitle \"[deb608]通关奖励:[-]\"", fbTask);
+            Assert.Contains("label \"[deb608]剩余时间:   [-]04:5", fbTask);
+            Assert.Null(GameObject.Find("UI/_MiniTaskController"));
 
             game.Player.Command("click UI/littleMap/mLeaveButton");
             Assert.True(game.WaitForScreen("Label_MapName \"比奇城\""));
