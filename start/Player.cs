@@ -70,6 +70,8 @@ public class Player
         gameMsg.littleMapCamera = littleMapCamera;
         ground.littleMapCamera = littleMapCamera.AddComponent<LittleMapCamera>();
 
+        new GameObject("MouseEventDispatch").AddComponent<MouseEventDispatch>();
+
         GameObject recieveObject = new GameObject("AF_Recieve");
         recieveObject.SetActive(false);
         Recieve recieve = recieveObject.AddComponent<Recieve>();
@@ -164,6 +166,9 @@ public class Player
         switch (words[0])
         {
             case "click":
+                Input.PressMouseButton(0);
+                Frames(FrameTime);
+                Input.ReleaseMouseButton(0);
                 GameObject button = Find(arg);
                 if (button == null) return "no object " + arg;
                 UICamera.Click(button);
@@ -187,10 +192,12 @@ public class Player
                 if (held == null || by.Length < 3) return "no object " + arg;
                 Vector3 at = UICamera.currentCamera.WorldToScreenPoint(held.transform.position);
                 UICamera.lastEventPosition = at;
+                Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
                 UICamera.Notify(held, "OnPress", true);
                 UICamera.lastEventPosition = at + new Vector3(float.Parse(by[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(by[1], System.Globalization.CultureInfo.InvariantCulture), 0);
                 UICamera.Notify(held, "OnDrag", Vector2.zero);
                 Frames(float.Parse(by[2], System.Globalization.CultureInfo.InvariantCulture));
+                Input.SetTouches(new Touch { position = UICamera.lastEventPosition, phase = TouchPhase.Ended });
                 UICamera.Notify(held, "OnPress", false);
                 break;
             case "key":

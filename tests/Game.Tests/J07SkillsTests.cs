@@ -75,6 +75,33 @@ public class J07SkillsTests
     }
 
     [Fact]
+    public void SecondShortcutPageIsSetAndUsedAfterASwipe()
+    {
+        using (GameSession game = new GameSession())
+        using (Heard used = new Heard(12882, UsedSkill))
+        {
+            Assert.True(game.EnterWorld("法师页", 1));
+            game.Player.Command("click UI/GamePanel/DownController/buttons/JiNeng");
+            Assert.True(game.WaitForScreen("4_Item怒雷天噬"));
+            Assert.Equal("", game.Player.Command("click " + Menu + "AfMenuBg/items/快捷设置"));
+            string page = Menu + "AfMenuContent/skillsettingpanel(Clone)/pageParent/page(Clone)/";
+            Assert.True(game.WaitFor(() => GameObject.Find(page + "Slider") != null));
+            Assert.Equal("", game.Player.Command("drag " + page + "Slider -60 -60 0.2"));
+            Assert.True(game.WaitForScreen("labelPage \"2\""));
+            game.Player.Command("click " + Menu + "AfMenuContent/skillsettingpanel(Clone)/itemGrid/怒雷天噬");
+            Assert.Equal("", game.Player.Command("click " + page + "smallPage2/left"));
+            Assert.Equal(405, Global.uiMsgReceive.Rotary.ButtonTrans[4].ButtonID);
+
+            game.Player.Command("click " + Menu + "AfMenuBg/closeBtnSprite");
+            Assert.Equal("no object UI/Rotary/ButtonRotary_2/up", game.Player.Command("click UI/Rotary/ButtonRotary_2/up"));
+            Assert.Equal("", game.Player.Command("drag UI/Rotary/Slider -150 -150 0.2"));
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Rotary/ButtonRotary_2/up") != null && !Global.uiMsgReceive.Rotary.ButtonTrans[4].mCDBegin));
+            Assert.Equal("", game.Player.Command("click UI/Rotary/ButtonRotary_2/up"));
+            Assert.True(game.WaitFor(() => used.Items.Contains(Global.mInterClient.mMainCharacter.mID + ":405"), 5));
+        }
+    }
+
+    [Fact]
     public void HotkeyUsesTheJobsSkillButNotWithoutTheMagicItNeeds()
     {
         using (GameSession game = new GameSession())

@@ -89,7 +89,20 @@ namespace UnityEngine
             }
             if (go.m_live != live) return;
             foreach (Transform child in go.m_transform.m_children.ToArray())
-                if (child.m_parent == go.m_transform) UpdateLive(child.m_gameObject);
+                if (child.m_parent == go.m_transform)
+                {
+                    if (live && !child.m_gameObject.m_activeSelf) FillAsleep(child.m_gameObject);
+                    UpdateLive(child.m_gameObject);
+                }
+        }
+
+        // Unity loads the serialized fields of a scene's or prefab's inactive objects with it, before their Awake
+        static void FillAsleep(GameObject go)
+        {
+            Transform[] children = go.m_transform.m_children.ToArray();
+            foreach (Component c in go.m_components.ToArray())
+                if (c is MonoBehaviour mb && !mb.m_awoken && !mb.m_destroyed) Fields.FillSerialized(mb);
+            foreach (Transform child in children) FillAsleep(child.m_gameObject);
         }
 
         internal IEnumerable<GameObject> Walk(bool includeInactive)
