@@ -1,4 +1,5 @@
 using AFEngine;
+using UnityEngine;
 using Xunit;
 
 public class LoginTests
@@ -37,6 +38,25 @@ public class LoginTests
             game.Player.Command("click UI/Login/login/mStartFunction");
             Assert.True(game.WaitForScreen("验证失败！"));
             Assert.DoesNotContain("characterpanel", game.Screen());
+        }
+    }
+
+    [Fact]
+    public void OffWifiTheNetTipShowsAfterEnteringAndThenGoes()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+            try
+            {
+                Assert.True(game.EnterWorld("流量"));
+                Assert.True(game.WaitFor(() => game.Screen("UI/Login/NetStateTip(Clone)").Contains("你正在使用非wifi网络，继续游戏将产生流量费用")));
+                Assert.True(game.WaitFor(() => GameObject.Find("UI/Login/NetStateTip(Clone)") == null));
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
         }
     }
 }
