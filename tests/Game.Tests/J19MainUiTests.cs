@@ -110,4 +110,21 @@ public class J19MainUiTests
             Assert.True(LittleMap.mapEmergy);
         }
     }
+
+    [Fact]
+    public void AHelpTipClosesOnTheNextClick()
+    {
+        using (GameSession game = InWorld("帮助"))
+        {
+            const string Menu = "UI/AfWindowMgr/FullShield(Clone)/Whole/";
+            game.Player.Command("click UI/GamePanel/DownController/buttons/JueSe");
+            Assert.True(game.WaitFor(() => game.Player.Command("click " + Menu + "AfMenuBg/items/勋章") == ""));
+            Assert.True(game.WaitFor(() => GameObject.Find(Menu + "AfMenuContent/medal(Clone)/HelpButton") != null));
+            game.Player.Command("click " + Menu + "AfMenuContent/medal(Clone)/HelpButton");
+            Assert.Contains("mTitle \"勋章升级\"", game.Screen("UI/PubHelp"));
+
+            game.Player.Command("click " + Menu + "AfMenuBg/items/属性");
+            Assert.Null(GameObject.Find("UI/PubHelp/mContent"));
+        }
+    }
 }
