@@ -309,6 +309,7 @@ namespace GameServer
             s.Send(InterRecEvent.CLIENT_STATE, clientState);
             s.Send(InterRecEvent.ENTER_GAME, 100);
             s.Send(InterRecEvent.CHARACTER_LOAD, ghost);
+            mState.Entered[ghost.mName] = DateTimeOffset.UtcNow;
             EnterMap(s);
             s.Send(InterRecEvent.FRIEND_LIST, Friends(ghost));
             foreach (KeyValuePair<int, bool> held in TasksOf(s))
@@ -324,6 +325,7 @@ namespace GameServer
                 s.Send(InterRecEvent.INTER_NEW_FUNCTION, new Dictionary<string, object> { { "flag", 2 }, { "Icon", function } });
             }
             Answer(s, 0, mState.World.enter);
+            MoneyChanged(s, 0, 0, 0, 0);
         }
 
         private void EnterMap(Session s)
@@ -731,6 +733,10 @@ namespace GameServer
             {
                 LuckWheel(s, a.Str(2));
             }
+            if (a.Str(0) == "chibang")
+            {
+                Wing(s, a.Str(2));
+            }
             Answer(s, 0, Answers(mState.World.icons, a.Str(0), a.Str(2)));
         }
 
@@ -753,6 +759,45 @@ namespace GameServer
             }
             wheel.pending.Clear();
             TalkWindow(s, 60, 2, wheel.draws + "?");
+        }
+
+        private void Wing(Session s, string msg)
+        {
+            InterItem wing = ItemAt(s, -62);
+            if (wing == null)
+            {
+                if (msg == "100")
+                {
+                    TalkWindow(s, 18, 0, "_?");
+                }
+                return;
+            }
+            int level = wing.mTypeID % 100;
+            int next = mState.World.Item(wing.mTypeID + 1) != null ? wing.mTypeID + 1 : 0;
+            World.StartItem stone = mState.World.wingStone;
+            if (msg == "100")
+            {
+                SendItemDefs(s, new[] { wing.mTypeID, next });
+                TalkWindow(s, 18, 0, wing.mTypeID + "_" + level + (next == 0 ? string.Empty : "_" + next + "_" + (level + 1)) + "?");
+            }
+            if (msg == "200")
+            {
+                SendItemDefs(s, new[] { stone.typeId });
+                TalkWindow(s, 18, 1, next == 0 ? "maxlevel_" + wing.mTypeID + "_" + level + "?"
+                    : string.Join("_", level + 1, 1, stone.typeId, stone.count, 0, 0, 0, 0, "wingup" + (level + 1)) + "?");
+            }
+            if (next == 0 || msg != "wingup" + (level + 1))
+            {
+                return;
+            }
+            if (BagCount(s, stone.typeId) < stone.count)
+            {
+                s.Send(InterRecEvent.INTER_NOTIFY_ARP, new Dictionary<object, object> { { "msg", "材料不足，无法升阶" }, { "lv", 1 }, { "flags", 0 } });
+                return;
+            }
+            TakeFromBag(s, stone.typeId, stone.count);
+            PutItem(s, mState.NewItem(next, -62, 1), -62);
+            TalkWindow(s, 18, 4, (level + 1) + "?");
         }
 
         private void Talisman(Session s, string msg)
@@ -963,7 +1008,7 @@ namespace GameServer
                 }
                 if (answer.window != 0)
                 {
-                    string msg = Claimed(answer.msg, claimed);
+                    string msg = Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds);
                     s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
                 }
                 if (answer.gift != 0)
@@ -1030,10 +1075,16 @@ namespace GameServer
             }
         }
 
-        private static string Claimed(string msg, HashSet<string> claimed)
+        private static string Claimed(string msg, HashSet<string> claimed, double online)
         {
-            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) ? m.Groups[3].Value : m.Groups[2].Value);
-            return resolved == msg ? msg : Claimed(resolved, claimed);
+            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Online(m.Groups[1].Value, online) ? m.Groups[3].Value : m.Groups[2].Value);
+            return resolved == msg ? msg : Claimed(resolved, claimed, online);
+        }
+
+        private static bool Online(string mark, double online)
+        {
+            int seconds;
+            return mark.StartsWith("online") && int.TryParse(mark.Substring("online".Length), out seconds) && online >= seconds;
         }
 
         private Dictionary<object, object> Shop(uint srcId, int page, List<InterGoods> goods)
@@ -1630,9 +1681,15 @@ namespace GameServer
         {
             return new Dictionary<object, object>
             {
-                { "nick_name", c.mName }, { "title", title }, { "level", c.mLevel }, { "rebornlevel", c.mRebornLevel }, { "donation", c.MemberDonation }, { "lasttime", 0 },
+                { "nick_name", c.mName }, { "title", title }, { "level", c.mLevel }, { "rebornlevel", c.mRebornLevel }, { "donation", c.MemberDonation }, { "lasttime", LastEntered(c) },
                 { "job", c.mJob }, { "gender", c.mGender }
             };
+        }
+
+        private int LastEntered(InterGhost c)
+        {
+            DateTimeOffset entered;
+            return mState.Entered.TryGetValue(c.mName, out entered) ? (int)entered.ToUnixTimeSeconds() : 0;
         }
 
         private void SendGuild(Session s, InterGuild guild)
@@ -1674,6 +1731,7 @@ namespace GameServer
                     if (c != null)
                     {
                         member["level"] = c.mLevel;
+                        member["lasttime"] = LastEntered(c);
                     }
                 }
                 s.Send(InterRecEvent.GUILD_MEMBERS, guild);

@@ -1,4 +1,4 @@
-// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, lottery wheels, guilds and who is online.
+// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, lottery wheels, guilds, who is online and when each character last entered.
 using System;
 using System.Collections.Generic;
 using InterMsg;
@@ -20,6 +20,7 @@ namespace GameServer
         public readonly List<string> LuckWheelWins = new List<string>();
         public readonly Dictionary<string, InterGuild> Guilds = new Dictionary<string, InterGuild>();
         public readonly Dictionary<string, string> MapOf = new Dictionary<string, string>();
+        public readonly Dictionary<string, DateTimeOffset> Entered = new Dictionary<string, DateTimeOffset>();
         public readonly List<Session> Sessions = new List<Session>();
         private uint mNextId = 10000;
         private int mNextGroup = 1;

@@ -97,6 +97,7 @@ namespace GameServer
         public PrayRule pray = new PrayRule();
         public List<EquipBarGemInfo> gemBars = new List<EquipBarGemInfo>();
         public StartItem breakdown = new StartItem();
+        public StartItem wingStone = new StartItem();
         public LuckWheelRule luckWheel = new LuckWheelRule();
         public TreasureRule treasure = new TreasureRule();
         public Dictionary<int, Dictionary<string, int>> shenqi = new Dictionary<int, Dictionary<string, int>>();

@@ -9,6 +9,7 @@ public class GameSession : IDisposable
 {
     public readonly GameServer.Server Server = GameServer.Server.Start(0, 0);
     public readonly Player Player = new Player(Player.FindRoot());
+    private TextWriter mError;
 
     public GameSession(string dataPath = null)
     {
@@ -61,8 +62,17 @@ public class GameSession : IDisposable
             && (job < 0 || WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100));
     }
 
+    public StringWriter CaptureErrors()
+    {
+        mError = mError ?? Console.Error;
+        StringWriter errors = new StringWriter();
+        Console.SetError(errors);
+        return errors;
+    }
+
     public void Dispose()
     {
+        if (mError != null) Console.SetError(mError);
         if (Global.mInterClient != null) Global.mInterClient.DestroyTheEnd();
         Server.Stop();
         Host.Reset();

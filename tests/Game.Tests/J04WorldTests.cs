@@ -20,6 +20,8 @@ public class J04WorldTests
             string ui = game.Screen("UI/GamePanel/LeftTop");
             Assert.Contains("labelName \"张三丰\"", ui);
             Assert.Contains("labelLevel \"1\"", ui);
+            Assert.True(game.WaitForScreen("lblJinbi \"2000\""));
+            Assert.Contains("lblYuanbao \"100\"", game.Screen("UI/GamePanel/LeftTop"));
             Assert.True(game.WaitFor(() => DisplayMap.mBlockData != null));
             Assert.Equal(128, DisplayMap.mLogicWidth);
             Assert.False(DisplayMap.mBlockData[60, 60]);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AFEngine;
 using InterMsg;
@@ -102,6 +103,7 @@ public class J10NpcTaskTests
         using (GameSession game = new GameSession())
         {
             Assert.True(game.EnterWorld("丙"));
+            StringWriter errors = game.CaptureErrors();
             XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_66_62_副本使者");
             Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
             string panel = game.Screen("UI/Windows/dungeonspanel");
@@ -117,6 +119,7 @@ public class J10NpcTaskTests
             game.Player.Command("click UI/Windows/fbstatistics/Button1");
             Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/fbstatistics") == null));
             Assert.True(game.WaitFor(() => Owned(10001) == potions + 2));
+            Assert.DoesNotContain("IndexOutOfRange", errors.ToString());
 
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("time \"04:59\""));

@@ -38,19 +38,47 @@ public class J13AdvanceTests
         Assert.True(game.WaitForScreen("Name \"青铜剑\""));
     }
 
-    [Fact]
-    public void TheWornWingLevelsUpThroughTheLevelUpButton()
+    static void OpenWindow(GameSession game, string button)
     {
-        using (GameSession game = Enter(60, 310001, -62))
+        game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuBg/closeBtnSprite");
+        game.Player.Command("click UI/GamePanel/DownController/buttons/" + button);
+    }
+
+    [Fact]
+    public void TheWingGivenAtLevelThreeAdvancesOnlyWithTheMaterialThatBreakingDownEquipmentGives()
+    {
+        using (GameSession game = J16ActivityTests.InWorld("进阶师"))
         {
-            game.Player.Command("click UI/GamePanel/DownController/buttons/ChiBang");
+            J16ActivityTests.ClaimLevelGift(game, "1", 2);
+            game.Player.Command("click UI/Windows/newfunctiontipsspecial/mCollider");
+            J16ActivityTests.ClaimLevelGift(game, "2", 3);
+            Assert.True(game.WaitFor(() => game.Screen("UI/Windows/newfunctiontipsspecial").Contains("mName [chibang]")));
+            game.Player.Command("click UI/Windows/newfunctiontipsspecial/mCollider");
+            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage").Contains("Label \"获得破魔之翼\"")));
+
+            OpenWindow(game, "ChiBang");
             Assert.True(game.WaitFor(() => game.Screen(Wing).Contains("wingNeedNumber1 \"[ff0000]0[-]/[ffffff]1[-]\"")));
             Assert.Contains("title \"中级翅膀\"", game.Screen(Wing));
+            game.Player.Command("click " + Wing + "/LevelUpButton");
+            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/MessPanel").Contains("材料不足，无法升阶")));
+            Assert.Equal(-62, ServerItems(game, 310001).Single().mPosition);
 
+            OpenWindow(game, "BeiBao");
+            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/equip(Clone)/OneKeyBreakDownButton") != null));
+            game.Player.Command("click " + Content + "/equip(Clone)/OneKeyBreakDownButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/onekeybreakdownpanel(Clone)") != null));
+            game.Player.Command("click " + Content + "/onekeybreakdownpanel(Clone)/allToggle");
+            game.Player.Command("click " + Content + "/onekeybreakdownpanel(Clone)/breakDownBtnTran");
+            game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
+            Assert.True(game.WaitFor(() => GameSession.Carried(18001) == 1));
+
+            OpenWindow(game, "ChiBang");
+            Assert.True(game.WaitFor(() => game.Screen(Wing).Contains("wingNeedNumber1 \"[ffffff]1[-]/[ffffff]1[-]\"")));
             game.Player.Command("click " + Wing + "/LevelUpButton");
             Assert.True(game.WaitFor(() => ((InterItem)Global.mInterClient.mMainCharacter.mItems[-62]).mTypeID == 310002));
             Assert.Equal(-62, ServerItems(game, 310002).Single().mPosition);
             Assert.Empty(ServerItems(game, 310001));
+            Assert.True(game.WaitFor(() => GameSession.Carried(18001) == 0));
         }
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AFEngine;
@@ -35,8 +36,10 @@ public class J13ForgeTests
     {
         bool enhanceAnswered = false;
         MsgDispatch.AddListener((int)MsgID.MsgID_NpcTalk_Window, p => enhanceAnswered |= (int)((Dictionary<object, object>)p)["windowid"] == 48);
+        StringWriter errors = game.CaptureErrors();
         game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
         Assert.True(game.WaitFor(() => enhanceAnswered));
+        Assert.DoesNotContain("IndexOutOfRange", errors.ToString());
         game.Player.Command("click " + Window + "/AfMenuBg/items/" + tab);
     }
 

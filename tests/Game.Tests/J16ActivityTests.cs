@@ -40,7 +40,7 @@ public class J16ActivityTests
         return button.GetComponent<Collider>().enabled && button.transform.Find("LQButtonBG").GetComponent<UISprite>().spriteName == "lvanniu";
     }
 
-    static void ClaimLevelGift(GameSession game, string level, int newLevel)
+    internal static void ClaimLevelGift(GameSession game, string level, int newLevel)
     {
         OpenActivity(game, "等级礼包");
         Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/" + level) != null));
@@ -129,8 +129,15 @@ public class J16ActivityTests
             OpenActivity(game, "在线奖励");
             Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/60") != null));
             Assert.Contains("Font2 \"1\"", game.Screen(Gifts + "/60"));
+            Assert.False(Claimable("60"));
             game.Player.Command("click " + Gifts + "/0/LQButton");
             Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/0") == null));
+
+            lock (game.Server.State.Lock) game.Server.State.Entered["在线"] -= System.TimeSpan.FromMinutes(1);
+            game.Player.Command("click " + Menu + "开服活动");
+            Assert.True(game.WaitFor(() => GameObject.Find(KaiFu) != null));
+            game.Player.Command("click " + Menu + "在线奖励");
+            Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/60") != null && Claimable("60")));
             game.Player.Command("click " + Gifts + "/60/LQButton");
             Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/60") == null));
             Assert.True(game.WaitFor(() => Carried(10042) == 2));

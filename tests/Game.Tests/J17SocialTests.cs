@@ -104,6 +104,8 @@ public class J17SocialTests
                 OpenMenu(game, "公会列表");
                 Assert.True(game.WaitFor(() => GameObject.Find(Guild + "/chuangjiangonghui") != null));
                 game.Player.Command("click " + Guild + "/chuangjiangonghui");
+                Assert.True(game.WaitFor(() => game.Screen(Guild + "/MyPanel/5_creatguild(Clone)").Contains("mNameLabel \"坐骑进阶丹\"")));
+                Assert.Contains("mNameLabel \"万年雪霜\"", game.Screen(Guild + "/MyPanel/5_creatguild(Clone)"));
                 game.Player.Command("input " + Guild + "/MyPanel/5_creatguild(Clone)/Name 龙门");
                 game.Player.Command("click " + Guild + "/MyPanel/5_creatguild(Clone)/SureButton");
                 Assert.True(game.WaitForScreen("mGuildName \"龙门\""));
@@ -120,6 +122,7 @@ public class J17SocialTests
                 string members = game.Screen(Guild + "/MyPanel/2_member(Clone)/MemberList");
                 Assert.Contains("MEMBERZHIWEI \"会长\"", members);
                 Assert.Contains("MEMBERZHIWEI \"会员\"", members);
+                Assert.Contains(System.DateTime.UtcNow.ToString("yyyy/MM/dd"), members);
 
                 game.Player.Command("click " + Window + "/Whole/AfMenuBg/closeBtnSprite");
                 peer.Client.TradeInvite("甲");
