@@ -2189,7 +2189,7 @@ namespace GameServer
                 }
                 PutItem(s, item, item.mPosition);
             }
-            TalkWindow(s, 309, 1, "?");
+            TalkWindow(s, 309, 1, "1?");
         }
 
 

@@ -226,6 +226,7 @@ public class J13ForgeTests
         {
             OpenForgeTab(game, "洗炼");
             Assert.True(game.WaitForScreen("CanPrayLabel \"(各属性最高可洗炼至3星)\""));
+            StringWriter errors = game.CaptureErrors();
             game.Player.Command("click " + XiLian + "/XiLianButton");
             Assert.True(game.WaitFor(() => game.Screen(XiLian + "/ParamTran").Contains("mTypeLabel \"血量\"")));
             Assert.Equal(4, Regex.Matches(game.Screen(XiLian + "/ParamTran"), "mPointLabel \"\\+ 1\"").Count);
@@ -238,6 +239,7 @@ public class J13ForgeTests
             Assert.Equal(101, ServerItem(game, -4).mWashPrayflags1);
             Assert.Equal(90, Global.mInterClient.mMainCharacter.mVCoin);
             Assert.Equal(0, Carried(18001));
+            Assert.DoesNotContain("IndexOutOfRange", errors.ToString());
         }
     }
 
