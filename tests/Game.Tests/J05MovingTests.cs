@@ -176,7 +176,7 @@ public class J05MovingTests
             Assert.True(Standing(game, onServer));
             Assert.True(Mathf.Abs(onServer.mY - 40) <= 1);
 
-            game.Player.Command("drag UI/Joystick -100 0 14");
+            game.Player.Command("drag UI/Joystick 100 0 14");
             Assert.True(LittleMapShows(game, "比奇森林"));
             Assert.True(Standing(game, onServer));
             Assert.Equal("bqsl", Global.mInterClient.mMap.mMap_ID);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AFEngine;
 using InterMsg;
@@ -109,6 +110,7 @@ public class J10NpcTaskTests
         using (GameSession game = new GameSession())
         {
             Assert.True(game.EnterWorld("丙"));
+            StringWriter errors = game.CaptureErrors();
             FinishFirstTask(game);
             game.Player.Command("click UI/_dialogController/mButtonContent");
             Assert.True(game.WaitForScreen("找副本使者"));
@@ -129,6 +131,7 @@ public class J10NpcTaskTests
             game.Player.Command("click UI/Windows/fbstatistics/Button1");
             Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/fbstatistics") == null));
             Assert.True(game.WaitFor(() => Owned(10001) == potions + 2));
+            Assert.DoesNotContain("IndexOutOfRange", errors.ToString());
 
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("time \"04:59\""));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AFEngine;
@@ -35,8 +36,10 @@ public class J13ForgeTests
     {
         bool enhanceAnswered = false;
         MsgDispatch.AddListener((int)MsgID.MsgID_NpcTalk_Window, p => enhanceAnswered |= (int)((Dictionary<object, object>)p)["windowid"] == 48);
+        StringWriter errors = game.CaptureErrors();
         game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
         Assert.True(game.WaitFor(() => enhanceAnswered));
+        Assert.DoesNotContain("IndexOutOfRange", errors.ToString());
         game.Player.Command("click " + Window + "/AfMenuBg/items/" + tab);
     }
 
@@ -227,6 +230,7 @@ public class J13ForgeTests
         {
             OpenForgeTab(game, "洗炼");
             Assert.True(game.WaitForScreen("CanPrayLabel \"(各属性最高可洗炼至3星)\""));
+            StringWriter errors = game.CaptureErrors();
             game.Player.Command("click " + XiLian + "/XiLianButton");
             Assert.True(game.WaitFor(() => game.Screen(XiLian + "/ParamTran").Contains("mTypeLabel \"血量\"")));
             Assert.Equal(4, Regex.Matches(game.Screen(XiLian + "/ParamTran"), "mPointLabel \"\\+ 1\"").Count);
@@ -239,6 +243,7 @@ public class J13ForgeTests
             Assert.Equal(101, ServerItem(game, -4).mWashPrayflags1);
             Assert.Equal(90, Global.mInterClient.mMainCharacter.mVCoin);
             Assert.Equal(0, Carried(18001));
+            Assert.DoesNotContain("IndexOutOfRange", errors.ToString());
         }
     }
 
