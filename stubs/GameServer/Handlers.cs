@@ -1008,7 +1008,16 @@ namespace GameServer
                 }
                 if (answer.ui != 0)
                 {
-                    s.Send((InterRecEvent)answer.ui, answer.param);
+                    s.Send((InterRecEvent)answer.ui, answer.msg.Length > 0 ? answer.msg : answer.param);
+                }
+                if (answer.update != null)
+                {
+                    Dictionary<string, object> fields = new Dictionary<string, object>();
+                    foreach (KeyValuePair<string, int> pair in answer.update)
+                    {
+                        fields[pair.Key] = pair.Value;
+                    }
+                    Update(s, fields);
                 }
                 if (answer.reborn)
                 {

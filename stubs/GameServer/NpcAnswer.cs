@@ -1,5 +1,7 @@
-// Stand-in for one answer of the game server to an NPC or icon talk or to a level reached, read from world.json: a dialog, an NPC window, a dungeon count-down, an item (to the bag or to a worn position), an item's description, a price in vcoin, experience, a window pushed to the player, the NPC's shop, a new function, a UI message with a number, a system notice, an invitation or a rebirth; a gift pack's window; a claim (a gift given once, its later claims answer only the windows not marked once and the claim's taken notice); a price in vcoin the character lacks answers only the shortage notice.
+// Stand-in for one answer of the game server to an NPC or icon talk or to a level reached, read from world.json: a dialog, an NPC window, a dungeon count-down, an item (to the bag or to a worn position), an item's description, a price in vcoin, experience, a window pushed to the player, the NPC's shop, a new function, a UI message with a number or a text, a change of the character's attributes, a system notice, an invitation or a rebirth; a gift pack's window; a claim (a gift given once, its later claims answer only the windows not marked once and the claim's taken notice); a price in vcoin the character lacks answers only the shortage notice.
 // A window's msg may hold {gift:A|B}: A while the character has not claimed that gift, B after; such marks may nest.
+using System.Collections.Generic;
+
 namespace GameServer
 {
     public class NpcAnswer
@@ -28,5 +30,6 @@ namespace GameServer
         public int gift;
         public string taken;
         public bool once;
+        public Dictionary<string, int> update;
     }
 }

@@ -167,7 +167,6 @@ public class J12EquipTests
     {
         using (GameSession game = new GameSession())
         {
-            game.Server.State.World.enter.Add(new GameServer.NpcAnswer { push = 36 });
             Assert.True(game.EnterWorld("甲"));
             Assert.True(game.WaitForScreen("mNameLabel \"裁决之杖\""));
             string screen = game.Screen("UI/Windows/equipquickpush");

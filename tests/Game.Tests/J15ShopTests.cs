@@ -136,30 +136,28 @@ public class J15ShopTests
     {
         using (GameSession game = new GameSession())
         {
-            game.Server.State.World.enter.Add(new GameServer.NpcAnswer { push = 220 });
             Assert.True(game.EnterWorld("贵宾"));
             Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/vipalertpanel") != null));
             Assert.True(game.WaitForScreen("VipButtonBg [vip_h_me]"));
+
+            game.Player.Command("click UI/_ChatMessage/ChatButton");
+            game.Player.Command("click " + Content + "/chat(Clone)/FaceButton");
+            game.Player.Command("click " + Content + "/chat(Clone)/mFacePanel/21");
+            Assert.True(game.WaitForScreen("Label \"立即购买\""));
+            game.Player.Command("click UI/Windows/BuyVIP(Clone)/Button");
+            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/vip(Clone)/Page1") != null));
+            Assert.Contains("titleLbl \"VIP福利\"", game.Screen(Window));
+            Assert.Null(GameObject.Find("UI/Windows/BuyVIP(Clone)"));
+            game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
+
             game.Player.Command("click UI/Windows/vipalertpanel/XuFeiButton");
             Assert.True(game.WaitForScreen("VipButtonBg [vip_l_me]"));
             Assert.Equal(40, Me().mVCoin);
             Assert.Null(GameObject.Find("UI/Windows/vipalertpanel"));
 
-            MsgDispatch.SendMsg((int)UIEvent.BUY_VIP_PANEL, 2);
-            Assert.True(game.WaitForScreen("Label \"立即购买\""));
-            game.Player.Command("click UI/Windows/BuyVIP(Clone)/Button");
-            string buy = game.Screen("UI/Windows/BuyVIP(Clone)");
-            Assert.Contains("Label \"亲,您的元宝不足[ff0000]100[-]，点击去充值元宝吧!\"", buy);
-            Assert.Contains("Label \"立即充值\"", buy);
-            game.Player.Command("click UI/Windows/BuyVIP(Clone)/CancelButton");
-            Assert.Null(GameObject.Find("UI/Windows/BuyVIP(Clone)"));
-
-            game.Player.Command("click UI/GamePanel/LeftTop/VipButtonBg");
-            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/vip(Clone)/Page1") != null));
-            Assert.Contains("titleLbl \"VIP福利\"", game.Screen(Window));
-            game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
-
-            AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg("充值"));
+            game.Player.Command("click UI/littleMap/mActivityButton");
+            Assert.True(game.WaitForScreen("ButtonFont \"充值榜\""));
+            game.Player.Command("click " + Content + "/kaifuhuodong(Clone)/mButtonGrid/充值");
             Assert.True(game.WaitForScreen("mMoneyLabel \"￥30.00\""));
             Assert.Contains("mYuanBaoLabel \"300\"", game.Screen(Content + "/chongzhi(Clone)/RightPanel/CZPrefab1"));
             game.Player.Command("wait 0.2");

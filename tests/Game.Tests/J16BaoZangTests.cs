@@ -1,5 +1,4 @@
 using System.Linq;
-using AFEngine;
 using InterMsg;
 using UnityEngine;
 using Xunit;
@@ -19,7 +18,9 @@ public class J16BaoZangTests
     {
         GameSession game = new GameSession();
         Assert.True(game.EnterWorld(name));
-        AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg("宝藏", null, null));
+        game.Player.Command("click UI/littleMap/mActivityButton");
+        Assert.True(game.WaitForScreen("ButtonFont \"宝藏\""));
+        game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/kaifuhuodong(Clone)/mButtonGrid/宝藏");
         Assert.True(game.WaitFor(() => game.Screen(BaoZang + "/mButtons").Contains("Coast \"90\"")));
         return game;
     }
