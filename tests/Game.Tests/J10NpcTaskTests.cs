@@ -9,7 +9,7 @@ using static GameSession;
 
 public class J10NpcTaskTests
 {
-    static void ClickLink(string labelPath, string url)
+    internal static void ClickLink(string labelPath, string url)
     {
         UILabel label = GameObject.Find(labelPath).GetComponent<UILabel>();
         for (float y = label.height; y > -label.height; y -= 2)
@@ -22,13 +22,24 @@ public class J10NpcTaskTests
         throw new Exception("no link " + url + " in " + label.text);
     }
 
-    static void FinishFirstTask(GameSession game)
+    internal static void FinishFirstTask(GameSession game)
     {
         Assert.True(game.WaitForScreen("拜访药店老板"));
         game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
         Assert.True(game.WaitForScreen("Label \"完成奖励\""));
         game.Player.Command("click UI/_dialogController/mButtonContent");
         Assert.True(game.WaitForScreen("Label \"领取任务\""));
+    }
+
+    internal static void ToDungeonsPanel(GameSession game)
+    {
+        FinishFirstTask(game);
+        game.Player.Command("click UI/_dialogController/mButtonContent");
+        Assert.True(game.WaitForScreen("找副本使者[/url]"));
+        game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
+        Assert.True(game.WaitForScreen("地宫就在此处"));
+        game.Player.Command("click UI/_dialogController/mButtonContent");
+        Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
     }
 
     [Fact]
@@ -93,6 +104,7 @@ public class J10NpcTaskTests
             Assert.Null(GameObject.Find("UI/_NewDialogControllerSpecial"));
             Assert.True(game.WaitFor(() => Owned(30001) == 2));
             Assert.Equal(1, Owned(20001));
+            Assert.True(game.WaitForScreen("EquipTipLabel \"获得新装备：布衣\""));
         }
     }
 
@@ -102,8 +114,7 @@ public class J10NpcTaskTests
         using (GameSession game = new GameSession())
         {
             Assert.True(game.EnterWorld("丙"));
-            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_66_62_副本使者");
-            Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
+            ToDungeonsPanel(game);
             string panel = game.Screen("UI/Windows/dungeonspanel");
             Assert.Contains("mDungeonsInfo \"地宫深处妖物横行，少侠可敢一探？\"", panel);
             Assert.Contains("mDungeonsCountInfo \"今日剩余次数：3\"", panel);

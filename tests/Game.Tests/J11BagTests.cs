@@ -143,22 +143,20 @@ public class J11BagTests
     }
 
     [Fact]
-    public void ItemRecommendationUsesAnItemTheBagHolds()
+    public void EnteringTheDungeonRecommendsAPotionThatTheBagHoldsAndUsesIt()
     {
         using (GameSession game = new GameSession())
         {
             Assert.True(game.EnterWorld("bagger"));
-            Dictionary<object, object> window = new Dictionary<object, object> { { "windowid", 111 }, { "talkid", 500 }, { "msg", "药品推荐#恢复生命#10001_x,10002_x?" } };
-            MsgDispatch.SendMsg((int)InterRecEvent.NPC_TALK_WINDOW, window);
+            J10NpcTaskTests.ToDungeonsPanel(game);
+            int potions = GameSession.Owned(10001);
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("itemNameLeft \"金创药(小)\""));
             Assert.Contains("labelActionLeft \"使用\"", game.Screen("UI/Windows/itemrecommendpanel"));
 
             game.Player.Command("click UI/Windows/itemrecommendpanel/LeftButton");
-            Assert.True(game.WaitFor(() => Items(10001)[0].mZipNum == 4));
+            Assert.True(game.WaitFor(() => GameSession.Owned(10001) == potions - 1));
             Assert.Null(GameObject.Find("UI/Windows/itemrecommendpanel"));
-
-            MsgDispatch.SendMsg((int)UIEvent.ADD_EQUIP_TIPS, "获得新装备");
-            Assert.True(game.WaitForScreen("EquipTipLabel \"获得新装备\""));
         }
     }
 }

@@ -80,13 +80,14 @@ public class J19MainUiTests
     {
         using (GameSession game = InWorld("向导"))
         {
-            Dictionary<object, object> window = new Dictionary<object, object> { { "windowid", 111 }, { "talkid", 500 }, { "msg", "药品推荐#恢复生命#10001_guide,10002_x?" } };
-            MsgDispatch.SendMsg((int)InterRecEvent.NPC_TALK_WINDOW, window);
+            J10NpcTaskTests.ToDungeonsPanel(game);
+            int potions = GameSession.Owned(10001);
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitFor(() => GameObject.Find("UI/AfWindowMgr/GuideTips(Clone)/mArrowTran/mArrow") != null));
             Assert.Equal(GameObject.Find("UI/Windows/itemrecommendpanel/labelActionLeft").transform.position, GuideTip.Instance.transform.position);
 
             game.Player.Command("click UI/AfWindowMgr/GuideTips(Clone)/BG");
-            Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Any(it => it.mTypeID == 10001 && it.mZipNum == 4)));
+            Assert.True(game.WaitFor(() => GameSession.Owned(10001) == potions - 1));
             Assert.Null(GameObject.Find("UI/Windows/itemrecommendpanel"));
             Assert.Null(GameObject.Find("UI/AfWindowMgr/GuideTips(Clone)"));
         }
