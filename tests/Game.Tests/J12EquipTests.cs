@@ -29,12 +29,12 @@ public class J12EquipTests
         }
     }
 
-    static int PositionOf(int typeId)
+    internal static int PositionOf(int typeId)
     {
         return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == typeId).Select(it => it.mPosition).DefaultIfEmpty(int.MinValue).First();
     }
 
-    static void EquipFromBag(GameSession game, int typeId)
+    internal static void EquipFromBag(GameSession game, int typeId)
     {
         string bag = Content + "/equip(Clone)/ItemPanel";
         Assert.True(game.WaitFor(() => GameObject.Find(bag) != null && GameObject.Find(bag).GetComponentsInChildren<EquipSpr>().Any(s => s.it.mTypeID == typeId)));

@@ -24,6 +24,16 @@ public class J13AdvanceTests
         return game;
     }
 
+    static GameSession WithSwords(int swords)
+    {
+        GameSession game = Enter(1);
+        for (int i = 0; i < swords; i++)
+        {
+            J13ForgeTests.Buy(game, 20011, 1);
+        }
+        return game;
+    }
+
     static List<InterItem> ServerItems(GameSession game, int typeId)
     {
         return game.Server.State.FindCharacter("进阶师").mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == typeId).ToList();
@@ -57,7 +67,7 @@ public class J13AdvanceTests
     [Fact]
     public void FourIdenticalMaterialsAdvanceTheMainEquipmentToItsNextGrade()
     {
-        using (GameSession game = Enter(1, 20011, 10, 20011, 11, 20011, 12, 20011, 13, 20011, 14))
+        using (GameSession game = WithSwords(5))
         {
             ChooseMainEquipment(game);
             game.Player.Command("click " + JinJie + "/OneKeyButton");
@@ -77,7 +87,7 @@ public class J13AdvanceTests
     [Fact]
     public void ThreeMaterialsAreNotEnoughAndNothingIsSent()
     {
-        using (GameSession game = Enter(1, 20011, 10, 20011, 11, 20011, 12, 20011, 13))
+        using (GameSession game = WithSwords(4))
         {
             List<string> alerts = new List<string>();
             MsgDispatch.AddListener(Alert, p => alerts.Add((string)p));

@@ -20,15 +20,45 @@ public class J13ForgeTests
     const string HeCheng = Content + "/newhecheng(Clone)";
     const int Alert = 32834;
 
-    static GameSession Enter(params int[] typeIdPositionCount)
+    const string Mall = Content + "/mall(Clone)";
+
+    static GameSession Enter(bool wearSword, params int[] typeIdCount)
     {
         GameSession game = new GameSession();
-        for (int i = 0; i < typeIdPositionCount.Length; i += 3)
-        {
-            game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = typeIdPositionCount[i], position = typeIdPositionCount[i + 1], count = typeIdPositionCount[i + 2] });
-        }
         Assert.True(game.EnterWorld("铸剑师"));
+        for (int i = 0; i < typeIdCount.Length; i += 2)
+        {
+            Buy(game, typeIdCount[i], typeIdCount[i + 1]);
+        }
+        if (wearSword)
+        {
+            Wear(game, 20001);
+        }
         return game;
+    }
+
+    internal static void Buy(GameSession game, int typeId, int count)
+    {
+        int had = Owned(typeId);
+        string name = game.Server.State.World.Item(typeId).mName;
+        game.Player.Command("key M");
+        MallItem goods = null;
+        Assert.True(game.WaitFor(() => (goods = GameObject.Find(Mall)?.GetComponentsInChildren<MallItem>().FirstOrDefault(m => m.mNameLabel.text == name)) != null));
+        game.Player.Command("click " + PathOf(goods.transform) + "/BuyButton");
+        for (int i = 1; i < count; i++)
+        {
+            game.Player.Command("click " + Mall + "/BuyPanel/PlusButton");
+        }
+        game.Player.Command("click " + Mall + "/BuyPanel/SureButton");
+        Assert.True(game.WaitFor(() => Owned(typeId) == had + count));
+        game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
+    }
+
+    internal static void Wear(GameSession game, int typeId)
+    {
+        game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
+        J12EquipTests.EquipFromBag(game, typeId);
+        game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
     }
 
     internal static void OpenForgeTab(GameSession game, string tab)
@@ -61,7 +91,7 @@ public class J13ForgeTests
     [Fact]
     public void EnhancingAWornWeaponRaisesItsLevelAndAttributesOnScreen()
     {
-        using (GameSession game = Enter(20001, -4, 1, 18001, 5, 3))
+        using (GameSession game = Enter(true, 18001, 3))
         {
             game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
             Assert.True(game.WaitFor(() => GameObject.Find(QiangHua) != null && RightItem("木剑") != null));
@@ -88,7 +118,7 @@ public class J13ForgeTests
     [Fact]
     public void WithoutTheStoneTheCodeOffersToBuyItAndOnlyBuyingEnhances()
     {
-        using (GameSession game = Enter(20001, -4, 1))
+        using (GameSession game = Enter(true))
         {
             game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
             Assert.True(game.WaitForScreen("AutoBuyStoneLabel1 \"20 [ebdcb8]购买[-]\""));
@@ -111,7 +141,7 @@ public class J13ForgeTests
     [Fact]
     public void AGemPutInTheWeaponBarsHoleShowsThereAndComesOutAgain()
     {
-        using (GameSession game = Enter(20001, -4, 1, 130003, 5, 2))
+        using (GameSession game = Enter(true, 130003, 2))
         {
             List<string> alerts = Alerts();
             OpenForgeTab(game, "镶嵌");
@@ -144,7 +174,7 @@ public class J13ForgeTests
     [Fact]
     public void BreakingDownTheSelectedEquipmentTakesItFromTheBagAndGivesStones()
     {
-        using (GameSession game = Enter())
+        using (GameSession game = Enter(false))
         {
             List<string> alerts = Alerts();
             game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
@@ -169,9 +199,10 @@ public class J13ForgeTests
     [Fact]
     public void RefiningTheWornArtifactRaisesItsLevel()
     {
-        using (GameSession game = Enter(500001, -100, 1))
+        using (GameSession game = Enter(false, 500001, 1))
         {
-            AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg("炼器"));
+            Wear(game, 500001);
+            OpenForgeTab(game, "炼器");
             Assert.True(game.WaitForScreen("Exp \"0 / 100\""));
             Assert.Contains("NextParam0 \"10\"", game.Screen(FaBao));
             game.Player.Command("click " + FaBao + "/CommonJLButton");
@@ -188,10 +219,10 @@ public class J13ForgeTests
     [Fact]
     public void WithoutAWornArtifactTheArtifactMenuSaysSo()
     {
-        using (GameSession game = Enter())
+        using (GameSession game = Enter(false))
         {
             List<string> alerts = Alerts();
-            AFUIManager.GetInstance().Open("afmenu", new FullShieldWindowMsg("炼器"));
+            OpenForgeTab(game, "炼器");
             Assert.True(game.WaitFor(() => alerts.Contains("无炼器或未正确穿戴炼器")));
             Assert.DoesNotContain("Exp \"", game.Screen(FaBao));
         }
@@ -199,27 +230,37 @@ public class J13ForgeTests
     [Fact]
     public void StrippingAnEnhancedWeaponResetsItAndGivesItsStone()
     {
-        using (GameSession game = new GameSession())
+        using (GameSession game = Enter(true))
         {
-            game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = 20001, position = 5, upgrade = 5 });
-            Assert.True(game.EnterWorld("铸剑师"));
+            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
+            Assert.True(game.WaitForScreen("AutoBuyStoneLabel1 \"20 [ebdcb8]购买[-]\""));
+            game.Player.Command("click " + QiangHua + "/AutoBuyStoneObj/AutoBuyStoneButton");
+            for (int level = 1; level <= 5; level++)
+            {
+                game.Player.Command("click " + QiangHua + "/QiangHuaButton");
+                Assert.True(game.WaitFor(() => ServerItem(game, -4).mUpgradeCount == level));
+            }
+            game.Player.Command("click UI/GamePanel/DownController/buttons/JueSe");
+            game.Player.Command("click " + Content + "/attribute(Clone)/WeaponIcon");
+            game.Player.Command("click UI/ItemTipPanel/ButtonGrid/0_ResurrectionButton");
+            Assert.True(game.WaitFor(() => J12EquipTests.PositionOf(20001) >= 0));
             OpenForgeTab(game, "剥离");
             Assert.True(game.WaitForScreen("SuccessLabel \"100%\""));
             Assert.True(game.WaitFor(() => game.Screen(BoLi + "/LeftItemsTran").Contains("UpGradeCount \"+5\"")));
-            Assert.Contains("Num \"[ffffff]2k[-] / 500\"", game.Screen(BoLi + "/LeftItemsTran"));
+            Assert.Contains("Num \"[ffffff]1k[-] / 500\"", game.Screen(BoLi + "/LeftItemsTran"));
 
             game.Player.Command("click " + BoLi + "/BoLiButton");
             Assert.True(game.WaitFor(() => Carried(18105) == 1));
             Assert.True(game.WaitFor(() => !game.Screen(BoLi + "/RightItemsTran").Contains("木剑")));
-            Assert.Equal(0, ServerItem(game, 5).mUpgradeCount);
-            Assert.Equal(1500, Global.mInterClient.mMainCharacter.mGameMoney);
+            Assert.Equal(0, ServerItem(game, J12EquipTests.PositionOf(20001)).mUpgradeCount);
+            Assert.Equal(1000, Global.mInterClient.mMainCharacter.mGameMoney);
         }
     }
 
     [Fact]
     public void AWashKeepsTheLockedAttributeAndChargesTheLock()
     {
-        using (GameSession game = Enter(20001, -4, 1, 18001, 5, 2))
+        using (GameSession game = Enter(true, 18001, 2))
         {
             OpenForgeTab(game, "洗炼");
             Assert.True(game.WaitForScreen("CanPrayLabel \"(各属性最高可洗炼至3星)\""));
@@ -233,7 +274,7 @@ public class J13ForgeTests
             Assert.True(game.WaitFor(() => Regex.Matches(game.Screen(XiLian + "/ParamTran"), "mPointLabel \"\\+ 2\"").Count == 3));
             Assert.Single(Regex.Matches(game.Screen(XiLian + "/ParamTran"), "mPointLabel \"\\+ 1\""));
             Assert.Equal(101, ServerItem(game, -4).mWashPrayflags1);
-            Assert.Equal(90, Global.mInterClient.mMainCharacter.mVCoin);
+            Assert.Equal(50, Global.mInterClient.mMainCharacter.mVCoin);
             Assert.Equal(0, Carried(18001));
         }
     }
@@ -246,7 +287,7 @@ public class J13ForgeTests
     [Fact]
     public void FusingThreeLowerStonesGivesTheHigherStone()
     {
-        using (GameSession game = Enter(14001, 10, 3))
+        using (GameSession game = Enter(false, 14001, 3))
         {
             OpenForgeTab(game, "合成");
             Assert.True(game.WaitForScreen("OtherButtonLabel \"材料列表 (1)\""));
@@ -268,23 +309,23 @@ public class J13ForgeTests
     }
 
     [Fact]
-    public void TheSpiritPanelShowsThePlayersSpiritLevelsAndWornSpiritEquipment()
+    public void TheDungeonsRewardRaisesTheSpiritWhosePanelShowsItsLevelsAndEquipment()
     {
-        using (GameSession game = new GameSession())
+        using (GameSession game = Enter(false))
         {
-            game.Server.State.World.items.Add(new InterItemDef { mTypeID = 150001, mName = "元神法器", mIconID = 150001, mQuality = 3, mOverLay = 1 });
-            game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = 150001, position = Spirit.POS_Fa_Qi, count = 1, upgrade = 2 });
-            game.Server.State.World.start.attributes["yuanshenlevel"] = 3;
-            game.Server.State.World.start.attributes["yuanshenhplevel"] = 2;
-            Assert.True(game.EnterWorld("铸剑师"));
+            J10NpcTaskTests.ToDungeonsPanel(game);
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton4");
+            Assert.True(game.WaitForScreen("ButtonFont \"双倍领取\""));
+            game.Player.Command("click UI/Windows/fbstatistics/Button1");
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.yuanshenlevel == 1));
 
             game.Player.Command("click UI/GamePanel/DownController/buttons/JueSe");
             game.Player.Command("wait 1");
             game.Player.Command("click " + Window + "/AfMenuBg/items/元神");
-            Assert.True(game.WaitForScreen("labelLevel \"3\""));
+            Assert.True(game.WaitForScreen("labelLevel \"1\""));
             Assert.True(game.WaitForScreen("ItemEffect [Yellow0]"));
             string screen = game.Screen(Content + "/spirit(Clone)");
-            Assert.Contains("labelHpLevel \"2\"", screen);
+            Assert.Contains("labelHpLevel \"1\"", screen);
             Assert.False(GameObject.Find(Content + "/spirit(Clone)/equip3").transform.Find("empty").gameObject.activeSelf);
             Assert.True(GameObject.Find(Content + "/spirit(Clone)/equip1").transform.Find("empty").gameObject.activeSelf);
         }

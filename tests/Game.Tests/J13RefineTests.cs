@@ -10,14 +10,14 @@ public class J13RefineTests
     const string JingLian = Window + "/AfMenuContent/jinglian(Clone)";
     const int Stone = 19100;
 
-    static GameSession Enter(params int[] typeIdPositionCount)
+    static GameSession Enter(params int[] typeIdCount)
     {
         GameSession game = new GameSession();
-        for (int i = 0; i < typeIdPositionCount.Length; i += 3)
-        {
-            game.Server.State.World.start.items.Add(new GameServer.World.StartItem { typeId = typeIdPositionCount[i], position = typeIdPositionCount[i + 1], count = typeIdPositionCount[i + 2] });
-        }
         Assert.True(game.EnterWorld("精炼师", 0));
+        for (int i = 0; i < typeIdCount.Length; i += 2)
+        {
+            J13ForgeTests.Buy(game, typeIdCount[i], typeIdCount[i + 1]);
+        }
         return game;
     }
 
@@ -38,7 +38,7 @@ public class J13RefineTests
 
     static int ServerType(GameSession game)
     {
-        return ((InterItem)game.Server.State.FindCharacter("精炼师").mItems[10]).mTypeID;
+        return game.Server.State.FindCharacter("精炼师").mItems.Values.Cast<InterItem>().Single(it => InterItemDef.Category(it.mTypeID) == 43).mTypeID;
     }
 
     static int Stones()
@@ -49,7 +49,7 @@ public class J13RefineTests
     [Fact]
     public void RefiningTheArtifactSpendsTheShardsAndShowsTheNextLevel()
     {
-        using (GameSession game = Enter(430001, 10, 1, Stone, 12, 3))
+        using (GameSession game = Enter(430001, 1, Stone, 3))
         {
             OpenRefine(game);
             Assert.True(game.WaitFor(() => game.Screen(JingLian).Contains("Num \"[ffffff]3[-]/2\"")));
@@ -73,7 +73,7 @@ public class J13RefineTests
     [Fact]
     public void TooFewShardsLeaveTheArtifactAsItWas()
     {
-        using (GameSession game = Enter(430001, 10, 1, Stone, 12, 1))
+        using (GameSession game = Enter(430001, 1, Stone, 1))
         {
             List<string> answers = OpenRefine(game);
             Assert.True(game.WaitFor(() => game.Screen(JingLian).Contains("Num \"[ff0000]1[-]/2\"")));
@@ -89,7 +89,7 @@ public class J13RefineTests
     [Fact]
     public void TheArmourTabListsTheArmourInsteadOfTheArtifact()
     {
-        using (GameSession game = Enter(430001, 10, 1, 420001, 11, 1))
+        using (GameSession game = Enter(430001, 1, 420001, 1))
         {
             OpenRefine(game);
             Assert.True(game.WaitFor(() => game.Screen(JingLian + "/RightItemsTran").Contains("Name \"神龙之刃·一阶\"")));
