@@ -117,6 +117,9 @@ public class Player
         GameObject itemTip = new GameObject("ItemTipPanel");
         itemTip.transform.parent = ui.transform;
         itemTip.AddComponent<ItemTipPanel>();
+        GameObject fbTask = new GameObject("FBTaskPanel");
+        fbTask.transform.parent = ui.transform;
+        fbTask.AddComponent<FBTaskPanel>();
         GameObject confirm = new GameObject("ConfirmWindow");
         confirm.transform.parent = ui.transform;
         confirm.AddComponent<ConfirmWindow>();

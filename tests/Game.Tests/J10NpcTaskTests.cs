@@ -132,6 +132,10 @@ public class J10NpcTaskTests
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("time \"04:59\""));
             Assert.Null(GameObject.Find("UI/Windows/dungeonspanel"));
+            Assert.True(game.WaitForScreen("mText \"地宫妖物已现身，击败它们！\""));
+            Assert.True(game.WaitForScreen("labelProgress \"[00ff00]0/[-]10\""));
+            Assert.Contains("label \"[deb608]副本目标:[-]击败地宫妖物\"", game.Screen("UI/FBTaskPanel"));
+            Assert.False(Global.uiMsgReceive._MiniTaskController.gameObject.activeSelf);
             Assert.True(game.WaitForScreen("mTime \"04:57\""));
         }
     }
