@@ -1147,6 +1147,10 @@ namespace GameServer
                 return;
             }
             s.Send(InterRecEvent.VCOIN_SHOP_LIST, shop);
+            if (a.Int(0) == 20)
+            {
+                s.Send((InterRecEvent)32924, shop);
+            }
             if (a.Int(1) == 0)
             {
                 s.Send(InterRecEvent.PLAYER_NOTIFY_NPC_SHOP, shop);
@@ -1988,6 +1992,10 @@ namespace GameServer
                     mount.mLevel++;
                 }
                 Update(s, new Dictionary<string, object> { { "mMountShowInfo", rule.Show(C(s), mState.World.mounts) } });
+            }
+            else if (vcoin == 0)
+            {
+                TalkWindow(s, 69, 0, rule.feedItem + "?");
             }
             s.Send(InterRecEvent.MOUNT_EXP_CHANGE, mount);
         }

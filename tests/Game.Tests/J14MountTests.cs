@@ -63,8 +63,13 @@ public class J14MountTests
             Assert.Contains("labelCost1 \"[ff0000]0[-]/[ffffff]1[-]\"", game.Screen(Train));
 
             game.Player.Command("click " + Train + "/喂养1次");
-            game.Player.Command("wait 1");
+            Assert.True(game.WaitForScreen("TipsLabel \"坐骑经验丹不足,在此可直接购买\""));
+            Assert.True(game.WaitForScreen("mPriceLabel \"10\""));
             Assert.Contains("labelExp \"0/300\"", game.Screen(Train));
+            game.Player.Command("click UI/Windows/BuyPanel(Clone)/BuyButton");
+            Assert.True(game.WaitFor(() => GameSession.Carried(19065) == 1));
+            Assert.Null(GameObject.Find("UI/Windows/BuyPanel(Clone)"));
+            Assert.Equal(1990, ServerRider(game).mGameMoney);
 
             game.Player.Command("click " + Train + "/喂养10次");
             Assert.True(game.WaitForScreen("labelExp \"200/300\""));
