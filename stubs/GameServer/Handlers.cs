@@ -1112,7 +1112,16 @@ namespace GameServer
                 }
                 if (answer.ui != 0)
                 {
-                    s.Send((InterRecEvent)answer.ui, answer.param);
+                    s.Send((InterRecEvent)answer.ui, answer.msg.Length > 0 ? answer.msg : answer.param);
+                }
+                if (answer.update != null)
+                {
+                    Dictionary<string, object> fields = new Dictionary<string, object>();
+                    foreach (KeyValuePair<string, int> pair in answer.update)
+                    {
+                        fields[pair.Key] = pair.Value;
+                    }
+                    Update(s, fields);
                 }
                 if (answer.reborn)
                 {
@@ -1257,6 +1266,10 @@ namespace GameServer
                 return;
             }
             s.Send(InterRecEvent.VCOIN_SHOP_LIST, shop);
+            if (a.Int(0) == 20)
+            {
+                s.Send((InterRecEvent)32924, shop);
+            }
             if (a.Int(1) == 0)
             {
                 s.Send(InterRecEvent.PLAYER_NOTIFY_NPC_SHOP, shop);
@@ -2107,6 +2120,10 @@ namespace GameServer
                     mount.mLevel++;
                 }
                 Update(s, new Dictionary<string, object> { { "mMountShowInfo", rule.Show(C(s), mState.World.mounts) } });
+            }
+            else if (vcoin == 0)
+            {
+                TalkWindow(s, 69, 0, rule.feedItem + "?");
             }
             s.Send(InterRecEvent.MOUNT_EXP_CHANGE, mount);
         }

@@ -26,6 +26,17 @@ public class J10NpcTaskTests
         Assert.True(game.WaitForScreen("拿好了，路上小心。"));
     }
 
+    internal static void ToDungeonsPanel(GameSession game)
+    {
+        FinishFirstTask(game);
+        game.Player.Command("click UI/_dialogController/mButtonContent");
+        Assert.True(game.WaitForScreen("找副本使者[/url]"));
+        game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
+        Assert.True(game.WaitForScreen("地宫就在此处"));
+        game.Player.Command("click UI/_dialogController/mButtonContent");
+        Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
+    }
+
     [Fact]
     public void TaskNpcFinishesAndGivesTasksThatTheTaskListAndTaskPanelFollow()
     {
@@ -88,6 +99,7 @@ public class J10NpcTaskTests
             Assert.Null(GameObject.Find("UI/_NewDialogControllerSpecial"));
             Assert.True(game.WaitFor(() => Owned(30001) == 2));
             Assert.Equal(1, Owned(20001));
+            Assert.True(game.WaitForScreen("EquipTipLabel \"获得新装备：布衣\""));
         }
     }
 
@@ -111,13 +123,7 @@ public class J10NpcTaskTests
         {
             Assert.True(game.EnterWorld("丙"));
             StringWriter errors = game.CaptureErrors();
-            FinishFirstTask(game);
-            game.Player.Command("click UI/_dialogController/mButtonContent");
-            Assert.True(game.WaitForScreen("找副本使者"));
-            game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
-            Assert.True(game.WaitForScreen("地宫就在此处"));
-            game.Player.Command("click UI/_dialogController/mButtonContent");
-            Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
+            ToDungeonsPanel(game);
             string panel = game.Screen("UI/Windows/dungeonspanel");
             Assert.Contains("mDungeonsInfo \"地宫深处妖物横行，少侠可敢一探？\"", panel);
             Assert.Contains("mDungeonsCountInfo \"今日剩余次数：3\"", panel);
@@ -137,6 +143,7 @@ public class J10NpcTaskTests
             Assert.True(game.WaitForScreen("time \"04:59\""));
             Assert.Null(GameObject.Find("UI/Windows/dungeonspanel"));
             Assert.True(game.WaitForScreen("Label_MapName \"地宫\""));
+            Assert.True(game.WaitForScreen("mText \"地宫妖物已现身，击败它们！\""));
             Assert.True(game.WaitForScreen("mTime \"04:57\""));
             string fbTask = game.Screen("UI/GamePanel/FBTaskPanel/content");
             Assert.Contains("labelDesc \"[deb608]击败地宫守卫[-]\"", fbTask);

@@ -39,12 +39,12 @@ public class J12EquipTests
         Assert.True(game.WaitForScreen("nameLbl \"" + name + "\""));
     }
 
-    static int PositionOf(int typeId)
+    internal static int PositionOf(int typeId)
     {
         return Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Where(it => it.mTypeID == typeId).Select(it => it.mPosition).DefaultIfEmpty(int.MinValue).First();
     }
 
-    static void EquipFromBag(GameSession game, int typeId)
+    internal static void EquipFromBag(GameSession game, int typeId)
     {
         string bag = Content + "/equip(Clone)/ItemPanel";
         Assert.True(game.WaitFor(() => GameObject.Find(bag) != null && GameObject.Find(bag).GetComponentsInChildren<EquipSpr>().Any(s => s.it.mTypeID == typeId)));
@@ -184,7 +184,6 @@ public class J12EquipTests
     {
         using (GameSession game = new GameSession())
         {
-            game.Server.State.World.enter.Add(new GameServer.NpcAnswer { push = 36 });
             Assert.True(game.EnterWorld("甲"));
             Assert.True(game.WaitForScreen("mNameLabel \"裁决之杖\""));
             string screen = game.Screen("UI/Windows/equipquickpush");
