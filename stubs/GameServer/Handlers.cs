@@ -467,6 +467,7 @@ namespace GameServer
             if (mp > 0)
             {
                 Update(s, new Dictionary<string, object> { { "mMp", C(s).mMp - mp } });
+                s.Send(InterRecEvent.HPMP_CHANGE, new Dictionary<object, object> { { "id", C(s).mID }, { "hp", C(s).mHp } });
             }
             Dictionary<object, object> use = new Dictionary<object, object>
             {

@@ -140,14 +140,14 @@ public class J06CombatTests
             {
                 Assert.True(game.EnterWorld("法师戊", 1));
                 game.Player.Command("key Alpha0");
-                Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mMp == 72));
+                Assert.True(game.WaitForScreen("labelMp \"90%\""));
                 for (int i = 0; i < 10; i++)
                 {
                     game.Player.Command("wait 1.5");
                     game.Player.Command("key Alpha0");
                 }
                 Assert.Equal(new[] { "您的魔法值不足。" }, alerts);
-                Assert.Equal(0, Global.mInterClient.mMainCharacter.mMp);
+                Assert.Contains("labelMp \"0%\"", game.Screen());
                 Assert.Equal(0, game.Server.State.FindCharacter("法师戊").mMp);
             }
             finally
