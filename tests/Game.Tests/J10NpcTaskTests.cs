@@ -96,14 +96,24 @@ public class J10NpcTaskTests
         }
     }
 
+    static void GoToTheDungeonEnvoy(GameSession game)
+    {
+        const string Content = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent";
+        game.Player.Command("click UI/GamePanel/LeftTop/RolePanel/SmallAssistantButton");
+        Assert.True(game.WaitFor(() => GameObject.Find(Content + "/smallassistantpanel(Clone)") != null));
+        game.Player.Command("click " + Content + "/smallassistantpanel(Clone)/Button_2_yuanshen");
+        Assert.True(game.WaitForScreen("labelMid \"副本使者处挑战\""));
+        game.Player.Command("click " + Content + "/equipobtainwaypanel(Clone)/rowPanel/rowGrid/Row(Clone)");
+        Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
+    }
+
     [Fact]
     public void DungeonPanelSweepsAndEntersTheDungeonMapUntilTheDailyCountIsSpent()
     {
         using (GameSession game = new GameSession())
         {
             Assert.True(game.EnterWorld("丙"));
-            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_66_62_副本使者");
-            Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
+            GoToTheDungeonEnvoy(game);
             string panel = game.Screen("UI/Windows/dungeonspanel");
             Assert.Contains("mDungeonsInfo \"地宫深处妖物横行，少侠可敢一探？\"", panel);
             Assert.Contains("mDungeonsCountInfo \"今日剩余次数：3\"", panel);
@@ -127,13 +137,13 @@ public class J10NpcTaskTests
             game.Player.Command("click UI/littleMap/mLeaveButton");
             Assert.True(game.WaitForScreen("Label_MapName \"比奇城\""));
             Assert.DoesNotContain("mTime", game.Screen());
-            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_66_62_副本使者");
+            GoToTheDungeonEnvoy(game);
             Assert.True(game.WaitForScreen("mDungeonsCountInfo \"今日剩余次数：1\""));
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("Label_MapName \"地宫\""));
             game.Player.Command("click UI/littleMap/mLeaveButton");
             Assert.True(game.WaitForScreen("Label_MapName \"比奇城\""));
-            XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_66_62_副本使者");
+            GoToTheDungeonEnvoy(game);
             Assert.True(game.WaitForScreen("mDungeonsCountInfo \"今日剩余次数：0\""));
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("今日副本次数已用完"));
