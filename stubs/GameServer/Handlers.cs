@@ -374,6 +374,7 @@ namespace GameServer
             }
         }
 
+        // The client walks to a gate until one step from it (DisplayMap.cs Goto(conn.mFromX, conn.mFromY, 1)).
         private static bool OnGate(InterMapConn gate, int x, int y)
         {
             return (gate.mFromX - x) * (gate.mFromX - x) + (gate.mFromY - y) * (gate.mFromY - y) <= 1;

@@ -1,4 +1,4 @@
-// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, daily times spent, lottery wheels, guilds and who is online.
+// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, counted times spent (the dungeon), lottery wheels, guilds and who is online.
 using System;
 using System.Collections.Generic;
 using InterMsg;
