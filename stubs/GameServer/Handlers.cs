@@ -376,6 +376,7 @@ namespace GameServer
             }
         }
 
+        // The client walks to a gate until one step from it (DisplayMap.cs Goto(conn.mFromX, conn.mFromY, 1)).
         private static bool OnGate(InterMapConn gate, int x, int y)
         {
             return (gate.mFromX - x) * (gate.mFromX - x) + (gate.mFromY - y) * (gate.mFromY - y) <= 1;
@@ -469,6 +470,7 @@ namespace GameServer
             if (mp > 0)
             {
                 Update(s, new Dictionary<string, object> { { "mMp", C(s).mMp - mp } });
+                s.Send(InterRecEvent.HPMP_CHANGE, new Dictionary<object, object> { { "id", C(s).mID }, { "hp", C(s).mHp } });
             }
             Dictionary<object, object> use = new Dictionary<object, object>
             {
