@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Text;
 using AFEngine;
 using InterMsg;
+using UnityEngine;
 using Xunit;
 
 public class J09ChatTests
@@ -50,6 +51,10 @@ public class J09ChatTests
             InterClient other = SecondPlayer(game, "李四");
             other.NormalChat("你好", int.MaxValue);
             Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/MessPanel").Contains("[url=event:local_name_李四][00FF00]李四[-][/url]: 你好")));
+            other.NormalChat("再见", int.MaxValue);
+            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/MessPanel").Contains("李四[-][/url]: 再见")));
+            ChatText[] lines = GameObject.Find("UI/_ChatMessage/MessPanel").GetComponentsInChildren<ChatText>();
+            Assert.True(lines[0].label.transform.localPosition.y > lines[1].label.transform.localPosition.y);
 
             game.Player.Command("click UI/_ChatMessage/ChatButton");
             Assert.Contains("label \"[ffffff][普通][ffffff][url=event:local_name_李四][00FF00]李四[-][/url]: 你好[-]\"", game.Screen(ChatWindow));

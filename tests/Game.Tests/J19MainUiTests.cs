@@ -110,4 +110,27 @@ public class J19MainUiTests
             Assert.True(LittleMap.mapEmergy);
         }
     }
+
+    [Fact]
+    public void PortraitAndSwitchButtonFoldTheFunctionButtonsAndTheMailIconOpensTheMailWhoseRewardTipHasNoButtons()
+    {
+        using (GameSession game = InWorld("信使"))
+        {
+            Transform buttons = DownController.Instance.buttons.transform;
+            game.Player.Command("click UI/GamePanel/LeftTop/Portrait");
+            Assert.Null(GameObject.Find("UI/GamePanel/DownController/bagW"));
+            Assert.True(game.WaitFor(() => Mathf.Abs(buttons.localPosition.y - 34) < 0.01f, 2));
+            game.Player.Command("click UI/GamePanel/DownController/switchBtn");
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/GamePanel/DownController/bagW") != null && Mathf.Abs(buttons.localPosition.y + 110) < 0.01f, 2));
+
+            game.Player.Command("click UI/GamePanel/LeftTop/AttackMode");
+            Assert.NotNull(GameObject.Find("UI/GamePanel/LeftTop/othermodelpanel"));
+
+            game.Player.Command("click UI/GamePanel/mEmailIcon");
+            Assert.True(game.WaitForScreen("mEmailContentLab \"欢迎来到本地一区。\""));
+            game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/emailcontroller(Clone)/mRewardTran/RewardItem(Clone)");
+            Assert.True(game.WaitForScreen("mLabel_Item_Name0 \"金创药(小)\""));
+            Assert.Equal("ButtonGrid", game.Screen("UI/ItemTipPanel/ButtonGrid").Trim());
+        }
+    }
 }
