@@ -731,6 +731,14 @@ namespace GameServer
             {
                 LuckWheel(s, a.Str(2));
             }
+            if (a.Str(0) == "friendrecomm")
+            {
+                List<string> others = mState.Sessions.FindAll(o => o.Character != null && o.Character != C(s) && !C(s).mFriends.ContainsKey(o.Character.mName)).ConvertAll(o => o.Character.mName);
+                if (others.Count > 0)
+                {
+                    TalkWindow(s, 63, 0, string.Join(",", others) + "?");
+                }
+            }
             Answer(s, 0, Answers(mState.World.icons, a.Str(0), a.Str(2)));
         }
 

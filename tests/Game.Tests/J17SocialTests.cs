@@ -19,6 +19,7 @@ public class J17SocialTests
     const string Ranking = Content + "/ranking(Clone)";
     const string Guild = Content + "/guild(Clone)";
     const string Trade = Content + "/transaction(Clone)";
+    const string Friends = Content + "/friends(Clone)";
 
     class Peer : IDisposable
     {
@@ -70,6 +71,11 @@ public class J17SocialTests
             Assert.True(game.EnterWorld("甲"));
             using (Peer peer = new Peer(game, "乙"))
             {
+                game.Player.Command("click UI/GamePanel/DownController/buttons/LiaoTian");
+                Assert.True(game.WaitFor(() => GameObject.Find(Friends + "/oneKeyAddButton") != null));
+                game.Player.Command("click " + Friends + "/oneKeyAddButton");
+                Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/onekeyaddfriendspanel") != null));
+
                 OpenMenu(game, "战力榜");
                 Assert.True(game.WaitFor(() => GameObject.Find(Ranking + "/grid/2_甲") != null));
                 string chart = game.Screen(Ranking);
@@ -83,6 +89,16 @@ public class J17SocialTests
                 OpenMenu(game, "好友");
                 Assert.True(game.WaitForScreen("labelName \"乙\""));
                 Assert.Contains("labelState \"[00ff00]在线[-]\"", game.Screen(Content + "/friends(Clone)/itemGrid"));
+                game.Player.Command("input " + Friends + "/SearchInput 丁");
+                game.Player.Command("click " + Friends + "/SearchButton");
+                Assert.True(game.WaitFor(() => !game.Screen(Friends + "/itemGrid").Contains("labelName")));
+                game.Player.Command("input " + Friends + "/SearchInput 乙");
+                game.Player.Command("click " + Friends + "/SearchButton");
+                Assert.True(game.WaitForScreen("labelName \"乙\""));
+                game.Player.Command("input " + Friends + "/SearchInput");
+                game.Player.Command("click " + Friends + "/SearchButton");
+                game.WaitFor(() => false, 0.2f);
+                Assert.Contains("labelName \"乙\"", game.Screen(Friends + "/itemGrid"));
 
                 peer.Client.FastTeam("甲");
                 Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/teaminvitepanel") != null));
