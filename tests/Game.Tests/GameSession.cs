@@ -9,10 +9,13 @@ public class GameSession : IDisposable
 {
     public readonly GameServer.Server Server = GameServer.Server.Start(0, 0);
     public readonly Player Player = new Player(Player.FindRoot());
+    public readonly StringWriter Errors = new StringWriter();
+    readonly TextWriter mError = Console.Error;
 
     public GameSession(string dataPath = null)
     {
         Host.Reset();
+        Console.SetError(TextWriter.Synchronized(Errors));
         Player.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Player.Boot(Server.WebPort);
     }
@@ -66,6 +69,8 @@ public class GameSession : IDisposable
         if (Global.mInterClient != null) Global.mInterClient.DestroyTheEnd();
         Server.Stop();
         Host.Reset();
+        Console.SetError(mError);
+        mError.Write(Errors);
         Directory.Delete(Player.DataPath, true);
     }
 }

@@ -109,6 +109,7 @@ public class J05MovingTests
 
             XmlDataParse.mInstance.ParseLinkText("event:local_goto_bqc_80_60_x");
             Assert.True(game.WaitForScreen("mFlyShoeNum \"x5\""));
+            game.Player.Command("wait 0.2");
             game.Player.Command("click UI/Windows/FlyButton(Clone)");
             MsgDispatch.RemoveListener(Alert, listener);
             Assert.Contains("路程太短没必要使用飞鞋!", alerts);
@@ -122,6 +123,7 @@ public class J05MovingTests
             Assert.Equal(30, onServer.mX);
             Assert.True(LittleMapShows(game, "比奇森林"));
             Assert.Equal(4, ((InterItem)Global.mInterClient.mMainCharacter.mItems[4]).mZipNum);
+            Assert.DoesNotContain("Exception", game.Errors.ToString());
         }
     }
 

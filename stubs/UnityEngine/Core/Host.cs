@@ -100,6 +100,7 @@ namespace UnityEngine
             s_behaviours.Clear();
             s_coroutines.Clear();
             s_invokes.Clear();
+            s_reported.Clear();
             s_pendingDestroys.Clear();
             Time.Reset();
             Input.Clear();
