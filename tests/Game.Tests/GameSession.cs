@@ -9,11 +9,13 @@ public class GameSession : IDisposable
 {
     public readonly GameServer.Server Server = GameServer.Server.Start(0, 0);
     public readonly Player Player = new Player(Player.FindRoot());
-    private TextWriter mError;
+    public readonly StringWriter Errors = new StringWriter();
+    readonly TextWriter mError = Console.Error;
 
     public GameSession(string dataPath = null)
     {
         Host.Reset();
+        Console.SetError(TextWriter.Synchronized(Errors));
         Player.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Player.Boot(Server.WebPort);
     }
@@ -62,20 +64,13 @@ public class GameSession : IDisposable
             && (job < 0 || WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100));
     }
 
-    public StringWriter CaptureErrors()
-    {
-        mError = mError ?? Console.Error;
-        StringWriter errors = new StringWriter();
-        Console.SetError(errors);
-        return errors;
-    }
-
     public void Dispose()
     {
-        if (mError != null) Console.SetError(mError);
         if (Global.mInterClient != null) Global.mInterClient.DestroyTheEnd();
         Server.Stop();
         Host.Reset();
+        Console.SetError(mError);
+        mError.Write(Errors);
         Directory.Delete(Player.DataPath, true);
     }
 }

@@ -124,6 +124,7 @@ public class J05MovingTests
             J10NpcTaskTests.GiftDialog(game);
             game.Player.Command("click UI/_dialogController/ListLabel 铁匠");
             Assert.True(game.WaitForScreen("mFlyShoeNum \"x5\""));
+            game.Player.Command("wait 0.2");
             game.Player.Command("click UI/Windows/FlyButton(Clone)");
             MsgDispatch.RemoveListener(Alert, listener);
             Assert.Contains("路程太短没必要使用飞鞋!", alerts);
@@ -141,6 +142,7 @@ public class J05MovingTests
             Assert.Equal(30, DisplayMap.mLastFindMapX);
             Assert.True(LittleMapShows(game, "比奇森林"));
             Assert.Equal(4, ((InterItem)Global.mInterClient.mMainCharacter.mItems[4]).mZipNum);
+            Assert.DoesNotContain("Exception", game.Errors.ToString());
         }
     }
 

@@ -133,7 +133,7 @@ public class J10NpcTaskTests
         using (GameSession game = new GameSession())
         {
             Assert.True(game.EnterWorld("丙"));
-            StringWriter errors = game.CaptureErrors();
+            StringWriter errors = game.Errors;
             ToDungeonsPanel(game);
             string panel = game.Screen("UI/Windows/dungeonspanel");
             Assert.Contains("mDungeonsInfo \"地宫深处妖物横行，少侠可敢一探？\"", panel);

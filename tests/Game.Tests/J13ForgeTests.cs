@@ -66,7 +66,7 @@ public class J13ForgeTests
     {
         bool enhanceAnswered = false;
         MsgDispatch.AddListener((int)MsgID.MsgID_NpcTalk_Window, p => enhanceAnswered |= (int)((Dictionary<object, object>)p)["windowid"] == 48);
-        StringWriter errors = game.CaptureErrors();
+        StringWriter errors = game.Errors;
         game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
         Assert.True(game.WaitFor(() => enhanceAnswered));
         Assert.DoesNotContain("IndexOutOfRange", errors.ToString());
@@ -271,7 +271,7 @@ public class J13ForgeTests
         {
             OpenForgeTab(game, "洗炼");
             Assert.True(game.WaitForScreen("CanPrayLabel \"(各属性最高可洗炼至3星)\""));
-            StringWriter errors = game.CaptureErrors();
+            StringWriter errors = game.Errors;
             game.Player.Command("click " + XiLian + "/XiLianButton");
             Assert.True(game.WaitFor(() => game.Screen(XiLian + "/ParamTran").Contains("mTypeLabel \"血量\"")));
             Assert.Equal(4, Regex.Matches(game.Screen(XiLian + "/ParamTran"), "mPointLabel \"\\+ 1\"").Count);
