@@ -60,7 +60,7 @@ public class GameSession : IDisposable
         Player.Command("input UI/Login/characterpanel/CreatName " + name);
         Player.Command("key Return");
         Player.Command("click UI/Login/characterpanel/EnterGameButton");
-        return WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name))
+        return WaitFor(() => DisplayMap.mTarget != null && DisplayMap.mTarget.mTextName.text.StartsWith(name) && DisplayMap.mGround.initflag == 2)
             && (job < 0 || WaitFor(() => Global.uiMsgReceive.Rotary.ButtonTrans[8].ButtonID == 100));
     }
 

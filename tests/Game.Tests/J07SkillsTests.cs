@@ -111,7 +111,6 @@ public class J07SkillsTests
             Assert.True(game.EnterWorld("法师键", 1));
             string me = Global.mInterClient.mMainCharacter.mID + ":";
 
-            Assert.True(game.WaitFor(() => DisplayMap.mGround.initflag == 2));
             Global.mInterClient.mMainCharacter.mMp = 7;
             game.Player.Command("key Alpha2");
             Assert.Contains("您的魔法值不足。", alerts.Items);

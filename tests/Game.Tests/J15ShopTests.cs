@@ -115,7 +115,6 @@ public class J15ShopTests
         using (GameSession game = new GameSession())
         {
             Assert.True(game.EnterWorld("逛街"));
-            Assert.True(game.WaitFor(() => DisplayMap.mGround.initflag == 2));
             game.Player.Command("key M");
             Assert.True(game.WaitFor(() => GameObject.Find(Mall + "/MallUI/MallList/Grid/Item2") != null));
             Assert.Contains("titleLbl \"商城\"", game.Screen(Window));

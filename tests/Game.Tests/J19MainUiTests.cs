@@ -13,7 +13,6 @@ public class J19MainUiTests
     {
         GameSession game = new GameSession();
         Assert.True(game.EnterWorld(name));
-        Assert.True(game.WaitFor(() => DisplayMap.mGround.initflag == 2));
         return game;
     }
 
