@@ -70,13 +70,20 @@ public class J06CombatTests
         }
     }
 
-    static RotaryButton PutSkillOnButton(int skill, int position)
+    static string PutSkillOnButton(GameSession game, string skill)
     {
-        MsgDispatch.SendMsg((int)UIEvent.ADD_ROTARY, new Dictionary<string, int>
-        {
-            { "Type_Id", skill }, { "Item_Pos", -1 }, { "Button_Type", (int)RotaryItemType.SKILL }, { "IconID", skill }, { "Button_Pos", position }, { "Cover", 1 }
-        }, false);
-        return Global.uiMsgReceive.Rotary.ButtonTrans[position];
+        const string Menu = "UI/AfWindowMgr/FullShield(Clone)/Whole/";
+        game.Player.Command("click UI/GamePanel/DownController/buttons/JiNeng");
+        Assert.True(game.WaitForScreen("4_Item怒雷天噬"));
+        game.Player.Command("click " + Menu + "AfMenuBg/items/快捷设置");
+        string settings = Menu + "AfMenuContent/skillsettingpanel(Clone)/";
+        Assert.True(game.WaitFor(() => GameObject.Find(settings + "pageParent/page(Clone)/smallPage1/left") != null));
+        game.Player.Command("click " + settings + "itemGrid/" + skill);
+        Assert.Equal("", game.Player.Command("click " + settings + "pageParent/page(Clone)/smallPage1/left"));
+        game.Player.Command("click " + Menu + "AfMenuBg/closeBtnSprite");
+        RotaryButton button = Global.uiMsgReceive.Rotary.ButtonTrans[0];
+        Assert.True(game.WaitFor(() => !button.mCDBegin));
+        return "click UI/Rotary/" + button.transform.parent.name + "/" + button.name;
     }
 
     [Fact]
@@ -85,9 +92,7 @@ public class J06CombatTests
         using (GameSession game = new GameSession())
         {
             Assert.True(game.EnterWorld("法师丁", 1));
-            RotaryButton fire = PutSkillOnButton(405, 1);
-            Assert.True(game.WaitFor(() => !fire.mCDBegin));
-            game.Player.Command("click UI/Rotary/ButtonRotary_1/left");
+            game.Player.Command(PutSkillOnButton(game, "怒雷天噬"));
 
             Assert.True(game.WaitForScreen("AttactEffect(Clone)"));
             Assert.True(game.WaitForScreen("Label \"-25\""));
@@ -110,9 +115,7 @@ public class J06CombatTests
             try
             {
                 Assert.True(game.EnterWorld("法师丙", 1));
-                RotaryButton shield = PutSkillOnButton(412, 0);
-                Assert.True(game.WaitFor(() => !shield.mCDBegin));
-                game.Player.Command("click UI/Rotary/ButtonRotary_1/up");
+                game.Player.Command(PutSkillOnButton(game, "灵力护盾"));
                 uint aimed = DisplayMap.mTarget.AttackTarget.mParam;
                 Assert.True(game.WaitFor(() => shieldTargets.Contains(aimed)));
             }

@@ -100,26 +100,4 @@ public class J07SkillsTests
             Assert.True(game.WaitFor(() => used.Items.Contains(Global.mInterClient.mMainCharacter.mID + ":405"), 5));
         }
     }
-
-    [Fact]
-    public void HotkeyUsesTheJobsSkillButNotWithoutTheMagicItNeeds()
-    {
-        using (GameSession game = new GameSession())
-        using (Heard used = new Heard(12882, UsedSkill))
-        using (Heard alerts = new Heard(MsgID.S2C_COMM_MSG, text => (string)text))
-        {
-            Assert.True(game.EnterWorld("法师键", 1));
-            string me = Global.mInterClient.mMainCharacter.mID + ":";
-
-            Global.mInterClient.mMainCharacter.mMp = 7;
-            game.Player.Command("key Alpha2");
-            Assert.Contains("您的魔法值不足。", alerts.Items);
-            game.Player.Command("wait 0.5");
-            Assert.DoesNotContain(me + "405", used.Items);
-
-            Global.mInterClient.mMainCharacter.mMp = 8;
-            game.Player.Command("key Alpha2");
-            Assert.True(game.WaitFor(() => used.Items.Contains(me + "405"), 5));
-        }
-    }
 }

@@ -29,7 +29,7 @@ public class J12EquipTests
         }
     }
 
-    static void CheckFromRanking(GameSession game, string name)
+    internal static void CheckFromRanking(GameSession game, string name)
     {
         string ranking = Content + "/ranking(Clone)";
         game.Player.Command("click UI/GamePanel/DownController/buttons/PaiHang");

@@ -220,7 +220,8 @@ public class J17SocialTests
             using (Peer member = new Peer(game, "乙"))
             using (Peer asker = new Peer(game, "丙"))
             {
-                MsgDispatch.SendMsg((int)UIEvent.INVITE_TEAM, "乙");
+                J12EquipTests.CheckFromRanking(game, "乙");
+                game.Player.Command("click " + Content + "/otherattribute(Clone)/charaterOption/TeamButton");
                 game.WaitFor(() => false, 0.5f);
                 member.Client.AgreeInviteGroup("甲", 0);
                 Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mGroupLeader == "甲"));
