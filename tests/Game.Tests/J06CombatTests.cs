@@ -56,6 +56,7 @@ public class J06CombatTests
             try
             {
                 Assert.True(game.EnterWorld("法师乙", 1));
+                game.Player.Command("drag UI/Joystick -100 0 1");
                 Assert.True(AttackButton().mCDBegin);
                 game.Player.Command("click UI/Rotary/AttackButton");
                 Assert.Contains("技能冷却中", alerts);
