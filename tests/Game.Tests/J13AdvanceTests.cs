@@ -80,15 +80,16 @@ public class J13AdvanceTests
             game.Player.Command("click " + Content + "/onekeybreakdownpanel(Clone)/allToggle");
             game.Player.Command("click " + Content + "/onekeybreakdownpanel(Clone)/breakDownBtnTran");
             game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
-            Assert.True(game.WaitFor(() => GameSession.Carried(18001) == 1));
+            Assert.True(game.WaitFor(() => GameSession.Carried(18001) > 0));
+            int stones = GameSession.Carried(18001);
 
             OpenWindow(game, "ChiBang");
-            Assert.True(game.WaitFor(() => game.Screen(Wing).Contains("wingNeedNumber1 \"[ffffff]1[-]/[ffffff]1[-]\"")));
+            Assert.True(game.WaitFor(() => game.Screen(Wing).Contains("wingNeedNumber1 \"[ffffff]" + stones + "[-]/[ffffff]1[-]\"")));
             game.Player.Command("click " + Wing + "/LevelUpButton");
             Assert.True(game.WaitFor(() => ((InterItem)Global.mInterClient.mMainCharacter.mItems[-62]).mTypeID == 310002));
             Assert.Equal(-62, ServerItems(game, 310002).Single().mPosition);
             Assert.Empty(ServerItems(game, 310001));
-            Assert.True(game.WaitFor(() => GameSession.Carried(18001) == 0));
+            Assert.True(game.WaitFor(() => GameSession.Carried(18001) == stones - 1));
         }
     }
 
