@@ -192,7 +192,7 @@ public class J10NpcTaskTests
             Assert.True(game.WaitForScreen("拜访药店老板"));
             game.Player.Command("click UI/_MiniTaskController/_TaskLabelData/Task0");
             Assert.True(game.WaitForScreen("Label \"完成奖励\""));
-            XmlDataParse.mInstance.GotoTheTarget("event:local_GPS_bqc_64_66");
+            game.Player.Command("drag UI/Joystick 0 -100 3");
             Assert.True(game.WaitFor(() => DisplayMap.mTarget.mLogicPositionY > 64));
             game.Player.Command("click UI/_dialogController/mButtonContent");
             Assert.Contains("距离太远了！", alerts);
