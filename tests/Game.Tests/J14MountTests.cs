@@ -40,16 +40,16 @@ public class J14MountTests
             Assert.Contains("labelInfo \"普通坐骑\"", panel);
             Assert.Contains("labelLevel \"1\"", panel);
             Assert.Contains("upHp \"60\"", panel);
-            Assert.Contains("spriteOperation [xiama]", panel);
+            Assert.True(game.WaitFor(() => game.Screen(Mount).Contains("spriteOperation [xiama]")));
             Assert.True(DisplayMap.mTarget.IsOnMount());
 
             game.Player.Command("click " + Mount + "/spriteOperation");
             Assert.True(game.WaitFor(() => !DisplayMap.mTarget.mSetectMount && !DisplayMap.mTarget.IsOnMount()));
-            Assert.Contains("spriteOperation [qicheng]", game.Screen(Mount));
+            Assert.True(game.WaitFor(() => game.Screen(Mount).Contains("spriteOperation [qicheng]")));
 
             game.Player.Command("click " + Mount + "/spriteOperation");
             Assert.True(game.WaitFor(() => DisplayMap.mTarget.mSetectMount && DisplayMap.mTarget.IsOnMount()));
-            Assert.Contains("spriteOperation [xiama]", game.Screen(Mount));
+            Assert.True(game.WaitFor(() => game.Screen(Mount).Contains("spriteOperation [xiama]")));
         }
     }
 
