@@ -130,12 +130,7 @@ public class J05MovingTests
             Assert.Contains("路程太短没必要使用飞鞋!", alerts);
             Assert.DoesNotContain("FlyButton", game.Screen());
 
-            const string Content = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent";
-            game.Player.Command("click UI/GamePanel/LeftTop/RolePanel/SmallAssistantButton");
-            Assert.True(game.WaitFor(() => GameObject.Find(Content + "/smallassistantpanel(Clone)") != null));
-            game.Player.Command("click " + Content + "/smallassistantpanel(Clone)/Button_0_zhuangbei");
-            Assert.True(game.WaitForScreen("labelLeft \"比奇森林\""));
-            game.Player.Command("click " + Content + "/equipobtainwaypanel(Clone)/rowPanel/rowGrid/比奇森林");
+            J10NpcTaskTests.ClickObtainWay(game, "Button_0_zhuangbei", "labelLeft \"比奇森林\"", "比奇森林");
             Assert.True(game.WaitForScreen("FlyButton"));
             game.Player.Command("click UI/Windows/FlyButton(Clone)");
             Assert.True(game.WaitFor(() => Global.mInterClient.mMap.mMap_ID == "bqsl" && DisplayMap.mTarget != null));

@@ -116,14 +116,19 @@ public class J10NpcTaskTests
         }
     }
 
-    static void GoToTheDungeonEnvoy(GameSession game)
+    internal static void ClickObtainWay(GameSession game, string button, string shown, string row)
     {
         const string Content = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent";
         game.Player.Command("click UI/GamePanel/LeftTop/RolePanel/SmallAssistantButton");
         Assert.True(game.WaitFor(() => GameObject.Find(Content + "/smallassistantpanel(Clone)") != null));
-        game.Player.Command("click " + Content + "/smallassistantpanel(Clone)/Button_2_yuanshen");
-        Assert.True(game.WaitForScreen("labelMid \"副本使者处挑战\""));
-        game.Player.Command("click " + Content + "/equipobtainwaypanel(Clone)/rowPanel/rowGrid/Row(Clone)");
+        game.Player.Command("click " + Content + "/smallassistantpanel(Clone)/" + button);
+        Assert.True(game.WaitForScreen(shown));
+        game.Player.Command("click " + Content + "/equipobtainwaypanel(Clone)/rowPanel/rowGrid/" + row);
+    }
+
+    static void GoToTheDungeonEnvoy(GameSession game)
+    {
+        ClickObtainWay(game, "Button_2_yuanshen", "labelMid \"副本使者处挑战\"", "Row(Clone)");
         Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
     }
 
