@@ -62,7 +62,7 @@ public class J07SkillsTests
             Assert.Equal(405, shortcut.ButtonID);
             Assert.StartsWith("405;32807;", RotaryContrillers.RotaryDetailString);
 
-            string path = "UI/Rotary/" + shortcut.transform.parent.name + "/" + shortcut.name;
+            string path = "UI/Rotary/ButtonRotary_1/left";
             game.Player.Command("click " + path);
             Assert.Contains("技能冷却中", alerts.Items);
             Assert.DoesNotContain(me + "405", used.Items);
@@ -93,10 +93,10 @@ public class J07SkillsTests
             Assert.Equal(405, Global.uiMsgReceive.Rotary.ButtonTrans[4].ButtonID);
 
             game.Player.Command("click " + Menu + "AfMenuBg/closeBtnSprite");
-            Assert.Equal("no object UI/Rotary/ButtonRotary_2/up", game.Player.Command("click UI/Rotary/ButtonRotary_2/up"));
+            Assert.Equal("no object UI/Rotary/ButtonRotary_2/left", game.Player.Command("click UI/Rotary/ButtonRotary_2/left"));
             Assert.Equal("", game.Player.Command("drag UI/Rotary/Slider -150 -150 0.2"));
-            Assert.True(game.WaitFor(() => GameObject.Find("UI/Rotary/ButtonRotary_2/up") != null && !Global.uiMsgReceive.Rotary.ButtonTrans[4].mCDBegin));
-            Assert.Equal("", game.Player.Command("click UI/Rotary/ButtonRotary_2/up"));
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Rotary/ButtonRotary_2/left") != null && !Global.uiMsgReceive.Rotary.ButtonTrans[4].mCDBegin));
+            Assert.Equal("", game.Player.Command("click UI/Rotary/ButtonRotary_2/left"));
             Assert.True(game.WaitFor(() => used.Items.Contains(Global.mInterClient.mMainCharacter.mID + ":405"), 5));
         }
     }
