@@ -134,4 +134,24 @@ public class J14MountTests
             Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mMount == 1));
         }
     }
+
+    [Fact]
+    public void TheWingButtonAlertsBelowItsLevelAndOpensTheWingWindowOnceTheLevelUpGivesTheWing()
+    {
+        const string Wing = "UI/GamePanel/DownController/buttons/ChiBang";
+        using (GameSession game = J16ActivityTests.InWorld("飞翼"))
+        {
+            Assert.True(game.WaitFor(() => game.Screen(Wing).Contains("\"[ff0000]Lv.3[-]\"")));
+            game.Player.Command("click " + Wing);
+            Assert.True(game.WaitForScreen("翅膀功能3级开启，赶快去升级吧!"));
+            Assert.Null(GameObject.Find(Menu));
+
+            J16ActivityTests.ClaimLevelGift(game, "1", 2);
+            game.Player.Command("click UI/Windows/newfunctiontipsspecial/mCollider");
+            J16ActivityTests.ClaimLevelGift(game, "2", 3);
+            game.Player.Command("click " + Menu + "/AfMenuBg/closeBtnSprite");
+            game.Player.Command("click " + Wing);
+            Assert.True(game.WaitFor(() => game.Screen(Menu + "/AfMenuContent/mountandwing(Clone)").Contains("title \"中级翅膀\"")));
+        }
+    }
 }
