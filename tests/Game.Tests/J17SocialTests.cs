@@ -73,8 +73,6 @@ public class J17SocialTests
             {
                 game.Player.Command("click UI/GamePanel/DownController/buttons/LiaoTian");
                 Assert.True(game.WaitFor(() => GameObject.Find(Friends + "/oneKeyAddButton") != null));
-                game.Player.Command("click " + Friends + "/oneKeyAddButton");
-                Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/onekeyaddfriendspanel") != null));
 
                 OpenMenu(game, "战力榜");
                 Assert.True(game.WaitFor(() => GameObject.Find(Ranking + "/grid/2_甲") != null));
@@ -101,6 +99,19 @@ public class J17SocialTests
                 game.Player.Command("click " + Friends + "/SearchButton");
                 game.WaitFor(() => false, 0.2f);
                 Assert.Contains("labelName \"乙\"", game.Screen(Friends + "/itemGrid"));
+                using (new Peer(game, "丙"))
+                {
+                    game.Player.Command("click " + Friends + "/oneKeyAddButton");
+                    Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/onekeyaddfriendspanel") != null));
+                    Assert.Contains("labelNames \"丙\"", game.Screen("UI/Windows/onekeyaddfriendspanel"));
+                    game.Player.Command("click UI/Windows/onekeyaddfriendspanel/一键添加");
+                    Assert.Null(GameObject.Find("UI/Windows/onekeyaddfriendspanel"));
+                    Assert.True(game.WaitForScreen("labelName \"丙\""));
+                    Assert.Contains("labelName \"乙\"", game.Screen(Friends + "/itemGrid"));
+                    game.Player.Command("click " + Friends + "/oneKeyAddButton");
+                    game.WaitFor(() => false, 0.5f);
+                    Assert.Null(GameObject.Find("UI/Windows/onekeyaddfriendspanel"));
+                }
 
                 peer.Client.FastTeam("甲");
                 Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/teaminvitepanel") != null));

@@ -130,7 +130,7 @@ public class J19MainUiTests
     }
 
     [Fact]
-    public void PortraitAndSwitchButtonFoldTheFunctionButtonsAndTheMailIconOpensTheMailWhoseRewardTipHasNoButtons()
+    public void PortraitAndSwitchButtonFoldTheFunctionButtonsTheAttackModeWindowChangesThePeaceModeAndTheMailIconOpensTheMailWhoseRewardTipHasNoButtons()
     {
         using (GameSession game = InWorld("信使"))
         {
@@ -141,8 +141,13 @@ public class J19MainUiTests
             game.Player.Command("click UI/GamePanel/DownController/switchBtn");
             Assert.True(game.WaitFor(() => GameObject.Find("UI/GamePanel/DownController/bagW") != null && Mathf.Abs(buttons.localPosition.y + 110) < 0.01f, 2));
 
+            UISprite mode = LeftTopController.Instance.AttackMode;
+            Assert.True(game.WaitFor(() => mode.spriteName == "heping"));
             game.Player.Command("click UI/GamePanel/LeftTop/AttackMode");
-            Assert.NotNull(GameObject.Find("UI/GamePanel/LeftTop/othermodelpanel"));
+            game.Player.Command("click UI/GamePanel/LeftTop/othermodelpanel/全体");
+            Assert.Null(GameObject.Find("UI/GamePanel/LeftTop/othermodelpanel"));
+            Assert.True(game.WaitFor(() => mode.spriteName == "quanti"));
+            Assert.Equal(GameConst.ATTACK_ALL, Global.mInterClient.mMainCharacter.mAttackMode);
 
             game.Player.Command("click UI/GamePanel/mEmailIcon");
             Assert.True(game.WaitForScreen("mEmailContentLab \"欢迎来到本地一区。\""));

@@ -1,4 +1,4 @@
 public static class ATTACK_MODE
 {
-	public const int MODE_PEACE = 0;
+	public const int MODE_PEACE = 101;
 }
