@@ -770,6 +770,10 @@ namespace GameServer
             {
                 MountTalk(s, a.Str(2));
             }
+            if (a.Str(0) == "detectscore")
+            {
+                DetectScore(s);
+            }
             if (a.Str(0) == "PrayEquipt")
             {
                 PrayRule pray = mState.World.pray;
@@ -793,6 +797,25 @@ namespace GameServer
                 }
             }
             Answer(s, 0, Answers(mState.World.icons, a.Str(0), a.Str(2)));
+        }
+
+        private void DetectScore(Session s)
+        {
+            int worn = 0;
+            int upgrades = 0;
+            foreach (object value in C(s).mItems.Values)
+            {
+                InterItem item = (InterItem)value;
+                if (item.mPosition < 0)
+                {
+                    worn++;
+                    upgrades += item.mUpgradeCount;
+                }
+            }
+            Dictionary<string, int> rule = mState.World.detect;
+            int forge = upgrades * 100 / rule["upgrade"];
+            int level = C(s).mLevel + C(s).mRebornLevel * 100 >= rule["level"] ? 1 : 0;
+            TalkWindow(s, 1001, 0, string.Join("_", worn, level, 0, 0, forge, forge) + "?");
         }
 
         private void LuckWheel(Session s, string talkId)
@@ -1839,11 +1862,29 @@ namespace GameServer
             {
                 return;
             }
+            List<World.StartItem> cost = GuildCost();
+            if (cost.Exists(i => BagCount(s, i.typeId) < i.count))
+            {
+                s.Send(InterRecEvent.INTER_NOTIFY_ARP, new Dictionary<object, object> { { "msg", "创建公会所需物品不足" }, { "lv", 1 }, { "flags", 0 } });
+                return;
+            }
+            cost.ForEach(i => TakeFromBag(s, i.typeId, i.count));
             InterGuild guild = new InterGuild { mName = name, mMasterName = C(s).mName, mLevel = 1, Member_Max = 50 };
             guild.mRealMembers[C(s).mName] = Member(C(s), 1000);
             mState.Guilds[name] = guild;
             SetGuildOf(s, name, 1000);
             SendGuild(s, guild);
+        }
+
+        private List<World.StartItem> GuildCost()
+        {
+            string[] parts = Answers(mState.World.icons, "guild", "100").Find(x => x.window == 73).msg.TrimEnd('?').Split('_');
+            List<World.StartItem> cost = new List<World.StartItem>();
+            for (int i = 0; i + 1 < parts.Length; i += 2)
+            {
+                cost.Add(new World.StartItem { typeId = int.Parse(parts[i]), count = int.Parse(parts[i + 1]) });
+            }
+            return cost;
         }
 
         public void JoinGuild(Session s, Args a)

@@ -105,6 +105,7 @@ namespace GameServer
         public RefineRule refine = new RefineRule();
         public Dictionary<int, int> jinjie = new Dictionary<int, int>();
         public Dictionary<string, int> times = new Dictionary<string, int>();
+        public Dictionary<string, int> detect = new Dictionary<string, int>();
 
         public static World Load(string path)
         {

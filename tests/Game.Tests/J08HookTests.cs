@@ -112,15 +112,23 @@ public class J08HookTests
         {
             Assert.True(game.EnterWorld("检测"));
             game.Player.Command("click UI/GamePanel/LeftTop/RolePanel/SmallAssistantButton");
-            Assert.True(game.WaitForScreen("mPointLabel \"50\""));
+            Assert.True(game.WaitForScreen("mEvent \"去升级\""));
             string detect = game.Screen(Detect);
+            Assert.Contains("mPointLabel \"0\"", detect);
             Assert.Contains("NameLabel \"锻造\"", detect);
             Assert.Contains("mEvent \"去获取\"", detect);
-            Assert.Contains("mEvent \"已完成\"", detect);
-            Assert.Contains("mTitle \"强化\"", detect);
+            Assert.Contains("mEvent \"去强化\"", detect);
 
             game.Player.Command("click " + Detect + "/BasicTran/Obj(Clone)/mEvent");
             Assert.True(game.WaitForScreen("新来的少侠，挑一件趁手的装备吧。", 30));
+            GameObject special = GameObject.Find("UI/_NewDialogControllerSpecial");
+            UICamera.Click(special.GetComponentsInChildren<DialogCheckBox>().First(b => b.Label.text == "木剑").gameObject);
+            UICamera.Click(special.GetComponentInChildren<NewDialogButton>().gameObject);
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/changitemtipspanel/ChangeButton") != null));
+            game.Player.Command("click UI/Windows/changitemtipspanel/ChangeButton");
+            game.Player.Command("click UI/GamePanel/LeftTop/RolePanel/SmallAssistantButton");
+            Assert.True(game.WaitForScreen("mPointLabel \"30\""));
+            Assert.Contains("mEvent \"已完成\"", game.Screen(Detect));
         }
     }
 

@@ -119,6 +119,10 @@ public class J17SocialTests
                 Assert.True(game.WaitFor(() => Owned(10001) == potions + 10));
                 Assert.True(game.WaitFor(() => GameObject.Find(Content + "/emailcontroller(Clone)/mYiLingquButton") != null));
 
+                game.Player.Command("click " + Window + "/Whole/AfMenuBg/closeBtnSprite");
+                J16ActivityTests.OpenActivity(game, "升级必备");
+                game.Player.Command("click " + Content + "/libao(Clone)/LQButton");
+                Assert.True(game.WaitFor(() => Carried(10057) == 2 && Carried(19066) == 5));
                 OpenMenu(game, "公会列表");
                 Assert.True(game.WaitFor(() => GameObject.Find(Guild + "/chuangjiangonghui") != null));
                 game.Player.Command("click " + Guild + "/chuangjiangonghui");
@@ -128,6 +132,7 @@ public class J17SocialTests
                 game.Player.Command("click " + Guild + "/MyPanel/5_creatguild(Clone)/SureButton");
                 Assert.True(game.WaitForScreen("mGuildName \"龙门\""));
                 Assert.Contains("mGuildJob \"会长\"", game.Screen(Guild + "/MyPanel"));
+                Assert.Equal(0, Carried(10057) + Carried(19066));
                 peer.Client.JoinGuild(Global.mInterClient.mMainCharacter.mGuildName, 0);
                 game.WaitFor(() => false, 0.5f);
                 game.Player.Command("click " + Menu + "申请列表");
@@ -175,14 +180,14 @@ public class J17SocialTests
                 peer.Client.TradeSubmit();
                 Assert.True(game.WaitFor(() => GameObject.Find(Window) == null));
                 Assert.Equal(2000 - 800 + 300, Global.mInterClient.mMainCharacter.mGameMoney);
-                Assert.Equal(100 - 50, Global.mInterClient.mMainCharacter.mVCoin);
+                Assert.Equal(100 - 50 - 50, Global.mInterClient.mMainCharacter.mVCoin);
                 Assert.Equal(0, Owned(20001));
             }
         }
     }
 
     [Fact]
-    public void GuildChecksRefuseAnOverlongNameAndAJoinBelowLevel12()
+    public void GuildChecksRefuseAnOverlongNameAGuildWithoutItsItemsAndAJoinBelowLevel12()
     {
         using (GameSession game = new GameSession())
         {
@@ -191,6 +196,7 @@ public class J17SocialTests
             MsgDispatch.AddListener(Alert, p => alerts.Add((string)p));
             using (Peer peer = new Peer(game, "乙"))
             {
+                peer.Client.GetGift(1);
                 peer.Client.CreateGuild("【1区】铁血", 0);
                 OpenMenu(game, "公会列表");
                 Assert.True(game.WaitForScreen("GUILDNAME \"铁血\""));
@@ -199,7 +205,9 @@ public class J17SocialTests
                 game.Player.Command("input " + Guild + "/MyPanel/5_creatguild(Clone)/Name 天下第一大公会啊");
                 game.Player.Command("click " + Guild + "/MyPanel/5_creatguild(Clone)/SureButton");
                 Assert.Contains("公会名限7字以内,请重新输入", alerts);
-                game.Player.Command("click " + Guild + "/MyPanel/5_creatguild(Clone)/CancelButton");
+                game.Player.Command("input " + Guild + "/MyPanel/5_creatguild(Clone)/Name 青龙");
+                game.Player.Command("click " + Guild + "/MyPanel/5_creatguild(Clone)/SureButton");
+                Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/MessPanel").Contains("创建公会所需物品不足")));
 
                 game.Player.Command("click " + Guild + "/MyPanel/4_guildlist(Clone)/GuildListGrid/GuildRow(Clone)/JoinButton");
                 Assert.Contains("11级以上才能申请加入行会", alerts);
