@@ -57,7 +57,7 @@ public class J09ChatTests
             Assert.True(lines[0].label.transform.localPosition.y > lines[1].label.transform.localPosition.y);
 
             game.Player.Command("click UI/_ChatMessage/ChatButton");
-            Assert.Contains("label \"[ffffff][普通][ffffff][url=event:local_name_李四][00FF00]李四[-][/url]: 你好[-]\"", game.Screen(ChatWindow));
+            Assert.Contains("chatText \"[ffffff][普通][ffffff][url=event:local_name_李四][00FF00]李四[-][/url]: 你好[-]\"", game.Screen(ChatWindow));
             game.Player.Command("input " + ChatWindow + "/input 大家好");
             game.Player.Command("click " + ChatWindow + "/FaceButton");
             game.Player.Command("click " + ChatWindow + "/mFacePanel/2");
@@ -69,11 +69,11 @@ public class J09ChatTests
             Assert.Contains("Label \"传  音\"", game.Screen(ChatWindow + "/ChanelButton"));
             Send(game, "喇叭喊话");
             Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/trumpet").Contains("nameTrumpt \"[00FF00][ 张三丰 ][-]: \"")));
-            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/trumpet/chatText").Contains("label \"喇叭喊话\"")));
+            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/trumpet/chatText").Contains("chatText \"喇叭喊话\"")));
 
             other.HornChat("收木剑", int.MaxValue);
             Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/trumpet").Contains("nameTrumpt \"[00FF00][ 李四 ][-]: \"")));
-            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/trumpet/chatText").Contains("label \"收木剑\"")));
+            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/trumpet/chatText").Contains("chatText \"收木剑\"")));
             Assert.Contains("[fa6104][传音][fa6104][url=event:local_name_李四][00FF00]李四[-][/url]: 收木剑[-]", game.Screen(ChatWindow));
             other.DestroyTheEnd();
         }
@@ -101,6 +101,36 @@ public class J09ChatTests
             game.Player.Frames(0.5f);
             Assert.DoesNotContain("再说一次", game.Screen(ChatWindow + "/chatScrollPanel"));
             Assert.Contains("Label \"再说一次\"", game.Screen(ChatWindow + "/input"));
+            other.DestroyTheEnd();
+        }
+    }
+
+    [Fact]
+    public void ClickingALittleChatLineOpensTheChatWhereANameOpensItsMenuAndAShownItemItsTip()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("张三丰"));
+            InterClient other = SecondPlayer(game, "李四");
+            other.NormalChat("你好", int.MaxValue);
+            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage/MessPanel").Contains("李四[-][/url]: 你好")));
+            Assert.Equal("", game.Player.Command("click UI/_ChatMessage/MessPanel/ChatText(Clone) 你好"));
+            string line = ChatWindow + "/chatScrollPanel/chatScrollView/chatItem(Clone)/chatText";
+            Assert.True(game.WaitFor(() => GameObject.Find(line) != null));
+            game.Player.Command("click " + line + " 李四");
+            game.Player.Command("click " + ChatWindow + "/buttonPanel(Clone)/jwhy");
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mFriends.ContainsKey("李四")));
+
+            game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
+            game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/equip(Clone)/ItemPanel/Item2");
+            game.Player.Command("click UI/ItemTipPanel/ButtonGrid/1_ShowButton");
+            Assert.Contains("Label \"##2,木剑##\"", game.Screen(ChatWindow + "/input"));
+            Send(game, "看##2,木剑##好东西");
+            game.Player.Command("click " + ChatWindow + "/btnTopWorld");
+            Assert.True(game.WaitFor(() => game.Screen(line).Contains("看[url=event:local_tipitm_木剑,20001,1][00b1ff]木剑[-][/url]好东西")));
+            game.Player.Command("click " + line + " 木剑");
+            Assert.True(game.WaitForScreen("mLabel_Item_Name0 \"木剑\""));
+            Assert.DoesNotContain("Exception", game.Errors.ToString());
             other.DestroyTheEnd();
         }
     }

@@ -316,12 +316,14 @@ public class XmlDataParse : MonoBehaviour
 		if (local.StartsWith("name_"))
 		{
 			NameStr = local.Substring("name_".Length);
-			isShowName = true;
+			isShowName = !Global.uiMsgReceive._ChatMessage.isShowChatPanel;
+			MsgDispatch.SendMsg(32903, NameStr);
 		}
 		else if (local.StartsWith("tipitm_"))
 		{
 			ItemAttr = local.Substring("tipitm_".Length);
 			isShowItem = true;
+			MsgDispatch.SendMsg(32902, ItemAttr);
 		}
 		else if (local.StartsWith("GPS_"))
 		{
