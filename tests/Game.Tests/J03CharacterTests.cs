@@ -81,4 +81,21 @@ public class J03CharacterTests
             Assert.Contains("characterpanel", game.Screen());
         }
     }
+
+    [Fact]
+    public void BulletinButtonShowsTheStandInsBulletinsAndTheMenuCloseClosesThem()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.WaitForScreen("本地一区"));
+            game.Player.Command("click UI/Login/login/mStartFunction");
+            Assert.True(game.WaitForScreen("CreatName"));
+            game.Player.Command("click UI/Login/characterpanel/RTAnchor/BullentinButton");
+            Assert.True(game.WaitForScreen("labelContent \"欢迎来到本地一区"));
+            Assert.Contains("本地一区的游戏说明", game.Screen("UI/AfWindowMgr"));
+            game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuBg/closeBtnSprite");
+            Assert.DoesNotContain("noticepanel", game.Screen());
+            Assert.DoesNotContain("Exception", game.Errors.ToString());
+        }
+    }
 }
