@@ -443,6 +443,7 @@ namespace GameServer
             mState.MapOf[C(s).mName] = mapId;
             Update(s, new Dictionary<string, object> { { "mX", x }, { "mY", y } });
             s.Send(InterRecEvent.MAP_LEAVE, C(s).mID);
+            Revive(mapId);
             EnterMap(s);
         }
 
@@ -518,6 +519,10 @@ namespace GameServer
             {
                 GainExperience(s, target.mExperience);
             }
+            if (answer == InterRecEvent.DIE)
+            {
+                Killed(s);
+            }
         }
 
         private void GainExperience(Session s, int exp)
@@ -547,6 +552,79 @@ namespace GameServer
         {
             List<InterGhost> ghosts;
             return mState.World.ghosts.TryGetValue(MapOf(s), out ghosts) ? ghosts.Find(g => g.mID == id && g.mType == 502) : null;
+        }
+
+        private List<InterGhost> Guards(string mapId)
+        {
+            List<InterGhost> ghosts;
+            return mState.World.ghosts.TryGetValue(mapId, out ghosts) ? ghosts.FindAll(g => g.mType == 502) : new List<InterGhost>();
+        }
+
+        private void Revive(string mapId)
+        {
+            if (!mState.World.dungeons.ContainsKey(mapId))
+            {
+                return;
+            }
+            foreach (InterGhost guard in Guards(mapId))
+            {
+                guard.mDead = 0;
+                guard.mHp = guard.mMaxHp;
+            }
+        }
+
+        // A dungeon's guards count while its clock runs; all killed, its clear answers (the cleared count for {cleared:MAP}).
+        private void Killed(Session s)
+        {
+            Dictionary<string, List<NpcAnswer>> dungeon;
+            if (s.Clock == null || !mState.World.dungeons.TryGetValue(MapOf(s), out dungeon))
+            {
+                return;
+            }
+            List<InterGhost> guards = Guards(MapOf(s));
+            string kills = guards.FindAll(g => g.mDead > 0).Count.ToString();
+            Answer(s, 0, dungeon["kill"].ConvertAll(a => new NpcAnswer { window = a.window, talkid = a.talkid, msg = a.msg.Replace("{kills}", kills) }));
+            if (guards.TrueForAll(g => g.mDead > 0))
+            {
+                Dictionary<string, int> cleared = ClearedOf(s);
+                cleared[MapOf(s)] = cleared.GetValueOrDefault(MapOf(s)) + 1;
+                Answer(s, 0, dungeon["clear"]);
+            }
+        }
+
+        private Dictionary<string, int> ClearedOf(Session s)
+        {
+            Dictionary<string, int> cleared;
+            if (!mState.Cleared.TryGetValue(C(s).mName, out cleared))
+            {
+                cleared = mState.Cleared[C(s).mName] = new Dictionary<string, int>();
+            }
+            return cleared;
+        }
+
+        // A count-down's clock: when it runs out in a dungeon, the way out if all its guards are killed, else its fail answers.
+        private void Clock(Session s, int seconds)
+        {
+            if (s.Clock != null)
+            {
+                s.Clock.Dispose();
+            }
+            System.Threading.Timer clock = null;
+            s.Clock = clock = seconds <= 0 ? null : new System.Threading.Timer(_ => TimeUp(s, clock), null, seconds * 1000, System.Threading.Timeout.Infinite);
+        }
+
+        private void TimeUp(Session s, System.Threading.Timer clock)
+        {
+            lock (mState.Lock)
+            {
+                Dictionary<string, List<NpcAnswer>> dungeon;
+                if (s.Clock != clock || !mState.Sessions.Contains(s) || !mState.World.dungeons.TryGetValue(MapOf(s), out dungeon))
+                {
+                    return;
+                }
+                Clock(s, 0);
+                Answer(s, 0, Guards(MapOf(s)).TrueForAll(g => g.mDead > 0) ? Answers(mState.World.icons, "leavefb", "100") : dungeon["fail"]);
+            }
         }
 
         public void ChangeAttackMode(Session s, Args a)
@@ -1078,6 +1156,7 @@ namespace GameServer
                 if (answer.window != 0)
                 {
                     string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
+                    msg = Regex.Replace(msg, @"\{cleared:(\w+)\}", m => ClearedOf(s).GetValueOrDefault(m.Groups[1].Value).ToString());
                     s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
                 }
                 if (answer.gift != 0)
@@ -1087,6 +1166,7 @@ namespace GameServer
                 if (answer.countdown != null)
                 {
                     s.Send(InterRecEvent.FB_COUNT_DOWN, new Dictionary<object, object> { { "limittime", answer.countdown.Value }, { "msg", answer.msg } });
+                    Clock(s, answer.countdown.Value);
                 }
                 if (answer.vcoin != 0)
                 {
@@ -1129,7 +1209,7 @@ namespace GameServer
                     Dictionary<string, object> fields = new Dictionary<string, object>();
                     foreach (KeyValuePair<string, int> pair in answer.update)
                     {
-                        fields[pair.Key] = pair.Value;
+                        fields[pair.Key] = (int)typeof(InterGhost).GetField(pair.Key).GetValue(C(s)) + pair.Value;
                     }
                     Update(s, fields);
                 }

@@ -1,4 +1,4 @@
-// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, counted times spent (the dungeon), lottery wheels, guilds, who is online and when each character last entered.
+// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, counted times spent (the dungeon), dungeons cleared, lottery wheels, guilds, who is online and when each character last entered.
 using System;
 using System.Collections.Generic;
 using InterMsg;
@@ -16,6 +16,7 @@ namespace GameServer
         public readonly Dictionary<string, Dictionary<int, bool>> Tasks = new Dictionary<string, Dictionary<int, bool>>();
         public readonly Dictionary<string, HashSet<string>> Claims = new Dictionary<string, HashSet<string>>();
         public readonly Dictionary<string, Dictionary<string, int>> Spent = new Dictionary<string, Dictionary<string, int>>();
+        public readonly Dictionary<string, Dictionary<string, int>> Cleared = new Dictionary<string, Dictionary<string, int>>();
         public readonly Dictionary<string, HashSet<int>> PrayLocks = new Dictionary<string, HashSet<int>>();
         public readonly Dictionary<string, LuckWheelState> LuckWheels = new Dictionary<string, LuckWheelState>();
         public readonly List<string> LuckWheelWins = new List<string>();

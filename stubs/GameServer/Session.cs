@@ -17,6 +17,7 @@ namespace GameServer
         public List<int> TradeItems = new List<int>();
         public bool TradeSubmitted;
         public string InvitedBy = string.Empty;
+        public System.Threading.Timer Clock;
 
         private readonly TcpClient mTcp;
         private readonly Stream mStream;

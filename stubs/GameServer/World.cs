@@ -1,4 +1,4 @@
-// Stand-in for the game servers' data: the zone and the server list, the start of a new character, maps, item/skill/mount definitions and the shops, read from world.json.
+// Stand-in for the game servers' data: the zone and the server list, the start of a new character, maps, item/skill/mount definitions, the shops and the dungeons (by map: the answers to a guard killed with {kills} in their msg, to all killed, to the clock running out first), read from world.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -105,6 +105,7 @@ namespace GameServer
         public RefineRule refine = new RefineRule();
         public Dictionary<int, int> jinjie = new Dictionary<int, int>();
         public Dictionary<string, int> times = new Dictionary<string, int>();
+        public Dictionary<string, Dictionary<string, List<NpcAnswer>>> dungeons = new Dictionary<string, Dictionary<string, List<NpcAnswer>>>();
 
         public static World Load(string path)
         {

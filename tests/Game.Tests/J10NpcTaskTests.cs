@@ -126,7 +126,7 @@ public class J10NpcTaskTests
         game.Player.Command("click " + Content + "/equipobtainwaypanel(Clone)/rowPanel/rowGrid/" + row);
     }
 
-    static void GoToTheDungeonEnvoy(GameSession game)
+    internal static void GoToTheDungeonEnvoy(GameSession game)
     {
         ClickObtainWay(game, "Button_2_yuanshen", "labelMid \"副本使者处挑战\"", "Row(Clone)");
         Assert.True(game.WaitForScreen("mNpcName \"副本使者\""));
@@ -182,6 +182,36 @@ public class J10NpcTaskTests
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("今日副本次数已用完"));
             Assert.Equal("bqc", Global.mInterClient.mMap.mMap_ID);
+        }
+    }
+
+    [Fact]
+    public void DungeonGuardsKilledCountUpToTheClearTipAndRewardAndTheTimeOutGivesTheFailTipsWayOut()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("戊"));
+            ToDungeonsPanel(game);
+            GameServer.NpcAnswer clock = game.Server.State.World.talks["副本使者"]["enterfb"].Find(a => a.countdown != null);
+            clock.countdown = 2;
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
+            Assert.True(game.WaitForScreen("Label \"离开地宫\""));
+            Assert.Contains("Label \"再次挑战\"", game.Screen("UI/Windows/universalfbtip1"));
+            Assert.DoesNotContain("10/[-]10", game.Screen("UI/GamePanel/FBTaskPanel/content"));
+            game.Player.Command("click UI/Windows/universalfbtip1/mCheckTip/LeftButton");
+            Assert.True(game.WaitForScreen("Label_MapName \"比奇城\""));
+            Assert.Equal(1, Owned(20001));
+
+            clock.countdown = 300;
+            GoToTheDungeonEnvoy(game);
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
+            Assert.True(game.WaitForScreen("Label_MapName \"地宫\""));
+            Assert.True(game.WaitForScreen("mKillCount \"击败地宫守卫：1/10\""));
+            Assert.True(game.WaitForScreen("labelProgress \"[00ff00]10/[-]10\"", 60));
+            Assert.True(game.WaitForScreen("mTime \"地宫已通关，奖励已放入背包！"));
+            Assert.True(game.WaitFor(() => Owned(20001) == 2 && Owned(30001) == 2));
+            Assert.True(game.WaitForScreen("Label_MapName \"比奇城\"", 60));
+            Assert.DoesNotContain("Exception", game.Errors.ToString());
         }
     }
 

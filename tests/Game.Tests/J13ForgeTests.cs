@@ -327,16 +327,51 @@ public class J13ForgeTests
             Assert.True(game.WaitForScreen("ButtonFont \"双倍领取\""));
             game.Player.Command("click UI/Windows/fbstatistics/Button1");
             Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.yuanshenlevel == 1));
+            J10NpcTaskTests.GoToTheDungeonEnvoy(game);
+            game.Player.Command("click UI/Windows/dungeonspanel/mButton4");
+            Assert.True(game.WaitForScreen("ButtonFont \"双倍领取\""));
+            game.Player.Command("click UI/Windows/fbstatistics/Button1");
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.yuanshenlevel == 2));
 
             game.Player.Command("click UI/GamePanel/DownController/buttons/JueSe");
             game.Player.Command("wait 1");
             game.Player.Command("click " + Window + "/AfMenuBg/items/元神");
-            Assert.True(game.WaitForScreen("labelLevel \"1\""));
+            Assert.True(game.WaitForScreen("labelLevel \"2\""));
             Assert.True(game.WaitForScreen("ItemEffect [Yellow0]"));
             string screen = game.Screen(Content + "/spirit(Clone)");
-            Assert.Contains("labelHpLevel \"1\"", screen);
+            Assert.Contains("labelHpLevel \"2\"", screen);
             Assert.False(GameObject.Find(Content + "/spirit(Clone)/equip3").transform.Find("empty").gameObject.activeSelf);
             Assert.True(GameObject.Find(Content + "/spirit(Clone)/equip1").transform.Find("empty").gameObject.activeSelf);
+        }
+    }
+
+    static void ToTheSpiritHall(GameSession game)
+    {
+        J10NpcTaskTests.ClickObtainWay(game, "Button_2_yuanshen", "labelMid \"挑战元神塔\"", "元神殿堂");
+        Assert.True(game.WaitFor(() => GameObject.Find(Content + "/spritetower(Clone)/EnterButton") != null));
+    }
+
+    [Fact]
+    public void TheSpiritHallsButtonEntersTheTowerOnlyNearItsNpcAndTheClearedFloorShowsNextTime()
+    {
+        using (GameSession game = Enter(false))
+        {
+            List<string> alerts = Alerts();
+            ToTheSpiritHall(game);
+            Assert.Contains("mTongguanLabel \"0\"", game.Screen(Content + "/spritetower(Clone)"));
+            game.Player.Command("drag UI/Joystick 0 -100 3");
+            game.Player.Command("click " + Content + "/spritetower(Clone)/进入元神塔");
+            Assert.Contains("少侠，您离入口NPC太远了！", alerts);
+            Assert.Equal("bqc", Global.mInterClient.mMap.mMap_ID);
+
+            ToTheSpiritHall(game);
+            game.Player.Command("click " + Content + "/spritetower(Clone)/EnterButton");
+            Assert.True(game.WaitForScreen("Label_MapName \"元神塔\""));
+            Assert.True(game.WaitForScreen("mTime \"元神塔本层已通关！"));
+            Assert.True(game.WaitForScreen("Label_MapName \"比奇城\"", 30));
+            ToTheSpiritHall(game);
+            Assert.True(game.WaitForScreen("mTongguanLabel \"1\""));
+            Assert.DoesNotContain("Exception", game.Errors.ToString());
         }
     }
 }
