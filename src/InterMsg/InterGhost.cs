@@ -67,6 +67,7 @@ namespace InterMsg
         public int mMaxMC;
         public int mSC;
         public int mMaxSC;
+        public int mAttackSpeed;
         public int mDepotSlotAdd;
         public int mTradeGameMoney;
         public int mTradeVcoin;

@@ -40,6 +40,7 @@ namespace InterMsg
         PLAYER_CHANGE = 16135,
         CHARACTER_UPDATE = 16137,
         HPMP_CHANGE = 16145,
+        RELIVE = 16162,
         MAP_CONN = 16168,
         INTER_TRADE_INFO = 16183,
         PLAYER_STATUS = 16194,

@@ -6,6 +6,7 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using System.Threading;
 using InterMsg;
 
 namespace GameServer
@@ -13,6 +14,7 @@ namespace GameServer
     public class Handlers
     {
         private const int FlyShoeTypeId = 19067;
+        private const int AutoReviveMs = 5000;
 
         private readonly ServerState mState;
         private readonly Dictionary<InterRequest, Action<Session, Args>> mTable = new Dictionary<InterRequest, Action<Session, Args>>();
@@ -507,6 +509,7 @@ namespace GameServer
                 answer = InterRecEvent.INJURY;
                 hit["newhp"] = target.mHp;
                 hit["flags"] = 301;
+                StrikeBack(s, target);
             }
             else
             {
@@ -587,6 +590,7 @@ namespace GameServer
             {
                 item.mZipNum -= Math.Max(1, Math.Min(a.Int(2), item.mZipNum));
                 PutItem(s, item.mZipNum > 0 ? item : null, position);
+                Drink(s, mState.World.Item(item.mTypeID));
             }
             else if (InterItemDef.IsEquipment(item.mTypeID) && position >= 0)
             {
@@ -596,6 +600,77 @@ namespace GameServer
                 PutItem(s, worn, position);
                 SendAttributes(s);
             }
+        }
+
+        private void Drink(Session s, InterItemDef def)
+        {
+            InterGhost c = C(s);
+            if (def == null || def.mMaxHp + def.mMaxMp == 0)
+            {
+                return;
+            }
+            int gained = Math.Min(c.mMaxHp, c.mHp + def.mMaxHp) - c.mHp;
+            Update(s, new Dictionary<string, object> { { "mHp", c.mHp + gained }, { "mMp", Math.Min(c.mMaxMp, c.mMp + def.mMaxMp) } });
+            s.Send(InterRecEvent.HPMP_CHANGE, new Dictionary<object, object> { { "id", c.mID }, { "hp", c.mHp }, { "hp_change", gained } });
+        }
+
+        private void StrikeBack(Session s, InterGhost monster)
+        {
+            if (monster.mAttackSpeed > 0 && !s.Timers.ContainsKey(monster.mID))
+            {
+                s.Timers[monster.mID] = new Timer(_ => { lock (mState.Lock) { MonsterHit(s, monster); } }, null, monster.mAttackSpeed, Timeout.Infinite);
+            }
+        }
+
+        private void MonsterHit(Session s, InterGhost monster)
+        {
+            InterGhost c = C(s);
+            if (monster.mDead > 0 || c == null || c.mDead > 0 || MonsterOnMap(s, monster.mID) != monster || !mState.Sessions.Contains(s))
+            {
+                s.Timers[monster.mID].Dispose();
+                s.Timers.Remove(monster.mID);
+                return;
+            }
+            c.mHp = Math.Max(0, c.mHp - monster.mDC);
+            Dictionary<object, object> hit = new Dictionary<object, object> { { "srcid", c.mID }, { "attacker", (int)monster.mID }, { "change", -monster.mDC } };
+            InterRecEvent answer = InterRecEvent.DIE;
+            if (c.mHp > 0)
+            {
+                answer = InterRecEvent.INJURY;
+                hit["newhp"] = c.mHp;
+                hit["flags"] = 301;
+                s.Timers[monster.mID].Change(monster.mAttackSpeed, Timeout.Infinite);
+            }
+            else
+            {
+                c.mDead = 1;
+                s.Timers[monster.mID].Dispose();
+                s.Timers.Remove(monster.mID);
+                if (mState.World.Map(MapOf(s)).mOptionAutoAlive != 0)
+                {
+                    s.Timers[c.mID] = new Timer(_ => { lock (mState.Lock) { Revive(s, c); } }, null, AutoReviveMs, Timeout.Infinite);
+                }
+            }
+            s.Send(answer, hit);
+            Broadcast(s, answer, hit, true);
+            s.Send(InterRecEvent.HPMP_CHANGE, new Dictionary<object, object> { { "id", c.mID }, { "hp", c.mHp } });
+        }
+
+        private void Revive(Session s, InterGhost c)
+        {
+            s.Timers[c.mID].Dispose();
+            s.Timers.Remove(c.mID);
+            c.mDead = 0;
+            c.mHp = c.mMaxHp;
+            if (C(s) != c)
+            {
+                return;
+            }
+            Update(s, new Dictionary<string, object> { { "mDead", 0 }, { "mHp", c.mHp } });
+            Dictionary<object, object> relive = new Dictionary<object, object> { { "srcid", c.mID } };
+            s.Send(InterRecEvent.RELIVE, relive);
+            Broadcast(s, InterRecEvent.RELIVE, relive, true);
+            s.Send(InterRecEvent.HPMP_CHANGE, new Dictionary<object, object> { { "id", c.mID }, { "hp", c.mHp } });
         }
 
         private void SendAttributes(Session s)

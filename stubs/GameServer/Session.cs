@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 using System.Text.Json.Nodes;
+using System.Threading;
 using InterMsg;
 
 namespace GameServer
@@ -16,6 +17,7 @@ namespace GameServer
         public string TradeWith = string.Empty;
         public List<int> TradeItems = new List<int>();
         public bool TradeSubmitted;
+        public readonly Dictionary<uint, Timer> Timers = new Dictionary<uint, Timer>();
         public string InvitedBy = string.Empty;
 
         private readonly TcpClient mTcp;

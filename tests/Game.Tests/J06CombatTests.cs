@@ -160,4 +160,37 @@ public class J06CombatTests
             }
         }
     }
+
+    [Fact]
+    public void TheScarecrowStrikesBackTheHookDrinksAPotionAndThePlayerDiesAndRevives()
+    {
+        using (GameSession game = new GameSession())
+        {
+            List<string> alerts = new List<string>();
+            Action<object> alert = text => alerts.Add((string)text);
+            MsgDispatch.AddListener(MsgID.S2C_COMM_MSG, alert);
+            try
+            {
+                Assert.True(game.EnterWorld("战士死", 0));
+                J10NpcTaskTests.ClickObtainWay(game, "Button_0_zhuangbei", "labelLeft \"比奇森林\"", "比奇森林");
+                Assert.True(game.WaitForScreen("FlyButton"));
+                game.Player.Command("click UI/Windows/FlyButton(Clone)");
+
+                Assert.True(game.WaitForScreen("Label \"-40\""));
+                Assert.True(game.WaitForScreen("Label \"+50\""));
+                Assert.Equal(4, GameSession.Owned(10001));
+                Assert.True(game.WaitFor(() => DisplayMap.mTarget.mState == DisplayObjectPlayer.STATE_DIE));
+                Assert.Contains("labelHp \"0%\"", game.Screen());
+                Assert.Contains("即将自动复活", alerts);
+                Assert.True(game.WaitForScreen("labelHp \"100%\""));
+                Assert.NotEqual(DisplayObjectPlayer.STATE_DIE, DisplayMap.mTarget.mState);
+                Assert.Equal(0, game.Server.State.FindCharacter("战士死").mDead);
+                Assert.DoesNotContain("Exception", game.Errors.ToString());
+            }
+            finally
+            {
+                MsgDispatch.RemoveListener(MsgID.S2C_COMM_MSG, alert);
+            }
+        }
+    }
 }

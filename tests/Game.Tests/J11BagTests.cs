@@ -159,4 +159,29 @@ public class J11BagTests
             Assert.Null(GameObject.Find("UI/Windows/itemrecommendpanel"));
         }
     }
+
+    [Fact]
+    public void PotionsFromTheBagGiveBackTheirMpAndHp()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("法师药", 1));
+            game.Player.Command("key Alpha0");
+            Assert.True(game.WaitForScreen("labelMp \"90%\""));
+            game.Player.Command("click UI/Rotary/AttackButton");
+            Assert.True(game.WaitForScreen("labelHp \"97%\""));
+            Assert.True(game.WaitForScreen("DieEffect(Clone)"));
+
+            game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
+            Assert.True(game.WaitFor(() => GameObject.Find(Bag + "/ItemPanel/Item4") != null));
+            game.Player.Command("click " + ItemPath(10002));
+            game.Player.Command("click " + Tip + "/ButtonGrid/0_UseButton");
+            Assert.True(game.WaitForScreen("labelMp \"100%\""));
+            game.Player.Command("click " + ItemPath(10001));
+            game.Player.Command("click " + Tip + "/ButtonGrid/0_UseButton");
+            Assert.True(game.WaitForScreen("labelHp \"100%\""));
+            InterGhost served = game.Server.State.FindCharacter("法师药");
+            Assert.Equal(new[] { 120, 80 }, new[] { served.mHp, served.mMp });
+        }
+    }
 }
