@@ -326,6 +326,7 @@ namespace GameServer
             }
             Answer(s, 0, mState.World.enter);
             MoneyChanged(s, 0, 0, 0, 0);
+            GetVipinfo(s, null);
         }
 
         private void EnterMap(Session s)
@@ -1049,6 +1050,7 @@ namespace GameServer
             }
             NpcAnswer spend = answers.Find(a => a.spend != null);
             NpcAnswer claim = answers.Find(a => a.claim != null);
+            int grade = mState.World.mount.GradeOf(C(s));
             if (spend != null && Left(spent, spend.spend) <= 0)
             {
                 answers = new List<NpcAnswer> { new NpcAnswer { notice = spend.taken } };
@@ -1056,6 +1058,10 @@ namespace GameServer
             else if (spend != null)
             {
                 spent[spend.spend] = spent.GetValueOrDefault(spend.spend) + 1;
+            }
+            else if (answers.Exists(a => a.mount > grade))
+            {
+                answers = new List<NpcAnswer> { new NpcAnswer { notice = "坐骑等阶不足，无法领取！" } };
             }
             else if ((claim == null || !claimed.Contains(claim.claim)) && answers.Exists(a => a.vcoin > C(s).mVCoin))
             {
@@ -1077,7 +1083,8 @@ namespace GameServer
                 }
                 if (answer.window != 0)
                 {
-                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
+                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds, grade), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
+                    msg = Regex.Replace(msg.Replace("{mount}", grade.ToString()), @"\{end:(\d+)\}", m => Math.Max(0, int.Parse(m.Groups[1].Value) - (int)(DateTimeOffset.UtcNow - mState.Started).TotalSeconds).ToString());
                     s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
                 }
                 if (answer.gift != 0)
@@ -1162,16 +1169,16 @@ namespace GameServer
             return mState.World.times.GetValueOrDefault(name) - spent.GetValueOrDefault(name);
         }
 
-        private static string Claimed(string msg, HashSet<string> claimed, double online)
+        private static string Claimed(string msg, HashSet<string> claimed, double online, int grade)
         {
-            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Online(m.Groups[1].Value, online) ? m.Groups[3].Value : m.Groups[2].Value);
-            return resolved == msg ? msg : Claimed(resolved, claimed, online);
+            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Reached(m.Groups[1].Value, "online", online) || Reached(m.Groups[1].Value, "mount", grade) ? m.Groups[3].Value : m.Groups[2].Value);
+            return resolved == msg ? msg : Claimed(resolved, claimed, online, grade);
         }
 
-        private static bool Online(string mark, double online)
+        private static bool Reached(string mark, string name, double value)
         {
-            int seconds;
-            return mark.StartsWith("online") && int.TryParse(mark.Substring("online".Length), out seconds) && online >= seconds;
+            int reached;
+            return mark.StartsWith(name) && int.TryParse(mark.Substring(name.Length), out reached) && value >= reached;
         }
 
         private Dictionary<object, object> Shop(uint srcId, int page, List<InterGoods> goods)

@@ -1,5 +1,5 @@
-// Stand-in for one answer of the game server to an NPC or icon talk or to a level reached, read from world.json: a dialog, an NPC window, a dungeon count-down, an item (to the bag or to a worn position), an item's description, a price in vcoin, experience, a window pushed to the player, the NPC's shop, a new function, a UI message with a number or a text, a change of the character's attributes, a system notice, an invitation, a rebirth or a move through a transfer of world.json; a gift pack's window; a spend of one of the character's times of world.json's times (with none left, only the taken notice; {left:NAME} in a window's msg is how many are left); a claim (a gift given once, its later claims answer only the windows not marked once and the claim's taken notice); a price in vcoin the character lacks answers only the shortage notice.
-// A window's msg may hold {gift:A|B}: A while the character has not claimed that gift, B after; {onlineN:A|B} is A until the character has been online N seconds, B after; such marks may nest.
+// Stand-in for one answer of the game server to an NPC or icon talk or to a level reached, read from world.json: a dialog, an NPC window, a dungeon count-down, an item (to the bag or to a worn position), an item's description, a price in vcoin, experience, a window pushed to the player, the NPC's shop, a new function, a UI message with a number or a text, a change of the character's attributes, a system notice, an invitation, a rebirth or a move through a transfer of world.json; a gift pack's window; a spend of one of the character's times of world.json's times (with none left, only the taken notice; {left:NAME} in a window's msg is how many are left); a claim (a gift given once, its later claims answer only the windows not marked once and the claim's taken notice); a price in vcoin the character lacks answers only the shortage notice; a mount grade (mount) the character's mount has not reached answers only the refusal notice.
+// A window's msg may hold {gift:A|B}: A while the character has not claimed that gift, B after; {onlineN:A|B} is A until the character has been online N seconds, B after; {mountN:A|B} is A until the character's mount reaches grade N, B after; such marks may nest. {mount} is the mount's grade; {end:N} the seconds left of N counted from the server's start.
 using System.Collections.Generic;
 
 namespace GameServer
@@ -31,6 +31,7 @@ namespace GameServer
         public string taken;
         public bool once;
         public string spend;
+        public int mount;
         public string transfer;
         public Dictionary<string, int> update;
     }

@@ -1,4 +1,4 @@
-// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, counted times spent (the dungeon), lottery wheels, guilds, who is online and when each character last entered.
+// Stand-in for what the game servers remember: accounts, login tokens, characters with their bag and money, mail, tasks, claimed gifts, counted times spent (the dungeon), lottery wheels, guilds, who is online, when each character last entered and when the server started.
 using System;
 using System.Collections.Generic;
 using InterMsg;
@@ -23,6 +23,7 @@ namespace GameServer
         public readonly Dictionary<string, string> MapOf = new Dictionary<string, string>();
         public readonly Dictionary<string, DateTimeOffset> Entered = new Dictionary<string, DateTimeOffset>();
         public readonly List<Session> Sessions = new List<Session>();
+        public DateTimeOffset Started = DateTimeOffset.UtcNow;
         private uint mNextId = 10000;
         private int mNextGroup = 1;
 

@@ -7,16 +7,23 @@ public class J14MountTests
     const string Menu = "UI/AfWindowMgr/FullShield(Clone)/Whole";
     const string Mount = Menu + "/AfMenuContent/mountpanel(Clone)";
     const string Train = Menu + "/AfMenuContent/mounttrainpanel(Clone)";
-    const string Gradeup = Menu + "/AfMenuContent/mountgradeuppanel(Clone)";
+    internal const string Gradeup = Menu + "/AfMenuContent/mountgradeuppanel(Clone)";
     const string Appearance = Menu + "/AfMenuContent/mountappearancepanel(Clone)";
 
     static GameSession OpenMounts()
     {
         GameSession game = new GameSession();
         Assert.True(game.EnterWorld("rider"));
+        Assert.True(game.WaitFor(() => DisplayMap.mTarget.IsOnMount()));
         game.Player.Command("click UI/GamePanel/DownController/buttons/ZuoQi");
         Assert.True(game.WaitFor(() => game.Screen(Mount).Contains("levelGrade \"1\"")));
         return game;
+    }
+
+    internal static void OpenGradeUp(GameSession game)
+    {
+        game.Player.Command("click " + Menu + "/AfMenuBg/items/坐骑进阶");
+        Assert.True(game.WaitForScreen("labelNameRight \"赤兔\""));
     }
 
     static InterGhost ServerRider(GameSession game)
@@ -91,8 +98,7 @@ public class J14MountTests
     {
         using (GameSession game = OpenMounts())
         {
-            game.Player.Command("click " + Menu + "/AfMenuBg/items/坐骑进阶");
-            Assert.True(game.WaitForScreen("labelNameRight \"赤兔\""));
+            OpenGradeUp(game);
             Assert.Contains("labelCost \"[ff0000]0[-]/[ffffff]1[-]\"", game.Screen(Gradeup));
 
             game.Player.Command("click " + Gradeup + "/buttonGradeUp");

@@ -133,7 +133,7 @@ public class J15ShopTests
     }
 
     [Fact]
-    public void VipStateComesFromTheServerAndBuyingItOrRechargingWithoutVcoinGetsNothing()
+    public void VipStateComesFromTheServerAndBuyingItOrRechargingWithoutVcoinGetsNothingAndTheMallsVipGoodNeedsIt()
     {
         using (GameSession game = new GameSession())
         {
@@ -149,6 +149,20 @@ public class J15ShopTests
             Assert.True(game.WaitFor(() => GameObject.Find(Content + "/vip(Clone)/Page1") != null));
             Assert.Contains("titleLbl \"VIP福利\"", game.Screen(Window));
             Assert.Null(GameObject.Find("UI/Windows/BuyVIP(Clone)"));
+            game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
+
+            List<string> alerts = new List<string>();
+            MsgDispatch.AddListener(MsgID.S2C_COMM_MSG, p => alerts.Add((string)p));
+            string vipGood = Mall + "/MallUI/MallList/Grid/Item13";
+            game.Player.Command("key M");
+            Assert.True(game.WaitFor(() => game.Screen(vipGood).Contains("mNameLabel \"强效太阳水\"")));
+            Assert.Null(GameObject.Find(vipGood + "/BuyButton"));
+            game.Player.Command("click " + vipGood + "/VipBuyButton");
+            Assert.Contains("购买VIP", game.Screen("UI/ConfirmWindow"));
+            game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
+            Assert.True(game.WaitFor(() => alerts.Contains("元宝不足，请前往充值")));
+            Assert.True(game.WaitFor(() => game.Screen(Window + "/AfMenuBg").Contains("titleLbl \"充值\"")));
+            Assert.Equal(100, Me().mVCoin);
             game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
 
             game.Player.Command("click UI/Windows/vipalertpanel/XuFeiButton");
@@ -168,6 +182,14 @@ public class J15ShopTests
             game.Player.Command("wait 1");
             Assert.Equal(40, Me().mVCoin);
             Assert.False(Global.uiMsgReceive.JiaZai.activeSelf);
+
+            game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
+            game.Player.Command("key M");
+            Assert.True(game.WaitFor(() => GameObject.Find(vipGood + "/BuyButton") != null));
+            Assert.Null(GameObject.Find(vipGood + "/VipBuyButton"));
+            game.Player.Command("click " + vipGood + "/BuyButton");
+            game.Player.Command("click " + Mall + "/BuyPanel/SureButton");
+            Assert.True(game.WaitFor(() => Carried(10056) == 1 && Me().mVCoin == 20));
         }
     }
 }

@@ -49,7 +49,7 @@ public class J16ActivityTests
     }
 
     [Fact]
-    public void TheActivityButtonOpensTheOpenServerGiftsWhoseClaimPutsTheItemsInTheBagOnce()
+    public void TheActivityButtonOpensTheOpenServerGiftsWhoseClaimPutsTheItemsInTheBagOnceAndAMountGradeTierOnceReached()
     {
         using (GameSession game = InWorld("开服"))
         {
@@ -61,8 +61,11 @@ public class J16ActivityTests
             string top = game.Screen(KaiFu + "/mTop");
             Assert.Contains("mParamTypeLabel \"坐骑等阶：\"", top);
             Assert.Contains("Num \"5\"", top);
+            Assert.Contains("mParamLabel \"1\"", top);
             Assert.Contains("ButtonBG [zianniu]", game.Screen(KaiFu + "/mButtonGrid/坐骑进阶"));
             Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mObjGrid/01").Contains("LQButtonBG [huianniu]")));
+            game.Player.Command("click " + KaiFu + "/mObjGrid/01/LQButton");
+            Assert.True(game.WaitForScreen("坐骑等阶不足，无法领取！"));
 
             game.Player.Command("click " + KaiFu + "/mTop/LQButton");
             Assert.True(game.WaitFor(() => Carried(19066) == 2 && Carried(19065) == 5));
@@ -74,6 +77,22 @@ public class J16ActivityTests
             game.WaitFor(() => false, 1);
             Assert.Equal(2, Carried(19066));
             Assert.Equal(5, Carried(19065));
+            Assert.Equal(0, Carried(10057));
+
+            game.Player.Command("click UI/GamePanel/DownController/buttons/ZuoQi");
+            Assert.True(game.WaitFor(() => Shown(game, Menu + "坐骑进阶")));
+            J14MountTests.OpenGradeUp(game);
+            game.Player.Command("click " + J14MountTests.Gradeup + "/buttonGradeUp");
+            Assert.True(game.WaitForScreen("labelNameLeft \"赤兔\""));
+            lock (game.Server.State.Lock) game.Server.State.Started -= System.TimeSpan.FromDays(1);
+            OpenActivity(game, "开服活动");
+            Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mTop").Contains("mParamLabel \"2\"")));
+            Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mTop").Contains("mTimeCountLabel \"[i][00ff00]5[-][fecb41]天[-]")));
+            Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mObjGrid/01").Contains("LQButtonBG [lvanniu]")));
+            Assert.Contains("LQButtonBG [huianniu]", game.Screen(KaiFu + "/mObjGrid/02"));
+            game.Player.Command("click " + KaiFu + "/mObjGrid/01/LQButton");
+            Assert.True(game.WaitFor(() => Carried(19066) == 6 && Carried(10057) == 1));
+            Assert.True(game.WaitFor(() => GameObject.Find(KaiFu + "/mObjGrid/01/YLQ") != null));
         }
     }
 
