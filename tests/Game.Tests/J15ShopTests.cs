@@ -133,7 +133,7 @@ public class J15ShopTests
     }
 
     [Fact]
-    public void VipStateComesFromTheServerAndBuyingItOrRechargingWithoutVcoinGetsNothingAndTheMallsVipGoodNeedsIt()
+    public void VipStateComesFromTheServerTheMallRefusesItWithoutVcoinARechargeGivesNoneAndVcoinTradedByAPlayerBuysItTheGoodAndARenewal()
     {
         using (GameSession game = new GameSession())
         {
@@ -162,17 +162,6 @@ public class J15ShopTests
             game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
             Assert.True(game.WaitFor(() => alerts.Contains("元宝不足，请前往充值")));
             Assert.True(game.WaitFor(() => game.Screen(Window + "/AfMenuBg").Contains("titleLbl \"充值\"")));
-            Assert.Equal(100, Me().mVCoin);
-            game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
-
-            game.Player.Command("click UI/Windows/vipalertpanel/XuFeiButton");
-            Assert.True(game.WaitForScreen("VipButtonBg [vip_l_me]"));
-            Assert.Equal(40, Me().mVCoin);
-            Assert.Null(GameObject.Find("UI/Windows/vipalertpanel"));
-
-            game.Player.Command("click UI/littleMap/mActivityButton");
-            Assert.True(game.WaitForScreen("ButtonFont \"充值榜\""));
-            game.Player.Command("click " + Content + "/kaifuhuodong(Clone)/mButtonGrid/充值");
             Assert.True(game.WaitForScreen("mMoneyLabel \"￥30.00\""));
             Assert.Contains("mYuanBaoLabel \"300\"", game.Screen(Content + "/chongzhi(Clone)/RightPanel/CZPrefab1"));
             game.Player.Command("wait 0.2");
@@ -180,16 +169,33 @@ public class J15ShopTests
             Assert.True(game.WaitFor(() => AFSDK.GetValue("Game_Charge_Cpid").Length > 0));
             Assert.Equal("300", AFSDK.GetValue("Game_Charge_CoinNum"));
             game.Player.Command("wait 1");
-            Assert.Equal(40, Me().mVCoin);
+            Assert.Equal(100, Me().mVCoin);
             Assert.False(Global.uiMsgReceive.JiaZai.activeSelf);
-
             game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
+
+            using (J17SocialTests.Peer peer = new J17SocialTests.Peer(game, "乙"))
+            {
+                J17SocialTests.TradeWith(game, peer, () =>
+                {
+                    peer.Client.TradeAddVcoin(40);
+                    Assert.True(game.WaitForScreen("mPlayerVCoin \"40\""));
+                });
+            }
+            Assert.Equal(140, Me().mVCoin);
             game.Player.Command("key M");
-            Assert.True(game.WaitFor(() => GameObject.Find(vipGood + "/BuyButton") != null));
+            Assert.True(game.WaitFor(() => GameObject.Find(vipGood + "/VipBuyButton") != null));
+            game.Player.Command("click " + vipGood + "/VipBuyButton");
+            game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
+            Assert.True(game.WaitForScreen("VipButtonBg [vip_l_me]"));
+            Assert.Equal(80, Me().mVCoin);
             Assert.Null(GameObject.Find(vipGood + "/VipBuyButton"));
             game.Player.Command("click " + vipGood + "/BuyButton");
             game.Player.Command("click " + Mall + "/BuyPanel/SureButton");
-            Assert.True(game.WaitFor(() => Carried(10056) == 1 && Me().mVCoin == 20));
+            Assert.True(game.WaitFor(() => Carried(10056) == 1 && Me().mVCoin == 60));
+            int vip = VIP.VIPTIMELIMIT;
+            game.Player.Command("click UI/Windows/vipalertpanel/XuFeiButton");
+            Assert.True(game.WaitFor(() => Me().mVCoin == 0 && VIP.VIPTIMELIMIT == 2 * vip));
+            Assert.Null(GameObject.Find("UI/Windows/vipalertpanel"));
         }
     }
 }

@@ -21,7 +21,7 @@ public class J17SocialTests
     const string Trade = Content + "/transaction(Clone)";
     const string Friends = Content + "/friends(Clone)";
 
-    class Peer : IDisposable
+    internal class Peer : IDisposable
     {
         public readonly InterClient Client = new InterClient();
         readonly List<int> mGot = new List<int>();
@@ -52,6 +52,21 @@ public class J17SocialTests
         {
             Client.DestroyTheEnd();
         }
+    }
+
+    internal static void TradeWith(GameSession game, Peer peer, System.Action deal)
+    {
+        peer.Client.TradeInvite(Global.mInterClient.mMainCharacter.mName);
+        Assert.True(game.WaitFor(() => GameObject.Find("UI/GamePanel/mTransactionIcon") != null));
+        game.Player.Command("click UI/GamePanel/mTransactionIcon");
+        Assert.Contains("乙[d4c400]向你申请交易[-]", game.Screen("UI/ConfirmWindow"));
+        game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
+        Assert.True(game.WaitForScreen("playerName \"乙(Lv1)\""));
+        deal();
+        game.Player.Command("click " + Trade + "/enterButton");
+        game.WaitFor(() => false, 0.5f);
+        peer.Client.TradeSubmit();
+        Assert.True(game.WaitFor(() => GameObject.Find(Window) == null));
     }
 
     static void OpenMenu(GameSession game, string menu)
@@ -159,37 +174,30 @@ public class J17SocialTests
                 Assert.Contains(System.DateTime.UtcNow.ToString("yyyy/MM/dd"), members);
 
                 game.Player.Command("click " + Window + "/Whole/AfMenuBg/closeBtnSprite");
-                peer.Client.TradeInvite("甲");
-                Assert.True(game.WaitFor(() => GameObject.Find("UI/GamePanel/mTransactionIcon") != null));
-                game.Player.Command("click UI/GamePanel/mTransactionIcon");
-                Assert.Contains("乙[d4c400]向你申请交易[-]", game.Screen("UI/ConfirmWindow"));
-                game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
-                Assert.True(game.WaitForScreen("playerName \"乙(Lv1)\""));
-                game.Player.Command("click " + Trade + "/EquipItemPanel/Item2");
-                Transform put = GameObject.Find("UI/ItemTipPanel/ButtonGrid").transform.Cast<Transform>().First(b => b.gameObject.activeSelf && b.name.EndsWith("PutTransactionButton"));
-                game.Player.Command("click UI/ItemTipPanel/ButtonGrid/" + put.name);
-                game.Player.Command("click " + Trade + "/InputMoney");
-                game.Player.Command("input " + Trade + "/AddPanel/Input 500");
-                game.Player.Command("click " + Trade + "/AddPanel/EnterButton");
-                peer.Client.TradeAddGameMoney(300);
-                Assert.True(game.WaitForScreen("mPlayerGameMoney \"300\""));
-                Assert.True(game.WaitForScreen("mMainGameMoney \"500\""));
-                game.Player.Command("click " + Trade + "/InputMoney");
-                game.Player.Command("input " + Trade + "/AddPanel/Input 800");
-                game.Player.Command("click " + Trade + "/AddPanel/EnterButton");
-                Assert.True(game.WaitForScreen("mMainGameMoney \"800\""));
-                foreach (string ingots in new[] { "30", "50" })
+                TradeWith(game, peer, () =>
                 {
-                    game.Player.Command("click " + Trade + "/InputCoin");
-                    game.Player.Command("input " + Trade + "/AddPanel/Input " + ingots);
+                    game.Player.Command("click " + Trade + "/EquipItemPanel/Item2");
+                    Transform put = GameObject.Find("UI/ItemTipPanel/ButtonGrid").transform.Cast<Transform>().First(b => b.gameObject.activeSelf && b.name.EndsWith("PutTransactionButton"));
+                    game.Player.Command("click UI/ItemTipPanel/ButtonGrid/" + put.name);
+                    game.Player.Command("click " + Trade + "/InputMoney");
+                    game.Player.Command("input " + Trade + "/AddPanel/Input 500");
                     game.Player.Command("click " + Trade + "/AddPanel/EnterButton");
-                    Assert.True(game.WaitForScreen("mMainVCoin \"" + ingots + "\""));
-                }
-                Assert.NotNull(GameObject.Find(Trade + "/ItemPanel/Item2"));
-                game.Player.Command("click " + Trade + "/enterButton");
-                game.WaitFor(() => false, 0.5f);
-                peer.Client.TradeSubmit();
-                Assert.True(game.WaitFor(() => GameObject.Find(Window) == null));
+                    peer.Client.TradeAddGameMoney(300);
+                    Assert.True(game.WaitForScreen("mPlayerGameMoney \"300\""));
+                    Assert.True(game.WaitForScreen("mMainGameMoney \"500\""));
+                    game.Player.Command("click " + Trade + "/InputMoney");
+                    game.Player.Command("input " + Trade + "/AddPanel/Input 800");
+                    game.Player.Command("click " + Trade + "/AddPanel/EnterButton");
+                    Assert.True(game.WaitForScreen("mMainGameMoney \"800\""));
+                    foreach (string ingots in new[] { "30", "50" })
+                    {
+                        game.Player.Command("click " + Trade + "/InputCoin");
+                        game.Player.Command("input " + Trade + "/AddPanel/Input " + ingots);
+                        game.Player.Command("click " + Trade + "/AddPanel/EnterButton");
+                        Assert.True(game.WaitForScreen("mMainVCoin \"" + ingots + "\""));
+                    }
+                    Assert.NotNull(GameObject.Find(Trade + "/ItemPanel/Item2"));
+                });
                 Assert.Equal(2000 - 800 + 300, Global.mInterClient.mMainCharacter.mGameMoney);
                 Assert.Equal(100 - 50 - 50, Global.mInterClient.mMainCharacter.mVCoin);
                 Assert.Equal(0, Owned(20001));
