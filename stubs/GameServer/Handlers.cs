@@ -613,11 +613,11 @@ namespace GameServer
             {
                 s.Clock.Dispose();
             }
-            System.Threading.Timer clock = null;
-            s.Clock = clock = seconds <= 0 ? null : new System.Threading.Timer(_ => TimeUp(s, clock), null, seconds * 1000, System.Threading.Timeout.Infinite);
+            Timer clock = null;
+            s.Clock = clock = seconds <= 0 ? null : new Timer(_ => TimeUp(s, clock), null, seconds * 1000, Timeout.Infinite);
         }
 
-        private void TimeUp(Session s, System.Threading.Timer clock)
+        private void TimeUp(Session s, Timer clock)
         {
             lock (mState.Lock)
             {

@@ -19,7 +19,7 @@ namespace GameServer
         public bool TradeSubmitted;
         public readonly Dictionary<uint, Timer> Timers = new Dictionary<uint, Timer>();
         public string InvitedBy = string.Empty;
-        public System.Threading.Timer Clock;
+        public Timer Clock;
 
         private readonly TcpClient mTcp;
         private readonly Stream mStream;
