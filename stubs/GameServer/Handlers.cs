@@ -446,7 +446,7 @@ namespace GameServer
             mState.MapOf[C(s).mName] = mapId;
             Update(s, new Dictionary<string, object> { { "mX", x }, { "mY", y } });
             s.Send(InterRecEvent.MAP_LEAVE, C(s).mID);
-            Revive(mapId);
+            ReviveGuards(mapId);
             EnterMap(s);
         }
 
@@ -474,7 +474,7 @@ namespace GameServer
             if (mp > 0)
             {
                 Update(s, new Dictionary<string, object> { { "mMp", C(s).mMp - mp } });
-                s.Send(InterRecEvent.HPMP_CHANGE, new Dictionary<object, object> { { "id", C(s).mID }, { "hp", C(s).mHp } });
+                HpChanged(s);
             }
             Dictionary<object, object> use = new Dictionary<object, object>
             {
@@ -564,7 +564,7 @@ namespace GameServer
             return mState.World.ghosts.TryGetValue(mapId, out ghosts) ? ghosts.FindAll(g => g.mType == 502) : new List<InterGhost>();
         }
 
-        private void Revive(string mapId)
+        private void ReviveGuards(string mapId)
         {
             if (!mState.World.dungeons.ContainsKey(mapId))
             {
@@ -706,8 +706,7 @@ namespace GameServer
             InterGhost c = C(s);
             if (monster.mDead > 0 || c == null || c.mDead > 0 || MonsterOnMap(s, monster.mID) != monster || !mState.Sessions.Contains(s))
             {
-                s.Timers[monster.mID].Dispose();
-                s.Timers.Remove(monster.mID);
+                StopTimer(s, monster.mID);
                 return;
             }
             c.mHp = Math.Max(0, c.mHp - monster.mDC);
@@ -723,8 +722,7 @@ namespace GameServer
             else
             {
                 c.mDead = 1;
-                s.Timers[monster.mID].Dispose();
-                s.Timers.Remove(monster.mID);
+                StopTimer(s, monster.mID);
                 if (mState.World.Map(MapOf(s)).mOptionAutoAlive != 0)
                 {
                     s.Timers[c.mID] = new Timer(_ => { lock (mState.Lock) { Revive(s, c); } }, null, AutoReviveMs, Timeout.Infinite);
@@ -732,13 +730,12 @@ namespace GameServer
             }
             s.Send(answer, hit);
             Broadcast(s, answer, hit, true);
-            s.Send(InterRecEvent.HPMP_CHANGE, new Dictionary<object, object> { { "id", c.mID }, { "hp", c.mHp } });
+            HpChanged(s);
         }
 
         private void Revive(Session s, InterGhost c)
         {
-            s.Timers[c.mID].Dispose();
-            s.Timers.Remove(c.mID);
+            StopTimer(s, c.mID);
             c.mDead = 0;
             c.mHp = c.mMaxHp;
             if (C(s) != c)
@@ -749,7 +746,23 @@ namespace GameServer
             Dictionary<object, object> relive = new Dictionary<object, object> { { "srcid", c.mID } };
             s.Send(InterRecEvent.RELIVE, relive);
             Broadcast(s, InterRecEvent.RELIVE, relive, true);
-            s.Send(InterRecEvent.HPMP_CHANGE, new Dictionary<object, object> { { "id", c.mID }, { "hp", c.mHp } });
+            HpChanged(s);
+        }
+
+        private void StopTimer(Session s, uint id)
+        {
+            s.Timers[id].Dispose();
+            s.Timers.Remove(id);
+        }
+
+        private void HpChanged(Session s)
+        {
+            s.Send(InterRecEvent.HPMP_CHANGE, new Dictionary<object, object> { { "id", C(s).mID }, { "hp", C(s).mHp } });
+        }
+
+        private void Notice(Session s, string msg, int lv)
+        {
+            s.Send(InterRecEvent.INTER_NOTIFY_ARP, new Dictionary<object, object> { { "msg", msg }, { "lv", lv }, { "flags", 0 } });
         }
 
         private void SendAttributes(Session s)
@@ -1024,7 +1037,7 @@ namespace GameServer
             }
             if (BagCount(s, stone.typeId) < stone.count)
             {
-                s.Send(InterRecEvent.INTER_NOTIFY_ARP, new Dictionary<object, object> { { "msg", "材料不足，无法升阶" }, { "lv", 1 }, { "flags", 0 } });
+                Notice(s, "材料不足，无法升阶", 1);
                 return;
             }
             TakeFromBag(s, stone.typeId, stone.count);
@@ -1325,7 +1338,7 @@ namespace GameServer
                 }
                 if (answer.notice != null)
                 {
-                    s.Send(InterRecEvent.INTER_NOTIFY_ARP, new Dictionary<object, object> { { "msg", answer.notice }, { "lv", answer.lv }, { "flags", 0 } });
+                    Notice(s, answer.notice, answer.lv);
                 }
                 if (answer.invite != null)
                 {
@@ -2027,7 +2040,7 @@ namespace GameServer
             List<World.StartItem> cost = GuildCost();
             if (cost.Exists(i => BagCount(s, i.typeId) < i.count))
             {
-                s.Send(InterRecEvent.INTER_NOTIFY_ARP, new Dictionary<object, object> { { "msg", "创建公会所需物品不足" }, { "lv", 1 }, { "flags", 0 } });
+                Notice(s, "创建公会所需物品不足", 1);
                 return;
             }
             cost.ForEach(i => TakeFromBag(s, i.typeId, i.count));
