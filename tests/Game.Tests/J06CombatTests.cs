@@ -178,7 +178,7 @@ public class J06CombatTests
 
                 Assert.True(game.WaitForScreen("Label \"-40\""));
                 Assert.True(game.WaitForScreen("Label \"+50\""));
-                Assert.Equal(4, GameSession.Owned(10001));
+                Assert.Equal(4, GameSession.Owned(10011));
                 Assert.True(game.WaitFor(() => DisplayMap.mTarget.mState == DisplayObjectPlayer.STATE_DIE));
                 Assert.Contains("labelHp \"0%\"", game.Screen());
                 Assert.Contains("即将自动复活", alerts);

@@ -44,7 +44,7 @@ public class J08HookTests
         using (Heard used = new Heard(12882))
         {
             Assert.True(game.EnterWorld("战士挂", 0));
-            int potions = Owned(10001);
+            int potions = Owned(10011);
             Assert.DoesNotContain("zdzhandouz", game.Screen("UI/_AutoActTip"));
 
             Assert.Equal("", game.Player.Command("click Game/mHookButtonSP"));
@@ -52,7 +52,7 @@ public class J08HookTests
             Assert.True(game.WaitFor(() => game.Screen("UI/_AutoActTip").Contains("mActTips [zdzhandouz]"), 1));
             Assert.Contains("mHookingEffect", game.Screen("Game"));
 
-            Assert.True(game.WaitFor(() => Owned(10001) == potions + 1));
+            Assert.True(game.WaitFor(() => Owned(10011) == potions + 1));
             Assert.False(Global.mInterClient.mMap.mGhosts.ContainsKey("301"));
             Assert.True(game.WaitFor(() => HitMonster(used)));
 
@@ -137,15 +137,15 @@ public class J08HookTests
     {
         using (GameSession game = new GameSession())
         {
-            game.Server.State.World.webFiles["/asset/csby/data/txt/tipitem/date.txt"] = "10002,";
+            game.Server.State.World.webFiles["/asset/csby/data/txt/tipitem/date.txt"] = "10012,";
             Assert.True(game.EnterWorld("提示"));
             J16ActivityTests.OpenActivity(game, "等级礼包");
             Assert.True(game.WaitFor(() => GameObject.Find(J16ActivityTests.Gifts + "/1") != null));
             game.Player.Command("click " + J16ActivityTests.Gifts + "/1/LQButton");
-            Assert.True(game.WaitFor(() => Carried(10002) == 10));
+            Assert.True(game.WaitFor(() => Carried(10012) == 10));
             Assert.True(game.WaitForScreen("ButtonFont \"使用 [00ff00](5S)[-]\""));
             Assert.True(game.WaitFor(() => game.Screen("UI/GamePanel/CheckSystem/ItemName").Contains("魔法药(小)")));
-            Assert.True(game.WaitFor(() => Carried(10002) < 10));
+            Assert.True(game.WaitFor(() => Carried(10012) < 10));
         }
     }
 }

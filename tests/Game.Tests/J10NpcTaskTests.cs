@@ -56,7 +56,7 @@ public class J10NpcTaskTests
             Assert.True(game.WaitForScreen("TaskLabel \"完成任务：主线·拜访药店老板\""));
             Assert.True(game.WaitForScreen("Label \"领取任务\""));
             Assert.Contains("城东的副本使者正在招募勇士", game.Screen("UI/_dialogController"));
-            Assert.Equal(10, Owned(10001));
+            Assert.Equal(10, Owned(10011));
 
             game.Player.Command("click UI/_dialogController/mButtonContent");
             Assert.True(game.WaitForScreen("TaskLabel \"接受任务：主线·地宫历练\""));
@@ -85,10 +85,10 @@ public class J10NpcTaskTests
         {
             Assert.True(game.EnterWorld("乙"));
             FinishFirstTask(game);
-            int potions = Owned(10001);
+            int potions = Owned(10011);
             Assert.Equal("", game.Player.Command("click UI/_dialogController/ListLabel 领取新手药品"));
             Assert.True(game.WaitForScreen("拿好了，路上小心。"));
-            Assert.True(game.WaitFor(() => Owned(10001) == potions + 2));
+            Assert.True(game.WaitFor(() => Owned(10011) == potions + 2));
 
             Assert.Equal("", game.Player.Command("click UI/_dialogController/ListLabel 铁匠"));
             Assert.True(game.WaitForScreen("mTitleLabel \"铁匠铺\""));
@@ -149,10 +149,10 @@ public class J10NpcTaskTests
             game.Player.Command("click UI/Windows/dungeonspanel/mButton4");
             Assert.True(game.WaitForScreen("ButtonFont \"双倍领取\""));
             Assert.Contains("NeedVcoin \"20\"", game.Screen("UI/Windows/fbstatistics"));
-            int potions = Owned(10001);
+            int potions = Owned(10011);
             game.Player.Command("click UI/Windows/fbstatistics/Button1");
             Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/fbstatistics") == null));
-            Assert.True(game.WaitFor(() => Owned(10001) == potions + 2));
+            Assert.True(game.WaitFor(() => Owned(10011) == potions + 2));
             Assert.DoesNotContain("IndexOutOfRange", errors.ToString());
 
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");

@@ -50,15 +50,15 @@ public class J11BagTests
             Assert.Contains("TheLabel \"5\"", bag);
             Assert.Contains("mEquipTitle [jiantou_shang]", bag);
 
-            game.Player.Command("click " + ItemPath(10001));
+            game.Player.Command("click " + ItemPath(10011));
             Assert.True(game.WaitForScreen("mLabel_Item_Name0 \"金创药(小)\""));
             string tip = game.Screen(Tip);
             Assert.Contains("\"数量: 5\"", tip);
             Assert.Contains("\"恢复少量生命\"", tip);
 
             game.Player.Command("click " + Tip + "/ButtonGrid/0_UseButton");
-            Assert.True(game.WaitFor(() => Items(10001)[0].mZipNum == 4));
-            Assert.True(game.WaitFor(() => game.Screen(ItemPath(10001)).Contains("TheLabel \"4\"")));
+            Assert.True(game.WaitFor(() => Items(10011)[0].mZipNum == 4));
+            Assert.True(game.WaitFor(() => game.Screen(ItemPath(10011)).Contains("TheLabel \"4\"")));
         }
     }
 
@@ -67,7 +67,7 @@ public class J11BagTests
     {
         using (GameSession game = OpenBag())
         {
-            game.Player.Command("click " + ItemPath(10002));
+            game.Player.Command("click " + ItemPath(10012));
             game.Player.Command("click " + Tip + "/ButtonGrid/2_DivideButton");
             Assert.True(game.WaitFor(() => GameObject.Find(NumberPanel) != null));
             Assert.Contains("title \"拆分物品\"", game.Screen(NumberPanel));
@@ -81,8 +81,8 @@ public class J11BagTests
             Assert.Contains("number \"4\"", game.Screen(NumberPanel));
 
             game.Player.Command("click " + NumberPanel + "/EnterButton");
-            Assert.True(game.WaitFor(() => Items(10002).Count == 2));
-            Assert.Equal(new[] { 1, 4 }, Items(10002).Select(it => it.mZipNum));
+            Assert.True(game.WaitFor(() => Items(10012).Count == 2));
+            Assert.Equal(new[] { 1, 4 }, Items(10012).Select(it => it.mZipNum));
             Assert.Null(GameObject.Find(NumberPanel));
             Assert.True(game.WaitFor(() => game.Screen(Bag + "/ItemPanel").Contains("TheLabel \"4\"")));
         }
@@ -98,7 +98,7 @@ public class J11BagTests
             Assert.True(game.WaitFor(() => PositionOf(20001) == -4));
             Assert.True(game.WaitFor(() => !InBag(20001)));
 
-            game.Player.Command("click " + ItemPath(10002));
+            game.Player.Command("click " + ItemPath(10012));
             game.Player.Command("click " + Tip + "/ButtonGrid/3_DiscardButton");
             Assert.True(game.WaitForScreen("Tips \"[FFFF00]是否丢弃物品？[-]\""));
             game.Player.Command("click " + Bag + "/ArrangeButton");
@@ -107,15 +107,15 @@ public class J11BagTests
 
             game.Player.Command("click UI/ConfirmWindow/mContent/CancelButton");
             game.Player.Command("wait 1");
-            Assert.Single(Items(10002));
+            Assert.Single(Items(10012));
             game.Player.Command("click " + Bag + "/ArrangeButton");
             Assert.True(game.WaitFor(() => PositionOf(19067) == 2));
 
-            game.Player.Command("click " + ItemPath(10002));
+            game.Player.Command("click " + ItemPath(10012));
             game.Player.Command("click " + Tip + "/ButtonGrid/3_DiscardButton");
             game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
-            Assert.True(game.WaitFor(() => Items(10002).Count == 0));
-            Assert.True(game.WaitFor(() => !InBag(10002)));
+            Assert.True(game.WaitFor(() => Items(10012).Count == 0));
+            Assert.True(game.WaitFor(() => !InBag(10012)));
         }
     }
 
@@ -149,13 +149,13 @@ public class J11BagTests
         {
             Assert.True(game.EnterWorld("bagger"));
             J10NpcTaskTests.ToDungeonsPanel(game);
-            int potions = GameSession.Owned(10001);
+            int potions = GameSession.Owned(10011);
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitForScreen("itemNameLeft \"金创药(小)\""));
             Assert.Contains("labelActionLeft \"使用\"", game.Screen("UI/Windows/itemrecommendpanel"));
 
             game.Player.Command("click UI/Windows/itemrecommendpanel/LeftButton");
-            Assert.True(game.WaitFor(() => GameSession.Owned(10001) == potions - 1));
+            Assert.True(game.WaitFor(() => GameSession.Owned(10011) == potions - 1));
             Assert.Null(GameObject.Find("UI/Windows/itemrecommendpanel"));
         }
     }
@@ -174,10 +174,10 @@ public class J11BagTests
 
             game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
             Assert.True(game.WaitFor(() => GameObject.Find(Bag + "/ItemPanel/Item4") != null));
-            game.Player.Command("click " + ItemPath(10002));
+            game.Player.Command("click " + ItemPath(10012));
             game.Player.Command("click " + Tip + "/ButtonGrid/0_UseButton");
             Assert.True(game.WaitForScreen("labelMp \"100%\""));
-            game.Player.Command("click " + ItemPath(10001));
+            game.Player.Command("click " + ItemPath(10011));
             game.Player.Command("click " + Tip + "/ButtonGrid/0_UseButton");
             Assert.True(game.WaitForScreen("labelHp \"100%\""));
             InterGhost served = game.Server.State.FindCharacter("法师药");

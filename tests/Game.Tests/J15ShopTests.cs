@@ -37,14 +37,14 @@ public class J15ShopTests
             Assert.Null(GameObject.Find(Shop + "/mLoadingPanel"));
             Assert.Contains("titleLbl \"随身商店\"", game.Screen(Window));
 
-            Click<EquipSpr>(Shop + "/mSellPanel/ItemPanel", s => s.it.mTypeID == 10001, s => s.gameObject);
-            Click<EquipSpr>(Shop + "/mSellPanel/ItemPanel", s => s.it.mTypeID == 10002, s => s.gameObject);
+            Click<EquipSpr>(Shop + "/mSellPanel/ItemPanel", s => s.it.mTypeID == 10011, s => s.gameObject);
+            Click<EquipSpr>(Shop + "/mSellPanel/ItemPanel", s => s.it.mTypeID == 10012, s => s.gameObject);
             Assert.Contains("SellLabel \"30\"", game.Screen(Shop + "/mSellPanel"));
             game.Player.Command("click " + Shop + "/OneKeySellButton");
             Assert.True(game.WaitForScreen("mGameMoney \"2030\""));
             Assert.True(game.WaitFor(() => GameObject.Find(Shop + "/mSellPanel/ItemPanel/Item3") == null));
-            Assert.Equal(0, Carried(10001));
-            Assert.Equal(0, Carried(10002));
+            Assert.Equal(0, Carried(10011));
+            Assert.Equal(0, Carried(10012));
             Assert.Equal(1, Carried(20001));
 
             game.Player.Command("click " + Shop + "/mBuyPanelButton");
@@ -63,7 +63,7 @@ public class J15ShopTests
             Assert.Contains("Total \"20\"", number);
             game.Player.Command("click " + Shop + "/mBuyNumPanel/BuyButton");
             Assert.True(game.WaitForScreen("mGameMoney \"2010\""));
-            Assert.True(game.WaitFor(() => Carried(10001) == 2));
+            Assert.True(game.WaitFor(() => Carried(10011) == 2));
             Assert.Null(GameObject.Find(Shop + "/mBuyNumPanel"));
         }
     }

@@ -116,7 +116,7 @@ public class J16ActivityTests
             Assert.Equal("disabled " + Gifts + "/2/LQButton", game.Player.Command("click " + Gifts + "/2/LQButton"));
             game.Player.Command("click " + Gifts + "/1/LQButton");
             Assert.True(game.WaitFor(() => Global.mInterClient.mMainCharacter.mLevel == 2));
-            Assert.True(game.WaitFor(() => Carried(10001) == 10));
+            Assert.True(game.WaitFor(() => Carried(10011) == 10));
             Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/1") == null));
             Assert.True(game.WaitForScreen("labelLevel \"2\""));
             Assert.True(game.WaitFor(() => game.Screen("UI/Windows").Contains("NameLabel \"普通攻击\"")));

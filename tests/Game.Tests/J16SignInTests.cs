@@ -85,11 +85,11 @@ public class J16SignInTests
             Assert.Contains("mNumLabel \"10\"", game.Screen(Goals + "/mTButtonTran/冲级"));
             Assert.Contains("Label2 \"10\"", game.Screen(Goals + "/mDragTran/1"));
             Assert.Contains("mProGressLabel \"[ff0000]0[-] / 60\"", game.Screen(Goals));
-            int potions = Carried(10001);
+            int potions = Carried(10011);
 
             game.Player.Command("click " + Goals + "/mDragTran/1/LQButton");
             Assert.True(game.WaitFor(() => game.Screen(Goals).Contains("mProGressLabel \"[ff0000]10[-] / 60\"")));
-            Assert.True(game.WaitFor(() => Carried(10001) == potions + 5));
+            Assert.True(game.WaitFor(() => Carried(10011) == potions + 5));
             Assert.NotNull(GameObject.Find(Goals + "/mDragTran/1/YLQ"));
             Assert.Null(GameObject.Find(Goals + "/mDragTran/1/LQButton"));
             Assert.True(game.WaitFor(() => game.Screen(Goals + "/mBoxTran/10").Contains("mBoxLight")));

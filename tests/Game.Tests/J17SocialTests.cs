@@ -140,9 +140,9 @@ public class J17SocialTests
                 game.Player.Command("click " + Menu + "邮件");
                 Assert.True(game.WaitForScreen("mEmailContentLab \"欢迎来到本地一区。\""));
                 Assert.Contains("mNameLabel \"金创药(小)\"", game.Screen(Content + "/emailcontroller(Clone)/mRewardTran"));
-                int potions = Owned(10001);
+                int potions = Owned(10011);
                 game.Player.Command("click " + Content + "/emailcontroller(Clone)/mLingquButton");
-                Assert.True(game.WaitFor(() => Owned(10001) == potions + 10));
+                Assert.True(game.WaitFor(() => Owned(10011) == potions + 10));
                 Assert.True(game.WaitFor(() => GameObject.Find(Content + "/emailcontroller(Clone)/mYiLingquButton") != null));
 
                 game.Player.Command("click " + Window + "/Whole/AfMenuBg/closeBtnSprite");

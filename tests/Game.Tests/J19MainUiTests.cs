@@ -81,13 +81,13 @@ public class J19MainUiTests
         using (GameSession game = InWorld("向导"))
         {
             J10NpcTaskTests.ToDungeonsPanel(game);
-            int potions = GameSession.Owned(10001);
+            int potions = GameSession.Owned(10011);
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
             Assert.True(game.WaitFor(() => GameObject.Find("UI/AfWindowMgr/GuideTips(Clone)/mArrowTran/mArrow") != null));
             Assert.Equal(GameObject.Find("UI/Windows/itemrecommendpanel/labelActionLeft").transform.position, GuideTip.Instance.transform.position);
 
             game.Player.Command("click UI/AfWindowMgr/GuideTips(Clone)/BG");
-            Assert.True(game.WaitFor(() => GameSession.Owned(10001) == potions - 1));
+            Assert.True(game.WaitFor(() => GameSession.Owned(10011) == potions - 1));
             Assert.Null(GameObject.Find("UI/Windows/itemrecommendpanel"));
             Assert.Null(GameObject.Find("UI/AfWindowMgr/GuideTips(Clone)"));
         }
