@@ -461,7 +461,7 @@ namespace GameServer
 
         public void UseSkill(Session s, Args a)
         {
-            if (!C(s).mSkills.ContainsKey(a.Int(0)))
+            if (C(s).mDead > 0 || !C(s).mSkills.ContainsKey(a.Int(0)))
             {
                 return;
             }
@@ -661,7 +661,7 @@ namespace GameServer
         {
             int position = a.Int(0);
             InterItem item = ItemAt(s, position);
-            if (item == null || item.mTypeID != a.Int(1))
+            if (item == null || item.mTypeID != a.Int(1) || C(s).mDead > 0)
             {
                 return;
             }

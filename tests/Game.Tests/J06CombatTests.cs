@@ -177,11 +177,27 @@ public class J06CombatTests
                 game.Player.Command("click UI/Windows/FlyButton(Clone)");
 
                 Assert.True(game.WaitForScreen("Label \"-40\""));
-                Assert.True(game.WaitForScreen("Label \"+50\""));
-                Assert.Equal(4, GameSession.Owned(10011));
                 Assert.True(game.WaitFor(() => DisplayMap.mTarget.mState == DisplayObjectPlayer.STATE_DIE));
                 Assert.Contains("labelHp \"0%\"", game.Screen());
                 Assert.Contains("即将自动复活", alerts);
+                InterGhost scarecrow = game.Server.State.World.ghosts["bqsl"].Find(g => g.mName == "稻草人");
+                int scarecrowHp = scarecrow.mHp;
+                int potions = GameSession.Owned(10011);
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.True(game.WaitFor(() => !AttackButton().mCDBegin));
+                    game.Player.Command("click UI/Rotary/AttackButton");
+                }
+                game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
+                Assert.True(game.WaitFor(() => GameObject.Find("UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/equip(Clone)/ItemPanel/Item4") != null));
+                game.Player.Command("click " + J11BagTests.ItemPath(10011));
+                Assert.True(game.WaitForScreen("mLabel_Item_Name0 \"金创药(小)\""));
+                game.Player.Command("click UI/ItemTipPanel/ButtonGrid/0_UseButton");
+                game.Player.Command("wait 0.5");
+                Assert.Equal(scarecrowHp, scarecrow.mHp);
+                Assert.Equal(potions, GameSession.Owned(10011));
+                Assert.Contains("labelHp \"0%\"", game.Screen());
+                Assert.Equal(1, game.Server.State.FindCharacter("战士死").mDead);
                 Assert.True(game.WaitForScreen("labelHp \"100%\""));
                 Assert.NotEqual(DisplayObjectPlayer.STATE_DIE, DisplayMap.mTarget.mState);
                 Assert.Equal(0, game.Server.State.FindCharacter("战士死").mDead);

@@ -20,7 +20,7 @@ public class J11BagTests
         return game;
     }
 
-    static string ItemPath(int typeId)
+    internal static string ItemPath(int typeId)
     {
         EquipSpr item = GameObject.Find(Bag + "/ItemPanel").GetComponentsInChildren<EquipSpr>().First(spr => spr.it.mTypeID == typeId);
         return Bag + "/ItemPanel/" + item.name;
