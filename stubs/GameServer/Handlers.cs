@@ -2315,6 +2315,7 @@ namespace GameServer
             int lacking = Math.Max(0, now.count - BagCount(s, now.item));
             if (lacking > 0 && (!vcoinForLacking || C(s).mVCoin < now.vcoin))
             {
+                Notice(s, vcoinForLacking ? "您当前元宝不足，请充值！" : "材料不足，无法升阶", 1);
                 return;
             }
             TakeFromBag(s, now.item, now.count - lacking);
@@ -2329,6 +2330,11 @@ namespace GameServer
         {
             MountRule rule = mState.World.mount;
             MountSystem mount = C(s).mMountSystem;
+            if (mount.mLevel >= rule.levels.Count)
+            {
+                Notice(s, "坐骑已满级", 1);
+                return;
+            }
             if (vcoin == 0 ? BagCount(s, rule.feedItem) >= 1 : C(s).mVCoin >= vcoin)
             {
                 if (vcoin == 0)
@@ -2345,11 +2351,16 @@ namespace GameServer
                     mount.mNowExp -= mount.mNextExp;
                     mount.mLevel++;
                 }
+                mount.mNowExp = Math.Min(mount.mNowExp, mount.mNextExp);
                 Update(s, new Dictionary<string, object> { { "mMountShowInfo", rule.Show(C(s), mState.World.mounts) } });
             }
             else if (vcoin == 0)
             {
                 TalkWindow(s, 69, 0, rule.feedItem + "?");
+            }
+            else
+            {
+                Notice(s, "您当前元宝不足，请充值！", 1);
             }
             s.Send(InterRecEvent.MOUNT_EXP_CHANGE, mount);
         }

@@ -31,6 +31,17 @@ public class J14MountTests
         return game.Server.State.FindCharacter("rider");
     }
 
+    static bool Noticed(GameSession game, string text, int times)
+    {
+        return game.WaitFor(() => game.Screen("UI/_ChatMessage/MessPanel").Split(text).Length - 1 == times);
+    }
+
+    static void Fed(GameSession game, int exp)
+    {
+        MountTrainPanel panel = GameObject.Find(Train).GetComponent<MountTrainPanel>();
+        Assert.True(game.WaitFor(() => panel.labelExp.text == exp + "/300" && panel.spriteExp.fillAmount == exp / 300f));
+    }
+
     static void ClickAppearance(GameSession game, int index)
     {
         UICamera.Click(GameObject.Find(Appearance + "/itemGrid").transform.GetChild(index).gameObject);
@@ -90,6 +101,32 @@ public class J14MountTests
             game.Player.Command("click " + Menu + "/AfMenuBg/items/坐骑");
             Assert.True(game.WaitFor(() => game.Screen(Mount).Contains("labelLevel \"2\"")));
             Assert.Contains("upHp \"70\"", game.Screen(Mount));
+
+            game.Player.Command("click " + Mount + "/喂养");
+            Fed(game, 200);
+            game.Player.Command("click " + Train + "/喂养50次");
+            Assert.True(Noticed(game, "您当前元宝不足，请充值！", 1));
+            game.Player.Command("wait 0.2");
+            Assert.Contains("labelExp \"200/300\"", game.Screen(Train));
+            Assert.Equal(80, ServerRider(game).mVCoin);
+            game.Player.Command("click " + Train + "/喂养10次");
+            Fed(game, 100);
+            game.Player.Command("click " + Train + "/喂养10次");
+            Fed(game, 300);
+            game.Player.Command("click " + Train + "/喂养10次");
+            Assert.True(Noticed(game, "坐骑已满级", 1));
+            Assert.Contains("labelLevel \"5\"", game.Screen(Train));
+            Assert.Contains("labelExp \"300/300\"", game.Screen(Train));
+            Assert.Equal(40, ServerRider(game).mVCoin);
+
+            OpenGradeUp(game);
+            game.Player.Command("click " + Gradeup + "/toggleAutoCost");
+            game.Player.Command("click " + Gradeup + "/buttonGradeUp");
+            Assert.True(game.WaitForScreen("labelNameLeft \"赤兔\""));
+            game.Player.Command("click " + Gradeup + "/buttonGradeUp");
+            Assert.True(Noticed(game, "您当前元宝不足，请充值！", 2));
+            Assert.Contains("labelNameLeft \"赤兔\"", game.Screen(Gradeup));
+            Assert.Equal(10, ServerRider(game).mVCoin);
         }
     }
 
@@ -102,7 +139,7 @@ public class J14MountTests
             Assert.Contains("labelCost \"[ff0000]0[-]/[ffffff]1[-]\"", game.Screen(Gradeup));
 
             game.Player.Command("click " + Gradeup + "/buttonGradeUp");
-            game.Player.Command("wait 1");
+            Assert.True(Noticed(game, "材料不足，无法升阶", 1));
             Assert.Contains("labelNameLeft \"白马\"", game.Screen(Gradeup));
             Assert.Equal(1001, Global.mInterClient.mMainCharacter.mMountSystem.mActivatedMount);
 
