@@ -303,6 +303,9 @@ public class J13ForgeTests
             DropDownMenu stones = null;
             Assert.True(game.WaitFor(() => (stones = GameObject.Find(HeCheng + "/RightItemsTran").GetComponentsInChildren<DropDownMenu>().FirstOrDefault(m => m.mMainMenuLabel.text.StartsWith("强化石"))) != null));
             Assert.Equal("强化石 [00ff00](1)[-]", stones.mMainMenuLabel.text);
+            List<string> alerts = Alerts();
+            game.Player.Command("click " + HeCheng + "/HeChengButton");
+            Assert.True(game.WaitFor(() => alerts.Contains("请先选择你要合成的宝石")));
 
             game.Player.Command("click " + PathOf(stones.transform) + "/MainButton");
             DropDownSubMenu sub = stones.GetComponentsInChildren<DropDownSubMenu>().First(it => it.mID == 14002);
