@@ -1252,6 +1252,10 @@ namespace GameServer
             {
                 answers = new List<NpcAnswer> { new NpcAnswer { notice = "坐骑等阶不足，无法领取！" } };
             }
+            else if (answers.Exists(a => a.level > C(s).mLevel))
+            {
+                answers = new List<NpcAnswer> { new NpcAnswer { notice = "等级不足，无法领取！" } };
+            }
             else if ((claim == null || !claimed.Contains(claim.claim)) && answers.Exists(a => a.vcoin > C(s).mVCoin))
             {
                 answers = new List<NpcAnswer> { new NpcAnswer { notice = "您当前元宝不足，请充值！" } };
@@ -1272,8 +1276,8 @@ namespace GameServer
                 }
                 if (answer.window != 0)
                 {
-                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds, grade), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
-                    msg = Regex.Replace(msg.Replace("{mount}", grade.ToString()), @"\{end:(\d+)\}", m => Math.Max(0, int.Parse(m.Groups[1].Value) - (int)(DateTimeOffset.UtcNow - mState.Started).TotalSeconds).ToString());
+                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds, grade, C(s).mLevel), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
+                    msg = Regex.Replace(msg.Replace("{mount}", grade.ToString()).Replace("{rank}", LevelRank(C(s)).ToString()), @"\{end:(\d+)\}", m => Math.Max(0, int.Parse(m.Groups[1].Value) - (int)(DateTimeOffset.UtcNow - mState.Started).TotalSeconds).ToString());
                     msg = Regex.Replace(msg, @"\{cleared:(\w+)\}", m => ClearedOf(s).GetValueOrDefault(m.Groups[1].Value).ToString());
                     s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
                 }
@@ -1360,10 +1364,20 @@ namespace GameServer
             return mState.World.times.GetValueOrDefault(name) - spent.GetValueOrDefault(name);
         }
 
-        private static string Claimed(string msg, HashSet<string> claimed, double online, int grade)
+        private static string Claimed(string msg, HashSet<string> claimed, double online, int grade, int level)
         {
-            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Reached(m.Groups[1].Value, "online", online) || Reached(m.Groups[1].Value, "mount", grade) ? m.Groups[3].Value : m.Groups[2].Value);
-            return resolved == msg ? msg : Claimed(resolved, claimed, online, grade);
+            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Reached(m.Groups[1].Value, "online", online) || Reached(m.Groups[1].Value, "mount", grade) || Reached(m.Groups[1].Value, "level", level) ? m.Groups[3].Value : m.Groups[2].Value);
+            return resolved == msg ? msg : Claimed(resolved, claimed, online, grade, level);
+        }
+
+        private int LevelRank(InterGhost me)
+        {
+            int rank = 1;
+            foreach (Account account in mState.Accounts.Values)
+            {
+                rank += account.Characters.FindAll(c => c.mLevel > me.mLevel || c.mLevel == me.mLevel && string.CompareOrdinal(c.mName, me.mName) < 0).Count;
+            }
+            return rank;
         }
 
         private static bool Reached(string mark, string name, double value)

@@ -93,6 +93,28 @@ public class J16ActivityTests
             game.Player.Command("click " + KaiFu + "/mObjGrid/01/LQButton");
             Assert.True(game.WaitFor(() => Carried(19066) == 6 && Carried(10057) == 1));
             Assert.True(game.WaitFor(() => GameObject.Find(KaiFu + "/mObjGrid/01/YLQ") != null));
+
+            using (J17SocialTests.Peer peer = new J17SocialTests.Peer(game, "乙"))
+            {
+                game.Player.Command("click " + KaiFu + "/mButtonGrid/冲级排行");
+                Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mTop").Contains("mParamTypeLabel \"我的排名：\"")));
+                Assert.Contains("mParamLabel \"2\"", game.Screen(KaiFu + "/mTop"));
+                Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mObjGrid/01").Contains("LQButtonBG [huianniu]")));
+                game.Player.Command("click " + KaiFu + "/mObjGrid/01/LQButton");
+                Assert.True(game.WaitForScreen("等级不足，无法领取！"));
+
+                ClaimLevelGift(game, "1", 2);
+                OpenActivity(game, "开服活动");
+                game.Player.Command("click " + KaiFu + "/mButtonGrid/冲级排行");
+                Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mTop").Contains("mParamLabel \"1\"")));
+                Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mObjGrid/01").Contains("LQButtonBG [lvanniu]")));
+                Assert.Contains("LQButtonBG [huianniu]", game.Screen(KaiFu + "/mObjGrid/02"));
+                game.Player.Command("click " + KaiFu + "/mObjGrid/01/LQButton");
+                Assert.True(game.WaitFor(() => Carried(10057) == 6));
+                Assert.True(game.WaitFor(() => GameObject.Find(KaiFu + "/mObjGrid/01/YLQ") != null));
+                peer.Client.IconTalk("kfdj", string.Empty, "100");
+                Assert.True(game.WaitFor(() => peer.Talks.Exists(m => m.StartsWith("dengji_bj|") && m.EndsWith("#2?"))));
+            }
         }
     }
 
@@ -219,8 +241,9 @@ public class J16ActivityTests
             Assert.Contains("BossName \"鹿王\"", elite);
             Assert.DoesNotContain("七煞魔君", elite);
             Assert.Contains("JYButton [zuoan_hong]", elite);
+            lock (game.Server.State.Lock) game.Server.State.Started -= System.TimeSpan.FromMinutes(10);
             game.Player.Command("click " + boss + "/BossItemTran/1");
-            Assert.True(game.WaitFor(() => game.Screen(boss).Contains("mBossTime \"00:59:")));
+            Assert.True(game.WaitFor(() => game.Screen(boss).Contains("mBossTime \"00:49:")));
 
             game.Player.Command("click " + boss + "/SJButton");
             Assert.True(game.WaitFor(() => game.Screen(boss).Contains("mBossName \"七煞魔君\"")));

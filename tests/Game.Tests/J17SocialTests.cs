@@ -25,6 +25,7 @@ public class J17SocialTests
     {
         public readonly InterClient Client = new InterClient();
         readonly List<int> mGot = new List<int>();
+        public readonly List<string> Talks = new List<string>();
 
         public Peer(GameSession game, string name)
         {
@@ -38,6 +39,7 @@ public class J17SocialTests
                 token = http.PostAsync("http://127.0.0.1:" + server.WebPort + "/gateway/login.php", form).Result.Content.ReadAsStringAsync().Result;
             }
             Client.fdispatchmsg += (id, p) => mGot.Add(id);
+            Client.fdispatchmsg += (id, p) => { if (id == (int)InterRecEvent.NPC_TALK_WINDOW) Talks.Add((string)((Dictionary<object, object>)p)["msg"]); };
             Client.TheInit("127.0.0.1", server.GamePort);
             Assert.True(game.WaitFor(() => mGot.Contains((int)InterRecEvent.CONNECT)));
             Client.Authenticate(101, token, 1999, 0);
