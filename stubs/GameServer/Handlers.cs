@@ -1467,7 +1467,12 @@ namespace GameServer
 
         public void VcoinShopList(Session s, Args a)
         {
-            Dictionary<object, object> shop = Shop(mState.World.shop.mID, a.Int(0), mState.World.shop.mNpcGoods);
+            List<InterGoods> goods = mState.World.shop.mNpcGoods;
+            if (a.Int(1) == 0 && a.Int(0) < mState.World.mallTabs.Count)
+            {
+                goods = goods.FindAll(g => mState.World.mallTabs[a.Int(0)].Contains(g.type_id));
+            }
+            Dictionary<object, object> shop = Shop(mState.World.shop.mID, a.Int(0), goods);
             if (a.Int(1) != 0 && a.Int(0) == 0)
             {
                 s.Send(InterRecEvent.VCOIN_SHOP, shop);

@@ -71,6 +71,7 @@ namespace GameServer
         public List<InterMountDef> mounts = new List<InterMountDef>();
         public MountRule mount = new MountRule();
         public InterNPC shop = new InterNPC();
+        public List<List<int>> mallTabs = new List<List<int>>();
         public Dictionary<string, List<InterGoods>> npcShops = new Dictionary<string, List<InterGoods>>();
         public int vipPrice;
         public List<int> enabledWindows = new List<int>();

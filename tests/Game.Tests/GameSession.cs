@@ -51,12 +51,13 @@ public class GameSession : IDisposable
         return WaitFor(() => Screen().Contains(text), seconds);
     }
 
-    public bool EnterWorld(string name, int job = -1)
+    public bool EnterWorld(string name, int job = -1, bool female = false)
     {
         if (!WaitForScreen("本地一区")) return false;
         Player.Command("click UI/Login/login/mStartFunction");
         if (!WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
         if (job >= 0) Player.Command("click UI/Login/characterpanel/ShowJobButton" + job);
+        if (female) Player.Command("click UI/Login/characterpanel/SexNv");
         Player.Command("input UI/Login/characterpanel/CreatName " + name);
         Player.Command("key Return");
         Player.Command("click UI/Login/characterpanel/EnterGameButton");

@@ -22,6 +22,7 @@ public class J13ForgeTests
     const int Alert = 32834;
 
     const string Mall = Content + "/mall(Clone)";
+    internal static readonly string[] MallTabs = { "ReXiao", "QiangHua", "JingYan", "GongNeng", "MiaoYao", "BangDing" };
 
     static GameSession Enter(bool wearSword, params int[] typeIdCount)
     {
@@ -43,6 +44,8 @@ public class J13ForgeTests
         int had = Owned(typeId);
         string name = game.Server.State.World.Item(typeId).mName;
         game.Player.Command("key M");
+        Assert.True(game.WaitFor(() => GameObject.Find(Mall)?.GetComponentInChildren<MallItem>() != null));
+        game.Player.Command("click " + Mall + "/MallUI/" + MallTabs[game.Server.State.World.mallTabs.FindIndex(t => t.Contains(typeId))]);
         MallItem goods = null;
         Assert.True(game.WaitFor(() => (goods = GameObject.Find(Mall)?.GetComponentsInChildren<MallItem>().FirstOrDefault(m => m.mNameLabel.text == name)) != null));
         game.Player.Command("click " + PathOf(goods.transform) + "/BuyButton");

@@ -13,7 +13,7 @@ public class J13RefineTests
     static GameSession Enter(params int[] typeIdCount)
     {
         GameSession game = new GameSession();
-        Assert.True(game.EnterWorld("精炼师", 0));
+        Assert.True(game.EnterWorld("精炼师", 1, true));
         for (int i = 0; i < typeIdCount.Length; i += 2)
         {
             J13ForgeTests.Buy(game, typeIdCount[i], typeIdCount[i + 1]);
@@ -49,23 +49,24 @@ public class J13RefineTests
     [Fact]
     public void RefiningTheArtifactSpendsTheShardsAndShowsTheNextLevel()
     {
-        using (GameSession game = Enter(430001, 1, Stone, 3))
+        using (GameSession game = Enter(430101, 1, Stone, 3))
         {
             OpenRefine(game);
             Assert.True(game.WaitFor(() => game.Screen(JingLian).Contains("Num \"[ffffff]3[-]/2\"")));
             string screen = game.Screen(JingLian);
-            Assert.Contains("Name \"神龙之刃·一阶\"", screen);
-            Assert.Contains("mName \"神龙之刃·二阶\"", screen);
+            Assert.Contains("Name \"法神之杖·一阶\"", screen);
+            Assert.Contains("mName \"法神之杖·二阶\"", screen);
+            Assert.Contains("BeforeParam1 \"魔攻\"", screen);
             Assert.Contains("BeforeParam2 \"20\"", screen);
             Assert.Contains("AfterParam2 \"30\"", screen);
 
             game.Player.Command("click " + JingLian + "/JingLianButton");
             Assert.True(game.WaitFor(() => game.Screen(JingLian).Contains("Num \"[ff0000]1[-]/2\"")));
             screen = game.Screen(JingLian);
-            Assert.Contains("Name \"神龙之刃·二阶\"", screen);
+            Assert.Contains("Name \"法神之杖·二阶\"", screen);
             Assert.Contains("BeforeParam2 \"30\"", screen);
-            Assert.Contains("mName \"神龙之刃·三阶\"", screen);
-            Assert.Equal(430002, ServerType(game));
+            Assert.Contains("mName \"法神之杖·三阶\"", screen);
+            Assert.Equal(430102, ServerType(game));
             Assert.Equal(1, Stones());
         }
     }
@@ -73,15 +74,15 @@ public class J13RefineTests
     [Fact]
     public void TooFewShardsLeaveTheArtifactAsItWas()
     {
-        using (GameSession game = Enter(430001, 1, Stone, 1))
+        using (GameSession game = Enter(430101, 1, Stone, 1))
         {
             List<string> answers = OpenRefine(game);
             Assert.True(game.WaitFor(() => game.Screen(JingLian).Contains("Num \"[ff0000]1[-]/2\"")));
             game.Player.Command("click " + JingLian + "/JingLianButton");
             Assert.True(game.WaitFor(() => answers.Count > 0));
             Assert.Equal("0?", answers[0]);
-            Assert.Contains("Name \"神龙之刃·一阶\"", game.Screen(JingLian));
-            Assert.Equal(430001, ServerType(game));
+            Assert.Contains("Name \"法神之杖·一阶\"", game.Screen(JingLian));
+            Assert.Equal(430101, ServerType(game));
             Assert.Equal(1, Stones());
         }
     }
@@ -89,18 +90,19 @@ public class J13RefineTests
     [Fact]
     public void TheArmourTabListsTheArmourInsteadOfTheArtifact()
     {
-        using (GameSession game = Enter(430001, 1, 420001, 1))
+        using (GameSession game = Enter(430101, 1, 420111, 1))
         {
             OpenRefine(game);
-            Assert.True(game.WaitFor(() => game.Screen(JingLian + "/RightItemsTran").Contains("Name \"神龙之刃·一阶\"")));
-            Assert.DoesNotContain("神龙战甲", game.Screen(JingLian + "/RightItemsTran"));
+            Assert.True(game.WaitFor(() => game.Screen(JingLian + "/RightItemsTran").Contains("Name \"法神之杖·一阶\"")));
+            Assert.DoesNotContain("法神霓裳", game.Screen(JingLian + "/RightItemsTran"));
 
             game.Player.Command("click " + JingLian + "/SJButtonBG");
-            Assert.True(game.WaitFor(() => game.Screen(JingLian + "/RightItemsTran").Contains("Name \"神龙战甲·一阶\"")));
+            Assert.True(game.WaitFor(() => game.Screen(JingLian + "/RightItemsTran").Contains("Name \"法神霓裳·一阶\"")));
             string screen = game.Screen(JingLian);
-            Assert.DoesNotContain("神龙之刃", screen);
+            Assert.DoesNotContain("法神之杖", screen);
             Assert.Contains("SJButtonBG [xuanzhong]", screen);
             Assert.Contains("BeforeParam1 \"血量\"", screen);
+            Assert.Contains("mName \"法神霓裳·二阶\"", screen);
         }
     }
 }

@@ -129,6 +129,10 @@ public class J15ShopTests
             Assert.True(game.WaitForScreen("YuanBao \"90\""));
             Assert.True(game.WaitFor(() => Carried(20001) == 3));
             Assert.Equal(2000, Me().mGameMoney);
+
+            game.Player.Command("click " + Mall + "/MallUI/QiangHua");
+            Assert.True(game.WaitFor(() => game.Screen(Mall + "/MallUI/MallList").Contains("mNameLabel \"一级强化石\"")));
+            Assert.DoesNotContain("木剑", game.Screen(Mall + "/MallUI/MallList"));
         }
     }
 
@@ -155,6 +159,8 @@ public class J15ShopTests
             MsgDispatch.AddListener(MsgID.S2C_COMM_MSG, p => alerts.Add((string)p));
             string vipGood = Mall + "/MallUI/MallList/Grid/Item13";
             game.Player.Command("key M");
+            Assert.True(game.WaitFor(() => GameObject.Find(Mall + "/MallUI/MallList/Grid/Item2") != null));
+            game.Player.Command("click " + Mall + "/MallUI/MiaoYao");
             Assert.True(game.WaitFor(() => game.Screen(vipGood).Contains("mNameLabel \"强效太阳水\"")));
             Assert.Null(GameObject.Find(vipGood + "/BuyButton"));
             game.Player.Command("click " + vipGood + "/VipBuyButton");
@@ -183,6 +189,8 @@ public class J15ShopTests
             }
             Assert.Equal(140, Me().mVCoin);
             game.Player.Command("key M");
+            Assert.True(game.WaitFor(() => GameObject.Find(Mall + "/MallUI/MallList/Grid/Item2") != null));
+            game.Player.Command("click " + Mall + "/MallUI/MiaoYao");
             Assert.True(game.WaitFor(() => GameObject.Find(vipGood + "/VipBuyButton") != null));
             game.Player.Command("click " + vipGood + "/VipBuyButton");
             game.Player.Command("click UI/ConfirmWindow/mContent/OKButton");
