@@ -97,7 +97,7 @@ public class J13RefineTests
             Assert.DoesNotContain("法神霓裳", game.Screen(JingLian + "/RightItemsTran"));
 
             game.Player.Command("click " + JingLian + "/SJButtonBG");
-            Assert.True(game.WaitFor(() => game.Screen(JingLian + "/RightItemsTran").Contains("Name \"法神霓裳·一阶\"")));
+            Assert.True(game.WaitFor(() => game.Screen(JingLian + "/RightItemsTran").Contains("Name \"法神霓裳·一阶\"") && game.Screen(JingLian).Contains("mName \"法神霓裳·二阶\"")));
             string screen = game.Screen(JingLian);
             Assert.DoesNotContain("法神之杖", screen);
             Assert.Contains("SJButtonBG [xuanzhong]", screen);
