@@ -1,6 +1,8 @@
 // Stand-in for the game server's request handling: one handler per InterClient request, changing only the state the request asks for (no game rules).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Reflection;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -14,6 +16,8 @@ namespace GameServer
     public class Handlers
     {
         private const int FlyShoeTypeId = 19067;
+        private const int RandomStoneTypeId = 10001;
+        private const int TownStoneTypeId = 10002;
         private const int AutoReviveMs = 5000;
 
         private readonly ServerState mState;
@@ -670,6 +674,14 @@ namespace GameServer
                 item.mZipNum -= Math.Max(1, Math.Min(a.Int(2), item.mZipNum));
                 PutItem(s, item.mZipNum > 0 ? item : null, position);
                 Drink(s, mState.World.Item(item.mTypeID));
+                if (item.mTypeID == RandomStoneTypeId)
+                {
+                    RandomSpot(s);
+                }
+                else if (item.mTypeID == TownStoneTypeId)
+                {
+                    Transfer(s, "bqc");
+                }
             }
             else if (InterItemDef.IsEquipment(item.mTypeID) && position >= 0)
             {
@@ -678,6 +690,28 @@ namespace GameServer
                 PutItem(s, item, slot);
                 PutItem(s, worn, position);
                 SendAttributes(s);
+            }
+        }
+
+        // A walkable cell of the player's map, read from the map file the client walks on (DisplayObjectNpcMap.GetVDMData).
+        private void RandomSpot(Session s)
+        {
+            byte[] file = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(ServerSettings.FindConfig()), "..", "StreamingAssets", "android", "map", mState.World.Map(MapOf(s)).mMapFile + ".vdm"));
+            int width = BitConverter.ToUInt16(file, 20), height = BitConverter.ToUInt16(file, 22);
+            MemoryStream cells = new MemoryStream();
+            using (ZLibStream unzip = new ZLibStream(new MemoryStream(file, 56, BitConverter.ToInt32(file, 32)), CompressionMode.Decompress))
+            {
+                unzip.CopyTo(cells);
+            }
+            byte[] map = cells.ToArray();
+            while (true)
+            {
+                int x = Random.Shared.Next(width), y = Random.Shared.Next(height);
+                if ((BitConverter.ToUInt16(map, (x * height + y) * 16 + 2) & 0x8000) == 0)
+                {
+                    MoveTo(s, MapOf(s), x, y);
+                    return;
+                }
             }
         }
 

@@ -10,6 +10,7 @@ using static GameSession;
 public class J08HookTests
 {
     const string Detect = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/smallassistantpanel(Clone)/Detect";
+    const string Shop = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/mall(Clone)/NpcShopUI/NpcList/";
     const string Hook = "UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mHookSettingPanel/";
 
     sealed class Heard : IDisposable
@@ -71,17 +72,36 @@ public class J08HookTests
         using (Heard alerts = new Heard(MsgID.S2C_COMM_MSG))
         {
             Assert.True(game.EnterWorld("战士设", 0));
+            J10NpcTaskTests.FinishFirstTask(game);
+            game.Player.Command("click UI/_dialogController/ListLabel 购买药品");
+            Assert.True(game.WaitFor(() => GameObject.Find(Shop + "Item5") != null));
+            Assert.Contains("mNameLabel \"随机传送石\"", game.Screen(Shop + "Item4"));
+            foreach (string good in new[] { "Item4", "Item5" })
+            {
+                game.Player.Command("click " + Shop + good + "/BuyButton");
+                game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/mall(Clone)/BuyPanel/SureButton");
+            }
+            Assert.True(game.WaitFor(() => Carried(10001) == 1 && Carried(10002) == 1));
+            game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuBg/closeBtnSprite");
+
             Assert.Equal("", game.Player.Command("click UI/GamePanel/DownController/buttons/SheZhi"));
             Assert.True(game.WaitFor(() => GameObject.Find("UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mBgList2") != null));
             Assert.Equal("", game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mBgList2"));
             Assert.Contains("Select", game.Screen(Hook + "hook8"));
+            Assert.Contains("[00ff00]60%[-] 时，使用 随机传送物品", game.Screen(Hook + "3_RandomProHP"));
 
+            game.Player.Command("input " + Hook + "3_RandomProHP 0.8");
+            game.Player.Command("input " + Hook + "3_EscapeHP 0.5");
+            Assert.Contains("[00ff00]80%[-] 时，使用 随机传送物品", game.Screen(Hook + "3_RandomProHP"));
+            Assert.Contains("[00ff00]50%[-] 时，使用 回城传送物品", game.Screen(Hook + "3_EscapeHP"));
             game.Player.Command("click " + Hook + "hook8");
             game.Player.Command("click " + Hook + "PickUp_White");
             game.Player.Command("click " + Hook + "SaveButton");
             Assert.Equal(0, PlayerPrefs.GetInt("hook8"));
             Assert.Equal(0, PlayerPrefs.GetInt("pickUp_White"));
             Assert.Equal(1, PlayerPrefs.GetInt("hook9"));
+            Assert.Equal(80, PlayerPrefs.GetInt("random_pro_hp"));
+            Assert.Equal(50, PlayerPrefs.GetInt("escape_pro_hp"));
 
             game.Player.Command("click " + Hook + "SelectHPButton");
             Assert.True(game.WaitFor(() => GameObject.Find(Hook + "HPMPItemTran/10042_太阳水") != null));
@@ -95,6 +115,7 @@ public class J08HookTests
             game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuContent/settingpanelcontroller(Clone)/mBgList2");
             Assert.DoesNotContain("Select", game.Screen(Hook + "hook8"));
             Assert.Contains("Select", game.Screen(Hook + "hook9"));
+            Assert.Contains("[00ff00]80%[-] 时，使用 随机传送物品", game.Screen(Hook + "3_RandomProHP"));
             game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuBg/closeBtnSprite");
 
             int x = DisplayMap.mTarget.mLogicPositionX;
@@ -102,6 +123,18 @@ public class J08HookTests
             Assert.True(game.WaitFor(() => DisplayMap.mAutoFightState == 1, 2));
             Assert.False(game.WaitFor(() => HitMonster(used) || DisplayMap.mTarget.mLogicPositionX != x, 4));
             Assert.True(Global.mInterClient.mMap.mGhosts.ContainsKey("301"));
+
+            game.Player.Command("click Game/mHookButtonSP");
+            J10NpcTaskTests.ClickObtainWay(game, "Button_0_zhuangbei", "labelLeft \"比奇森林\"", "比奇森林");
+            Assert.True(game.WaitForScreen("FlyButton"));
+            game.Player.Command("click UI/Windows/FlyButton(Clone)");
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMap.mMap_ID == "bqsl"));
+            game.Player.Command("click UI/Rotary/AttackButton");
+            Assert.True(game.WaitFor(() => Carried(10001) == 0));
+            Assert.True(game.WaitFor(() => Math.Abs(DisplayMap.mTarget.mLogicPositionX - 30) + Math.Abs(DisplayMap.mTarget.mLogicPositionY - 30) > 4, 1));
+            Assert.Equal("bqsl", Global.mInterClient.mMap.mMap_ID);
+            Assert.True(game.WaitFor(() => Carried(10002) == 0));
+            Assert.True(game.WaitFor(() => Global.mInterClient.mMap.mMap_ID == "bqc" && DisplayMap.mTarget != null && DisplayMap.mTarget.mLogicPositionX == 60));
         }
     }
 
