@@ -1290,6 +1290,10 @@ namespace GameServer
             {
                 answers = new List<NpcAnswer> { new NpcAnswer { notice = "等级不足，无法领取！" } };
             }
+            else if (answers.Exists(a => a.rank != 0 && a.rank != LevelRank(C(s))))
+            {
+                answers = new List<NpcAnswer> { new NpcAnswer { notice = "排名不符，无法领取！" } };
+            }
             else if ((claim == null || !claimed.Contains(claim.claim)) && answers.Exists(a => a.vcoin > C(s).mVCoin))
             {
                 answers = new List<NpcAnswer> { new NpcAnswer { notice = "您当前元宝不足，请充值！" } };
@@ -1310,7 +1314,7 @@ namespace GameServer
                 }
                 if (answer.window != 0)
                 {
-                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds, grade, C(s).mLevel), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
+                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds, grade, C(s).mLevel, LevelRank(C(s))), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
                     msg = Regex.Replace(msg.Replace("{mount}", grade.ToString()).Replace("{rank}", LevelRank(C(s)).ToString()), @"\{end:(\d+)\}", m => Math.Max(0, int.Parse(m.Groups[1].Value) - (int)(DateTimeOffset.UtcNow - mState.Started).TotalSeconds).ToString());
                     msg = Regex.Replace(msg, @"\{cleared:(\w+)\}", m => ClearedOf(s).GetValueOrDefault(m.Groups[1].Value).ToString());
                     s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
@@ -1398,10 +1402,10 @@ namespace GameServer
             return mState.World.times.GetValueOrDefault(name) - spent.GetValueOrDefault(name);
         }
 
-        private static string Claimed(string msg, HashSet<string> claimed, double online, int grade, int level)
+        private static string Claimed(string msg, HashSet<string> claimed, double online, int grade, int level, int rank)
         {
-            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Reached(m.Groups[1].Value, "online", online) || Reached(m.Groups[1].Value, "mount", grade) || Reached(m.Groups[1].Value, "level", level) ? m.Groups[3].Value : m.Groups[2].Value);
-            return resolved == msg ? msg : Claimed(resolved, claimed, online, grade, level);
+            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Reached(m.Groups[1].Value, "online", online) || Reached(m.Groups[1].Value, "mount", grade) || Reached(m.Groups[1].Value, "level", level) || m.Groups[1].Value == "rank" + rank ? m.Groups[3].Value : m.Groups[2].Value);
+            return resolved == msg ? msg : Claimed(resolved, claimed, online, grade, level, rank);
         }
 
         private int LevelRank(InterGhost me)
@@ -1460,8 +1464,9 @@ namespace GameServer
                 return;
             }
             int cost = good.price * count;
-            bool vcoin = good.price_type != 0;
-            if ((vcoin ? C(s).mVCoin : C(s).mGameMoney) < cost)
+            bool bound = Mall.HandlePriceType(good.price_type, 1) == 2;
+            bool vcoin = good.price_type != 0 && !bound;
+            if ((bound ? C(s).mVCoinBind : vcoin ? C(s).mVCoin : C(s).mGameMoney) < cost)
             {
                 return;
             }
@@ -1470,7 +1475,7 @@ namespace GameServer
             {
                 return;
             }
-            MoneyChanged(s, vcoin ? 0 : -cost, vcoin ? -cost : 0, 0, 0);
+            MoneyChanged(s, vcoin || bound ? 0 : -cost, vcoin ? -cost : 0, 0, bound ? -cost : 0);
             PutItem(s, mState.NewItem(good.type_id, free, count), free, count);
         }
 

@@ -96,6 +96,7 @@ namespace GameServer
             ghost.mExperienceNext = start.experienceNext;
             ghost.mGameMoney = start.gameMoney;
             ghost.mVCoin = start.vcoin;
+            ghost.mVCoinBind = start.vcoinBind;
             ghost.mX = start.x;
             ghost.mY = start.y;
             ghost.mDir = 4;

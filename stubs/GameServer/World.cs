@@ -35,6 +35,7 @@ namespace GameServer
             public int experienceNext = 100;
             public int gameMoney;
             public int vcoin;
+            public int vcoinBind;
             public List<StartItem> items = new List<StartItem>();
             public Dictionary<string, List<int>> skills = new Dictionary<string, List<int>>();
             public List<StartMail> mails = new List<StartMail>();

@@ -1,7 +1,13 @@
+using System.Linq;
 using Xunit;
 
 public class J04WorldTests
 {
+    static DisplayPixesObject Shown(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<DisplayPixesObject>().FirstOrDefault(d => d.mTextName.text.StartsWith(name));
+    }
+
     [Fact]
     public void EnteringShowsTheMapItsNpcsMonstersThePlayerAndTheMainUi()
     {
@@ -42,6 +48,31 @@ public class J04WorldTests
             Assert.DoesNotContain("mTextName \"药店老板\"", screen);
             Assert.DoesNotContain("mTextName \"金创药(小)\"", screen);
             Assert.Single(UnityEngine.Object.FindObjectsOfType<DisplayGameObjectMain>());
+        }
+    }
+
+    [Fact]
+    public void AnotherPlayersWalkMovesHimOnTheScreenAndLeavesTheNpcsWhereTheyStand()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("甲"));
+            using (J17SocialTests.Peer peer = new J17SocialTests.Peer(game, "乙"))
+            {
+                Assert.True(game.WaitFor(() => Shown("乙") != null));
+                peer.Client.Walk(0, 60, 59);
+                peer.Client.Walk(0, 60, 58);
+                peer.Client.UseSkill(100, 70, 66, 201);
+                for (int y = 57; y >= 50; y--)
+                {
+                    peer.Client.Walk(0, 60, y);
+                }
+                DisplayPixesObject other = Shown("乙");
+                Assert.True(game.WaitFor(() => other.mLogicPositionX == 60 && other.mLogicPositionY == 50));
+                Assert.Equal(new[] { 70, 66 }, new[] { Shown("鸡").mLogicPositionX, Shown("鸡").mLogicPositionY });
+                Assert.Equal(new[] { 64, 56 }, new[] { Shown("铁匠").mLogicPositionX, Shown("铁匠").mLogicPositionY });
+                Assert.Equal(new[] { 60, 60 }, new[] { DisplayMap.mTarget.mLogicPositionX, DisplayMap.mTarget.mLogicPositionY });
+            }
         }
     }
 }

@@ -146,13 +146,14 @@ public class J10NpcTaskTests
             Assert.Contains("mNameLabel \"木剑\"", panel);
             Assert.Contains("mButton4 \"扫荡\"", panel);
 
+            int potions = Owned(10011);
             game.Player.Command("click UI/Windows/dungeonspanel/mButton4");
             Assert.True(game.WaitForScreen("ButtonFont \"双倍领取\""));
             Assert.Contains("NeedVcoin \"20\"", game.Screen("UI/Windows/fbstatistics"));
-            int potions = Owned(10011);
+            Assert.True(game.WaitFor(() => Owned(10011) == potions + 1));
             game.Player.Command("click UI/Windows/fbstatistics/Button1");
             Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/fbstatistics") == null));
-            Assert.True(game.WaitFor(() => Owned(10011) == potions + 2));
+            Assert.True(game.WaitFor(() => Owned(10011) == potions + 3));
             Assert.DoesNotContain("IndexOutOfRange", errors.ToString());
 
             game.Player.Command("click UI/Windows/dungeonspanel/mButton1");
@@ -167,6 +168,7 @@ public class J10NpcTaskTests
             Assert.Contains("labelTitle \"[deb608]通关奖励:[-]\"", fbTask);
             Assert.Contains("label \"[deb608]剩余时间:   [-]04:5", fbTask);
             Assert.Null(GameObject.Find("UI/_MiniTaskController"));
+            Assert.True(game.WaitForScreen("mKillCount \"击败地宫守卫：1/10\"", 60));
 
             game.Player.Command("click UI/littleMap/mLeaveButton");
             Assert.True(game.WaitForScreen("Label_MapName \"比奇城\""));

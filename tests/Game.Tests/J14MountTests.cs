@@ -38,6 +38,7 @@ public class J14MountTests
 
     static void Fed(GameSession game, int exp)
     {
+        Assert.True(game.WaitFor(() => GameObject.Find(Train) != null));
         MountTrainPanel panel = GameObject.Find(Train).GetComponent<MountTrainPanel>();
         Assert.True(game.WaitFor(() => panel.labelExp.text == exp + "/300" && panel.spriteExp.fillAmount == exp / 300f));
     }

@@ -133,6 +133,15 @@ public class J15ShopTests
             game.Player.Command("click " + Mall + "/MallUI/QiangHua");
             Assert.True(game.WaitFor(() => game.Screen(Mall + "/MallUI/MallList").Contains("mNameLabel \"一级强化石\"")));
             Assert.DoesNotContain("木剑", game.Screen(Mall + "/MallUI/MallList"));
+
+            Assert.Contains("BangYuan \"20\"", game.Screen(Mall + "/Coins"));
+            game.Player.Command("click " + Mall + "/MallUI/BangDing");
+            Assert.True(game.WaitFor(() => game.Screen(Mall + "/MallUI/MallList/Grid/Item22").Contains("mNameLabel \"金创药(中)\"")));
+            game.Player.Command("click " + Mall + "/MallUI/MallList/Grid/Item22/BuyButton");
+            game.Player.Command("click " + Mall + "/BuyPanel/SureButton");
+            Assert.True(game.WaitForScreen("BangYuan \"15\""));
+            Assert.True(game.WaitFor(() => Carried(10045) == 1));
+            Assert.Equal(90, Me().mVCoin);
         }
     }
 

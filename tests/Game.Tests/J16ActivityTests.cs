@@ -99,19 +99,28 @@ public class J16ActivityTests
                 game.Player.Command("click " + KaiFu + "/mButtonGrid/冲级排行");
                 Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mTop").Contains("mParamTypeLabel \"我的排名：\"")));
                 Assert.Contains("mParamLabel \"2\"", game.Screen(KaiFu + "/mTop"));
-                Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mObjGrid/01").Contains("LQButtonBG [huianniu]")));
+                Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mObjGrid/00").Contains("LQButtonBG [huianniu]")));
+                Assert.Contains("LQButtonBG [lvanniu]", game.Screen(KaiFu + "/mObjGrid/01"));
+                Assert.Contains("LQButtonBG [huianniu]", game.Screen(KaiFu + "/mObjGrid/02"));
+                game.Player.Command("click " + KaiFu + "/mObjGrid/00/LQButton");
+                Assert.True(game.WaitForScreen("排名不符，无法领取！"));
                 game.Player.Command("click " + KaiFu + "/mObjGrid/01/LQButton");
-                Assert.True(game.WaitForScreen("等级不足，无法领取！"));
+                Assert.True(game.WaitFor(() => Carried(10057) == 6));
+                Assert.True(game.WaitFor(() => GameObject.Find(KaiFu + "/mObjGrid/01/YLQ") != null));
+                Assert.Equal(0, Carried(20002));
+
+                InterGhost other = game.Server.State.FindCharacter("乙");
+                System.Func<int, bool> otherHas = typeId => { lock (game.Server.State.Lock) return other.mItems.Values.Cast<InterItem>().Any(i => i.mTypeID == typeId); };
+                peer.Client.IconTalk("kfdj", string.Empty, "2");
+                peer.Client.IconTalk("kfdj", string.Empty, "1");
+                Assert.True(game.WaitFor(() => otherHas(20002)));
+                Assert.False(otherHas(10057));
 
                 ClaimLevelGift(game, "1", 2);
                 OpenActivity(game, "开服活动");
                 game.Player.Command("click " + KaiFu + "/mButtonGrid/冲级排行");
                 Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mTop").Contains("mParamLabel \"1\"")));
-                Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mObjGrid/01").Contains("LQButtonBG [lvanniu]")));
-                Assert.Contains("LQButtonBG [huianniu]", game.Screen(KaiFu + "/mObjGrid/02"));
-                game.Player.Command("click " + KaiFu + "/mObjGrid/01/LQButton");
-                Assert.True(game.WaitFor(() => Carried(10057) == 6));
-                Assert.True(game.WaitFor(() => GameObject.Find(KaiFu + "/mObjGrid/01/YLQ") != null));
+                Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mObjGrid/00").Contains("LQButtonBG [lvanniu]")));
                 peer.Client.IconTalk("kfdj", string.Empty, "100");
                 Assert.True(game.WaitFor(() => peer.Talks.Exists(m => m.StartsWith("dengji_bj|") && m.EndsWith("#2?"))));
             }

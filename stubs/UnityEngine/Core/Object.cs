@@ -207,9 +207,16 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Of(from.GetType()))
                 if (!typeof(Delegate).IsAssignableFrom(f.FieldType) && (FromStandIn(f.DeclaringType)
-                    || ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && (f.Attributes & FieldAttributes.NotSerialized) == 0)))
+                    || ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && SerializedType(f.FieldType))))
                     f.SetValue(to, f.GetValue(from));
         }
+
+        static bool SerializedType(Type t) =>
+            t.IsValueType || t == typeof(string) || t.IsArray || typeof(Object).IsAssignableFrom(t)
+            || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || SerializableClass(t);
+
+        static bool SerializableClass(Type t) =>
+            t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace?.StartsWith("System") != true;
 
         internal static void Remap(Component c, Dictionary<object, object> map)
         {
@@ -240,10 +247,10 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(t);
-                foreach (object e in (IList)v) list.Add(e != null && !(e is Object) && e.GetType().IsDefined(typeof(SerializableAttribute), false) ? CopySerializable(e, map) : RemapOne(e, map));
+                foreach (object e in (IList)v) list.Add(e != null && SerializableClass(e.GetType()) ? CopySerializable(e, map) : RemapOne(e, map));
                 return list;
             }
-            return v;
+            return SerializableClass(t) ? CopySerializable(v, map) : v;
         }
 
         static readonly MethodInfo s_memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);

@@ -60,6 +60,7 @@ public class XmlDataParse : MonoBehaviour
 	private int mItemSeed;
 	private int mPendingTaskID;
 	private readonly Dictionary<string, string> mNpcSounds = new Dictionary<string, string>();
+	private float mPickUpTime;
 
 	void Awake()
 	{
@@ -92,6 +93,24 @@ public class XmlDataParse : MonoBehaviour
 		if (TaskLabels.Count == 0 && MiniTaskController.Instance != null && MiniTaskController.Instance._TaskLabelData != null)
 		{
 			TaskLabels = MiniTaskController.Instance._TaskLabelData.tasklabels;
+		}
+	}
+
+	void Update()
+	{
+		if (!BeginPickUp || DisplayMap.mTarget == null || DisplayMap.mTarget.mState != GameConst.StateStop)
+		{
+			return;
+		}
+		mPickUpTime += Time.deltaTime;
+		if (mPickUpTime < 0.5f)
+		{
+			return;
+		}
+		mPickUpTime = 0f;
+		if (!CanPickUpItem(false))
+		{
+			BeginPickUp = false;
 		}
 	}
 
