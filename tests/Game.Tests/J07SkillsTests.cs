@@ -49,6 +49,7 @@ public class J07SkillsTests
             Assert.Contains("4_Item怒雷天噬\n    labelName \"怒雷天噬\"\n    labelLevel \"[ddc69c]Lv.[-][ff9d08]1[-]\"", list.Replace("\r", ""));
             Assert.Contains("labelName \"小炎球术\"\n    labelLevel \"[ff0000]3级可学习[-]\"", list.Replace("\r", ""));
 
+            Assert.True(game.WaitFor(() => !game.Screen(Menu + "AfMenuContent/skill(Clone)/itemGrid/4_Item怒雷天噬").Contains("selectLight")));
             Assert.Equal("", game.Player.Command("click " + Menu + "AfMenuContent/skill(Clone)/itemGrid/4_Item怒雷天噬"));
             Assert.True(game.WaitForScreen("mCurSkillTips \"发出火球攻击目标\""));
             Assert.Contains("mCurSkillState \"1\"", game.Screen(Menu + "AfMenuContent"));
