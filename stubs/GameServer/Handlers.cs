@@ -1274,6 +1274,7 @@ namespace GameServer
             NpcAnswer spend = answers.Find(a => a.spend != null);
             NpcAnswer claim = answers.Find(a => a.claim != null);
             int grade = mState.World.mount.GradeOf(C(s));
+            int rank = LevelRank(C(s));
             if (spend != null && Left(spent, spend.spend) <= 0)
             {
                 answers = new List<NpcAnswer> { new NpcAnswer { notice = spend.taken } };
@@ -1286,11 +1287,7 @@ namespace GameServer
             {
                 answers = new List<NpcAnswer> { new NpcAnswer { notice = "坐骑等阶不足，无法领取！" } };
             }
-            else if (answers.Exists(a => a.level > C(s).mLevel))
-            {
-                answers = new List<NpcAnswer> { new NpcAnswer { notice = "等级不足，无法领取！" } };
-            }
-            else if (answers.Exists(a => a.rank != 0 && a.rank != LevelRank(C(s))))
+            else if (answers.Exists(a => a.rank != 0 && a.rank != rank))
             {
                 answers = new List<NpcAnswer> { new NpcAnswer { notice = "排名不符，无法领取！" } };
             }
@@ -1314,8 +1311,8 @@ namespace GameServer
                 }
                 if (answer.window != 0)
                 {
-                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds, grade, C(s).mLevel, LevelRank(C(s))), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
-                    msg = Regex.Replace(msg.Replace("{mount}", grade.ToString()).Replace("{rank}", LevelRank(C(s)).ToString()), @"\{end:(\d+)\}", m => Math.Max(0, int.Parse(m.Groups[1].Value) - (int)(DateTimeOffset.UtcNow - mState.Started).TotalSeconds).ToString());
+                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds, grade, rank), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
+                    msg = Regex.Replace(msg.Replace("{mount}", grade.ToString()).Replace("{rank}", rank.ToString()), @"\{end:(\d+)\}", m => Math.Max(0, int.Parse(m.Groups[1].Value) - (int)(DateTimeOffset.UtcNow - mState.Started).TotalSeconds).ToString());
                     msg = Regex.Replace(msg, @"\{cleared:(\w+)\}", m => ClearedOf(s).GetValueOrDefault(m.Groups[1].Value).ToString());
                     s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
                 }
@@ -1402,10 +1399,10 @@ namespace GameServer
             return mState.World.times.GetValueOrDefault(name) - spent.GetValueOrDefault(name);
         }
 
-        private static string Claimed(string msg, HashSet<string> claimed, double online, int grade, int level, int rank)
+        private static string Claimed(string msg, HashSet<string> claimed, double online, int grade, int rank)
         {
-            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Reached(m.Groups[1].Value, "online", online) || Reached(m.Groups[1].Value, "mount", grade) || Reached(m.Groups[1].Value, "level", level) || m.Groups[1].Value == "rank" + rank ? m.Groups[3].Value : m.Groups[2].Value);
-            return resolved == msg ? msg : Claimed(resolved, claimed, online, grade, level, rank);
+            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Reached(m.Groups[1].Value, "online", online) || Reached(m.Groups[1].Value, "mount", grade) || m.Groups[1].Value == "rank" + rank ? m.Groups[3].Value : m.Groups[2].Value);
+            return resolved == msg ? msg : Claimed(resolved, claimed, online, grade, rank);
         }
 
         private int LevelRank(InterGhost me)
