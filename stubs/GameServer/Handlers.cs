@@ -1311,7 +1311,7 @@ namespace GameServer
                 }
                 if (answer.window != 0)
                 {
-                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds, grade, rank), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
+                    string msg = Regex.Replace(Claimed(answer.msg, claimed, (DateTimeOffset.UtcNow - mState.Entered[C(s).mName]).TotalSeconds, grade, rank, C(s).mGender), @"\{left:(\w+)\}", m => Left(spent, m.Groups[1].Value).ToString());
                     msg = Regex.Replace(msg.Replace("{mount}", grade.ToString()).Replace("{rank}", rank.ToString()), @"\{end:(\d+)\}", m => Math.Max(0, int.Parse(m.Groups[1].Value) - (int)(DateTimeOffset.UtcNow - mState.Started).TotalSeconds).ToString());
                     msg = Regex.Replace(msg, @"\{cleared:(\w+)\}", m => ClearedOf(s).GetValueOrDefault(m.Groups[1].Value).ToString());
                     s.Send(InterRecEvent.NPC_TALK_WINDOW, new Dictionary<object, object> { { "windowid", answer.window }, { "talkid", answer.talkid }, { "srcid", npcId }, { "msg", msg } });
@@ -1331,14 +1331,15 @@ namespace GameServer
                 }
                 if (answer.item != 0)
                 {
-                    SendItemDefs(s, new[] { answer.item });
+                    int item = answer.woman != 0 && C(s).mGender == 201 ? answer.woman : answer.item;
+                    SendItemDefs(s, new[] { item });
                     if (answer.position != null)
                     {
-                        PutItem(s, mState.NewItem(answer.item, answer.position.Value, answer.count), answer.position.Value);
+                        PutItem(s, mState.NewItem(item, answer.position.Value, answer.count), answer.position.Value);
                     }
                     else
                     {
-                        Give(s, new List<InterItem> { mState.NewItem(answer.item, -1, answer.count) });
+                        Give(s, new List<InterItem> { mState.NewItem(item, -1, answer.count) });
                     }
                 }
                 if (answer.def != 0)
@@ -1399,10 +1400,10 @@ namespace GameServer
             return mState.World.times.GetValueOrDefault(name) - spent.GetValueOrDefault(name);
         }
 
-        private static string Claimed(string msg, HashSet<string> claimed, double online, int grade, int rank)
+        private static string Claimed(string msg, HashSet<string> claimed, double online, int grade, int rank, int gender)
         {
-            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Reached(m.Groups[1].Value, "online", online) || Reached(m.Groups[1].Value, "mount", grade) || m.Groups[1].Value == "rank" + rank ? m.Groups[3].Value : m.Groups[2].Value);
-            return resolved == msg ? msg : Claimed(resolved, claimed, online, grade, rank);
+            string resolved = Regex.Replace(msg, @"\{(\w+):([^{}|]*)\|([^{}|]*)\}", m => claimed.Contains(m.Groups[1].Value) || Reached(m.Groups[1].Value, "online", online) || Reached(m.Groups[1].Value, "mount", grade) || m.Groups[1].Value == "rank" + rank || m.Groups[1].Value == "gender" + gender ? m.Groups[3].Value : m.Groups[2].Value);
+            return resolved == msg ? msg : Claimed(resolved, claimed, online, grade, rank, gender);
         }
 
         private int LevelRank(InterGhost me)

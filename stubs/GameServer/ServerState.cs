@@ -108,7 +108,7 @@ namespace GameServer
             }
             foreach (World.StartItem item in start.items)
             {
-                InterItem startItem = NewItem(item.typeId, item.position, item.count);
+                InterItem startItem = NewItem(item.woman != 0 && gender == 201 ? item.woman : item.typeId, item.position, item.count);
                 startItem.mUpgradeCount = item.upgrade;
                 ghost.mItems[item.position] = startItem;
             }

@@ -12,6 +12,7 @@ namespace GameServer
         public class StartItem
         {
             public int typeId;
+            public int woman;
             public int position;
             public int count = 1;
             public int upgrade;

@@ -57,7 +57,7 @@ public class GameSession : IDisposable
         Player.Command("click UI/Login/login/mStartFunction");
         if (!WaitFor(() => GameObject.Find("UI/Login/characterpanel/CreatName") != null)) return false;
         if (job >= 0) Player.Command("click UI/Login/characterpanel/ShowJobButton" + job);
-        if (female) Player.Command("click UI/Login/characterpanel/SexNv");
+        Player.Command("click UI/Login/characterpanel/" + (female ? "SexNv" : "SexNan"));
         Player.Command("input UI/Login/characterpanel/CreatName " + name);
         Player.Command("key Return");
         Player.Command("click UI/Login/characterpanel/EnterGameButton");

@@ -51,10 +51,15 @@ public class J03CharacterTests
             account.Characters.Add(game.Server.State.NewCharacter("李逍遥", 101, 200));
             game.Player.Command("click UI/Login/login/mStartFunction");
             Assert.True(game.WaitForScreen("CharName \"李逍遥\""));
-            game.Player.Command("click UI/Login/characterpanel/DeleCharButton");
-            string code = GameObject.Find("UI/Login/characterpanel/mTipPanel/mCodeLabel").GetComponent<UILabel>().text;
+            game.Player.Command("click UI/Login/characterpanel/SelectObj/mChars1");
+            Assert.True(game.WaitForScreen("EnterButtonText \"创建人物\""));
+            Assert.DoesNotContain("SelectObj", game.Screen("UI/Login/characterpanel"));
+            game.Player.Command("click UI/Login/characterpanel/RTAnchor/BackButton");
+            Assert.True(game.WaitForScreen("CharName \"李逍遥\""));
+            game.Player.Command("click UI/Login/characterpanel/SelectObj/DeleCharButton");
+            string code = GameObject.Find("UI/Login/characterpanel/mTipPanel/mCodePanel/mCodeLabel").GetComponent<UILabel>().text;
             Assert.Contains("请输入验证码以确认删除角色", game.Screen());
-            game.Player.Command("input UI/Login/characterpanel/mTipPanel/mCodeInput " + code);
+            game.Player.Command("input UI/Login/characterpanel/mTipPanel/mCodePanel/mCodeInput " + code);
             game.Player.Command("click UI/Login/characterpanel/mTipPanel/SureButton");
             Assert.True(game.WaitForScreen("EnterButtonText \"创建人物\""));
             Assert.Empty(account.Characters);
@@ -77,6 +82,7 @@ public class J03CharacterTests
             game.Player.Command("key Return");
             game.Player.Command("click UI/Login/characterpanel/EnterGameButton");
             Assert.True(game.WaitForScreen("你输入的名字已被占用，请重新输入！"));
+            Assert.DoesNotContain("mCodePanel", game.Screen("UI/Login/characterpanel/mTipPanel"));
             Assert.Null(DisplayMap.mTarget);
             Assert.Contains("characterpanel", game.Screen());
         }

@@ -156,6 +156,17 @@ public class J12EquipTests
             Assert.Contains("labelUp \"木剑\"", screen);
             Assert.Contains("labelUp \"裁决之杖\"", screen);
             Assert.Contains("labelLeft \"比奇森林\"", screen);
+
+            Assert.True(game.WaitFor(() => GameObject.Find("UI/Windows/equipquickpush") != null));
+            game.Player.Command("click UI/Windows/equipquickpush/CloseButton");
+            game.Player.Command("click " + Window + "/AfMenuBg/closeBtnSprite");
+            game.Player.Command("click UI/GamePanel/LeftTop/RolePanel/SmallAssistantButton");
+            Assert.True(game.WaitFor(() => GameObject.Find(Assistant) != null));
+            game.Player.Command("click " + Assistant + "/Button_6_shenqi");
+            Assert.True(game.WaitForScreen("labelMid \"领取神器神甲礼包\""));
+            Assert.Contains("downTitle \"神器提升途径\"", game.Screen(ObtainWay));
+            game.Player.Command("click " + ObtainWay + "/rowPanel/rowGrid/Row(Clone)");
+            Assert.True(game.WaitFor(() => game.Screen("UI/Windows/equipquickpush").Contains("mNameLabel \"天魔神甲\"")));
             MsgDispatch.RemoveListener(MsgID.S2C_COMM_MSG, alerts.Add);
         }
     }
@@ -192,6 +203,25 @@ public class J12EquipTests
             game.Player.Command("click UI/Windows/equipquickpush/buttonGet");
             Assert.True(game.WaitFor(() => PositionOf(20002) >= 0 && PositionOf(30002) >= 0));
             Assert.Null(GameObject.Find("UI/Windows/equipquickpush"));
+        }
+    }
+
+    [Fact]
+    public void AWomanIsGivenWomensClothesAndWearsThem()
+    {
+        using (GameSession game = new GameSession())
+        {
+            Assert.True(game.EnterWorld("乙女", 0, true));
+            Assert.True(game.WaitForScreen("mNameLabel \"天魔神甲(女)\""));
+            game.Player.Command("click UI/Windows/equipquickpush/buttonGet");
+            Assert.True(game.WaitFor(() => PositionOf(30012) >= 0));
+            game.Player.Command("click UI/GamePanel/DownController/buttons/BeiBao");
+            Assert.True(game.WaitFor(() => game.Screen(Content + "/equip(Clone)/ItemPanel").Contains("mEquipTitle")));
+            Assert.DoesNotContain("Notavailable", game.Screen(Content + "/equip(Clone)/ItemPanel"));
+            EquipFromBag(game, 30011);
+            EquipFromBag(game, 30012);
+            Assert.Equal(int.MinValue, PositionOf(30001));
+            Assert.Equal(int.MinValue, PositionOf(30002));
         }
     }
 }

@@ -110,6 +110,13 @@ public class J13AdvanceTests
             Assert.True(game.WaitFor(() => !Global.mInterClient.mMainCharacter.mItems.Values.Cast<InterItem>().Any(it => it.mTypeID == 20011)));
             Assert.True(game.WaitFor(() => !effect.activeSelf));
             Assert.DoesNotContain("青铜剑\"", game.Screen(JinJie + "/RightItemsTran"));
+
+            game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuBg/closeBtnSprite");
+            J13ForgeTests.Wear(game, 20012);
+            game.Player.Command("click UI/GamePanel/DownController/buttons/DuanZao");
+            Assert.True(game.WaitFor(() => GameObject.Find(J13ForgeTests.QiangHua) != null && J13ForgeTests.RightItem("精良青铜剑") != null));
+            game.Player.Command("click UI/AfWindowMgr/FullShield(Clone)/Whole/AfMenuBg/items/洗炼");
+            Assert.True(game.WaitForScreen("CanPrayLabel \"(各属性最高可洗炼至3星)\""));
         }
     }
 

@@ -12,7 +12,7 @@ public class J13ForgeTests
 {
     const string Window = "UI/AfWindowMgr/FullShield(Clone)/Whole";
     const string Content = Window + "/AfMenuContent";
-    const string QiangHua = Content + "/newqianghua(Clone)";
+    internal const string QiangHua = Content + "/newqianghua(Clone)";
     const string XiangQian = Content + "/xiangqian(Clone)";
     const string BreakDown = Content + "/onekeybreakdownpanel(Clone)";
     const string FaBao = Content + "/fabao(Clone)";
@@ -89,7 +89,7 @@ public class J13ForgeTests
         return game.Server.State.FindCharacter("铸剑师").mItems.TryGetValue(position, out item) ? (InterItem)item : null;
     }
 
-    static SevenDayItem RightItem(string name)
+    internal static SevenDayItem RightItem(string name)
     {
         return GameObject.Find(QiangHua + "/RightItemsTran").GetComponentsInChildren<SevenDayItem>().FirstOrDefault(it => it.Name != null && it.Name.text == name);
     }

@@ -94,7 +94,7 @@ public class J16ActivityTests
             Assert.True(game.WaitFor(() => Carried(19066) == 6 && Carried(10057) == 1));
             Assert.True(game.WaitFor(() => GameObject.Find(KaiFu + "/mObjGrid/01/YLQ") != null));
 
-            using (J17SocialTests.Peer peer = new J17SocialTests.Peer(game, "乙"))
+            using (J17SocialTests.Peer peer = new J17SocialTests.Peer(game, "乙", 201))
             {
                 game.Player.Command("click " + KaiFu + "/mButtonGrid/冲级排行");
                 Assert.True(game.WaitFor(() => game.Screen(KaiFu + "/mTop").Contains("mParamTypeLabel \"我的排名：\"")));
@@ -113,8 +113,9 @@ public class J16ActivityTests
                 System.Func<int, bool> otherHas = typeId => { lock (game.Server.State.Lock) return other.mItems.Values.Cast<InterItem>().Any(i => i.mTypeID == typeId); };
                 peer.Client.IconTalk("kfdj", string.Empty, "2");
                 peer.Client.IconTalk("kfdj", string.Empty, "1");
-                Assert.True(game.WaitFor(() => otherHas(20002)));
-                Assert.False(otherHas(10057));
+                Assert.True(game.WaitFor(() => otherHas(20002) && otherHas(30012)));
+                Assert.False(otherHas(10057) || otherHas(30002));
+                Assert.True(game.WaitFor(() => peer.Talks.Exists(m => m.StartsWith("dengji_bj|20002x1_30012x1#"))));
 
                 ClaimLevelGift(game, "1", 2);
                 OpenActivity(game, "开服活动");

@@ -27,7 +27,7 @@ public class J17SocialTests
         readonly List<int> mGot = new List<int>();
         public readonly List<string> Talks = new List<string>();
 
-        public Peer(GameSession game, string name)
+        public Peer(GameSession game, string name, int gender = 200)
         {
             GameServer.Server server = game.Server;
             string user = "peer-" + name;
@@ -44,7 +44,7 @@ public class J17SocialTests
             Assert.True(game.WaitFor(() => mGot.Contains((int)InterRecEvent.CONNECT)));
             Client.Authenticate(101, token, 1999, 0);
             Assert.True(game.WaitFor(() => mGot.Contains((int)InterRecEvent.GATEWAY_AUTH)));
-            Client.CreateCharacter(name, 101, 200, 1, "");
+            Client.CreateCharacter(name, 101, gender, 1, "");
             Assert.True(game.WaitFor(() => mGot.Contains((int)InterRecEvent.CREATE_CHARACTER)));
             Client.EnterGame(name);
             Assert.True(game.WaitFor(() => mGot.Contains((int)InterRecEvent.MAP_ENTER)));

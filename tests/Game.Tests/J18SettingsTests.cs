@@ -75,7 +75,7 @@ public class J18SettingsTests
         {
             game.Player.Command("click " + Panel + "/ChangeRoleButton");
             Assert.True(game.WaitFor(() => game.Screen("UI/Login/characterpanel").Contains("CharName \"setter\"")));
-            game.Player.Command("click UI/Login/characterpanel/mChars1");
+            game.Player.Command("click UI/Login/characterpanel/SelectObj/mChars1");
             game.Player.Command("input UI/Login/characterpanel/CreatName other");
             game.Player.Command("key Return");
             game.Player.Command("click UI/Login/characterpanel/EnterGameButton");

@@ -73,10 +73,13 @@ namespace UnityEngine
             return p == null ? !m_asset : p.m_gameObject.m_live;
         }
 
-        internal static void UpdateLive(GameObject go)
+        internal static void UpdateLive(GameObject go) => UpdateLive(go, false);
+
+        static void UpdateLive(GameObject go, bool filled)
         {
             bool live = go.ComputeLive();
             if (live == go.m_live) return;
+            if (live && !filled) FillAsleep(go);
             go.m_live = live;
             foreach (Component c in go.m_components.ToArray())
             {
@@ -92,12 +95,12 @@ namespace UnityEngine
                 if (child.m_parent == go.m_transform)
                 {
                     if (live && !child.m_gameObject.m_activeSelf) FillAsleep(child.m_gameObject);
-                    UpdateLive(child.m_gameObject);
+                    UpdateLive(child.m_gameObject, live);
                 }
         }
 
-        // Unity loads the serialized fields of a scene's or prefab's inactive objects with it, before their Awake
-        static void FillAsleep(GameObject go)
+        // Unity loads the serialized fields of a scene's or prefab's objects, inactive ones too, with it, before any of their Awakes
+        internal static void FillAsleep(GameObject go)
         {
             Transform[] children = go.m_transform.m_children.ToArray();
             foreach (Component c in go.m_components.ToArray())

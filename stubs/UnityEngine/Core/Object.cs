@@ -280,7 +280,11 @@ namespace UnityEngine
             try
             {
                 FillFields(mb, mb.transform, made, 0);
-                foreach (GameObject child in made) child.SetActive(true);
+                foreach (GameObject child in made)
+                {
+                    child.SetActive(true);
+                    if (!child.m_live) GameObject.FillAsleep(child);
+                }
             }
             finally
             {
