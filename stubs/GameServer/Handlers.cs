@@ -1474,7 +1474,13 @@ namespace GameServer
                 return;
             }
             MoneyChanged(s, vcoin || bound ? 0 : -cost, vcoin ? -cost : 0, 0, bound ? -cost : 0);
-            PutItem(s, mState.NewItem(good.type_id, free, count), free, count);
+            int each = mState.World.Item(good.type_id)?.mOverLay == 1 ? 1 : count;
+            List<InterItem> bought = new List<InterItem>();
+            for (int i = 0; i < count; i += each)
+            {
+                bought.Add(mState.NewItem(good.type_id, -1, each));
+            }
+            Give(s, bought);
         }
 
         public void NpcRepair(Session s, Args a)

@@ -27,10 +27,7 @@ public class J13AdvanceTests
     static GameSession WithSwords(int swords)
     {
         GameSession game = Enter(1);
-        for (int i = 0; i < swords; i++)
-        {
-            J13ForgeTests.Buy(game, 20011, 1);
-        }
+        J13ForgeTests.Buy(game, 20011, swords);
         return game;
     }
 
