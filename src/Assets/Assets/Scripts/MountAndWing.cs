@@ -750,7 +750,7 @@ public class MountAndWing : CustomBehavior
 
         WingLevelupParam w = MakeWingLevelupParam(array);
 
-        wingLevelupParamDic.Add(wingid, w);
+        wingLevelupParamDic[wingid] = w;
 
     }
 
