@@ -109,7 +109,14 @@ namespace AFEngine
 			string cacheFile = CacheFile(info);
 			if (cacheFile != null && File.Exists(cacheFile))
 			{
-				bytes = File.ReadAllBytes(cacheFile);
+				try
+				{
+					bytes = File.ReadAllBytes(cacheFile);
+				}
+				catch (Exception e)
+				{
+					error = e.Message;
+				}
 			}
 			else if (IsRemote(info.Url))
 			{
@@ -120,7 +127,14 @@ namespace AFEngine
 				www.Dispose();
 				if (error == null && cacheFile != null)
 				{
-					File.WriteAllBytes(cacheFile, bytes);
+					try
+					{
+						File.WriteAllBytes(cacheFile, bytes);
+					}
+					catch (Exception e)
+					{
+						Debug.Log("Loader: " + cacheFile + " " + e.Message);
+					}
 				}
 			}
 			else
@@ -139,7 +153,14 @@ namespace AFEngine
 			object result = null;
 			if (error == null)
 			{
-				result = MakeResult(info, bytes);
+				try
+				{
+					result = MakeResult(info, bytes);
+				}
+				catch (Exception e)
+				{
+					Debug.Log("Loader: " + info.Url + " " + e.Message);
+				}
 			}
 			else
 			{
