@@ -17,6 +17,18 @@ public class ExpController : MonoBehaviour
         MsgDispatch.AddListener(ActionDef.MainUIScreenChange, AdjustScreen);
         MsgDispatch.AddListener(ActionDef.MainCharacterExperienceChange, UpdateExperience);
     }
+    void OnEnable()
+    {
+        if (!isGrowing && nowExp != targetInt)
+        {
+            isGrowing = true;
+            StartCoroutine(AddExp());
+        }
+    }
+    void OnDisable()
+    {
+        isGrowing = false;
+    }
     void OnDestroy()
     {
         MsgDispatch.RemoveListener(ActionDef.MainUIScreenChange, AdjustScreen);
@@ -59,9 +71,9 @@ public class ExpController : MonoBehaviour
         {
             return;
         }
-        isGrowing = true;
         if (this.gameObject.activeInHierarchy)
         {
+            isGrowing = true;
             StartCoroutine(AddExp());
         }
     }
