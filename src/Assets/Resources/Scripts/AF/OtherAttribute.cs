@@ -211,6 +211,12 @@ public class OtherAttribute : CustomBehavior {
 	
 	private void LoadStat(InterGhost ig)
 	{
+		for(int i = 0;i<statArr.Count;i++){
+			if(statArr[i] != null){
+				Destroy(statArr[i].gameObject);
+			}
+		}
+		statArr.Clear();
 		if(ig.yuanshenlevel > 0) {
 			CreateStat("yuanshenb", 1);
 		}
