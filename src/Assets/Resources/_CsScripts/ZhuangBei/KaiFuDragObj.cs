@@ -49,7 +49,7 @@ public class KaiFuDragObj : MonoBehaviour {
             int b = 0;
             if (int.TryParse(ButtonFont, out n))
             {
-                if (int.TryParse(centerZiLbl.text, out b))
+                if (int.TryParse(msg.Split('#').Length > 1 ? msg.Split('#')[1].Split('_')[0] : centerZiLbl.text, out b))
                 {
                     string v = "[ffffff]";
                     if (n >= b)
