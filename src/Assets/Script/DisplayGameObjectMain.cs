@@ -1108,7 +1108,7 @@ public class DisplayGameObjectMain : DisplayObjectPlayer
 					if (CanGoto(startx / 2, starty / 2))
 					{
 						fubenNavigate.movingToDes = true;
-						fubenNavigate.desPos = new Vector2(cornerDes - moreDistance, diff - moreDistance);
+						fubenNavigate.desPos = new Vector2(startx / 2, starty / 2);
 						Goto(startx / 2, starty / 2);
 					}
 				}
