@@ -152,6 +152,7 @@ public class FaBao : MonoBehaviour
 		else if(msg == "0")	//法宝已满级
 		{
 			Global.Alert("您的炼器已满级");
+			return;
 		}
 		
 		string jinglian_msg = default_msg.Split('#')[0];
