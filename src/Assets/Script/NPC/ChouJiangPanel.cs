@@ -497,6 +497,7 @@ public class ChouJiangPanel : MonoBehaviour
 
     void PHPChouJiangDone(object retVal, object param)
     {
+        running = false;
         JsonData jd = JsonMapper.ToObject((string)retVal);
         int code = int.Parse(jd["code"].ToString());
         switch (code)
@@ -517,6 +518,7 @@ public class ChouJiangPanel : MonoBehaviour
                 nowAngle = 0f;
                 isCross15 = false;
                 isDengShan = false;
+                running = true;
                 break;
         }
     }
