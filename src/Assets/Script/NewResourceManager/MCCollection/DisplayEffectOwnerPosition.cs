@@ -15,7 +15,8 @@ public class DisplayEffectOwnerPosition : DisplayEffect
     {
         base.TheInit();
         DisplayObjectPlayer target = DisplayMap.mLayerMid.find_object(mParam.ownerID) as DisplayObjectPlayer;
-        mOwner.EffectObj = target.CloneEffect(2.5f);
+        if (target != null)
+            mOwner.EffectObj = target.CloneEffect(2.5f);
         mOwner.completeCallBack = processComplete1;
         mPosition.completeCallBack = processComplete3;
         mOwner.TheInit();
