@@ -24,6 +24,8 @@ public class DisplayEffectOwnerFlyPosition : DisplayEffect
         base.TheInit();
 
         DisplayObjectPlayer target = DisplayMap.mLayerMid.find_object(mParam.ownerID) as DisplayObjectPlayer;
+        if (target == null)
+            return;
         GameObject atk = GameMsgReceive.CloneAttackEffect(true);
         atk.transform.parent = Global.mGameReceive.transform;
         atk.transform.localPosition = target.gameObject.transform.localPosition - target.Clothing_sprite.gameObject.transform.localPosition /2 ;
