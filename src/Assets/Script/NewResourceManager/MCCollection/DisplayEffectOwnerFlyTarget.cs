@@ -28,8 +28,11 @@ public class DisplayEffectOwnerFlyTarget : DisplayEffect
         atk.transform.parent = Global.mGameReceive.transform;
         
         DisplayObjectPlayer owner = DisplayMap.mLayerMid.find_object(mParam.ownerID) as DisplayObjectPlayer;
-        atk.transform.localPosition = owner.gameObject.transform.localPosition;
-        TargetTransform = owner.gameObject.transform.localPosition;
+        if (owner != null)
+        {
+            atk.transform.localPosition = owner.gameObject.transform.localPosition;
+        }
+        TargetTransform = atk.transform.localPosition;
         tk2dSprite comp = atk.GetComponent<tk2dSprite>();
 
         mMapFly = atk.GetComponent<DisplayEffectMapFly>();
@@ -50,7 +53,7 @@ public class DisplayEffectOwnerFlyTarget : DisplayEffect
         mTarget.TheInit();
         
         mFly.mCurrentDir = 0;
-        mTarget.mCurrentDir = (owner.mPlayer.Direction <= 4) ? -1 : -2;
+        mTarget.mCurrentDir = (owner == null || owner.mPlayer.Direction <= 4) ? -1 : -2;
     }
 
     public override void TheUpdate()
