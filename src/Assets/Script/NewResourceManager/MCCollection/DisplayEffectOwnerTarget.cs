@@ -46,7 +46,10 @@ public class DisplayEffectOwnerTarget : DisplayEffect
     {
         DisplayObjectPlayer obj = DisplayMap.mLayerMid.find_object(mParam.ownerID) as DisplayObjectPlayer;
         if (obj == null)
+        {
+            processComplete2();
             return;
+        }
         Vector3 vec = obj.gameObject.transform.localPosition;
         mOwner.Draw(null, (int)vec.x, (int)vec.y);
         if(target != null)
