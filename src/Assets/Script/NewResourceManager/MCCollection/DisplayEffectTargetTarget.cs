@@ -40,9 +40,6 @@ public class DisplayEffectTargetTarget : DisplayEffect
 
     public override void TheUpdate()
     {
-        DisplayObjectPlayer obj = DisplayMap.mLayerMid.find_object(mParam.ownerID) as DisplayObjectPlayer;
-        if (obj == null)
-            return;
         if (target != null)
         {
             mTarget1.Draw(null, target.mPixelPositionX, -target.mPixelPositionY);
