@@ -155,6 +155,7 @@ public class J16ActivityTests
             Assert.Contains("mName [xunzhang]", game.Screen("UI/Windows/newfunctiontipsspecial"));
             game.Player.Command("click UI/Windows/newfunctiontipsspecial/mCollider");
             Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage").Contains("Label \"获得一级荣誉勋章\"")));
+            Assert.True(game.WaitFor(() => game.Screen("UI/_ChatMessage").Contains("iconText [Mount_zi]")));
 
             OpenActivity(game, "等级礼包");
             Assert.True(game.WaitFor(() => GameObject.Find(Gifts + "/10") != null));

@@ -28,6 +28,7 @@ public class NewFunctionNotice : MonoBehaviour
 
         InitNewNoticeUIAtlas();
         InitActivityAtlas();
+        InitIconText();
     }
 
     private void OnDestroy()
