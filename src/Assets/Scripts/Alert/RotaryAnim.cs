@@ -64,6 +64,8 @@ public class RotaryAnim : MonoBehaviour
         }
         else
         {
+            transform.localPosition = desPos;
+            uiWidget.alpha = desAlpha;
             Destroy(this);
             if (autoDisable)
             {
