@@ -90,11 +90,23 @@ public class HDTS : AFUI
         msg = msg.Split('?')[0];
         mParam = msg;
         Error = false;
-        mTitle.text = RightButton.text = RightButtonMSG.functionName = NPCName = PKMSG = LeftButton.text = LeftButtonMSG.functionName= string.Empty;
+        mTitle.text = RightButton.text = RightButtonMSG.functionName = NPCName = PKMSG = LeftButton.text = LeftButtonMSG.functionName= qianwangshenmo = meikongshenmo = string.Empty;
         ID = 0;
         mSeed = -1;
         NameClick.enabled = false;
 
+        for (int i = ItemTran.childCount - 1; i >= 0; i--)
+        {
+            Transform OldItem = ItemTran.GetChild(i);
+            if (OldItem.GetComponent<SevenDayItem>() != null)
+            {
+                OldItem.gameObject.SetActive(false);
+                OldItem.parent = null;
+                Destroy(OldItem.gameObject);
+            }
+        }
+
+        LeftButtonMSG.gameObject.SetActive(true);
         LeftButtonMSG.functionName = "FlyTo";
         LeftButton.text = "立即前往";
         RightButtonMSG.functionName = "NoGo";
