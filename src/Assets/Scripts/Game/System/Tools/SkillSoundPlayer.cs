@@ -11,7 +11,8 @@ public class SkillSoundPlayer
     public void PlayeZhanShiSound(DisplayObjectPlayer player, int skillID)
     {
         player._AttackSound.GetComponent<AudioSource>().volume = 1.0f;
-        player._mHeroSound.GetComponent<AudioSource>().volume = 1.0f;
+        if (player._mHeroSound != null)
+            player._mHeroSound.GetComponent<AudioSource>().volume = 1.0f;
         player._SkillSound.GetComponent<AudioSource>().volume = 1.0f;
         switch (skillID)
         {
