@@ -67,7 +67,8 @@ public class Medal : MonoBehaviour {
 		Dictionary<object, object> dat = param as Dictionary<object, object>;
 		int wnd_id = (int)dat["windowid"];
 		string content = (string)dat["msg"];
-		content = Global.SplitString(content, '?')[0];
+		if (!content.StartsWith("?"))
+			content = Global.SplitString(content, '?')[0];
 		if (wnd_id != 20)
 		{
 			return;
