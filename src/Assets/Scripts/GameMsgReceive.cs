@@ -2079,10 +2079,10 @@ public class GameMsgReceive : MonoBehaviour
 											//如果是战神免隐
 											if(!DisplayMap.PlayerHide)
 											{
-												obj.Clothing_sprite.gameObject.SetActive(true);
-												obj.Weapon_sprite.gameObject.SetActive(true);
-												obj.Wing_sprite.gameObject.SetActive(true);
-												obj.Mount_sprite.gameObject.SetActive(true);
+												atack.Clothing_sprite.gameObject.SetActive(true);
+												atack.Weapon_sprite.gameObject.SetActive(true);
+												atack.Wing_sprite.gameObject.SetActive(true);
+												atack.Mount_sprite.gameObject.SetActive(true);
 											}
 										}else
 										{
@@ -2101,10 +2101,10 @@ public class GameMsgReceive : MonoBehaviour
 											//如果是战神免隐
 											if(!DisplayMap.PlayerHide)
 											{
-												obj.Clothing_sprite.gameObject.SetActive(true);
-												obj.Weapon_sprite.gameObject.SetActive(true);
-												obj.Wing_sprite.gameObject.SetActive(true);
-												obj.Mount_sprite.gameObject.SetActive(true);
+												atack.Clothing_sprite.gameObject.SetActive(true);
+												atack.Weapon_sprite.gameObject.SetActive(true);
+												atack.Wing_sprite.gameObject.SetActive(true);
+												atack.Mount_sprite.gameObject.SetActive(true);
 											}
 										}
 										
