@@ -436,10 +436,8 @@ public class DetectSystem : MonoBehaviour {
 				{
 					if(netver>GetLocalVer(LocalSavePath+MainVer,LocalSavePath+MainJson))
 					{
-						//把version写入
-						SaveNetParam(LocalSavePath+MainVer,www.text);
-						//从网络获取json文件
-						StartCoroutine(GetNetJson(MainJson));
+						//从网络获取json文件，获取成功后写入version
+						StartCoroutine(GetNetJson(MainJson, MainVer, www.text));
 				}
 					else
 					{
@@ -452,10 +450,8 @@ public class DetectSystem : MonoBehaviour {
 				{
 					if(netver>GetLocalVer(LocalSavePath+UIVer,LocalSavePath+UIJson))
 					{
-						//把version写入
-						SaveNetParam(LocalSavePath+UIVer,www.text);
-						//从网络获取json文件
-						StartCoroutine(GetNetJson(UIJson));
+						//从网络获取json文件，获取成功后写入version
+						StartCoroutine(GetNetJson(UIJson, UIVer, www.text));
 					}
 					else
 					{
@@ -475,7 +471,7 @@ public class DetectSystem : MonoBehaviour {
 		}
 	}
 	//根据网络版id获取分数规则
-	private IEnumerator GetNetJson(string filename)
+	private IEnumerator GetNetJson(string filename, string verfilename, string netver)
 	{
 		string url = "http://" + Global.GetBestIP () + "/asset/csby/data/json/Detect/" + filename;
 		WWW www = new WWW(url);
@@ -487,6 +483,7 @@ public class DetectSystem : MonoBehaviour {
 		}
 		else{
 			SaveNetParam(LocalSavePath+filename,www.text);
+			SaveNetParam(LocalSavePath+verfilename,netver);
 			if(!string.IsNullOrEmpty(www.text))
 			{
 				if(filename == MainJson)
