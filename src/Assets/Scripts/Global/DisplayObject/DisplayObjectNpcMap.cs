@@ -290,6 +290,11 @@ public class DisplayObjectNpcMap : DisplayPixesObject
             LineTransform.localPosition = MyTransform.localPosition;
             ItemMyTransform.localPosition = MyTransform.localPosition;
             LineTransform.localScale = ItemMyTransform.localScale = new Vector3(mNpcMap.width, mNpcMap.height, 1);
+            foreach (Transform child in ItemMyTransform)
+            {
+                Destroy(child.gameObject);
+            }
+            playerTrans = null;
 
             if (null != Global.mInterClient && Global.mInterClient.mMap.mMapFile == mMapFileName)
             {
@@ -522,7 +527,7 @@ public class DisplayObjectNpcMap : DisplayPixesObject
         DisplayMap.mLastFindTargetName = string.Empty;
         DisplayMap.mLastFindMapX = (int)point.x;
         DisplayMap.mLastFindMapY = (int)point.y;
-        if (DisplayMap.GetBlockLogic((int)point.x, (int)point.y) > 100 || (DisplayMap.GetBlockLogic((int)point.x, (int)point.y) > 0 && !DisplayMap.mTarget.mWalkThrow))
+        if (mMapFileName == Global.mInterClient.mMap.mMapFile && (DisplayMap.GetBlockLogic((int)point.x, (int)point.y) > 100 || (DisplayMap.GetBlockLogic((int)point.x, (int)point.y) > 0 && !DisplayMap.mTarget.mWalkThrow)))
         {//可点击范围
             point = DisplayMap.AutoCrossFindPoint((int)point.x, (int)point.y);
         }
