@@ -139,7 +139,9 @@ public class TaskLabelData : MonoBehaviour {
                     {
                         if (td.mTaskID != taskid)
                         {
+                            bool keepDoAfterRecieve = isDoAfterRecieve;
                             InsertData(label, td.mDesp, td.mTaskID);
+                            isDoAfterRecieve = keepDoAfterRecieve;
                             break;
                         }
                     }
