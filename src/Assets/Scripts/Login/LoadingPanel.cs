@@ -100,12 +100,14 @@ public class LoadingPanel : MonoBehaviour
     public void StartLoadProcess(int Type = 0, bool hide = false)
     {
         this.gameObject.SetActive(true);    
+        Hide = hide;
         switch (mType)
         {
             case MyType.LoadingPanel:
                 this.LoadingType.gameObject.SetActive(false);
                 this.Tips.gameObject.SetActive(true);
                 this.ProcessBar.width = 2;
+                AddWidth = 4;
                 StartProcess = true;
                 this.Tips.alpha = 0;
                 UpdateTips();
