@@ -41,11 +41,9 @@ public class LittleMapAnimation : MonoBehaviour {
 		GameObject.Destroy(s);
 		GameObject.Destroy(b);
 		
-		StopCoroutine("AfterIn");
-		StopCoroutine("AfterOut");
-		StopCoroutine("MoveOutScreen");
-		StopCoroutine("MoveIntoScreen");
-		StopCoroutine("MoveOutScreenDelay");
+		StopAllCoroutines();
+		start_moveout = false;
+		start_movein = false;
 		
 		shop.transform.localPosition = new Vector3 (shop_startx, shop.transform.localPosition.y, shop.transform.localPosition.z);
 		battery.transform.localPosition = new Vector3 (battery_startx, battery.transform.localPosition.y, battery.transform.localPosition.z);
