@@ -59,6 +59,8 @@ public class LittleMapCamera : MonoBehaviour
 	
 	void UpdateSelf()
 	{
+		if(DisplayMap.mTarget == null)
+			return ;
 		Vector3 playerPos = DisplayMap.mTarget.transform.position ;
 
 		self.transform.position = playerPos ;
