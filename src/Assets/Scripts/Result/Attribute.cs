@@ -233,6 +233,8 @@ public class Attribute : CustomBehavior
         isHasWeapon = false;
         isHasClothing = false;
         isHasHuangChengZhiRen = false;
+        hasHCHYWeapon = false;
+        hasHCHYCloth = false;
 		LoadWing = false;
 		
 		string path;
