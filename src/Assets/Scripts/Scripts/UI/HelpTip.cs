@@ -8,7 +8,7 @@ using UnityEngine;
         {
 			mShowLabel.text = str;
             gameObject.transform.localScale = Vector3.one;
-            gameObject.SetActive(false);
+            gameObject.SetActive(true);
         }
 
         private void Close()
