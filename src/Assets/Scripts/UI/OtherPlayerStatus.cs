@@ -191,7 +191,7 @@ public class OtherPlayerStatus : MonoBehaviour
 							if (interGhost != null)
 							{
 								string text = Convert.ToString(interGhost.mTeXiao, 2);
-								if ((text.Length > 1 && text[text.Length - 1] == '1') || interGhost.mSpecialMonster)
+								if ((text.Length > 0 && text[text.Length - 1] == '1') || interGhost.mSpecialMonster)
 								{
 									this.saveId = mParam;
 									UpdateInfo(interGhost, true);
