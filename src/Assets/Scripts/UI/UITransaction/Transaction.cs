@@ -179,7 +179,7 @@ public class Transaction : MonoBehaviour
             foreach (object objitem in Global.mInterClient.mMainCharacter.mItems.Values)
             {
                 InterItem item = (InterItem)objitem;
-                if (item.mPosition >= 0 && item.mPosition < 100 && item != null)
+                if (item != null && item.mPosition >= 0 && item.mPosition < 100)
                 {
                     GameObject nItemBg = (GameObject)Instantiate(Res_Item);
                     nItemBg.transform.parent = EquipItemPanel;
@@ -259,15 +259,15 @@ public class Transaction : MonoBehaviour
         x = x + EquipItemPanel.localPosition.x;
         y = y + EquipItemPanel.localPosition.y;
 
-        float x1 = -157;
+        float x1 = -212;
         float maxx = 237;
-        float incc = 105;
+        float incc = 106;
 
         Item.transform.parent = EquipItemPanel;
 
-        float xx = (pos - (pos / 4) * 4) * incc + x1;
+        float xx = (pos - (pos / 5) * 5) * incc + x1;
         Item.transform.parent = EquipItemPanel;
-        float yy = maxx - (pos / 4) * incc;
+        float yy = maxx - (pos / 5) * incc;
         Item.transform.localPosition = new Vector3(xx, yy, -1);
         lock (Global.mInterClient.mMainCharacter.mItems)
         {
