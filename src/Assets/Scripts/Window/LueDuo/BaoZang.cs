@@ -119,6 +119,8 @@ public class BaoZang : MonoBehaviour
 
     private string CycleMsg = string.Empty;
 
+    private int CycleTipsBaseSize = -1;
+
     private int mType;
 
     private int PickPos;
@@ -693,7 +695,11 @@ public class BaoZang : MonoBehaviour
         {
             return;
         }
-        CycleTips.fontSize -= 2;
+        if (CycleTipsBaseSize < 0)
+        {
+            CycleTipsBaseSize = CycleTips.fontSize;
+        }
+        CycleTips.fontSize = CycleTipsBaseSize - 2;
         CycleTips.text = "所有物品将永久消失且不可找回,是否继续回收?\n回收可获得以下奖励:";
         if (text.Split('_').Length <= 4)
         {
