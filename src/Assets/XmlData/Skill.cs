@@ -42,7 +42,7 @@ public class DisplayEffectFireWall : DisplayEffect {
 		
 		Transform parenTransform = Global.mGameReceive.transform;
 		DisplayObjectPlayer owner = DisplayMap.mLayerMid.find_object(mParam.ownerID) as DisplayObjectPlayer;
-		tk2dSprite overEffect = owner.CloneEffect(0.7f);
+		tk2dSprite overEffect = owner != null ? owner.CloneEffect(0.7f) : null;
 		mOwner.EffectObj = overEffect;
 		
 		GameObject obj = null;
@@ -95,9 +95,9 @@ public class DisplayEffectFireWall : DisplayEffect {
     {   
 		mOwner.TheUpdate();
 		
-		foreach(DisplayEffectMCPosition position in mPositions)
+		for(int i = 0; i < mPositions.Count; i++)
 		{
-			position.TheUpdate();
+			mPositions[i].TheUpdate();
 		}
 		
 		base.TheUpdate();
@@ -158,7 +158,8 @@ public class DisplayEffectFly : DisplayEffect
 		DisplayObjectPlayer owner = DisplayMap.mLayerMid.find_object(mParam.ownerID) as DisplayObjectPlayer;
 		Effect = GameMsgReceive.CloneAttackEffect(true);
         Effect.transform.parent = Global.mGameReceive.transform;
-		Effect.transform.localPosition = owner.gameObject.transform.localPosition;
+		if(owner != null)
+			Effect.transform.localPosition = owner.gameObject.transform.localPosition;
 		
 		tk2dSprite skillObj = Effect.GetComponent<tk2dSprite>() as tk2dSprite;
 		mMapFly = Effect.GetComponent<DisplayEffectMapFly>();
@@ -233,9 +234,11 @@ public class DisplayEffectFlyTarget : DisplayEffect
         Effect.transform.parent = Global.mGameReceive.transform;
 		
 		DisplayObjectPlayer owner = DisplayMap.mLayerMid.find_object(mParam.ownerID) as DisplayObjectPlayer;
-		Effect.transform.localPosition = owner.gameObject.transform.localPosition;
+		if(owner != null)
+			Effect.transform.localPosition = owner.gameObject.transform.localPosition;
 		
-		TargetTransform = owner.gameObject.transform.localPosition;
+		if(owner != null)
+			TargetTransform = owner.gameObject.transform.localPosition;
 
 		tk2dSprite skillObj = Effect.GetComponent<tk2dSprite>() as tk2dSprite;
 		mMapFly = Effect.GetComponent<DisplayEffectMapFly>();
@@ -250,7 +253,7 @@ public class DisplayEffectFlyTarget : DisplayEffect
 		mFly.TheInit();
 		mTarget.TheInit();
 		mFly.mCurrentDir = 0;
-		mTarget.mCurrentDir = owner.mPlayer.Direction > 4 ? -2: -1;
+		mTarget.mCurrentDir = (owner != null && owner.mPlayer.Direction > 4) ? -2: -1;
 		
 
 	}
