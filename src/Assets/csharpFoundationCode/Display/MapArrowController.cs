@@ -79,6 +79,7 @@ public class MapArrowController : MonoBehaviour
             return;
         }
 
+        ClearArrows();
         mMapFile = (string)msg;
         bool needLoad = false;
         if (mMapFile == "huangcheng")
@@ -95,7 +96,7 @@ public class MapArrowController : MonoBehaviour
         }
     }
 
-    private IEnumerator GetNetParam(string mapfile , string filename)
+    private IEnumerator GetNetParam(string mapfile , string filename, string netverText = null)
     {
         string url = "http://" + Global.GetBestIP() + "/asset/csby/data/json/MapArrow/" + mapfile + "/" + filename;
         WWW www = new WWW(url);
@@ -116,11 +117,8 @@ public class MapArrowController : MonoBehaviour
                     {
                         if (netver > GetLocalVer(LocalSavePath + mapfile + @"/" + MainVer, LocalSavePath + mapfile + @"/" + MainJson))
                         {
-                            // 保存最新版本号
-                            SaveNetParam(LocalSavePath + mapfile + @"/" + MainVer, www.text);
-
-                            // 更新 Json 数据
-                            StartCoroutine(GetNetParam(mapfile, MainJson));
+                            // 更新 Json 数据，成功后保存最新版本号
+                            StartCoroutine(GetNetParam(mapfile, MainJson, www.text));
                         }
                         else
                         {
@@ -141,6 +139,7 @@ public class MapArrowController : MonoBehaviour
                 {
                     // 保存 Json 数据
                     SaveNetParam(LocalSavePath + mapfile + @"/" + MainJson, www.text);
+                    SaveNetParam(LocalSavePath + mapfile + @"/" + MainVer, netverText);
 
                     // 解析 Json 数据
                     if (!string.IsNullOrEmpty(www.text))
