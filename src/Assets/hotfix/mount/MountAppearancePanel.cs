@@ -106,6 +106,11 @@ public class MountAppearancePanel : MonoBehaviour
 
     void Init(MountShopInfo info)
     {
+        foreach (var old in itemList)
+        {
+            old.transform.parent = null;
+            Destroy(old.gameObject);
+        }
         itemList.Clear();
 
         foreach (var good in info.goodList)
