@@ -6,6 +6,8 @@ namespace InterMsg
         public int mMp;
         public int mAC;
         public int mACMax;
+        public int mMAC;
+        public int mMACMax;
         public int mHPPres;
         public int mMPPres;
         public int mACPres;

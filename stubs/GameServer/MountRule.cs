@@ -50,7 +50,7 @@ namespace GameServer
             InterMountDef def = defs.Find(d => d.mTypeID == ghost.mMountSystem.mActivatedMount) ?? new InterMountDef();
             return new MountShowInfo
             {
-                mHp = train.mHpMax + def.mAdd_hp, mMp = train.mMpMax + def.mAdd_mp, mAC = train.mAC + def.mAdd_ac, mACMax = train.mACMax + def.mAdd_acmax,
+                mHp = train.mHpMax + def.mAdd_hp, mMp = train.mMpMax + def.mAdd_mp, mAC = train.mAC + def.mAdd_ac, mACMax = train.mACMax + def.mAdd_acmax, mMAC = train.mMAC + def.mAdd_mac, mMACMax = train.mMACMax + def.mAdd_macmax,
                 mHPPres = def.mAdd_hp_pres, mMPPres = def.mAdd_mp_pres, mACPres = def.mAdd_ac_pres, mMACPres = def.mAdd_mac_pres
             };
         }

@@ -59,6 +59,7 @@ public class J14MountTests
             Assert.Contains("labelInfo \"普通坐骑\"", panel);
             Assert.Contains("labelLevel \"1\"", panel);
             Assert.Contains("upHp \"60\"", panel);
+            Assert.Contains("upMAC \"0-1\"", panel);
             Assert.True(game.WaitFor(() => game.Screen(Mount).Contains("spriteOperation [xiama]")));
             Assert.True(DisplayMap.mTarget.IsOnMount());
 

@@ -129,7 +129,7 @@ public class MountPanel : MonoBehaviour
         upHp.text = info.mHp.ToString();
         upMp.text = info.mMp.ToString();
         upAC.text = info.mAC + "-" + info.mACMax;
-        upMAC.text = info.mAC + "-" + info.mACMax;
+        upMAC.text = info.mMAC + "-" + info.mMACMax;
     }
 
     private void SetDownAttribute(MountShowInfo info)
