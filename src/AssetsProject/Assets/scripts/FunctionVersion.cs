@@ -57,7 +57,9 @@ public class FunctionVersion : MonoBehaviour
     //取本地版本
     public static int getCachedVersion(string functionName)
     {
-        return PlayerPrefs.GetInt(functionName, ApkVerions[functionName]);
+        if (PlayerPrefs.HasKey(functionName))
+            return PlayerPrefs.GetInt(functionName);
+        return ApkVerions[functionName];
     }
     //取新版本
     public static int getNewVersion(string functionName)
