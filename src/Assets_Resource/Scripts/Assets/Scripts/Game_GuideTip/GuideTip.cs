@@ -522,9 +522,9 @@ public class GuideTip : MonoBehaviour
     //打开公会界面
     private void OpenGuild()
     {
+        CloseGuide(true);
         if (CheckLevel("公会"))
             OpenWindow("我的公会", null, null);
-        CloseGuide(true);
     }
     //打开元神界面
     private void OpenSpirit()
