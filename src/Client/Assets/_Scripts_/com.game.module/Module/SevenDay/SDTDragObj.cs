@@ -43,7 +43,7 @@ public class SDTDragObj : MonoBehaviour {
 
                 string str3 = sd_data[0].Substring(I_End + 4, length);
 
-                string str2 = string.Empty;
+                string str2 = sd_data[0];
                 if (!string.IsNullOrEmpty(str1))
                 {
                     str2 = sd_data[0].Replace(str1, string.Empty);
