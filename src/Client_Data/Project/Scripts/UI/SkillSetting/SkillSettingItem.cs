@@ -85,6 +85,7 @@ public class SkillSettingItem : MonoBehaviour {
         else
         {
             prepareDownMode = false;
+            prepareDownTime = 0;
             if (isDesIcon)
             {
                 panel.TrySetSkill(cloneIconTran.position, detail.mSkillID);
