@@ -96,7 +96,7 @@ public class ZGBQ : MonoBehaviour {
         WuPin.spriteName = ((string)ReceiveDictionary["itemname"]).Split('#')[2];
         WuPin.MakePixelPerfect();
         
-        string[] ItemNames = ((string)ReceiveDictionary["itemname"]).Split('#')[3].Split(',');
+        string[] ItemNames = ((string)ReceiveDictionary["itemname"]).Split('#').Length > 3 ? ((string)ReceiveDictionary["itemname"]).Split('#')[3].Split(',') : new string[0];
 
         float start = -1 * (ItemNames.Length - 1) * 140/2;
 				for (int i = 0; i < ItemNames.Length; i++)
