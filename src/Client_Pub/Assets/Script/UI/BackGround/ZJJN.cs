@@ -57,7 +57,7 @@ public class ZJJN : MonoBehaviour {
 			  for (int i = 0; i < ItemNames.Length;i++)
 			  {
 					  if (string.IsNullOrEmpty(ItemNames[i]))
-						    return;
+						    continue;
 					
             GameObject go = GameObject.Instantiate(ItemPrefab) as GameObject;
             go.transform.parent = Item.transform;
@@ -66,7 +66,7 @@ public class ZJJN : MonoBehaviour {
 				    SevenDayItem SD = go.GetComponent<SevenDayItem>();
             SD.init(gameObject, int.MaxValue);
 
-            string id = "0";
+            string id = ItemNames[i];
             string num = "1";
             if (ItemNames[i].Contains("x"))
             {
