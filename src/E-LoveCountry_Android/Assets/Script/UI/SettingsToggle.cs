@@ -36,7 +36,7 @@ public class SettingsToggle : UIWidgetContainer
 
     void Start()
     {
-        activeSprite.alpha = 0;
+        activeSprite.alpha = startsActive ? 1f : 0f;
 
         if (startsActive)
         {
