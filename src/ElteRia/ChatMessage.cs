@@ -592,7 +592,7 @@ public class ChatMessage : MonoBehaviour, ChatEventHandler
             newFunctionPanel.SendMessage("AddNotice", message, SendMessageOptions.DontRequireReceiver);
         }
 
-        if (show_pindao % 1000 * 0.01 == 1)//跑马灯（提示框）
+        if (show_pindao % 1000 / 100 == 1)//跑马灯（提示框）
         {
             MessageTip tip = new MessageTip();
             tip.mType = MessageTip.MessageType.System;
@@ -604,7 +604,7 @@ public class ChatMessage : MonoBehaviour, ChatEventHandler
             }
         }
 		
-		if(show_pindao % 100000 * 0.0001 == 1 && show_typ != 10)//活动
+		if(show_pindao % 100000 / 10000 == 1 && show_typ != 10)//活动
 		{
 				activityMess.Add(message);
 		}
@@ -773,7 +773,7 @@ public class ChatMessage : MonoBehaviour, ChatEventHandler
         }
         else
         {
-            AddChatMessage(rcvString);
+            AddChatMessage(RecieveMessage[0]);
         }
 	}
 
