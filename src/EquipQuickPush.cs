@@ -184,6 +184,9 @@ public class EquipQuickPush : AFUI
         {
             iTween.Stop(RightSJ.gameObject);
         }
+
+        MsgDispatch.RemoveListener((int)MessageID.MSG_QUESTION, OnNpcTalkWindow);
+        MsgDispatch.RemoveListener((int)MessageID.MSG_UPDATEITEM, RecieveMessage);
          
     }
 
