@@ -491,4 +491,12 @@ public class AfWindow : MonoBehaviour
         System.GC.Collect();
         isGCCollecting = false;
     }
+
+    void OnDestroy()
+    {
+        if (isGCCollecting)
+        {
+            RealGCCollect();
+        }
+    }
 }
