@@ -413,7 +413,7 @@ public class RotaryContrillers : MonoBehaviour
 			}
 
 			// 普通攻击
-			if (_id == 103 || _id == 104)
+			if ((_id == 103 || _id == 104) && i == ButtonTrans.Count - 1)
 			{
 				// 技能
 				lock (Global.mInterClient.mMainCharacter.mSkills)
@@ -669,7 +669,8 @@ public class RotaryContrillers : MonoBehaviour
 	/// <returns>The load set.</returns>
 	IEnumerator waitLoadSet()
 	{
-		yield return Global.mInterClient.mMainCharacter.mName != null;
+		while (Global.mInterClient.mMainCharacter.mName == null)
+			yield return null;
 		ReadyEffect.SetActive(false);
 		loadSet();
 		yield return null;
@@ -819,7 +820,9 @@ public class RotaryContrillers : MonoBehaviour
 			}
 			if (ReadyFlagID == 0)
 			{
-				ReadySkillSelectButton.SetButton(ReadyTargetID, (int)RotaryItemType.ITEM, mQuickItem.mPosition, Global.mInterClient.mItemDesp2[ReadyTargetID].mIconID);
+				int itemPos = mQuickItem != null ? mQuickItem.mPosition : -1;
+				int iconID = Global.mInterClient.mItemDesp2.ContainsKey(ReadyTargetID) ? Global.mInterClient.mItemDesp2[ReadyTargetID].mIconID : 0;
+				ReadySkillSelectButton.SetButton(ReadyTargetID, (int)RotaryItemType.ITEM, itemPos, iconID);
             }
 			else
 			{
