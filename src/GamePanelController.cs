@@ -348,7 +348,10 @@ public class GamePanelController : MonoBehaviour
             shine = false;
         }
 
-        lastHp = Global.mInterClient.mMainCharacter.mHp;
+        if (Global.mInterClient != null && Global.mInterClient.mMainCharacter != null)
+        {
+            lastHp = Global.mInterClient.mMainCharacter.mHp;
+        }
 
         if (shine)
         {
@@ -479,6 +482,7 @@ public class GamePanelController : MonoBehaviour
     /// </summary>
     public void OnJYLIconClick()
     {
+        StopCoroutine("DelayCloseJYLIcon");
         AFUIManager.GetInstance().Open("jylpanel");
         mJYLIcon.SetActive(false);
         otherGrid.Reposition();
