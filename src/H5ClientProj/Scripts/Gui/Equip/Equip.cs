@@ -714,6 +714,9 @@ public class Equip : CustomBehavior
                         if (Global.mInterClient.mItemDesp2.ContainsKey(TempItem.mTypeID) == false)
                         {
                             Debug.Log("id not contains:" + TempItem.mTypeID);
+                            gg.SetActive(false);
+                            ItemPool.Add(TempSpr);
+                            continue;
                         }
                         icon = ToolsID2String.tran(Global.mInterClient.mItemDesp2[TempItem.mTypeID].mIconID);
                         res = "data/i/" + icon + ".png";
