@@ -131,6 +131,10 @@ namespace InterMsg
 
         public string readUTFBytes(int count)
         {
+            if (count == 0)
+            {
+                return string.Empty;
+            }
             byte[] raw;
             readBytes(out raw, count);
             return Encoding.UTF8.GetString(raw);
