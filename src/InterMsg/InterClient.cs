@@ -59,12 +59,15 @@ namespace InterMsg
 
         public void TheInit(string ip, int port)
         {
-            mClosed = false;
             GameObject pump = new GameObject("InterClient");
             UnityEngine.Object.DontDestroyOnLoad(pump);
             mPump = pump.AddComponent<InterClientPump>();
             mPump.mClient = this;
-            mThread = new Thread(() => Run(ip, port));
+            lock (mSendLock)
+            {
+                mClosed = false;
+                mThread = new Thread(() => Run(ip, port));
+            }
             mThread.IsBackground = true;
             mThread.Name = "InterClient";
             mThread.Start();
@@ -105,12 +108,18 @@ namespace InterMsg
             catch (Exception)
             {
                 tcp.Close();
-                Enqueue(new Incoming { id = (int)InterRecEvent.CONNECT, value = -1 });
+                lock (mSendLock)
+                {
+                    if (mThread == Thread.CurrentThread)
+                    {
+                        Enqueue(new Incoming { id = (int)InterRecEvent.CONNECT, value = -1 });
+                    }
+                }
                 return;
             }
             lock (mSendLock)
             {
-                if (mClosed)
+                if (mClosed || mThread != Thread.CurrentThread)
                 {
                     tcp.Close();
                     return;
@@ -123,7 +132,7 @@ namespace InterMsg
             try
             {
                 string frame;
-                while (!mClosed && (frame = InterWire.ReadFrame(stream)) != null)
+                while (!mClosed && mThread == Thread.CurrentThread && (frame = InterWire.ReadFrame(stream)) != null)
                 {
                     JsonNode message = JsonNode.Parse(frame);
                     Enqueue(new Incoming { id = (int)message["id"], data = message["data"] });
@@ -132,7 +141,13 @@ namespace InterMsg
             catch (Exception)
             {
             }
-            Lost();
+            lock (mSendLock)
+            {
+                if (mThread == Thread.CurrentThread)
+                {
+                    Lost();
+                }
+            }
         }
 
         private void Lost()
