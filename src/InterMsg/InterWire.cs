@@ -225,6 +225,16 @@ namespace InterMsg
                 }
                 return obj;
             }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(HashSet<>))
+            {
+                Type element = type.GetGenericArguments()[0];
+                MethodInfo add = type.GetMethod("Add");
+                foreach (JsonNode item in (JsonArray)v)
+                {
+                    add.Invoke(obj, new object[] { Decode(item, element) });
+                }
+                return obj;
+            }
             foreach (KeyValuePair<string, JsonNode> field in (JsonObject)v)
             {
                 FieldInfo f = type.GetField(field.Key, BindingFlags.Public | BindingFlags.Instance);
