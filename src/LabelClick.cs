@@ -17,7 +17,7 @@ public class LabelClick : MonoBehaviour
         UILabel oLabel = GetComponent<UILabel>();
         string oLabelText = oLabel.text;
         int urlStart=oLabelText.IndexOf(URL_TITLE);
-        if (urlStart <= 0) return;
+        if (urlStart < 0) return;
         
         NewFunctionNoticeClose(sender);
         string tmpString = oLabelText.Substring(urlStart);
