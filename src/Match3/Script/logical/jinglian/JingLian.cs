@@ -961,13 +961,13 @@ public class JingLian : MonoBehaviour
                         switch (RightPanelState)
                         {
                             case 0:
-                                if (InterMsg.InterItemDef.IsfashionWeapon(i.mTypeID) && Global.mInterClient.mItemDesp2[i.mTypeID].mCanFusion == 5)
+                                if (InterMsg.InterItemDef.IsfashionWeapon(i.mTypeID) && Global.mInterClient.mItemDesp2.ContainsKey(i.mTypeID) && Global.mInterClient.mItemDesp2[i.mTypeID].mCanFusion == 5)
                                 {
                                     AllmItems.Add(i.mPosition);
                                 }
                                 break;
                             case 1:
-                                if (InterMsg.InterItemDef.IsfashionCloth(i.mTypeID) && Global.mInterClient.mItemDesp2[i.mTypeID].mCanFusion == 5)
+                                if (InterMsg.InterItemDef.IsfashionCloth(i.mTypeID) && Global.mInterClient.mItemDesp2.ContainsKey(i.mTypeID) && Global.mInterClient.mItemDesp2[i.mTypeID].mCanFusion == 5)
                                 {
                                     AllmItems.Add(i.mPosition);
                                 }
@@ -1101,7 +1101,10 @@ public class JingLian : MonoBehaviour
         }
         NoneEquipInstantiate(NewIndex);
         ReSetRightDragPanel();
-        CreatAllPreview();
+        if (NewIndex == 0)
+        {
+            CreatAllPreview();
+        }
     }
     void LoadDone3(object retValue, object param)
     {
