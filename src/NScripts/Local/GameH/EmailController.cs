@@ -190,6 +190,7 @@ public class EmailController : MonoBehaviour
 				{
 					mEmailDataList[j] = mEmailDataList[j - 1];
 					mEmailDataList[j - 1] = temp;
+					if(j - 1 == i) unread ++;
 				}
 			}
 		}
@@ -356,6 +357,7 @@ public class EmailController : MonoBehaviour
 							isFound = true;
 							
 							mEmailContentPanel.SetActive(false);	
+							mEmailItemList.Remove(item);
 							Destroy(tran.gameObject);
 							mSelect.SetActive(false);
 							Global.Alert("该邮件不存在，打开失败！");
@@ -568,7 +570,7 @@ public class EmailController : MonoBehaviour
 					{
 						if(tran.transform.localPosition.y < y)
 						{
-							tran.transform.localPosition += new Vector3(0, 65f, 0);
+							tran.transform.localPosition += new Vector3(0, 120f, 0);
 						}
 					}
 				}
