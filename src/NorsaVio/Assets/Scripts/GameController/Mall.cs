@@ -1770,7 +1770,7 @@ public class Mall : CustomBehavior
 	
 	public void Repair()
 	{
-		if(Global.mInterClient.mMainCharacter.mGameMoney < RepairNum)
+		if(Global.mInterClient.mMainCharacter.mGameMoney + Global.mInterClient.mMainCharacter.mGameMoneyBind < RepairNum)
 		{
 			Global.Alert("金币不足!");
 			return;
