@@ -533,7 +533,7 @@ public class SevenDayTarget : MonoBehaviour
                 {
                     int addnum = 0;
                     int.TryParse(NumArray[1], out addnum);
-                    FreshProGressBar(mPoint + addnum);//刷新进度条
+                    FreshProGressBar((this.IsInvoking("ProGressAnim") ? UpToPoint : mPoint) + addnum);//刷新进度条
                     int ws = NumArray[0].IndexOf("w");
                     int ts = NumArray[0].IndexOf("t");
                     string tempcs = NumArray[0].Substring(ws + 1, ts - ws - 1);
