@@ -2282,7 +2282,8 @@ public class DisplayObjectPlayer : DisplayPixesObject
 	{
 		yield return new WaitForSeconds(5.5f);	
 		mCanMount = true;
-		Global.mInterClient.OperatorMount(1, 0);
+		if (mIsMain)
+			Global.mInterClient.OperatorMount(1, 0);
 	}
 
     #region 处理2D贴图
