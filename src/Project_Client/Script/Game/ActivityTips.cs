@@ -28,7 +28,15 @@ public class ActivityTips : MonoBehaviour
             panel.alpha -= 1.0f / disappearTime * Time.deltaTime;
             if (time > AliveTime + disappearTime)
             {
-                CloseActivity();
+                if (messages.Count > 0)
+                {
+                    panel.alpha = 1f;
+                    ShowAcitivityTips(messages.Dequeue());
+                }
+                else
+                {
+                    CloseActivity();
+                }
             }
         }
     }
