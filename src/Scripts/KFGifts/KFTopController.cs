@@ -90,6 +90,7 @@ public class KFTopController : MonoBehaviour
                             ButtonMSG = parms[2];
                             if (parms.Length > 3)
                             {
+                                LQButtonBG.transform.parent.gameObject.SetActive(true);
                                 switch (parms[3])
                                 { 
                                     case "E":
