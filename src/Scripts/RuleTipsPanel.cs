@@ -123,7 +123,7 @@ public class ShowPanel : MonoBehaviour
                 {
                     m = 0;
                 }
-                EffectSP.spriteName = vStr[0] + m;
+                EffectSP.spriteName = vStr[0] + "_" + m;
             }
         }
 
