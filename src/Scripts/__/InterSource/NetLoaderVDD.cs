@@ -111,9 +111,13 @@ namespace InterSource
 
             byte[] vdddata =retVal as byte[];
 
-            if (vdddata == null)
+            if (vdddata == null || vdddata.Length == 0)
             {
-               
+                VDD cached;
+                if (mVDDMap != null && mVDDMap.TryGetValue(vd.url, out cached) && cached == vd)
+                    mVDDMap.Remove(vd.url);
+                if (mPreLoader != null && mPreLoader.mVDDMap != null && mPreLoader.mVDDMap.TryGetValue(vd.url, out cached) && cached == vd)
+                    mPreLoader.mVDDMap.Remove(vd.url);
                 return;
             }
 
