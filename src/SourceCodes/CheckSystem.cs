@@ -213,7 +213,8 @@ public class CheckSystem : MonoBehaviour
         else if (CountTime)
         {
             ButtonFont.text = "使用" + " [00ff00](" + TimeLimit + "S)[-]";
-            InvokeRepeating("AutoCountTime", 1, 1);
+            if (!IsInvoking("AutoCountTime"))
+                InvokeRepeating("AutoCountTime", 1, 1);
         }
         else
         {
