@@ -160,6 +160,7 @@ public class J17SocialTests
                 game.Player.Command("click " + Guild + "/MyPanel/5_creatguild(Clone)/SureButton");
                 Assert.True(game.WaitForScreen("mGuildName \"龙门\""));
                 Assert.Contains("mGuildJob \"会长\"", game.Screen(Guild + "/MyPanel"));
+                Assert.Contains("mGuildCommander \"甲\"", game.Screen(Guild + "/MyPanel"));
                 Assert.Equal(0, Carried(10057) + Carried(19066));
                 peer.Client.JoinGuild(Global.mInterClient.mMainCharacter.mGuildName, 0);
                 game.WaitFor(() => false, 0.5f);

@@ -43,6 +43,7 @@ public class MyGuild : MonoBehaviour
         mGuildLevel.text = myguild.mLevel.ToString();
         Regex reg = new Regex(@"【(.*?)区】");
         Match m = reg.Match(myguild.mMasterName);
+        mGuildCommander.text = myguild.mMasterName;
         if (reg != null && m.Value != string.Empty)
         {
             mGuildCommander.text = myguild.mMasterName.Replace(m.Value, string.Empty); ;
