@@ -1611,7 +1611,11 @@ public class JinJie : CustomBehavior
 						break;
 					}
 					string loadPath = "data/i/" + IconID + ".png";
-					Global.netload.LoadData(loadPath, LoadDone4, IconID);
+					Global.netload.LoadData(loadPath, LoadDone1, new LoadParam
+					{
+						IconID = IconID,
+						ItemTex = SelectedItems[AllItemsPanelState].ItemTex
+					});
 				}
 				if (!flag)
 				{
