@@ -453,6 +453,9 @@ public class ItemTipPanel : MonoBehaviour
                             tData.Add("interItem", interItem);
                             tData.Add("TypeID", TypeID);
                             tData.Add("ItemName", ItemName);
+                            tData.Add("contrast", contrast);
+                            tData.Add("strong", strong);
+                            tData.Add("targetId", targetId);
                             gameObject.SetActive(true);
                             StartCoroutine("UpdataInterDef", tData);
                             return;
@@ -473,6 +476,9 @@ public class ItemTipPanel : MonoBehaviour
                 tData.Add("interItem", interItem);
                 tData.Add("TypeID", TypeID);
                 tData.Add("ItemName", ItemName);
+                tData.Add("contrast", contrast);
+                tData.Add("strong", strong);
+                tData.Add("targetId", targetId);
                 gameObject.SetActive(true);
                 StartCoroutine("UpdataInterDef", tData);
                 return;
@@ -1221,7 +1227,7 @@ public class ItemTipPanel : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         Dictionary<string, object> tData = p as Dictionary<string, object>;
         GameObject Tips = mTargetTip;
-        Init((InterItem)tData[ "interItem" ], (int)tData[ "TypeID" ], (string)tData[ "ItemName" ]);
+        Init((InterItem)tData[ "interItem" ], (int)tData[ "TypeID" ], (string)tData[ "ItemName" ], (bool)tData[ "contrast" ], (bool)tData[ "strong" ], (int)tData[ "targetId" ]);
         mTargetTip = Tips;
         if (mTargetTip != null)
         {
