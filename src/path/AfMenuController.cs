@@ -106,18 +106,23 @@ public class AfMenuController : MonoBehaviour {
         }
 
 		if(_itemList.Count > 7) {
-			listBorader.GetComponent<UISprite>().width += 15;
-			UIPanel panel = items.AddComponent<UIPanel>();
+			UIPanel panel = items.GetComponent<UIPanel>();
+			if (panel == null)
+			{
+				listBorader.GetComponent<UISprite>().width += 15;
+				panel = items.AddComponent<UIPanel>();
+			}
 			panel.depth = 91;
 			panel.clipping = UIDrawCall.Clipping.SoftClip;
 			panel.clipOffset = new Vector2(0,-33);
 			panel.baseClipRegion = new Vector4(135,-245,200,590);
 
-			UIScrollView scrollView = items.AddComponent<UIScrollView>();
+			UIScrollView scrollView = items.GetComponent<UIScrollView>();
+			if (scrollView == null) scrollView = items.AddComponent<UIScrollView>();
 			scrollView.movement = UIScrollView.Movement.Vertical;
 			scrollView.showScrollBars =  UIScrollView.ShowCondition.Always;
 
-			GameObject scrollBarTemp = GameObject.Instantiate(ScrollPref) as GameObject;
+			GameObject scrollBarTemp = scrollView.verticalScrollBar != null ? scrollView.verticalScrollBar.gameObject : GameObject.Instantiate(ScrollPref) as GameObject;
 			scrollBarTemp.transform.parent = items.transform.parent;
 			scrollBarTemp.transform.localScale = Vector3.one;
 			scrollBarTemp.transform.localPosition = new Vector3(-436,256,0);
