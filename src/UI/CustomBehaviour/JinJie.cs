@@ -1635,34 +1635,6 @@ public class JinJie : CustomBehavior
 		}
 	}
 
-	private void LoadDone4(object retValue, object param)
-	{
-		byte[] array = (byte[])retValue;
-		string key = (string)param;
-		if (array != null)
-		{
-			Texture2D texture2D = Global.byte2texture(array);
-			if (texture2D != null)
-			{
-				if (ItemMat.ContainsKey(key))
-				{
-					SelectedItems[AllItemsPanelState].ItemTex.material = ItemMat[key];
-				}
-				else
-				{
-					Material material = new Material(Item_Shader)
-					{
-						mainTexture = texture2D
-					};
-					SelectedItems[AllItemsPanelState].ItemTex.material = material;
-					ItemMat[key] = material;
-				}
-				texture2D = null;
-			}
-			array = null;
-		}
-	}
-
 	private IEnumerator SendMsg(int Type, float waitCount = 0f)
 	{
 		yield return new WaitForSeconds(waitCount);
