@@ -235,10 +235,10 @@ public class DisplayEffectFlyTarget : DisplayEffect
 		
 		DisplayObjectPlayer owner = DisplayMap.mLayerMid.find_object(mParam.ownerID) as DisplayObjectPlayer;
 		if(owner != null)
+		{
 			Effect.transform.localPosition = owner.gameObject.transform.localPosition;
-		
-		if(owner != null)
 			TargetTransform = owner.gameObject.transform.localPosition;
+		}
 
 		tk2dSprite skillObj = Effect.GetComponent<tk2dSprite>() as tk2dSprite;
 		mMapFly = Effect.GetComponent<DisplayEffectMapFly>();
