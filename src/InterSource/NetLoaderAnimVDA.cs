@@ -34,19 +34,20 @@ namespace InterSource
 
         private void processComplete(object retVal, object param)
         {
+            VDA_Cbdata cbdata = (VDA_Cbdata)param;
             try
             {
                 byte[] data=retVal as byte[];
-                VDA_Cbdata cbdata = (VDA_Cbdata)param;
                 string file = cbdata.file;
                 loadvda(file, Encoding.UTF8.GetString(data, 0, data.Length));
-
-                if (cbdata.loadok != null)
-                    cbdata.loadok();
             }
-            catch
+            catch (Exception ef)
             {
+                UnityEngine.Debug.Log(ef.Message + "\n" + cbdata.file);
             }
+
+            if (cbdata.loadok != null)
+                cbdata.loadok();
         }
 
         public Dictionary<string,object> getAnimVDA(string url)

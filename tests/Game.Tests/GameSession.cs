@@ -8,12 +8,13 @@ using UnityEngine;
 public class GameSession : IDisposable
 {
     public readonly GameServer.Server Server = GameServer.Server.Start(0, 0);
-    public readonly Player Player = new Player(Player.FindRoot());
+    public readonly Player Player;
     public readonly StringWriter Errors = new StringWriter();
     readonly TextWriter mError = Console.Error;
 
-    public GameSession(string dataPath = null)
+    public GameSession(string dataPath = null, string root = null)
     {
+        Player = new Player(root ?? Player.FindRoot());
         Host.Reset();
         Console.SetError(TextWriter.Synchronized(Errors));
         Player.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -31,6 +33,31 @@ public class J04WorldTests
             Assert.True(game.WaitFor(() => DisplayMap.mBlockData != null));
             Assert.Equal(128, DisplayMap.mLogicWidth);
             Assert.False(DisplayMap.mBlockData[60, 60]);
+        }
+    }
+
+    [Fact]
+    public void AMalformedLineInTheAnimationDataStillLetsThePlayerEnter()
+    {
+        string source = Player.FindRoot();
+        string root = Path.Combine(Path.GetTempPath(), "game-root-" + Guid.NewGuid().ToString("N"));
+        foreach (string file in Directory.GetFiles(Path.Combine(source, "data"), "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(root, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        File.AppendAllText(Path.Combine(root, "data", "StreamingAssets", "android", "vda", "h.vda"), "1000,0,8,2,4\r\n");
+        try
+        {
+            using (GameSession game = new GameSession(root: root))
+            {
+                Assert.True(game.EnterWorld("李四"));
+            }
+        }
+        finally
+        {
+            Directory.Delete(root, true);
         }
     }
 
