@@ -330,9 +330,6 @@ public class NewLogin : MonoBehaviour
             return;
         }
 
-        AFUIManager.GetInstance().Close("login");
-        MsgDispatch.SendMsg(32840, null);
-
         if (PlayerPrefs.HasKey("server_id"))
         {
             string loginServer = PlayerPrefs.GetString("server_id");
@@ -342,6 +339,8 @@ public class NewLogin : MonoBehaviour
 
         if (!string.IsNullOrEmpty(DisplayMap.mLoginName))
         {
+            AFUIManager.GetInstance().Close("login");
+            MsgDispatch.SendMsg(32840, null);
             m_Recieve.SetBuglyUserId(DisplayMap.mLoginName);
             MsgDispatch.SendMsg(32915, null);
             MsgDispatch.SendMsg(32847, null);
