@@ -98,6 +98,7 @@ public class DisplayEffectOwnerFlyTarget : DisplayEffect
     private void processComplete3()
     {
         //处理尾部特效完成事件
+        base.DispatchComplete(mTarget.EffectObj);
         DestroyTheEnd();
     }
 
