@@ -96,6 +96,10 @@ public class NewFunctionTip : MonoBehaviour
 			level="41";
 			generic=Icon;
 			break;
+		case "VIP功能":
+			tex_path="vipgongneng";
+			generic=Icon;
+			break;
 		case "降妖除魔":
 			tex_path="xiangyaofumo";
 			level="29";
